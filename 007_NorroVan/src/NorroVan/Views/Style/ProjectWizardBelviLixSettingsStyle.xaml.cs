@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace NorroVan.Views.Style
+{
+    public partial class ProjectWizardBelviLixSettingsStyle : ResourceDictionary
+    {
+    }
+}

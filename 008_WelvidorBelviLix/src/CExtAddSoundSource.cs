@@ -1,0 +1,20 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Welvidor;
+using Welvidor.BelviLix;
+using Welvidor.BelviLix.Command;
+
+namespace Welvidor.BelviLix
+{
+  /// <summary>
+  /// Placeholder command for adding a sound source; all behaviour comes from the base command.
+  /// </summary>
+  [ARevDatasetDemand(false)]
+  [Journaling(JournalingMode.UsingCommandData)]
+  [Transaction(TransactionMode.Manual)]
+  [CommandId(CommandId.AddSource)]
+  public class CExtAddSoundSource : CExtBaseCommand
+  {
+
+  }
+}

@@ -1,0 +1,26 @@
+using Autodesk.Revit.Attributes;
+using Welvidor.BelviLix.Command;
+
+namespace Welvidor.BelviLix
+{
+  /// <summary>
+  /// Needs no dataset and runs only in the listed 2D, 3D, drafting, legend and detail views.
+  /// </summary>
+  [Transaction(TransactionMode.Manual)]
+  [Journaling(JournalingMode.NoCommandData)]
+  [CommandId(Command.CommandId.CmdBatchManager)]
+  [ARevDatasetDemand(false)]
+  [ARevValidViewType(new Autodesk.Revit.DB.ViewType[] {
+    Autodesk.Revit.DB.ViewType.FloorPlan,
+    Autodesk.Revit.DB.ViewType.CeilingPlan,
+    Autodesk.Revit.DB.ViewType.EngineeringPlan,
+    Autodesk.Revit.DB.ViewType.AreaPlan,
+    Autodesk.Revit.DB.ViewType.Elevation,
+    Autodesk.Revit.DB.ViewType.Section,
+    Autodesk.Revit.DB.ViewType.ThreeD,
+    Autodesk.Revit.DB.ViewType.DraftingView,
+    Autodesk.Revit.DB.ViewType.Legend,
+    Autodesk.Revit.DB.ViewType.Detail })]
+  public class CExtBatchManager : CExtBaseCommand
+  { }
+}

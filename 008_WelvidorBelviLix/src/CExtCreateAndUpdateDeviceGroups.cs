@@ -1,0 +1,31 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using CommonUtils;
+using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.Debug;
+using Welvidor.BelviLix.Utility;
+using Welvidor.RevitAPI.Common;
+using Welvidor.RevitCommonUtils;
+namespace Welvidor.BelviLix
+{
+  /// <summary>
+  /// Needs no dataset and runs in the same views as the group management commands.
+  /// </summary>
+  [Transaction(TransactionMode.Manual)]
+  [Journaling(JournalingMode.NoCommandData)]
+  [CommandId(Command.CommandId.UpdateDeviceGroups)]
+  [ARevDatasetDemand(false)]
+  [ARevValidViewType(new Autodesk.Revit.DB.ViewType[] {
+      Autodesk.Revit.DB.ViewType.FloorPlan,
+      Autodesk.Revit.DB.ViewType.CeilingPlan,
+      Autodesk.Revit.DB.ViewType.EngineeringPlan,
+      Autodesk.Revit.DB.ViewType.AreaPlan,
+      Autodesk.Revit.DB.ViewType.Elevation,
+      Autodesk.Revit.DB.ViewType.Section,
+      Autodesk.Revit.DB.ViewType.Legend,
+      Autodesk.Revit.DB.ViewType.Detail,
+      Autodesk.Revit.DB.ViewType.DraftingView,
+      Autodesk.Revit.DB.ViewType.ThreeD })]
+  public class CExtCreateAndUpdateDeviceGroups : CExtBaseCommand
+  {}
+}

@@ -1,0 +1,21 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Welvidor.BelviLix.Command;
+
+namespace Welvidor.BelviLix
+{
+  /// <summary>
+  /// Needs the dataset and manual regeneration; the virtual database covers ducts, flex ducts and
+  /// duct fittings.
+  /// </summary>
+  [ARevDatasetDemand(true)]
+  [Journaling(JournalingMode.UsingCommandData)]
+  [Regeneration(RegenerationOption.Manual)]
+  [Transaction(TransactionMode.Manual)]
+  [ARevVirtualDbCategories(BuiltInCategory.OST_DuctCurves, BuiltInCategory.OST_FlexDuctCurves, BuiltInCategory.OST_DuctFitting)]
+  [CommandId(CommandId.AddDuctSeries)]
+  public class CExtCreateDuctSeries : CExtBaseCommand
+  {
+
+  }
+}

@@ -1,0 +1,16 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.Attributes;
+
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// Create generic AHU equipment.
+    /// </summary>
+    [ARevDatasetDemand(true),
+    Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual),
+    Autodesk.Revit.Attributes.Journaling(Autodesk.Revit.Attributes.JournalingMode.NoCommandData),    
+    Command.CommandId(Command.CommandId.RevitMVentGenericAHUCommand)]
+    public class CExtGenericAHU : CExtBaseCommand
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.UI;
+using Welvidor.RevitAPI.Element;
+using Welvidor.RevitAPI.Common;
+using Welvidor.BelviLix.Command;
+
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// Unlike the show command, this ignores view checks, so hiding works from any view.
+    /// </summary>
+    [ARevDatasetDemand(false)]
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)]
+    [Journaling(JournalingMode.UsingCommandData)]
+    [ARevIgnoreViewChecking(true)]
+    [CommandId(CommandId.HideCablePacketConnection)]
+    public class CExtHideCablePacketConnection : CExtBaseCommand
+    {
+        #region Constructors
+        public CExtHideCablePacketConnection():base()
+        {
+        } // End of constructor
+        #endregion // End of constructors
+    } // End of class CExtHideCablePacketConnection
+} // End of namespace Welvidor.BelviLix

@@ -1,0 +1,16 @@
+using Autodesk.Revit.Attributes;
+using Welvidor.BelviLix.Command;
+
+namespace Welvidor.BelviLix
+{
+  /// <summary>
+  /// Needs no dataset; view checking stays on.
+  /// </summary>
+  [Transaction(TransactionMode.Manual)]
+  [Journaling(JournalingMode.NoCommandData)]
+  [CommandId(Command.CommandId.CmdManageConnectionNodePipeLink)]
+  [ARevIgnoreViewChecking(false)]
+  [ARevDatasetDemand(false)]
+  public class CExtManageConnectionNodePipeLink : CExtBaseCommand
+  { }
+}

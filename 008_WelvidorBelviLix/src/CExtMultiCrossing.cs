@@ -1,0 +1,31 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using MagiAPI.DatasetManagement.ConnectionRoutingCommands;
+using Welvidor.BelviLix.GUI.Utilities;
+using Welvidor.BelviLix.GUI.ViewModels;
+using Welvidor.BelviLix.GUI.Views;
+using Welvidor.BelviLix.Command;
+using Welvidor.RevitCommonUtils;
+using Welvidor.Utilities;
+
+namespace Welvidor.BelviLix
+{
+    //! Multi directional crossing command
+    [Journaling( JournalingMode.UsingCommandData )]
+    [CommandIdAttribute( CommandId.cmd_multi_crossing_all )]
+    [Transaction( TransactionMode.Manual )]
+    [ARevDatasetDemandAttribute( false )]
+    public class CExtMultiCrossing : CExtBaseCommand
+    {
+        //! Finish the command
+        private protected override unsafe void finishCommand()
+        {
+        }
+
+        /// <summary>
+        /// Public field with no use in this class.
+        /// </summary>
+        public int m_originalViewDetail;
+    }
+}

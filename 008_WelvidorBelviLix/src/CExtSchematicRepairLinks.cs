@@ -1,0 +1,34 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.DB;
+using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.GUI.Utilities;
+using Welvidor.BelviLix.GUI.Views;
+using RevitCommonUtils;
+using Welvidor.RevitCommonUtils;
+using Welvidor.Utilities;
+
+namespace Welvidor.BelviLix
+{
+    //! Schematic Repair Links command
+    [Journaling( JournalingMode.UsingCommandData )]
+    [Transaction( TransactionMode.Manual )]
+    [CommandId( CommandId.cmd_repair_links )]
+    [ARevDatasetDemandAttribute( false )]
+    [ARevValidViewTypeAttribute( new ViewType[] {
+        ViewType.FloorPlan,
+        ViewType.CeilingPlan,
+        ViewType.EngineeringPlan,
+        ViewType.AreaPlan,
+        ViewType.Elevation,
+        ViewType.Section,
+        ViewType.Legend,
+        ViewType.Detail,
+        ViewType.DraftingView,
+        ViewType.ThreeD
+    } )]
+    public class CExtSchematicRepairLinks :
+        CExtBaseCommand
+    {
+    }
+}

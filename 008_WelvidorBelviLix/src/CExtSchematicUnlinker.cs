@@ -1,0 +1,46 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.DB;
+using MCREV;
+using MCREV_API;
+using MCREV_Electrical;
+using Welvidor.BelviLix.Common;
+using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.GUI.Utilities;
+using Welvidor.BelviLix.GUI.ViewModels;
+using Welvidor.BelviLix.GUI.Views;
+using Welvidor.RevitAPI.Element;
+using Welvidor.RevitAPI.Selection;
+using WPFAPI.Exception;
+using RevitCommonUtils;
+using Welvidor.BelviLix.ReferenceXMLModel.GroupItems;
+using Welvidor.RevitCommonUtils;
+using Welvidor.RevitAPI.Exception;
+using Welvidor.Utilities;
+using System.Security.Cryptography;
+
+namespace Welvidor.BelviLix
+{
+    //! Unlinker for schematic views
+    [Journaling( JournalingMode.UsingCommandData )]
+    [Transaction( TransactionMode.Manual )]
+    [CommandId( CommandId.cmd_unlinker )]
+    [ARevDatasetDemandAttribute( false )]
+    [ARevValidViewTypeAttribute( new ViewType[] {
+        ViewType.FloorPlan,
+        ViewType.CeilingPlan,
+        ViewType.EngineeringPlan,
+        ViewType.AreaPlan,
+        ViewType.Elevation,
+        ViewType.Section,
+        ViewType.Legend,
+        ViewType.Detail,
+        ViewType.DraftingView,
+        ViewType.ThreeD
+    } )]
+
+    public class CExtSchematicUnlinker :
+        CExtBaseCommand
+    {
+    }
+}

@@ -1,0 +1,38 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using MCR.API.Operations.Commands;
+using MCR.API.Operations.Context;
+using MCR.API.Services;
+using MCR.HVAC.DTO.Parameters;
+using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.Controller;
+using Welvidor.BelviLix.GroupsAndViews.View;
+using Welvidor.BelviLix.LogicalSystems;
+using MCR.API.DTO;
+
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// Uses dataset save id 21627, the same as the low-voltage system diagram, so both commands
+    /// save to that one id; runs only in a drafting view.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    [ARevValidViewType(ViewType.DraftingView)]
+    [CommandId(CommandId.CmdSchematDiagramUpdate)]
+    [ARevDatasetDemand(true)]
+    [ARevDatasetSaveDemandAttribute(true, 21627)]
+    [Journaling(JournalingMode.NoCommandData)]
+    [ARevPropertyArray(PropertyArrayId.Levels)]
+    public class CExtUpdateSchematicDiagram : CExtBaseCommand
+    {
+        /// <summary>
+        /// Empty constructor; the levels array and dataset are demanded through attributes, not
+        /// here.
+        /// </summary>
+        public CExtUpdateSchematicDiagram()
+        {
+        }
+    }
+}

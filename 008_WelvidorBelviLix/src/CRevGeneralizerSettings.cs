@@ -1,0 +1,102 @@
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// Generalizer settings.
+    /// </summary>
+    public class CRevGeneralizerSettings
+    {
+        /// <summary>
+        /// Plain on/off options with no checks, no coupling between them, and all false by default.
+        /// </summary>
+        public bool removeManufacturerData
+        {
+            get
+            {
+                bool removeManufacturerDataRetVal = m_removeManufacturerData;
+                return removeManufacturerDataRetVal; 
+            }
+            set
+            {
+                m_removeManufacturerData = value;
+            }
+        }
+
+        public bool renameFamilyNames
+        {
+            get
+            {
+                bool renameFamilyNamesRetVal = m_renameFamilyNames;
+                return renameFamilyNamesRetVal; 
+            }
+            set
+            {
+                m_renameFamilyNames = value;
+            }
+        }
+
+        public bool renameTypeNames
+        {
+            get
+            {
+                bool renameTypeNamesRetVal = m_renameTypeNames;
+                return renameTypeNamesRetVal; 
+            }
+            set
+            {
+                m_renameTypeNames = value;
+            }
+        }
+
+        public bool removeAllManufacturerData
+        {
+            get
+            {
+                bool removeAllManufacturerDataRetVal = m_removeAllManufacturerData;
+                return removeAllManufacturerDataRetVal; 
+            }
+            set
+            {
+                m_removeAllManufacturerData = value;
+            }
+        }
+
+        public bool removeAllURLLinks
+        {
+            get
+            {
+                bool removeAllURLLinksRetVal = m_removeAllURLLinks;
+                return removeAllURLLinksRetVal; 
+            }
+            set
+            {
+                m_removeAllURLLinks = value;
+            }
+        }
+
+        /// <summary>
+        /// Sets whether the product URL, measurement URL and manufacturer parameters are also
+        /// cleared from electrical families.
+        /// </summary>
+        public bool removeAllZallanexElectricData
+        {
+            get
+            {
+                bool removeAllZallanexElectricDataRetVal = m_removeAllZallanexElectricData;
+
+                return removeAllZallanexElectricDataRetVal;
+            }
+            set
+            {
+                m_removeAllZallanexElectricData = value;
+            }
+        }
+
+        // private field, defining properties if needed
+        private bool m_removeManufacturerData;
+        private bool m_renameFamilyNames;
+        private bool m_renameTypeNames;
+        private bool m_removeAllManufacturerData;
+        private bool m_removeAllURLLinks;
+        private bool m_removeAllZallanexElectricData;
+    }
+}

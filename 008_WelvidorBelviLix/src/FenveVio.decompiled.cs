@@ -1,0 +1,808 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Data;
+using System.Diagnostics.CodeAnalysis;
+using System.IO;
+using System.IO.Compression;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Runtime.Versioning;
+using System.Security;
+using System.Security.AccessControl;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Forms;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Events;
+using Microsoft.Win32;
+using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.Command.Batch;
+using Welvidor.BelviLix.Features.Ventilation;
+using Welvidor.RevitCommonUtils;
+using Welvidor.WPFAPI.ViewModels;
+
+namespace Welvidor.BelviLix;
+
+public partial class CRevIfcBatchExportEvent : IExternalEventHandler
+{
+	private UIApplication m_uiApp;
+
+	private static CRevIfcBatchExportEvent sm_instance;
+
+	private ExternalEvent m_event;
+
+	/// <summary>
+	/// Lazily created singleton without locking; it is expected to be first touched on the Revit
+	/// API thread, since the constructor creates the ExternalEvent.
+	/// </summary>
+	public static CRevIfcBatchExportEvent instance
+	{
+		get
+		{
+			if (sm_instance == null)
+			{
+				sm_instance = new CRevIfcBatchExportEvent();
+			}
+			CRevIfcBatchExportEvent result = sm_instance;
+			return result;
+		}
+	}
+
+	public virtual string GetName()
+	{
+		string result = CRevString.localStr(21399, "IFC Batch Export");
+		GC.KeepAlive(this);
+		return result;
+	}
+
+	/// <summary>
+	/// Hooks application start-up so work that needs a UI application can be deferred until Revit
+	/// has finished initializing.
+	/// </summary>
+	public void registerApplicationInitializedEvent(ControlledApplication app)
+	{
+		app.ApplicationInitialized += onApplicationInitialized;
+		GC.KeepAlive(this);
+	}
+
+	public void registerIdlingEvent()
+	{
+		// Subscribes on m_uiApp, so m_uiApp must be assigned before this is called or it throws.
+		// Registering twice adds the handler twice, and each registration needs its own unregister
+		// call.
+		m_uiApp.Idling += onIdling;
+		GC.KeepAlive(this);
+	}
+
+	public void unRegisterIdlingEvent()
+	{
+		m_uiApp.Idling -= onIdling;
+		GC.KeepAlive(this);
+	}
+
+	/// <summary>
+	/// Private so that only one handler and one ExternalEvent exist per session;
+	/// ExternalEvent.Create must run in a valid API context.
+	/// </summary>
+	private CRevIfcBatchExportEvent()
+	{
+		m_event = ExternalEvent.Create(this);
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	private unsafe bool checkRegistryStatus()
+	{
+		string text = null;
+		// The registry subkey under the product key is built from Module1.kyh(), so every read and
+		// write here uses that same per-call path.
+		text = new string(Module1.kyh());
+		text = "HKEY_CURRENT_USER\\Software\\Welvidor Oy\\BelviLix-RS\\" + text;
+		// A positive flag is a one-shot request: it is reset to 0 before returning true, so the
+		// next check returns false until something sets it again. A missing key or value yields
+		// the default 0, but a non-integer value would make the cast throw.
+		if ((int)Registry.GetValue(text, "EnableIFCBatchExport", 0) > 0)
+		{
+			Registry.SetValue(text, "EnableIFCBatchExport", 0);
+			GC.KeepAlive(this);
+			return true;
+		}
+		return false;
+	}
+}
+[Journaling(JournalingMode.NoCommandData)]
+[Transaction(TransactionMode.Manual)]
+[CommandId(CommandId.CmdRevIFCBatchExporterWindow)]
+public class CExtIfcBatchExport : CExtBaseCommand, ITriggerEventSource
+{
+	private EventHandler<Document> onBefore;
+
+	private EventHandler<Document> onAfter;
+
+	/// <summary>
+	/// Fixed identifier of this command as a trigger source; it must stay stable because
+	/// subscribers can match on it.
+	/// </summary>
+	public virtual Guid GlobalId
+	{
+		get
+		{
+			Guid guid = Guid.Parse("461de2b6-7ecf-4dba-bfa0-960d86663a71");
+			GC.KeepAlive(this);
+			return guid;
+		}
+	}
+
+	public virtual event EventHandler<Document> OnBefore
+	{
+		// Synchronized add/remove lock on the instance, so concurrent subscriptions do not lose
+		// handlers during Delegate.Combine/Remove.
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		add
+		{
+			onBefore = (EventHandler<Document>)Delegate.Combine(onBefore, value);
+			GC.KeepAlive(this);
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		remove
+		{
+			onBefore = (EventHandler<Document>)Delegate.Remove(onBefore, value);
+			GC.KeepAlive(this);
+		}
+	}
+
+	[SpecialName]
+	protected virtual void raise_OnBefore(object value0, Document value1)
+	{
+		// The delegate is copied to a local before the null check, so a handler removed on another
+		// thread between check and call cannot cause a null invocation.
+		EventHandler<Document> eventHandler = null;
+		eventHandler = onBefore;
+		if (eventHandler != null)
+		{
+			eventHandler(value0, value1);
+		}
+	}
+
+	public virtual event EventHandler<Document> OnAfter
+	{
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		add
+		{
+			onAfter = (EventHandler<Document>)Delegate.Combine(onAfter, value);
+			GC.KeepAlive(this);
+		}
+		[MethodImpl(MethodImplOptions.Synchronized)]
+		remove
+		{
+			onAfter = (EventHandler<Document>)Delegate.Remove(onAfter, value);
+			GC.KeepAlive(this);
+		}
+	}
+
+	[SpecialName]
+	protected virtual void raise_OnAfter(object value0, Document value1)
+	{
+		EventHandler<Document> eventHandler = null;
+		eventHandler = onAfter;
+		if (eventHandler != null)
+		{
+			eventHandler(value0, value1);
+		}
+	}
+
+	protected override ITriggerEventSource commandTrigger()
+	{
+		ITriggerEventSource result = this;
+		GC.KeepAlive(this);
+		return result;
+	}
+
+	protected override Interfaces.IRevEnvironmentDemandProvider environmentDemands
+	{
+		get
+		{
+			// Environment demands come from the attributes on IfcBatchExport, so changing that
+			// type's attributes changes what this command requires.
+			CRevAttributeEnvDemandProvider result = new CRevAttributeEnvDemandProvider(typeof(Features.Export.IfcBatchExport));
+			GC.KeepAlive(this);
+			return result;
+		}
+	}
+}
+[Journaling(JournalingMode.NoCommandData)]
+[Transaction(TransactionMode.Manual)]
+public class CommandNotImplemented : IExternalCommand
+{
+}
+[ARevDatasetDemand(false)]
+[Transaction(TransactionMode.Manual)]
+[BatchableCommand("b8f3284b-1166-4e01-8e6f-8767be16be17", CommandId.CmdRevAddBendSymbols, OptionsRequired = false)]
+[CommandId(CommandId.CmdRevAddBendSymbols)]
+[Journaling(JournalingMode.NoCommandData)]
+[ARevValidViewType(new ViewType[] { ViewType.FloorPlan })]
+public class CExtAddBendSymbols : CExtBaseCommand, Features.Common.IBatchFeature, IBatchCommand
+{
+	public virtual BatchCommandContext GetBatchExecutionContext()
+	{
+		// Batch runs log to a default location keyed by the feature name, and reuse the same
+		// environment demands as an interactive run.
+		BatchCommandContext result = new BatchCommandContext(this, BatchUtils.DefaultLogFileLocation("Add Bend Symbol"), environmentDemands);
+		return result;
+	}
+}
+[CommandId(CommandId.CmdRevAddHydrantToDesignAreas)]
+[ARevDatasetDemand(true)]
+[Transaction(TransactionMode.Manual)]
+[Journaling(JournalingMode.NoCommandData)]
+public class CExtAddFireHydrantToDesignAreas : CExtBaseCommand
+{
+}
+[ARevDatasetDemand(false)]
+[Transaction(TransactionMode.Manual)]
+[Journaling(JournalingMode.NoCommandData)]
+public class CExtAddConnectionNode : CExtAddProduct
+{
+	private FamilySymbol m_familySymbol;
+
+	private FamilyInstance m_familyInstance;
+
+	private Reference m_reference;
+
+	private Connector m_curveConnector;
+
+	private Connector m_supplyPipeConnector;
+
+	private Connector m_returnPipeConnector;
+
+	private string m_filename;
+
+	private XYZ m_installationPoint;
+
+	private Level m_installationLevel;
+
+	private bool m_userCanceled;
+
+	private int m_pipeType;
+
+	private int m_qpdSystemType;
+
+	protected FamilySymbol familySymbol
+	{
+		get
+		{
+			FamilySymbol result = m_familySymbol;
+			return result;
+		}
+		set
+		{
+			m_familySymbol = value;
+		}
+	}
+
+	protected FamilyInstance familyInstance
+	{
+		get
+		{
+			FamilyInstance result = m_familyInstance;
+			return result;
+		}
+		set
+		{
+			m_familyInstance = value;
+		}
+	}
+
+	protected Reference reference
+	{
+		get
+		{
+			Reference result = m_reference;
+			return result;
+		}
+		set
+		{
+			m_reference = value;
+		}
+	}
+
+	protected Connector curveConnector
+	{
+		get
+		{
+			Connector result = m_curveConnector;
+			return result;
+		}
+		set
+		{
+			m_curveConnector = value;
+		}
+	}
+
+	protected XYZ installationPoint
+	{
+		get
+		{
+			XYZ result = m_installationPoint;
+			return result;
+		}
+		set
+		{
+			m_installationPoint = value;
+		}
+	}
+
+	protected Level installationLevel
+	{
+		get
+		{
+			Level result = m_installationLevel;
+			return result;
+		}
+		set
+		{
+			m_installationLevel = value;
+		}
+	}
+
+	protected string filename
+	{
+		get
+		{
+			string result = m_filename;
+			return result;
+		}
+		set
+		{
+			m_filename = value;
+		}
+	}
+
+	protected bool userCanceled
+	{
+		[return: MarshalAs(UnmanagedType.U1)]
+		get
+		{
+			bool result = m_userCanceled;
+			return result;
+		}
+		[param: MarshalAs(UnmanagedType.U1)]
+		set
+		{
+			m_userCanceled = value;
+		}
+	}
+
+	protected int pipeType
+	{
+		get
+		{
+			int result = m_pipeType;
+			return result;
+		}
+		set
+		{
+			m_pipeType = value;
+		}
+	}
+
+	protected int qpdSystemType
+	{
+		get
+		{
+			int result = m_qpdSystemType;
+			return result;
+		}
+		set
+		{
+			m_qpdSystemType = value;
+		}
+	}
+
+	protected Connector supplyPipeConnector
+	{
+		get
+		{
+			Connector result = m_supplyPipeConnector;
+			return result;
+		}
+		set
+		{
+			m_supplyPipeConnector = value;
+		}
+	}
+
+	protected Connector returnPipeConnector
+	{
+		get
+		{
+			Connector result = m_returnPipeConnector;
+			return result;
+		}
+		set
+		{
+			m_returnPipeConnector = value;
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	private protected override bool performCommandTasks()
+	{
+		bool result = base.performCommandTasks();
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	private protected override bool installationDataNeeded()
+	{
+		bool result = false;
+		return result;
+	}
+
+	private protected override FamilySymbol loadProduct(CRevProduct product)
+	{
+		FamilySymbol result = product.familySymbol;
+		GC.KeepAlive(this);
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	private protected override unsafe bool getInstallationData(CRevProduct product, CMrvDeviceInstallationInfo* iData)
+	{
+		bool result = true;
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected virtual bool init()
+	{
+		// Starts every run from system type 0 and always reports success.
+		m_qpdSystemType = 0;
+		bool result = true;
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected virtual bool saveData()
+	{
+		bool result = true;
+		return result;
+	}
+}
+[Transaction(TransactionMode.Manual)]
+[CommandId(CommandId.CmdRevAddPipingConnectionNode)]
+[ARevDatasetDemand(false)]
+[Journaling(JournalingMode.NoCommandData)]
+public class CExtAddPipingConnectionNode : CExtAddConnectionNode
+{
+	public static string m_VmId;
+
+	public static string m_VmIdSprinkler;
+
+	private string m_comments;
+
+	private double m_qv;
+
+	private double m_dp;
+
+	private double m_nominalFlowSum;
+
+	private double m_maximumNominalFlow;
+
+	private double m_power;
+
+	private double m_sumOfLuOrCoefficient;
+
+	private int m_numberOfDevices;
+
+	private double m_continuousFlow;
+
+	private double m_volume;
+
+	private bool m_useTemperatureDifference;
+
+	private double m_temperatureDifference;
+
+	private bool m_useHigherHeating;
+
+	private int m_numberOfSprinklers;
+
+	private bool m_uniEn10779InUse;
+
+	private int m_numberOfFireHydrantsSize25;
+
+	private int m_numberOfFireHydrantsSize45;
+
+	private int m_numberOfFireHydrantsSize70;
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	private protected override unsafe bool getInstallationData(CRevProduct product, CMrvDeviceInstallationInfo* iData)
+	{
+		bool result = true;
+		return result;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected override bool saveData()
+	{
+		CElementParameters parameters = null;
+		Transaction transaction = new Transaction(m_document, CRevString.localStr(62002, "Connection node"));
+		try
+		{
+			transaction.Start();
+			parameters = new CElementParameters(familyInstance);
+			try
+			{
+				parameters.setValue<string>(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS, m_comments);
+				if (pipeType == 40)
+				{
+					parameters.setValue((CSharedParamId)2009, m_qv, UnitTypeId.LitersPerSecond);
+				}
+				if (pipeType == 45)
+				{
+					parameters.setValue((CSharedParamId)2503, m_qv, UnitTypeId.LitersPerSecond);
+					parameters.setValue((CSharedParamId)2504, m_power, UnitTypeId.Watts);
+					// Type 45 stores the device count on the same parameter that the domestic
+					// water branch below stores or zeroes.
+					parameters.setValue<int>((CParamId)1046, m_numberOfDevices);
+					// Under gasStandard 5 the pressure drop is not stored and the higher-heating
+					// flag is stored as 1/0 instead; every other standard stores the pressure
+					// drop.
+					if (isCiphe())
+					{
+						parameters.setValue((CSharedParamId)2090, m_dp, UnitTypeId.Kilopascals);
+					}
+					else
+					{
+						int value = (m_useHigherHeating ? 1 : 0);
+						parameters.setValue<int>((CSharedParamId)2575, value);
+					}
+				}
+				if (pipeType == 21 || pipeType == 22)
+				{
+					parameters.setValue((CSharedParamId)2082, m_maximumNominalFlow, UnitTypeId.LitersPerSecond);
+					parameters.setValue((CSharedParamId)2065, m_dp, UnitTypeId.Kilopascals);
+					parameters.setValue((CSharedParamId)2083, m_nominalFlowSum, UnitTypeId.LitersPerSecond);
+					parameters.setValue((CSharedParamId)2087, m_continuousFlow, UnitTypeId.LitersPerSecond);
+					// Only one of parameters 2300 and 2301 holds the loading-unit sum or
+					// coefficient, and the other is zeroed. That keeps stale values from a
+					// previous standard from being read back. Standard 3 also keeps the device
+					// count, while the other standards clear it.
+					if (m_rdocument.domesticWaterStandard == 5 || m_rdocument.domesticWaterStandard == 4 || m_rdocument.domesticWaterStandard == 8)
+					{
+						parameters.setValue<double>((CSharedParamId)2301, m_sumOfLuOrCoefficient);
+						parameters.setValue<double>((CSharedParamId)2300, 0.0);
+						parameters.setValue<int>((CParamId)1046, 0);
+					}
+					else if (m_rdocument.domesticWaterStandard == 3)
+					{
+						parameters.setValue<double>((CSharedParamId)2300, m_sumOfLuOrCoefficient);
+						parameters.setValue<double>((CSharedParamId)2301, 0.0);
+						parameters.setValue<int>((CParamId)1046, m_numberOfDevices);
+					}
+					else if (m_rdocument.domesticWaterStandard == 9 || m_rdocument.domesticWaterStandard == 10 || m_rdocument.domesticWaterStandard == 11 || m_rdocument.domesticWaterStandard == 12)
+					{
+						parameters.setValue<double>((CSharedParamId)2301, m_sumOfLuOrCoefficient);
+						parameters.setValue<double>((CSharedParamId)2300, 0.0);
+						parameters.setValue<int>((CParamId)1046, 0);
+					}
+					else
+					{
+						parameters.setValue<double>((CSharedParamId)2301, 0.0);
+						parameters.setValue<double>((CSharedParamId)2300, 0.0);
+						parameters.setValue<int>((CParamId)1046, 0);
+					}
+				}
+				if (pipeType == 11 || pipeType == 12)
+				{
+					parameters.setValue((CSharedParamId)2065, m_dp, UnitTypeId.Kilopascals);
+					parameters.setValue((CSharedParamId)2470, m_volume, UnitTypeId.Liters);
+					parameters.setValue((CSharedParamId)2058, m_power, UnitTypeId.Watts);
+					parameters.setValue((CSharedParamId)2346, m_temperatureDifference, UnitTypeId.Celsius);
+				}
+				if (pipeType == 31)
+				{
+					parameters.setValue((CSharedParamId)2664, m_qv, UnitTypeId.LitersPerMinute);
+					// m_dp is divided by 1000 before being stored in bars. For example, 150
+					// becomes 0.15 bar.
+					parameters.setValue((CSharedParamId)2065, m_dp / 1000.0, UnitTypeId.Bars);
+					parameters.setValue<int>((CSharedParamId)2660, m_numberOfSprinklers);
+					// The hydrant counts per size are written only when UNI EN 10779 is in use.
+					// Otherwise any earlier values on the instance are left as they were.
+					if (m_uniEn10779InUse)
+					{
+						parameters.setValue<int>((CSharedParamId)2661, m_numberOfFireHydrantsSize25);
+						parameters.setValue<int>((CSharedParamId)2662, m_numberOfFireHydrantsSize45);
+						parameters.setValue<int>((CSharedParamId)2663, m_numberOfFireHydrantsSize70);
+					}
+				}
+				transaction.Commit();
+				GC.KeepAlive(this);
+				return true;
+			}
+			finally
+			{
+				// Parameters are disposed before the transaction, because the finally blocks run
+				// inner first.
+				if (parameters != null)
+				{
+					((IDisposable)parameters).Dispose();
+				}
+			}
+		}
+		finally
+		{
+			((IDisposable)transaction)?.Dispose();
+		}
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected bool isCiphe()
+	{
+		CRevDocument cRevDocument = null;
+		cRevDocument = CRevDocument.get(m_document);
+		// Any gas standard other than 5 counts as the "Ciphe" case. CRevDocument.get is expected
+		// to return a document wrapper, because the result is dereferenced without a null check.
+		if (cRevDocument.gasStandard == 5)
+		{
+			GC.KeepAlive(this);
+			return false;
+		}
+		return true;
+	}
+
+	protected int getNumberOfFireHydrants(ListCollectionView listCollectionView)
+	{
+		int result = 0;
+		// Reads the selected item of the combo list; a non-numeric description gives 0 hydrants.
+		// The list needs a current item, or the Description access throws.
+		SimpleItemVM simpleItemVM = (SimpleItemVM)listCollectionView.CurrentItem;
+		if (int.TryParse(simpleItemVM.Description, out var number))
+		{
+			result = number;
+		}
+		GC.KeepAlive(this);
+		return result;
+	}
+
+	static CExtAddPipingConnectionNode()
+	{
+		// Each session gets fresh, distinct view-model ids for the general and the sprinkler
+		// dialog, so these ids never match across sessions.
+		Guid guid = Guid.NewGuid();
+		m_VmId = guid.ToString();
+		guid = Guid.NewGuid();
+		m_VmIdSprinkler = guid.ToString();
+	}
+}
+[CommandId(CommandId.CmdRevBendChanger)]
+[Journaling(JournalingMode.NoCommandData)]
+[Transaction(TransactionMode.Manual)]
+[ARevDatasetDemand(false)]
+public class CExtBendChanger : CExtBaseCommand
+{
+}
+[Journaling(JournalingMode.NoCommandData)]
+[CommandId(CommandId.CmdRevPipeWorkWaterSizing)]
+[ARevVirtualDbContentId(VirtualDataContentId.DesignAreaQv, VirtualDataContentId.DesignAreaExtra)]
+[Transaction(TransactionMode.Manual)]
+[ARevDatasetDemand(false)]
+public class CExtPipeWorkWaterSizingNew : CExtBaseCommand
+{
+	[return: MarshalAs(UnmanagedType.U1)]
+	private protected override bool performCommandTasks()
+	{
+		Features.Calculation.CalculationsCommon<Interop.Calculation.CRevPipeWorkWaterSizing> calculation = null;
+		calculation = new Features.Calculation.CalculationsCommon<Interop.Calculation.CRevPipeWorkWaterSizing>(m_uiApplication);
+		bool result = calculation.Do();
+		GC.KeepAlive(this);
+		return result;
+	}
+}
+[CommandId(CommandId.CmdRevGasCalculation)]
+[Transaction(TransactionMode.Manual)]
+[Journaling(JournalingMode.NoCommandData)]
+[ARevVirtualDbContentId(VirtualDataContentId.DesignAreaQ, VirtualDataContentId.AdditionalDevices, VirtualDataContentId.DesignAreaExtra)]
+[ARevDatasetDemand(false)]
+public class CExtGasCalculationNew : CExtBaseCommand
+{
+	[return: MarshalAs(UnmanagedType.U1)]
+	private protected override bool performCommandTasks()
+	{
+		Features.Calculation.CalculationsCommon<Interop.Calculation.CRevGasCalculation> calculation = null;
+		calculation = new Features.Calculation.CalculationsCommon<Interop.Calculation.CRevGasCalculation>(m_uiApplication);
+		bool result = calculation.Do();
+		GC.KeepAlive(this);
+		return result;
+	}
+}
+[Journaling(JournalingMode.NoCommandData)]
+[Transaction(TransactionMode.Manual)]
+[ARevDatasetDemand(false)]
+[CommandId(CommandId.CmdRevDiversityFactors)]
+public class CExtDiversityFactors : CExtBaseCommand
+{
+	[return: MarshalAs(UnmanagedType.U1)]
+	private protected override bool performCommandTasks()
+	{
+		DiversityFactor diversityFactor = null;
+		diversityFactor = new DiversityFactor(m_uiApplication);
+		bool result = diversityFactor.Do();
+		GC.KeepAlive(this);
+		return result;
+	}
+}
+[Transaction(TransactionMode.Manual)]
+[Journaling(JournalingMode.NoCommandData)]
+[ARevDatasetDemand(false)]
+[CommandId(CommandId.CmdRevDiversityFactorsGas)]
+public class CExtGasDiversity : CExtDiversityFactors
+{
+}
+[CommandId(CommandId.CmdRevDiversityFactorsHeatingAndCooling)]
+[Transaction(TransactionMode.Manual)]
+[Journaling(JournalingMode.NoCommandData)]
+[ARevDatasetDemand(false)]
+public class CExtHeatingAndCoolingDiversity : CExtDiversityFactors
+{
+}
+public class PipeSeriesInjectable : Interfaces.IRevMCInjectable, IDisposable
+{
+	private unsafe CQpdPipeSeries* m_series;
+
+	/// <summary>
+	/// Ownership of m_series is released through Module1.krl. The pointer is not cleared
+	/// afterwards, so calling Dispose twice would release it again.
+	/// </summary>
+	private unsafe void releaseSeries()
+	{
+		CQpdPipeSeries* series = m_series;
+		if (series != null)
+		{
+			Module1.krl(series, 1u);
+		}
+		GC.KeepAlive(this);
+	}
+
+	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		// Native memory is freed only on explicit Dispose. There is no finalizer path, so an
+		// undisposed instance leaks the series.
+		if (disposing)
+		{
+			releaseSeries();
+		}
+	}
+
+	public void Dispose()
+	{
+		Dispose(disposing: true);
+		GC.SuppressFinalize(this);
+		GC.KeepAlive(this);
+	}
+}
+[Transaction(TransactionMode.Manual)]
+[ARevDatasetDemand(true)]
+[CommandId(CommandId.CmdRevPipeSizeUpdate)]
+[ARevVirtualDbCategories(BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_FlexPipeCurves, BuiltInCategory.OST_PipeFitting)]
+[Journaling(JournalingMode.NoCommandData)]
+public class CExtPipeSeriesDataInjection : CExtDataInjection
+{
+	private protected override string transactionText
+	{
+		get
+		{
+			string result = CRevString.localStr(49302, "Pipe Series Updater");
+			GC.KeepAlive(this);
+			return result;
+		}
+	}
+}
