@@ -29,6 +29,10 @@ namespace Welvidor.BelviLix
         /// Shows the about dialog modally. The dialog is disposed when it closes, and the command
         /// always reports success.
         /// </summary>
+        public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements) {
+            return Run() ? Result.Succeeded : Result.Failed;
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual bool Run() {
             using (CRevAboutDlg revAboutDlg = new CRevAboutDlg()) {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
@@ -196,6 +197,60 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 		public void changeTheme()
 		{
 			themeChanged?.Invoke(this, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Enables each command of the piping tools panel as isItemEnabled tells, when the piping tab
+		/// is shown.
+		/// </summary>
+		public void refreshPipingToolsTab(Func<int, bool> isItemEnabled)
+		{
+			toolsPipePanel?.resetCommandItemsEnabled(isItemEnabled);
+		}
+
+		/// <summary>
+		/// Adds the commands shared with Welvidor's other add-ins to the common project panel, each
+		/// once: a button named by the shared id that another add-in already added is left alone.
+		/// </summary>
+		private void onApplicationInitialized(object sender, ApplicationInitializedEventArgs args)
+		{
+			m_application.ControlledApplication.ApplicationInitialized -= new EventHandler<ApplicationInitializedEventArgs>(onApplicationInitialized);
+			Type[] types;
+			try
+			{
+				types = typeof(CRevBelviLixRibbonLayout).Assembly.GetTypes();
+			}
+			catch (System.Reflection.ReflectionTypeLoadException e)
+			{
+				// A type that can't load here (a view without its UI framework) holds no command.
+				types = e.Types.Where(t => t != null).ToArray();
+			}
+			foreach (Type type in types)
+			{
+				object[] shared = type.GetCustomAttributes(typeof(global::BelviLix.Interoperations.Commands.SharedCommandAttribute), false);
+				if (shared.Length == 0 || commonProjectPanel == null)
+				{
+					continue;
+				}
+				string id = ((global::BelviLix.Interoperations.Commands.SharedCommandAttribute)shared[0]).id.ToString();
+				if (commonProjectPanel.panel.GetItems().Any(item => item.Name == id))
+				{
+					continue;
+				}
+				string text = System.Text.RegularExpressions.Regex.Replace(type.Name.Substring(4), "(?<=[a-z])(?=[A-Z])", " ");
+				commonProjectPanel.panel.AddItem(new PushButtonData(id, text, type.Assembly.Location, type.FullName));
+			}
+		}
+
+		/// <summary>
+		/// A contextual panel that comes into view takes the saved enable state again.
+		/// </summary>
+		private void contextualPanelVisibleChanged(object sender, EventArgs args)
+		{
+			if (contextualPanel.visible)
+			{
+				refreshContextualTab();
+			}
 		}
 
 		/// <summary>
@@ -445,6 +500,63 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 			this.m_ribbonLayout.refreshPipingToolsTab(new Func<int, bool>(this.isPipingToolsItemEnabled));
 		}
 
+		/// <summary>
+		/// Revit starts the add-in: keeps the instance, builds the ribbon and subscribes the document
+		/// handlers. The Revit application itself is known once Revit has initialized.
+		/// </summary>
+		public virtual unsafe Result OnStartup(UIControlledApplication application)
+		{
+			try
+			{
+				sm_instance = this;
+				m_iPath = System.IO.Path.GetDirectoryName(typeof(BelviLixforRevit).Assembly.Location);
+				m_pmResource = CRevResourceWrapper.New();
+				m_unitManager = CRevUnitManager.New();
+				m_externalTaskManager = new ExternalTaskManager();
+				application.ControlledApplication.ApplicationInitialized += (sender, args) => this.m_application = sender as Autodesk.Revit.ApplicationServices.Application;
+
+				m_ribbonLayout = new CRevBelviLixRibbonLayout(application, new CRevBelviLixRibbonPanelTemplateFactory());
+				m_ribbonLayout.create();
+				m_ribbonLayout.addSharedCommandsWhenInitialized();
+
+				application.ControlledApplication.DocumentSaving += new EventHandler<DocumentSavingEventArgs>(this.appDocumentSaving);
+				application.ControlledApplication.DocumentSavingAs += new EventHandler<DocumentSavingAsEventArgs>(this.appDocumentSavingAs);
+				application.ControlledApplication.DocumentClosing += new EventHandler<DocumentClosingEventArgs>(this.appDocumentClosing);
+				application.ControlledApplication.DocumentClosed += new EventHandler<DocumentClosedEventArgs>(this.appDocumentClosed);
+				m_initOK = true;
+				return Result.Succeeded;
+			}
+			catch (Exception e)
+			{
+				TaskDialog.Show("BelviLix", "BelviLix could not start: " + e.Message);
+				return Result.Failed;
+			}
+		}
+
+		public virtual Result OnShutdown(UIControlledApplication application)
+		{
+			if (m_initOK)
+			{
+				application.ControlledApplication.DocumentSaving -= new EventHandler<DocumentSavingEventArgs>(this.appDocumentSaving);
+				application.ControlledApplication.DocumentSavingAs -= new EventHandler<DocumentSavingAsEventArgs>(this.appDocumentSavingAs);
+				application.ControlledApplication.DocumentClosing -= new EventHandler<DocumentClosingEventArgs>(this.appDocumentClosing);
+				application.ControlledApplication.DocumentClosed -= new EventHandler<DocumentClosedEventArgs>(this.appDocumentClosed);
+				m_externalTaskManager.Dispose();
+				this.Dispose();
+				m_initOK = false;
+			}
+			return Result.Succeeded;
+		}
+
+		/// <summary>
+		/// A piping tool is enabled unless the saved tab configuration turns its command off.
+		/// </summary>
+		public bool isPipingToolsItemEnabled(int commandId)
+		{
+			CRevContextualTabConfig tabConfig = null;
+			return !CRevBelviLixRibbonUtils.readTabConfig(ref tabConfig) || tabConfig.isItemEnabled(commandId);
+		}
+
 		private unsafe void appDocumentSaving(object sender, DocumentSavingEventArgs args)
 		{
 			this.stampBelviLixSaveInformation(args.Document);
@@ -488,7 +600,7 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 		{
 			if (!rDoc.IsFamilyDocument)
 			{
-				String versionStr = new String(CRevApplication.version());
+				String versionStr = CRevApplication.version().ToString();
 				Element projectInfoElement = rDoc.ProjectInformation;
 				if (projectInfoElement != null)
 				{
@@ -611,6 +723,28 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 	/// </summary>
 	public partial class CExtAssemblyLoader : IExternalDBApplication
 	{
+		/// <summary>
+		/// Resolves the assemblies BelviLix references from its own folder, so Revit need not scan
+		/// them up front.
+		/// </summary>
+		public ExternalDBApplicationResult OnStartup(Autodesk.Revit.ApplicationServices.ControlledApplication application)
+		{
+			AppDomain.CurrentDomain.AssemblyResolve += resolveFromAddInFolder;
+			return ExternalDBApplicationResult.Succeeded;
+		}
+
+		public ExternalDBApplicationResult OnShutdown(Autodesk.Revit.ApplicationServices.ControlledApplication application)
+		{
+			AppDomain.CurrentDomain.AssemblyResolve -= resolveFromAddInFolder;
+			return ExternalDBApplicationResult.Succeeded;
+		}
+
+		private static System.Reflection.Assembly resolveFromAddInFolder(object sender, ResolveEventArgs args)
+		{
+			string folder = System.IO.Path.GetDirectoryName(typeof(CExtAssemblyLoader).Assembly.Location);
+			string path = System.IO.Path.Combine(folder, new System.Reflection.AssemblyName(args.Name).Name + ".dll");
+			return System.IO.File.Exists(path) ? System.Reflection.Assembly.LoadFrom(path) : null;
+		}
 	}
 
 	[Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
@@ -620,6 +754,55 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 	[CommandId(CommandId.D3Dsection)]
 	public partial class CExt3DSectionBox : CExtBaseCommand
 	{
+		/// <summary>
+		/// Boxes the selected elements, or the ones the user picks when nothing is selected, in a 3D
+		/// view: the active one, else the project's first 3D view, else a new one. The view is made
+		/// active.
+		/// </summary>
+		private protected override bool performCommandTasks()
+		{
+			ICollection<ElementId> ids = m_uiDocument.Selection.GetElementIds();
+			if (ids.Count == 0)
+			{
+				ids = m_uiDocument.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, "Select the elements to box").Select(r => r.ElementId).ToList();
+			}
+			List<BoundingBoxXYZ> boxes = ids.Select(id => m_document.GetElement(id)?.get_BoundingBox(null)).Where(b => b != null).ToList();
+			if (boxes.Count == 0)
+			{
+				return false;
+			}
+			const double margin = 0.5;
+			BoundingBoxXYZ box = new BoundingBoxXYZ
+			{
+				Min = new XYZ(boxes.Min(b => b.Min.X) - margin, boxes.Min(b => b.Min.Y) - margin, boxes.Min(b => b.Min.Z) - margin),
+				Max = new XYZ(boxes.Max(b => b.Max.X) + margin, boxes.Max(b => b.Max.Y) + margin, boxes.Max(b => b.Max.Z) + margin)
+			};
+
+			View3D view = m_document.ActiveView as View3D;
+			if (view == null || view.IsTemplate)
+			{
+				view = new FilteredElementCollector(m_document).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(v => !v.IsTemplate);
+			}
+			using (Transaction t = new Transaction(m_document, "3D Section Box"))
+			{
+				t.Start();
+				if (view == null)
+				{
+					ViewFamilyType type = new FilteredElementCollector(m_document).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().FirstOrDefault(v => v.ViewFamily == ViewFamily.ThreeDimensional);
+					if (type == null)
+					{
+						t.RollBack();
+						TaskDialog.Show("BelviLix", "The project has no 3D view type.");
+						return false;
+					}
+					view = View3D.CreateIsometric(m_document, type.Id);
+				}
+				view.SetSectionBox(box);
+				t.Commit();
+			}
+			m_uiDocument.ActiveView = view;
+			return true;
+		}
 	}
 
 	[ARevDatasetDemand(true)]
@@ -642,6 +825,74 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 			this.m_status = Result.Succeeded;
 			this.m_initOk = false;
 			this.m_cmdId = (CommandId)(-1);
+		}
+
+		/// <summary>
+		/// Revit runs the command: init from the command data, the demands of its attributes, the
+		/// incomplete-command notice, Run and finishCommand. A refused demand cancels the command
+		/// with a notice; an exception is written to the journal and returned as the message.
+		/// </summary>
+		public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+		{
+			try
+			{
+				this.init(commandData.Application);
+				this.m_initOk = true;
+				this.m_cmdId = CommandIdAttribute.of(GetType());
+				Welvidor.BelviLix.Interfaces.IRevEnvironmentDemandProvider demands = this.environmentDemands;
+				if (!demands.ignoreViewChecking && demands.validViewTypes.Length > 0 && (m_document.ActiveView == null || Array.IndexOf(demands.validViewTypes, m_document.ActiveView.ViewType) < 0))
+				{
+					TaskDialog.Show("BelviLix", "This command can't be run in the active view (" + (m_document.ActiveView?.ViewType.ToString() ?? "none") + "). Open one of these views: " + String.Join(", ", demands.validViewTypes) + ".");
+					return Result.Cancelled;
+				}
+				this.m_datasetSelected = !demands.datasetDemand || m_rdocument.datasetSelected;
+				if (!this.m_datasetSelected)
+				{
+					TaskDialog.Show("BelviLix", "This command needs the project's dataset. Select one with Manage Dataset first.");
+					return Result.Cancelled;
+				}
+				if (demands.viewWorkPlane && m_document.ActiveView.SketchPlane == null)
+				{
+					using (Transaction t = new Transaction(m_document, "Work Plane"))
+					{
+						t.Start();
+						double elevation = m_document.ActiveView.GenLevel?.Elevation ?? 0.0;
+						m_document.ActiveView.SketchPlane = SketchPlane.Create(m_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, elevation)));
+						t.Commit();
+					}
+				}
+				// The notice is a WPF window; a command without the attribute never reaches it.
+				if (GetType().IsDefined(typeof(ARevIncompleteCommandAttribute), false))
+				{
+					this.checkIncompleteAttribute();
+				}
+				bool done = this.Run();
+				if (!done && this.m_status == Result.Succeeded)
+				{
+					this.m_status = Result.Cancelled;
+				}
+				return this.m_status;
+			}
+			catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+			{
+				return Result.Cancelled;
+			}
+			catch (Exception e)
+			{
+				if (this.m_application != null)
+				{
+					this.writeJournalException(e.ToString());
+				}
+				message = e.Message;
+				return Result.Failed;
+			}
+			finally
+			{
+				if (this.m_initOk)
+				{
+					this.finishCommand();
+				}
+			}
 		}
 
 		// Subscribes the batch reactor to the command's trigger source, if it has one, before the

@@ -14,7 +14,7 @@ namespace Welvidor.BelviLix
 {
     internal static partial class CRevTagTool
     {
-        protected partial class CDialog2 : System.Windows.Forms.Form
+        internal partial class CDialog2 : System.Windows.Forms.Form
         {
             /// <summary>
             /// Returns true when the category belongs to the chosen discipline. Discipline.All

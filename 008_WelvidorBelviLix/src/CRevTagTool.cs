@@ -13,7 +13,7 @@ namespace Welvidor.BelviLix
 	{
 		#region Private classes
 
-		private class CTagType
+		internal class CTagType
 		{
 			#region Construction and destruction
 
@@ -106,7 +106,7 @@ namespace Welvidor.BelviLix
 		}
 
 
-		private abstract class CTaggableItem
+		internal abstract class CTaggableItem
 		{
 			#region Construction and destruction
 
@@ -304,7 +304,7 @@ namespace Welvidor.BelviLix
 		}
 
 
-		private class CCategory : CTaggableItem
+		internal class CCategory : CTaggableItem
 		{
 			#region Construction and destruction
 
@@ -359,7 +359,7 @@ namespace Welvidor.BelviLix
 		}
 
 
-		private class CPartClass : CTaggableItem
+		internal class CPartClass : CTaggableItem
 		{
 			#region Construction and destruction
 
@@ -1034,6 +1034,81 @@ namespace Welvidor.BelviLix
 
 			return true;
 		}
+
+		/// <summary>
+		/// Sets the UI application the tool opens families through; null clears it.
+		/// </summary>
+		public static void setObjects(UIApplication uiApp)
+		{
+			sm_UIApp = uiApp;
+		}
+
+		/// <summary>
+		/// Releases the tag tool's state of a document that is closing.
+		/// </summary>
+		public static void closeDocument(Document rdoc)
+		{
+			sm_configs.Remove(rdoc);
+		}
+
+		/// <summary>
+		/// The tag category that tags elements of the category, or -1 when it has none.
+		/// </summary>
+		private static long getTagCategory(long category)
+		{
+			switch ((int) category)
+			{
+				case (int) BuiltInCategory.OST_CableTray: return (long) BuiltInCategory.OST_CableTrayTags;
+				case (int) BuiltInCategory.OST_CableTrayFitting: return (long) BuiltInCategory.OST_CableTrayFittingTags;
+				case (int) BuiltInCategory.OST_CommunicationDevices: return (long) BuiltInCategory.OST_CommunicationDeviceTags;
+				case (int) BuiltInCategory.OST_Conduit: return (long) BuiltInCategory.OST_ConduitTags;
+				case (int) BuiltInCategory.OST_ConduitFitting: return (long) BuiltInCategory.OST_ConduitFittingTags;
+				case (int) BuiltInCategory.OST_DataDevices: return (long) BuiltInCategory.OST_DataDeviceTags;
+				case (int) BuiltInCategory.OST_DuctCurves: return (long) BuiltInCategory.OST_DuctTags;
+				case (int) BuiltInCategory.OST_DuctFitting: return (long) BuiltInCategory.OST_DuctFittingTags;
+				case (int) BuiltInCategory.OST_DuctTerminal: return (long) BuiltInCategory.OST_DuctTerminalTags;
+				case (int) BuiltInCategory.OST_DuctAccessory: return (long) BuiltInCategory.OST_DuctAccessoryTags;
+				case (int) BuiltInCategory.OST_ElectricalEquipment: return (long) BuiltInCategory.OST_ElectricalEquipmentTags;
+				case (int) BuiltInCategory.OST_ElectricalFixtures: return (long) BuiltInCategory.OST_ElectricalFixtureTags;
+				case (int) BuiltInCategory.OST_FireAlarmDevices: return (long) BuiltInCategory.OST_FireAlarmDeviceTags;
+				case (int) BuiltInCategory.OST_FlexDuctCurves: return (long) BuiltInCategory.OST_FlexDuctTags;
+				case (int) BuiltInCategory.OST_FlexPipeCurves: return (long) BuiltInCategory.OST_FlexPipeTags;
+				case (int) BuiltInCategory.OST_GenericModel: return (long) BuiltInCategory.OST_GenericModelTags;
+				case (int) BuiltInCategory.OST_LightingDevices: return (long) BuiltInCategory.OST_LightingDeviceTags;
+				case (int) BuiltInCategory.OST_LightingFixtures: return (long) BuiltInCategory.OST_LightingFixtureTags;
+				case (int) BuiltInCategory.OST_MechanicalEquipment: return (long) BuiltInCategory.OST_MechanicalEquipmentTags;
+				case (int) BuiltInCategory.OST_NurseCallDevices: return (long) BuiltInCategory.OST_NurseCallDeviceTags;
+				case (int) BuiltInCategory.OST_PipeAccessory: return (long) BuiltInCategory.OST_PipeAccessoryTags;
+				case (int) BuiltInCategory.OST_PipeCurves: return (long) BuiltInCategory.OST_PipeTags;
+				case (int) BuiltInCategory.OST_PipeFitting: return (long) BuiltInCategory.OST_PipeFittingTags;
+				case (int) BuiltInCategory.OST_PlumbingFixtures: return (long) BuiltInCategory.OST_PlumbingFixtureTags;
+				case (int) BuiltInCategory.OST_SecurityDevices: return (long) BuiltInCategory.OST_SecurityDeviceTags;
+				case (int) BuiltInCategory.OST_Sprinklers: return (long) BuiltInCategory.OST_SprinklerTags;
+				case (int) BuiltInCategory.OST_TelephoneDevices: return (long) BuiltInCategory.OST_TelephoneDeviceTags;
+				case (int) BuiltInCategory.OST_Wire: return (long) BuiltInCategory.OST_WireTags;
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// The BelviLix part class of an element, from its part type parameter on the instance or
+		/// else its type; -1 when neither has one.
+		/// </summary>
+		private static int getElementPartClass(Element element)
+		{
+			int partClass = -1;
+			if (Welvidor.RevitCommonUtils.CElementParameters.tryGetValue<int>(element, Welvidor.RevitCommonUtils.CSharedParamId.PartClassId, ref partClass))
+				return partClass;
+			Element type = element.Document.GetElement(element.GetTypeId());
+			if (type != null && Welvidor.RevitCommonUtils.CElementParameters.tryGetValue<int>(type, Welvidor.RevitCommonUtils.CSharedParamId.PartClassId, ref partClass))
+				return partClass;
+			return -1;
+		}
+
+		private static UIApplication sm_UIApp;
+
+		// The tag configuration read for each open document.
+		private static readonly Dictionary<Document, CTagConfig> sm_configs = new Dictionary<Document, CTagConfig>();
 
 		#endregion
 	}

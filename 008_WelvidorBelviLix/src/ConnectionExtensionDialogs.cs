@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 namespace Welvidor.BelviLix {
 	internal static partial class CRevTagTool {
-		protected partial class CDialog2 : Form {
+		internal partial class CDialog2 : Form {
 			/// <summary>
 			/// Walks the node and all its descendants, so calling it on a root refreshes the whole
 			/// tree; a null node is a no-op.
@@ -353,7 +353,7 @@ namespace Welvidor.BelviLix {
 		/// Registers for additions of IndependentTag elements only; changes to or deletion of tags
 		/// do not trigger it.
 		/// </summary>
-		protected class CUpdater : CRevUpdater {
+		internal class CUpdater : CRevUpdater {
 			public override void registerUpdater() {
 				base.registerUpdater();
 				this.addTriggers();

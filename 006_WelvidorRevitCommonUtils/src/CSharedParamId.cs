@@ -1,0 +1,30 @@
+namespace Welvidor.RevitCommonUtils
+{
+    /// <summary>
+    /// BelviLix's shared parameters. A parameter is found on an element by the name CParamDefs
+    /// gives its id.
+    /// </summary>
+    public enum CSharedParamId
+    {
+        PROJECT_BELVILIX_INSTALLATION_VERSION = 100,
+        PROJECT_MARKET_AREA,
+        PROJECT_DATASET,
+        ManufacturerParamId,
+        ProductURLParamId,
+        ProductURLMeasurementParamId,
+        ProductInformationURLParamId,
+        ProductInformationURLMeasurementParamId,
+        ParamInstToolCode,
+        ParamSystemTypesCode,
+        kGenericDistributionBoxWidthP,
+        kGenericDistributionBoxHeightP,
+        kGenericDistributionBoxLengthP,
+        maAdditionToSystemType,
+        maGlobalClassificationCode,
+        maLocalClassificationCode,
+        maSystemCategory,
+        maSystemType,
+        sharedparam_user_code,
+        PartClassId
+    }
+}

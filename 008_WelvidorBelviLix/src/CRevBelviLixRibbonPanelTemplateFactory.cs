@@ -1,0 +1,65 @@
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// Makes the template of each BelviLix ribbon panel, listing its commands by discipline. The
+    /// general and modelling templates are shared by the ventilation, piping and electrical tabs.
+    /// </summary>
+    public class CRevBelviLixRibbonPanelTemplateFactory
+    {
+        public CRevBelviLixRibbonPanelTemplateFactory()
+        {
+            commonProjectPanelTemplate = new CRevRibbonPanelTemplate("Project")
+                .add(typeof(CExtAboutBelviLix), "About", "Shows the BelviLix version.", true);
+            commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
+            clashPanelTemplate = new CRevRibbonPanelTemplate("Clash");
+            commonExportImportPanelTemplate = new CRevRibbonPanelTemplate("Export and Import");
+            commonToolsPanelTemplate = new CRevRibbonPanelTemplate("Tools")
+                .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.");
+
+            generalPanelTemplate = new CRevRibbonPanelTemplate("General");
+            modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination");
+            ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System");
+            ventilationtPanelTemplate = new CRevRibbonPanelTemplate("Ventilation Tools");
+            pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System");
+            pipingPanelTemplate = new CRevRibbonPanelTemplate("Piping Tools");
+            electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools");
+            electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation");
+            circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits");
+            schematicGeneralPanelTemplate = new CRevRibbonPanelTemplate("Schematic General");
+            schematicCreatePanelTemplate = new CRevRibbonPanelTemplate("Schematic Create");
+            schematicToolPanelTemplate = new CRevRibbonPanelTemplate("Schematic Tools");
+            schematicEditPanelTemplate = new CRevRibbonPanelTemplate("Schematic Edit");
+            schematicLinkPanelTemplate = new CRevRibbonPanelTemplate("Schematic Links");
+            schematicElectricalPanelTemplate = new CRevRibbonPanelTemplate("Schematic Electrical");
+            utilityToolsPanelTemplate = new CRevRibbonPanelTemplate("Utilities");
+        }
+
+        public CRevRibbonPanelTemplate commonProjectPanelTemplate { get; }
+        public CRevRibbonPanelTemplate commonCreatePanelTemplate { get; }
+        public CRevRibbonPanelTemplate clashPanelTemplate { get; }
+        public CRevRibbonPanelTemplate commonExportImportPanelTemplate { get; }
+        public CRevRibbonPanelTemplate commonToolsPanelTemplate { get; }
+        public CRevRibbonPanelTemplate generalPanelTemplate { get; }
+        public CRevRibbonPanelTemplate modellingCoordinationTemplate { get; }
+        public CRevRibbonPanelTemplate ventilationSystemPanelTemplate { get; }
+        public CRevRibbonPanelTemplate ventilationtPanelTemplate { get; }
+        public CRevRibbonPanelTemplate pipingSystemPanelTemplate { get; }
+        public CRevRibbonPanelTemplate pipingPanelTemplate { get; }
+        public CRevRibbonPanelTemplate electricalPanelTemplate { get; }
+        public CRevRibbonPanelTemplate electricalCalcPanelTemplate { get; }
+        public CRevRibbonPanelTemplate circuitPanelTemplate { get; }
+        public CRevRibbonPanelTemplate schematicGeneralPanelTemplate { get; }
+        public CRevRibbonPanelTemplate schematicCreatePanelTemplate { get; }
+        public CRevRibbonPanelTemplate schematicToolPanelTemplate { get; }
+        public CRevRibbonPanelTemplate schematicEditPanelTemplate { get; }
+        public CRevRibbonPanelTemplate schematicLinkPanelTemplate { get; }
+        public CRevRibbonPanelTemplate schematicElectricalPanelTemplate { get; }
+
+        /// <summary>
+        /// The panel under Revit's Modify tab; null while no command sits there.
+        /// </summary>
+        public CRevRibbonPanelTemplate contextualPanelTemplate { get; }
+
+        public CRevRibbonPanelTemplate utilityToolsPanelTemplate { get; }
+    }
+}

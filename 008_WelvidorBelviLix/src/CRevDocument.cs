@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Welvidor.RevitCommonUtils;
+
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// BelviLix's view of an open Revit document, one per document for as long as it is open; get
+    /// makes it on first use and close forgets it when Revit closes the document.
+    /// </summary>
+    public class CRevDocument
+    {
+        public static CRevDocument get(Document document)
+        {
+            if (document == null)
+            {
+                throw new ArgumentNullException("document");
+            }
+            CRevDocument rdoc;
+            if (!sm_documents.TryGetValue(document.GetHashCode(), out rdoc) || rdoc.document != document)
+            {
+                rdoc = new CRevDocument(document);
+                sm_documents[document.GetHashCode()] = rdoc;
+            }
+            return rdoc;
+        }
+
+        /// <summary>
+        /// Called with the id Revit reports when the document has closed.
+        /// </summary>
+        public static void close(int documentId)
+        {
+            sm_documents.Remove(documentId);
+        }
+
+        public Document document
+        {
+            get { return m_document; }
+        }
+
+        /// <summary>
+        /// The market area the project is designed for, from Project Information; empty when unset.
+        /// </summary>
+        public String marketArea
+        {
+            get
+            {
+                String area = "";
+                if (m_document.ProjectInformation != null)
+                {
+                    CElementParameters.tryGetValue<String>(m_document.ProjectInformation, CSharedParamId.PROJECT_MARKET_AREA, ref area);
+                }
+                return area ?? "";
+            }
+        }
+
+        /// <summary>
+        /// Whether the project names the dataset its design data comes from, in Project Information.
+        /// </summary>
+        public bool datasetSelected
+        {
+            get
+            {
+                String dataset = "";
+                return m_document.ProjectInformation != null
+                    && CElementParameters.tryGetValue<String>(m_document.ProjectInformation, CSharedParamId.PROJECT_DATASET, ref dataset)
+                    && !String.IsNullOrEmpty(dataset);
+            }
+        }
+
+        private CRevDocument(Document document)
+        {
+            m_document = document;
+        }
+
+        private static readonly Dictionary<int, CRevDocument> sm_documents = new Dictionary<int, CRevDocument>();
+
+        private readonly Document m_document;
+    }
+}

@@ -1,0 +1,18 @@
+using Autodesk.Revit.DB;
+
+namespace Welvidor.RevitAPI.Element
+{
+    /// <summary>
+    /// Helpers on families.
+    /// </summary>
+    public static class FamilyExtension
+    {
+        /// <summary>
+        /// Whether the family still has a type.
+        /// </summary>
+        public static bool HasSymbols(Family family)
+        {
+            return family.GetFamilySymbolIds().Count > 0;
+        }
+    }
+}
