@@ -11,7 +11,7 @@ namespace Autodesk.Revit.ApplicationServices
     public enum LanguageType { Unknown = -1, English_USA = 0, German, Spanish, French, Italian, Dutch, Chinese_Simplified, Chinese_Traditional, Japanese, Korean, Russian, Czech, Polish, Hungarian, Brazilian_Portuguese, English_GB }
     public enum ProductType { Unknown, Revit, MEP, Architecture, Structure, LT }
 
-    public class Application
+    public partial class Application
     {
         internal readonly List<Document> m_documents = new List<Document>();
         private readonly List<string> m_journal = new List<string>();
@@ -74,7 +74,7 @@ namespace Autodesk.Revit.ApplicationServices
     }
 
     /// <summary>The application as an add-in sees it during start-up; its events are the session's.</summary>
-    public class ControlledApplication
+    public partial class ControlledApplication
     {
         internal readonly Application m_app;
         public ControlledApplication(Application app) { m_app = app; }
@@ -96,7 +96,7 @@ namespace Autodesk.Revit.ApplicationServices
 }
 namespace Autodesk.Revit.DB
 {
-    public class DocumentSet : System.Collections.IEnumerable
+    public partial class DocumentSet : System.Collections.IEnumerable
     {
         private readonly List<Document> m_items;
         internal DocumentSet(IEnumerable<Document> items) { m_items = items.ToList(); }

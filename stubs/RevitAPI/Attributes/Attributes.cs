@@ -8,21 +8,21 @@ namespace Autodesk.Revit.Attributes
     public enum RegenerationOption { Automatic, Manual }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public class TransactionAttribute : Attribute
+    public partial class TransactionAttribute : Attribute
     {
         public TransactionAttribute(TransactionMode mode) { Mode = mode; }
         public TransactionMode Mode { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public class JournalingAttribute : Attribute
+    public partial class JournalingAttribute : Attribute
     {
         public JournalingAttribute(JournalingMode mode) { Mode = mode; }
         public JournalingMode Mode { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public class RegenerationAttribute : Attribute
+    public partial class RegenerationAttribute : Attribute
     {
         public RegenerationAttribute(RegenerationOption option) { Option = option; }
         public RegenerationOption Option { get; }

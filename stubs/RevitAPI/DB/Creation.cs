@@ -6,7 +6,7 @@ using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.Creation
 {
-    public class Document
+    public partial class Document
     {
         private readonly DB.Document m_doc;
         internal Document(DB.Document doc) { m_doc = doc; }
@@ -39,7 +39,7 @@ namespace Autodesk.Revit.Creation
             return line;
         }
     }
-    public class FamilyItemFactory
+    public partial class FamilyItemFactory
     {
         internal FamilyItemFactory(DB.Document doc) { }
     }

@@ -8,7 +8,7 @@ using Autodesk.Revit.DB.Events;
 
 namespace Autodesk.Revit.DB
 {
-    public class Document : IDisposable
+    public partial class Document : IDisposable
     {
         internal readonly SortedDictionary<long, Element> m_elements = new SortedDictionary<long, Element>();
         internal long m_nextId = 1;
@@ -160,24 +160,24 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class SaveOptions { public bool Compact { get; set; } }
-    public class SaveAsOptions { public bool OverwriteExistingFile { get; set; } public int MaximumBackups { get; set; } }
+    public partial class SaveOptions { public bool Compact { get; set; } }
+    public partial class SaveAsOptions { public bool OverwriteExistingFile { get; set; } public int MaximumBackups { get; set; } }
 
     public interface IFailuresPreprocessor { FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor); }
     public enum FailureProcessingResult { Continue, ProceedWithCommit, ProceedWithRollBack, WaitForUserInput }
-    public class FailuresAccessor
+    public partial class FailuresAccessor
     {
         public IList<FailureMessageAccessor> GetFailureMessages() => new List<FailureMessageAccessor>();
         public void DeleteAllWarnings() { }
         public void DeleteWarning(FailureMessageAccessor failure) { }
     }
-    public class FailureMessageAccessor
+    public partial class FailureMessageAccessor
     {
         public FailureSeverity GetSeverity() => FailureSeverity.Warning;
         public string GetDescriptionText() => "";
     }
     public enum FailureSeverity { None, Warning, Error, DocumentCorruption }
-    public class FailureHandlingOptions
+    public partial class FailureHandlingOptions
     {
         internal IFailuresPreprocessor m_preprocessor;
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor p) { m_preprocessor = p; return this; }
@@ -185,7 +185,7 @@ namespace Autodesk.Revit.DB
         public FailureHandlingOptions SetForcedModalHandling(bool modal) => this;
     }
 
-    public class Transaction : IDisposable
+    public partial class Transaction : IDisposable
     {
         private readonly Document m_doc;
         private Dictionary<long, (Element, object)> m_snapshot;
@@ -237,7 +237,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class SubTransaction : IDisposable
+    public partial class SubTransaction : IDisposable
     {
         private readonly Document m_doc;
         private Dictionary<long, (Element, object)> m_snapshot;
@@ -263,7 +263,7 @@ namespace Autodesk.Revit.DB
         public void Dispose() { if (m_status == TransactionStatus.Started) RollBack(); }
     }
 
-    public class TransactionGroup : IDisposable
+    public partial class TransactionGroup : IDisposable
     {
         private readonly Document m_doc;
         private Dictionary<long, (Element, object)> m_snapshot;
@@ -303,7 +303,7 @@ namespace Autodesk.Revit.DB
 }
 namespace Autodesk.Revit.Exceptions
 {
-    public class ModificationOutsideTransactionException : InvalidOperationException
+    public partial class ModificationOutsideTransactionException : InvalidOperationException
     {
         public ModificationOutsideTransactionException() : base("Attempt to modify the model outside of transaction.") { }
     }

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementId : IComparable<ElementId>, IEquatable<ElementId>
+    public partial class ElementId : IComparable<ElementId>, IEquatable<ElementId>
     {
         public ElementId(int id) { Value = id; }
         public ElementId(long id) { Value = id; }
@@ -27,7 +27,7 @@ namespace Autodesk.Revit.DB
         public override string ToString() => Value.ToString();
     }
 
-    public class Category
+    public partial class Category
     {
         internal Category(BuiltInCategory bic, string name) { BuiltInCategory = bic; Name = name; Id = new ElementId(bic); }
         public ElementId Id { get; }
@@ -67,7 +67,7 @@ namespace Autodesk.Revit.DB
 
     public enum CategoryType { Invalid, Model, Annotation, Internal, AnalyticalModel }
 
-    public class CategoryNameMap : IEnumerable<Category>
+    public partial class CategoryNameMap : IEnumerable<Category>
     {
         private readonly List<Category> m_items = new List<Category>();
         public int Size => m_items.Count;
@@ -77,7 +77,7 @@ namespace Autodesk.Revit.DB
         internal void Add(Category c) => m_items.Add(c);
     }
 
-    public class Categories : IEnumerable<Category>
+    public partial class Categories : IEnumerable<Category>
     {
         public Category get_Item(BuiltInCategory bic) => Category.Get(bic);
         public Category get_Item(string name) => Category.All.FirstOrDefault(c => c.Name == name);
@@ -86,25 +86,25 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class Settings
+    public partial class Settings
     {
         public Categories Categories { get; } = new Categories();
     }
 
-    public abstract class Definition
+    public abstract partial class Definition
     {
         public string Name { get; internal set; }
         public virtual ForgeTypeId GetDataType() => new ForgeTypeId("");
     }
 
-    public class InternalDefinition : Definition
+    public partial class InternalDefinition : Definition
     {
         public BuiltInParameter BuiltInParameter { get; internal set; } = BuiltInParameter.INVALID;
         public bool VariesAcrossGroups => false;
         public ElementId Id { get; internal set; }
     }
 
-    public class Parameter
+    public partial class Parameter
     {
         internal object m_value;
         internal Parameter(Element owner, InternalDefinition definition, StorageType storage, Guid guid, object value)
@@ -158,7 +158,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ParameterSet : IEnumerable<Parameter>
+    public partial class ParameterSet : IEnumerable<Parameter>
     {
         private readonly List<Parameter> m_items;
         internal ParameterSet(IEnumerable<Parameter> items) { m_items = items.ToList(); }
@@ -169,7 +169,7 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>An element of the stand-in's in-memory document.</summary>
-    public class Element : IDisposable
+    public partial class Element : IDisposable
     {
         internal readonly List<Parameter> m_params = new List<Parameter>();
         // Further state of a subclass (a view's section box, a family's category ...), rolled back with the rest.
@@ -289,7 +289,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ElementType : Element
+    public partial class ElementType : Element
     {
         public string FamilyName => m_props.TryGetValue("familyName", out object f) ? (string)f : GetType().Name;
         public bool CanBeDeleted => true;
@@ -305,7 +305,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
+    public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
     {
         private readonly Element m_owner;
         internal GeometryElement(Element owner) { m_owner = owner; }
@@ -317,7 +317,7 @@ namespace Autodesk.Revit.DB
         public BoundingBoxXYZ GetBoundingBox() => m_owner.get_BoundingBox(null);
     }
 
-    public class Options
+    public partial class Options
     {
         public bool ComputeReferences { get; set; }
         public bool IncludeNonVisibleObjects { get; set; }
@@ -325,7 +325,7 @@ namespace Autodesk.Revit.DB
         public View View { get; set; }
     }
 
-    public abstract class Location
+    public abstract partial class Location
     {
         internal Element Owner { get; set; }
         internal abstract Location clone();
@@ -340,7 +340,7 @@ namespace Autodesk.Revit.DB
         public virtual bool Rotate(Line axis, double angle) => false;
     }
 
-    public class LocationPoint : Location
+    public partial class LocationPoint : Location
     {
         private XYZ m_point;
         public LocationPoint() { }
@@ -363,7 +363,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class LocationCurve : Location
+    public partial class LocationCurve : Location
     {
         private Curve m_curve;
         internal LocationCurve(Curve curve) { m_curve = curve; }

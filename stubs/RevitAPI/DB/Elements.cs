@@ -6,13 +6,13 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class ProjectInfo : Element
+    public partial class ProjectInfo : Element
     {
         public ProjectInfo() { m_category = BuiltInCategory.OST_ProjectInformation; }
         public string Number => get_Parameter(BuiltInParameter.PROJECT_NUMBER)?.AsString() ?? "";
     }
 
-    public class Level : Element
+    public partial class Level : Element
     {
         public Level() { m_category = BuiltInCategory.OST_Levels; }
         public double Elevation
@@ -31,8 +31,8 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Phase : Element { }
-    public class PhaseArray : IEnumerable<Phase>
+    public partial class Phase : Element { }
+    public partial class PhaseArray : IEnumerable<Phase>
     {
         private readonly List<Phase> m_items;
         internal PhaseArray(IEnumerable<Phase> items) { m_items = items.ToList(); }
@@ -43,7 +43,7 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class View : Element
+    public partial class View : Element
     {
         internal HashSet<long> m_hidden => (HashSet<long>)(m_props.TryGetValue("hidden", out object h) ? h : m_props["hidden"] = new HashSet<long>());
         internal HashSet<long> HiddenCategories => (HashSet<long>)(m_props.TryGetValue("hiddenCategories", out object h) ? h : m_props["hiddenCategories"] = new HashSet<long>());
@@ -111,7 +111,7 @@ namespace Autodesk.Revit.DB
 
     public enum ViewDuplicateOption { Duplicate, WithDetailing, AsDependent }
 
-    public class ViewPlan : View
+    public partial class ViewPlan : View
     {
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
         {
@@ -125,7 +125,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ViewSection : View
+    public partial class ViewSection : View
     {
         public static ViewSection CreateSection(Document document, ElementId viewFamilyTypeId, BoundingBoxXYZ sectionBox)
         {
@@ -137,7 +137,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ViewDrafting : View
+    public partial class ViewDrafting : View
     {
         public static ViewDrafting Create(Document document, ElementId viewFamilyTypeId)
         {
@@ -149,7 +149,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class View3D : View
+    public partial class View3D : View
     {
         public View3D() { ViewType = ViewType.ThreeD; }
         public bool IsPerspective => false;
@@ -181,9 +181,9 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class ViewSheet : View { public string SheetNumber => get_Parameter(BuiltInParameter.SHEET_NUMBER)?.AsString() ?? ""; }
+    public partial class ViewSheet : View { public string SheetNumber => get_Parameter(BuiltInParameter.SHEET_NUMBER)?.AsString() ?? ""; }
 
-    public class ViewFamilyType : ElementType
+    public partial class ViewFamilyType : ElementType
     {
         public ViewFamily ViewFamily
         {
@@ -192,7 +192,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class SketchPlane : Element
+    public partial class SketchPlane : Element
     {
         public Plane GetPlane() => m_props.TryGetValue("plane", out object p) ? (Plane)p : Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
         public static SketchPlane Create(Document document, Plane plane)
@@ -205,7 +205,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Family : Element
+    public partial class Family : Element
     {
         public Category FamilyCategory => Category.Get(m_category);
         public bool IsEditable => true;
@@ -214,7 +214,7 @@ namespace Autodesk.Revit.DB
             => new HashSet<ElementId>(Document.m_elements.Values.OfType<FamilySymbol>().Where(s => s.m_props.TryGetValue("family", out object f) && (long)f == Id.Value).Select(s => s.Id));
     }
 
-    public class FamilySymbol : ElementType
+    public partial class FamilySymbol : ElementType
     {
         public Family Family => m_props.TryGetValue("family", out object f) ? Document.GetElement(new ElementId((long)f)) as Family : null;
         public new string FamilyName => Family?.Name ?? base.FamilyName;
@@ -222,7 +222,7 @@ namespace Autodesk.Revit.DB
         public void Activate() { Document.checkModifiable(); IsActive = true; }
     }
 
-    public class FamilyInstance : Element
+    public partial class FamilyInstance : Element
     {
         internal ConnectorManager m_connectors;
         public FamilySymbol Symbol => Document?.GetElement(m_typeId) as FamilySymbol;
@@ -255,25 +255,25 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class AnnotationSymbol : FamilyInstance { }
-    public class Grid : Element
+    public partial class AnnotationSymbol : FamilyInstance { }
+    public partial class Grid : Element
     {
         public Curve Curve => (Location as LocationCurve)?.Curve ?? (m_props.TryGetValue("curve", out object c) ? (Curve)c : null);
     }
-    public class CurveElement : Element
+    public partial class CurveElement : Element
     {
         public Curve GeometryCurve => (Location as LocationCurve)?.Curve;
         public SketchPlane SketchPlane => null;
         public LineStyleElement LineStyle => null;
     }
-    public class DetailCurve : CurveElement { }
-    public class DetailLine : DetailCurve { }
-    public class ModelCurve : CurveElement { }
-    public class LineStyleElement : Element { }
-    public class GraphicsStyle : Element { public Category GraphicsStyleCategory => Category; }
+    public partial class DetailCurve : CurveElement { }
+    public partial class DetailLine : DetailCurve { }
+    public partial class ModelCurve : CurveElement { }
+    public partial class LineStyleElement : Element { }
+    public partial class GraphicsStyle : Element { public Category GraphicsStyleCategory => Category; }
 
     public enum ReferenceType { None, Surface, Linear, Instance, Foreign, Mesh, LinkedElement, Cut }
-    public class Reference
+    public partial class Reference
     {
         public Reference(Element element) { ElementId = element.Id; Document = element.Document; UniqueId = element.UniqueId; }
         internal Document Document { get; }
@@ -292,15 +292,15 @@ namespace Autodesk.Revit.DB
 }
 namespace Autodesk.Revit.DB.Architecture
 {
-    public class Room : SpatialElement { }
+    public partial class Room : SpatialElement { }
 }
 namespace Autodesk.Revit.DB.Mechanical
 {
-    public class Space : SpatialElement { }
+    public partial class Space : SpatialElement { }
 }
 namespace Autodesk.Revit.DB
 {
-    public class SpatialElement : Element
+    public partial class SpatialElement : Element
     {
         public string Number => get_Parameter(BuiltInParameter.ROOM_NUMBER)?.AsString() ?? "";
         public Level Level => Document?.GetElement(LevelId) as Level;

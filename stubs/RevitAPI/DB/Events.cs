@@ -5,47 +5,47 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB.Events
 {
-    public class RevitAPIEventArgs : EventArgs
+    public partial class RevitAPIEventArgs : EventArgs
     {
         public bool Cancellable => false;
         public bool IsCancelled() => m_cancelled;
         internal bool m_cancelled;
     }
-    public class RevitAPIPreDocEventArgs : RevitAPIEventArgs
+    public partial class RevitAPIPreDocEventArgs : RevitAPIEventArgs
     {
         public RevitAPIPreDocEventArgs(Document document) { Document = document; }
         public Document Document { get; }
         public void Cancel() => m_cancelled = true;
     }
-    public class RevitAPIPostDocEventArgs : RevitAPIEventArgs
+    public partial class RevitAPIPostDocEventArgs : RevitAPIEventArgs
     {
         public RevitAPIPostDocEventArgs(Document document) { Document = document; }
         public Document Document { get; }
         public RevitAPIEventStatus Status => RevitAPIEventStatus.Succeeded;
     }
     public enum RevitAPIEventStatus { Failed = -1, Succeeded = 0, Cancelled = 1 }
-    public class DocumentSavingEventArgs : RevitAPIPreDocEventArgs { public DocumentSavingEventArgs(Document d) : base(d) { } }
-    public class DocumentSavingAsEventArgs : RevitAPIPreDocEventArgs
+    public partial class DocumentSavingEventArgs : RevitAPIPreDocEventArgs { public DocumentSavingEventArgs(Document d) : base(d) { } }
+    public partial class DocumentSavingAsEventArgs : RevitAPIPreDocEventArgs
     {
         public DocumentSavingAsEventArgs(Document d, string path) : base(d) { PathName = path; }
         public string PathName { get; }
     }
-    public class DocumentSavedEventArgs : RevitAPIPostDocEventArgs { public DocumentSavedEventArgs(Document d) : base(d) { } }
-    public class DocumentClosingEventArgs : RevitAPIPreDocEventArgs
+    public partial class DocumentSavedEventArgs : RevitAPIPostDocEventArgs { public DocumentSavedEventArgs(Document d) : base(d) { } }
+    public partial class DocumentClosingEventArgs : RevitAPIPreDocEventArgs
     {
         public DocumentClosingEventArgs(Document d) : base(d) { DocumentId = d.GetHashCode(); }
         public int DocumentId { get; }
     }
-    public class DocumentClosedEventArgs : RevitAPIEventArgs
+    public partial class DocumentClosedEventArgs : RevitAPIEventArgs
     {
         public DocumentClosedEventArgs(int documentId) { DocumentId = documentId; }
         public int DocumentId { get; }
         public RevitAPIEventStatus Status => RevitAPIEventStatus.Succeeded;
     }
-    public class DocumentOpenedEventArgs : RevitAPIPostDocEventArgs { public DocumentOpenedEventArgs(Document d) : base(d) { } }
-    public class DocumentCreatedEventArgs : RevitAPIPostDocEventArgs { public DocumentCreatedEventArgs(Document d) : base(d) { } }
-    public class ApplicationInitializedEventArgs : RevitAPIEventArgs { }
-    public class DocumentChangedEventArgs : RevitAPIEventArgs
+    public partial class DocumentOpenedEventArgs : RevitAPIPostDocEventArgs { public DocumentOpenedEventArgs(Document d) : base(d) { } }
+    public partial class DocumentCreatedEventArgs : RevitAPIPostDocEventArgs { public DocumentCreatedEventArgs(Document d) : base(d) { } }
+    public partial class ApplicationInitializedEventArgs : RevitAPIEventArgs { }
+    public partial class DocumentChangedEventArgs : RevitAPIEventArgs
     {
         private readonly List<ElementId> m_added, m_modified, m_deleted;
         internal DocumentChangedEventArgs(Document document, string name, IEnumerable<long> added, IEnumerable<long> modified, IEnumerable<long> deleted)

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public abstract class ElementFilter : IDisposable
+    public abstract partial class ElementFilter : IDisposable
     {
         public bool Inverted { get; protected set; }
         public bool PassesFilter(Element element) => passes(element) != Inverted;
@@ -14,10 +14,10 @@ namespace Autodesk.Revit.DB
         internal abstract bool passes(Element e);
         public void Dispose() { }
     }
-    public abstract class ElementQuickFilter : ElementFilter { }
-    public abstract class ElementSlowFilter : ElementFilter { }
+    public abstract partial class ElementQuickFilter : ElementFilter { }
+    public abstract partial class ElementSlowFilter : ElementFilter { }
 
-    public class ElementCategoryFilter : ElementQuickFilter
+    public partial class ElementCategoryFilter : ElementQuickFilter
     {
         private readonly long m_id;
         public ElementCategoryFilter(BuiltInCategory category) : this(category, false) { }
@@ -26,7 +26,7 @@ namespace Autodesk.Revit.DB
         public ElementCategoryFilter(ElementId categoryId, bool inverted) { m_id = categoryId.Value; Inverted = inverted; }
         internal override bool passes(Element e) => e.Category?.Id.Value == m_id;
     }
-    public class ElementMulticategoryFilter : ElementQuickFilter
+    public partial class ElementMulticategoryFilter : ElementQuickFilter
     {
         private readonly HashSet<long> m_ids;
         public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories) : this(categories, false) { }
@@ -35,59 +35,59 @@ namespace Autodesk.Revit.DB
         public ElementMulticategoryFilter(ICollection<ElementId> categoryIds, bool inverted) { m_ids = new HashSet<long>(categoryIds.Select(c => c.Value)); Inverted = inverted; }
         internal override bool passes(Element e) => e.Category != null && m_ids.Contains(e.Category.Id.Value);
     }
-    public class ElementClassFilter : ElementQuickFilter
+    public partial class ElementClassFilter : ElementQuickFilter
     {
         private readonly Type m_type;
         public ElementClassFilter(Type type) : this(type, false) { }
         public ElementClassFilter(Type type, bool inverted) { m_type = type; Inverted = inverted; }
         internal override bool passes(Element e) => m_type.IsInstanceOfType(e);
     }
-    public class ElementMulticlassFilter : ElementQuickFilter
+    public partial class ElementMulticlassFilter : ElementQuickFilter
     {
         private readonly List<Type> m_types;
         public ElementMulticlassFilter(IList<Type> types) : this(types, false) { }
         public ElementMulticlassFilter(IList<Type> types, bool inverted) { m_types = types.ToList(); Inverted = inverted; }
         internal override bool passes(Element e) => m_types.Any(t => t.IsInstanceOfType(e));
     }
-    public class ElementIsElementTypeFilter : ElementQuickFilter
+    public partial class ElementIsElementTypeFilter : ElementQuickFilter
     {
         public ElementIsElementTypeFilter() : this(false) { }
         public ElementIsElementTypeFilter(bool inverted) { Inverted = inverted; }
         internal override bool passes(Element e) => e is ElementType;
     }
-    public class ElementLevelFilter : ElementQuickFilter
+    public partial class ElementLevelFilter : ElementQuickFilter
     {
         private readonly ElementId m_level;
         public ElementLevelFilter(ElementId levelId) : this(levelId, false) { }
         public ElementLevelFilter(ElementId levelId, bool inverted) { m_level = levelId; Inverted = inverted; }
         internal override bool passes(Element e) => e.LevelId == m_level;
     }
-    public class ElementOwnerViewFilter : ElementQuickFilter
+    public partial class ElementOwnerViewFilter : ElementQuickFilter
     {
         private readonly ElementId m_view;
         public ElementOwnerViewFilter(ElementId viewId) : this(viewId, false) { }
         public ElementOwnerViewFilter(ElementId viewId, bool inverted) { m_view = viewId; Inverted = inverted; }
         internal override bool passes(Element e) => e.OwnerViewId == m_view;
     }
-    public class ExclusionFilter : ElementQuickFilter
+    public partial class ExclusionFilter : ElementQuickFilter
     {
         private readonly HashSet<long> m_ids;
         public ExclusionFilter(ICollection<ElementId> ids) { m_ids = new HashSet<long>(ids.Select(i => i.Value)); }
         internal override bool passes(Element e) => !m_ids.Contains(e.Id.Value);
     }
-    public class FamilySymbolFilter : ElementQuickFilter
+    public partial class FamilySymbolFilter : ElementQuickFilter
     {
         private readonly ElementId m_family;
         public FamilySymbolFilter(ElementId familyId) { m_family = familyId; }
         internal override bool passes(Element e) => e is FamilySymbol s && s.Family?.Id == m_family;
     }
-    public class FamilyInstanceFilter : ElementQuickFilter
+    public partial class FamilyInstanceFilter : ElementQuickFilter
     {
         private readonly ElementId m_symbol;
         public FamilyInstanceFilter(Document document, ElementId familySymbolId) { m_symbol = familySymbolId; }
         internal override bool passes(Element e) => e is FamilyInstance && e.GetTypeId() == m_symbol;
     }
-    public class BoundingBoxIntersectsFilter : ElementQuickFilter
+    public partial class BoundingBoxIntersectsFilter : ElementQuickFilter
     {
         private readonly Outline m_outline; private readonly double m_tolerance;
         public BoundingBoxIntersectsFilter(Outline outline) : this(outline, 0, false) { }
@@ -100,7 +100,7 @@ namespace Autodesk.Revit.DB
             return b != null && m_outline.Intersects(new Outline(b.Min, b.Max), m_tolerance);
         }
     }
-    public class BoundingBoxIsInsideFilter : ElementQuickFilter
+    public partial class BoundingBoxIsInsideFilter : ElementQuickFilter
     {
         private readonly Outline m_outline; private readonly double m_tolerance;
         public BoundingBoxIsInsideFilter(Outline outline) : this(outline, 0, false) { }
@@ -112,7 +112,7 @@ namespace Autodesk.Revit.DB
             return b != null && m_outline.Contains(b.Min, m_tolerance) && m_outline.Contains(b.Max, m_tolerance);
         }
     }
-    public class BoundingBoxContainsPointFilter : ElementQuickFilter
+    public partial class BoundingBoxContainsPointFilter : ElementQuickFilter
     {
         private readonly XYZ m_point; private readonly double m_tolerance;
         public BoundingBoxContainsPointFilter(XYZ point) : this(point, 0, false) { }
@@ -123,26 +123,26 @@ namespace Autodesk.Revit.DB
             return b != null && new Outline(b.Min, b.Max).Contains(m_point, m_tolerance);
         }
     }
-    public class LogicalOrFilter : ElementLogicalFilter
+    public partial class LogicalOrFilter : ElementLogicalFilter
     {
         public LogicalOrFilter(ElementFilter a, ElementFilter b) : base(new List<ElementFilter> { a, b }) { }
         public LogicalOrFilter(IList<ElementFilter> filters) : base(filters) { }
         internal override bool passes(Element e) => m_filters.Any(f => f.PassesFilter(e));
     }
-    public class LogicalAndFilter : ElementLogicalFilter
+    public partial class LogicalAndFilter : ElementLogicalFilter
     {
         public LogicalAndFilter(ElementFilter a, ElementFilter b) : base(new List<ElementFilter> { a, b }) { }
         public LogicalAndFilter(IList<ElementFilter> filters) : base(filters) { }
         internal override bool passes(Element e) => m_filters.All(f => f.PassesFilter(e));
     }
-    public abstract class ElementLogicalFilter : ElementFilter
+    public abstract partial class ElementLogicalFilter : ElementFilter
     {
         internal readonly List<ElementFilter> m_filters;
         protected ElementLogicalFilter(IList<ElementFilter> filters) { m_filters = filters.ToList(); }
         public IList<ElementFilter> GetFilters() => m_filters.ToList();
     }
 
-    public class FilteredElementCollector : IEnumerable<Element>, IDisposable
+    public partial class FilteredElementCollector : IEnumerable<Element>, IDisposable
     {
         private IEnumerable<Element> m_query;
         private readonly Document m_doc;
@@ -188,7 +188,7 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
     }
 
-    public class FilteredElementIterator : IEnumerator<Element>
+    public partial class FilteredElementIterator : IEnumerator<Element>
     {
         private readonly List<Element> m_items; private int m_index = -1;
         internal FilteredElementIterator(List<Element> items) { m_items = items; }

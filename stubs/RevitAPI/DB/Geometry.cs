@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public class XYZ
+    public partial class XYZ
     {
         public XYZ() { }
         public XYZ(double x, double y, double z) { X = x; Y = y; Z = z; }
@@ -51,7 +51,7 @@ namespace Autodesk.Revit.DB
         public override string ToString() => $"({X:0.######}, {Y:0.######}, {Z:0.######})";
     }
 
-    public class UV
+    public partial class UV
     {
         public UV() { }
         public UV(double u, double v) { U = u; V = v; }
@@ -64,7 +64,7 @@ namespace Autodesk.Revit.DB
         public override string ToString() => $"({U:0.######}, {V:0.######})";
     }
 
-    public class Transform
+    public partial class Transform
     {
         public Transform(Transform source)
         {
@@ -111,13 +111,13 @@ namespace Autodesk.Revit.DB
         public static Transform operator *(Transform a, Transform b) => a.Multiply(b);
     }
 
-    public abstract class GeometryObject
+    public abstract partial class GeometryObject
     {
         public bool IsValidObject => true;
         public ElementId GraphicsStyleId => ElementId.InvalidElementId;
     }
 
-    public abstract class Curve : GeometryObject
+    public abstract partial class Curve : GeometryObject
     {
         public abstract XYZ GetEndPoint(int index);
         public abstract double Length { get; }
@@ -144,7 +144,7 @@ namespace Autodesk.Revit.DB
         public double Distance(XYZ point) => Project(point).Distance;
     }
 
-    public class IntersectionResult
+    public partial class IntersectionResult
     {
         public IntersectionResult(XYZ point, double distance, double parameter) { XYZPoint = point; Distance = distance; Parameter = parameter; }
         public XYZ XYZPoint { get; }
@@ -153,7 +153,7 @@ namespace Autodesk.Revit.DB
         public UV UVPoint => new UV(Parameter, 0);
     }
 
-    public class Line : Curve
+    public partial class Line : Curve
     {
         private readonly XYZ m_origin, m_end;
         private readonly bool m_bound;
@@ -183,7 +183,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Arc : Curve
+    public partial class Arc : Curve
     {
         private Arc() { }
         public XYZ Center { get; private set; }
@@ -216,7 +216,7 @@ namespace Autodesk.Revit.DB
             => new Arc { Center = t.OfPoint(Center), Radius = Radius, XDirection = t.OfVector(XDirection), YDirection = t.OfVector(YDirection), m_start = m_start, m_end = m_end };
     }
 
-    public class BoundingBoxXYZ
+    public partial class BoundingBoxXYZ
     {
         public BoundingBoxXYZ() { Transform = Transform.Identity; Enabled = true; }
         public XYZ Min { get; set; }
@@ -228,7 +228,7 @@ namespace Autodesk.Revit.DB
         public bool get_MaxEnabled(int dim) => true;
     }
 
-    public class Outline
+    public partial class Outline
     {
         public Outline(XYZ min, XYZ max) { MinimumPoint = min; MaximumPoint = max; }
         public XYZ MinimumPoint { get; set; }
@@ -248,7 +248,7 @@ namespace Autodesk.Revit.DB
             && MinimumPoint.Z <= o.MaximumPoint.Z + tolerance && o.MinimumPoint.Z <= MaximumPoint.Z + tolerance;
     }
 
-    public class Plane : GeometryObject
+    public partial class Plane : GeometryObject
     {
         private Plane() { }
         public XYZ Origin { get; private set; }
@@ -273,29 +273,29 @@ namespace Autodesk.Revit.DB
 }
 namespace Autodesk.Revit.Exceptions
 {
-    public class ApplicationException : System.Exception
+    public partial class ApplicationException : System.Exception
     {
         public ApplicationException() { }
         public ApplicationException(string message) : base(message) { }
     }
-    public class ArgumentException : System.ArgumentException
+    public partial class ArgumentException : System.ArgumentException
     {
         public ArgumentException(string message) : base(message) { }
     }
-    public class ArgumentsInconsistentException : ArgumentException
+    public partial class ArgumentsInconsistentException : ArgumentException
     {
         public ArgumentsInconsistentException(string message) : base(message) { }
     }
-    public class InvalidOperationException : ApplicationException
+    public partial class InvalidOperationException : ApplicationException
     {
         public InvalidOperationException(string message) : base(message) { }
     }
-    public class OperationCanceledException : ApplicationException
+    public partial class OperationCanceledException : ApplicationException
     {
         public OperationCanceledException() : base("The user aborted the pick operation.") { }
         public OperationCanceledException(string message) : base(message) { }
     }
-    public class InvalidObjectException : InvalidOperationException
+    public partial class InvalidObjectException : InvalidOperationException
     {
         public InvalidObjectException(string message) : base(message) { }
     }

@@ -25,7 +25,7 @@ namespace Autodesk.Revit.DB
         SpudPerpendicular, SpudAdjustable, Damper, Wye, LateralTee, LateralCross, Pants, MultiPort, ValveNormal, PipeFlange, ChannelCableTrayTee
     }
 
-    public class Connector
+    public partial class Connector
     {
         internal readonly List<Connector> m_links = new List<Connector>();
         internal Connector(ConnectorManager manager, int id) { ConnectorManager = manager; Id = id; }
@@ -74,7 +74,7 @@ namespace Autodesk.Revit.DB
         internal void disconnectAll() { foreach (Connector c in m_links.ToList()) { c.m_links.Remove(this); } m_links.Clear(); }
     }
 
-    public class ConnectorSet : IEnumerable
+    public partial class ConnectorSet : IEnumerable
     {
         private readonly List<Connector> m_items;
         public ConnectorSet() { m_items = new List<Connector>(); }
@@ -87,7 +87,7 @@ namespace Autodesk.Revit.DB
         public ConnectorSetIterator ForwardIterator() => new ConnectorSetIterator(m_items);
     }
 
-    public class ConnectorSetIterator : IEnumerator
+    public partial class ConnectorSetIterator : IEnumerator
     {
         private readonly List<Connector> m_items; private int m_index = -1;
         internal ConnectorSetIterator(List<Connector> items) { m_items = items; }
@@ -96,7 +96,7 @@ namespace Autodesk.Revit.DB
         public void Reset() => m_index = -1;
     }
 
-    public class ConnectorManager
+    public partial class ConnectorManager
     {
         internal readonly List<Connector> m_items = new List<Connector>();
         internal ConnectorManager(Element owner) { Owner = owner; }
@@ -118,7 +118,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public abstract class MEPModel
+    public abstract partial class MEPModel
     {
         internal readonly FamilyInstance m_owner;
         internal MEPModel(FamilyInstance owner) { m_owner = owner; }
@@ -126,13 +126,13 @@ namespace Autodesk.Revit.DB
         public ElementSet GetElectricalSystems() => new ElementSet();
         public ISet<Electrical.ElectricalSystem> GetAssignedElectricalSystems() => new HashSet<Electrical.ElectricalSystem>();
     }
-    public class MechanicalFitting : MEPModel
+    public partial class MechanicalFitting : MEPModel
     {
         internal MechanicalFitting(FamilyInstance owner) : base(owner) { }
         public PartType PartType => m_owner.Symbol?.m_props.TryGetValue("partType", out object p) == true ? (PartType)Enum.Parse(typeof(PartType), p.ToString()) : PartType.Normal;
     }
 
-    public class MEPCurve : Element
+    public partial class MEPCurve : Element
     {
         internal readonly ConnectorManager m_connectors;
         protected MEPCurve()
@@ -176,13 +176,13 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class MEPCurveType : ElementType
+    public partial class MEPCurveType : ElementType
     {
         public double Roughness => m_props.TryGetValue("roughness", out object r) ? Convert.ToDouble(r) : 0.0001;
         public ConnectorProfileType Shape => m_props.TryGetValue("shape", out object s) ? (ConnectorProfileType)Enum.Parse(typeof(ConnectorProfileType), s.ToString()) : ConnectorProfileType.Round;
     }
 
-    public class MEPSystem : Element
+    public partial class MEPSystem : Element
     {
         public ElementSet Elements => new ElementSet(Document.m_elements.Values.Where(e => e.m_props.TryGetValue("system", out object s) && (long)s == Id.Value));
         public Element BaseEquipment => m_props.TryGetValue("baseEquipment", out object b) ? Document.GetElement(new ElementId((long)b)) : null;
@@ -191,7 +191,7 @@ namespace Autodesk.Revit.DB
         public bool IsValid => true;
     }
 
-    public class MEPSystemType : ElementType
+    public partial class MEPSystemType : ElementType
     {
         public MEPSystemClassification SystemClassification
         {
@@ -207,7 +207,7 @@ namespace Autodesk.Revit.DB
         public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
     }
 
-    public class Color
+    public partial class Color
     {
         public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
         public byte Red { get; }
@@ -217,7 +217,7 @@ namespace Autodesk.Revit.DB
         public static Color InvalidColorValue => new Color(0, 0, 0);
     }
 
-    public class ElementSet : IEnumerable
+    public partial class ElementSet : IEnumerable
     {
         private readonly List<Element> m_items;
         public ElementSet() { m_items = new List<Element>(); }
@@ -230,7 +230,7 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() => m_items.GetEnumerator();
         public ElementSetIterator ForwardIterator() => new ElementSetIterator(m_items);
     }
-    public class ElementSetIterator : IEnumerator
+    public partial class ElementSetIterator : IEnumerator
     {
         private readonly List<Element> m_items; private int m_index = -1;
         internal ElementSetIterator(List<Element> items) { m_items = items; }
@@ -242,26 +242,26 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Mechanical
 {
-    public class Duct : MEPCurve
+    public partial class Duct : MEPCurve
     {
         public Duct() { m_category = BuiltInCategory.OST_DuctCurves; }
         public DuctType DuctType => Document?.GetElement(m_typeId) as DuctType;
         public static Duct Create(Document document, ElementId systemTypeId, ElementId ductTypeId, ElementId levelId, XYZ start, XYZ end)
             => MEPCurveFactory.create(new Duct(), document, systemTypeId, ductTypeId, levelId, start, end, "Duct");
     }
-    public class FlexDuct : MEPCurve { public FlexDuct() { m_category = BuiltInCategory.OST_FlexDuctCurves; } }
-    public class DuctType : MEPCurveType { }
-    public class MechanicalSystem : MEPSystem
+    public partial class FlexDuct : MEPCurve { public FlexDuct() { m_category = BuiltInCategory.OST_FlexDuctCurves; } }
+    public partial class DuctType : MEPCurveType { }
+    public partial class MechanicalSystem : MEPSystem
     {
         public MechanicalSystem() { m_category = BuiltInCategory.OST_DuctSystem; }
         public ElementSet DuctNetwork => Elements;
     }
-    public class MechanicalSystemType : MEPSystemType { }
+    public partial class MechanicalSystemType : MEPSystemType { }
 }
 
 namespace Autodesk.Revit.DB.Plumbing
 {
-    public class Pipe : MEPCurve
+    public partial class Pipe : MEPCurve
     {
         public Pipe() { m_category = BuiltInCategory.OST_PipeCurves; }
         public PipeType PipeType => Document?.GetElement(m_typeId) as PipeType;
@@ -269,25 +269,25 @@ namespace Autodesk.Revit.DB.Plumbing
         public static Pipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, XYZ start, XYZ end)
             => MEPCurveFactory.create(new Pipe(), document, systemTypeId, pipeTypeId, levelId, start, end, "Pipe");
     }
-    public class FlexPipe : MEPCurve { public FlexPipe() { m_category = BuiltInCategory.OST_FlexPipeCurves; } }
-    public class PipeType : MEPCurveType { }
-    public class PipeSegment : ElementType { }
-    public class PipingSystem : MEPSystem
+    public partial class FlexPipe : MEPCurve { public FlexPipe() { m_category = BuiltInCategory.OST_FlexPipeCurves; } }
+    public partial class PipeType : MEPCurveType { }
+    public partial class PipeSegment : ElementType { }
+    public partial class PipingSystem : MEPSystem
     {
         public PipingSystem() { m_category = BuiltInCategory.OST_PipingSystem; }
         public ElementSet PipingNetwork => Elements;
     }
-    public class PipingSystemType : MEPSystemType { }
+    public partial class PipingSystemType : MEPSystemType { }
 }
 
 namespace Autodesk.Revit.DB.Electrical
 {
-    public class CableTray : MEPCurve { public CableTray() { m_category = BuiltInCategory.OST_CableTray; } }
-    public class CableTrayType : MEPCurveType { }
-    public class Conduit : MEPCurve { public Conduit() { m_category = BuiltInCategory.OST_Conduit; } }
-    public class ConduitType : MEPCurveType { }
-    public class Wire : MEPCurve { public Wire() { m_category = BuiltInCategory.OST_Wire; } }
-    public class ElectricalSystem : MEPSystem { public ElectricalSystem() { m_category = BuiltInCategory.OST_ElectricalCircuit; } }
+    public partial class CableTray : MEPCurve { public CableTray() { m_category = BuiltInCategory.OST_CableTray; } }
+    public partial class CableTrayType : MEPCurveType { }
+    public partial class Conduit : MEPCurve { public Conduit() { m_category = BuiltInCategory.OST_Conduit; } }
+    public partial class ConduitType : MEPCurveType { }
+    public partial class Wire : MEPCurve { public Wire() { m_category = BuiltInCategory.OST_Wire; } }
+    public partial class ElectricalSystem : MEPSystem { public ElectricalSystem() { m_category = BuiltInCategory.OST_ElectricalCircuit; } }
 }
 
 namespace Autodesk.Revit.DB

@@ -8,10 +8,10 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public static class ModelFile
+    public static partial class ModelFile
     {
         /// <summary>One answer of the queue of picks: elements, a point or a box, as a user would pick them.</summary>
-        public class Pick
+        public partial class Pick
         {
             public List<ElementId> Elements = new List<ElementId>();
             public XYZ Point;

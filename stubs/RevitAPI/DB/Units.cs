@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public class ForgeTypeId : IEquatable<ForgeTypeId>
+    public partial class ForgeTypeId : IEquatable<ForgeTypeId>
     {
         public ForgeTypeId() : this("") { }
         public ForgeTypeId(string typeId) { TypeId = typeId ?? ""; }
@@ -19,7 +19,7 @@ namespace Autodesk.Revit.DB
         public override string ToString() => TypeId;
     }
 
-    public static class UnitTypeId
+    public static partial class UnitTypeId
     {
         public static ForgeTypeId Feet => new ForgeTypeId("autodesk.unit.unit:feet");
         public static ForgeTypeId Millimeters => new ForgeTypeId("autodesk.unit.unit:millimeters");
@@ -46,7 +46,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId General => new ForgeTypeId("autodesk.unit.unit:general");
     }
 
-    public static class SpecTypeId
+    public static partial class SpecTypeId
     {
         public static ForgeTypeId Length => new ForgeTypeId("autodesk.spec.aec:length");
         public static ForgeTypeId AirFlow => new ForgeTypeId("autodesk.spec.aec.hvac:airFlow");
@@ -57,10 +57,10 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId HvacVelocity => new ForgeTypeId("autodesk.spec.aec.hvac:velocity");
         public static ForgeTypeId PipingVelocity => new ForgeTypeId("autodesk.spec.aec.piping:velocity");
         public static ForgeTypeId Number => new ForgeTypeId("autodesk.spec:number");
-        public static class String { public static ForgeTypeId Text => new ForgeTypeId("autodesk.spec:spec.string"); }
+        public static partial class String { public static ForgeTypeId Text => new ForgeTypeId("autodesk.spec:spec.string"); }
     }
 
-    public static class UnitUtils
+    public static partial class UnitUtils
     {
         private const double Ft = 0.3048;
         // How many of the unit make one Revit internal unit, and an offset for temperatures.
@@ -88,11 +88,11 @@ namespace Autodesk.Revit.DB
         public static bool IsUnit(ForgeTypeId id) => id.TypeId.StartsWith("autodesk.unit.unit:");
     }
 
-    public class Units
+    public partial class Units
     {
         public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => new FormatOptions(specTypeId == SpecTypeId.Length ? UnitTypeId.Millimeters : UnitTypeId.General);
     }
-    public class FormatOptions
+    public partial class FormatOptions
     {
         public FormatOptions(ForgeTypeId unitTypeId) { m_unit = unitTypeId; }
         private readonly ForgeTypeId m_unit;

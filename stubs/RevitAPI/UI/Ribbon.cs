@@ -7,7 +7,7 @@ namespace Autodesk.Revit.UI
 {
     public enum RibbonItemType { PushButton, PulldownButton, SplitButton, ToggleButton, RadioButtonGroup, ComboBox, TextBox, StackedItem }
 
-    public abstract class RibbonItemData
+    public abstract partial class RibbonItemData
     {
         protected RibbonItemData(string name) { Name = name; }
         public string Name { get; }
@@ -17,29 +17,29 @@ namespace Autodesk.Revit.UI
         public object ToolTipImage { get; set; }
         public void SetContextualHelp(ContextualHelp help) { }
     }
-    public abstract class ButtonData : RibbonItemData
+    public abstract partial class ButtonData : RibbonItemData
     {
         protected ButtonData(string name, string text) : base(name) { Text = text; }
         public object Image { get; set; }
         public object LargeImage { get; set; }
     }
-    public class PushButtonData : ButtonData
+    public partial class PushButtonData : ButtonData
     {
         public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text) { AssemblyName = assemblyName; ClassName = className; }
         public string AssemblyName { get; set; }
         public string ClassName { get; set; }
         public string AvailabilityClassName { get; set; }
     }
-    public class PulldownButtonData : ButtonData { public PulldownButtonData(string name, string text) : base(name, text) { } }
-    public class SplitButtonData : PulldownButtonData { public SplitButtonData(string name, string text) : base(name, text) { } }
-    public class ContextualHelp
+    public partial class PulldownButtonData : ButtonData { public PulldownButtonData(string name, string text) : base(name, text) { } }
+    public partial class SplitButtonData : PulldownButtonData { public SplitButtonData(string name, string text) : base(name, text) { } }
+    public partial class ContextualHelp
     {
         public ContextualHelp(ContextualHelpType type, string path) { HelpPath = path; }
         public string HelpPath { get; }
     }
     public enum ContextualHelpType { None, Url, ChmFile, ContextId }
 
-    public abstract class RibbonItem
+    public abstract partial class RibbonItem
     {
         protected RibbonItem(RibbonItemData data, RibbonPanel panel) { Name = data.Name; ItemText = data.Text; ToolTip = data.ToolTip; Panel = panel; }
         public string Name { get; }
@@ -52,13 +52,13 @@ namespace Autodesk.Revit.UI
         internal RibbonPanel Panel { get; }
         public void SetContextualHelp(ContextualHelp help) { }
     }
-    public abstract class RibbonButton : RibbonItem
+    public abstract partial class RibbonButton : RibbonItem
     {
         protected RibbonButton(ButtonData data, RibbonPanel panel) : base(data, panel) { Image = data.Image; LargeImage = data.LargeImage; }
         public object Image { get; set; }
         public object LargeImage { get; set; }
     }
-    public class PushButton : RibbonButton
+    public partial class PushButton : RibbonButton
     {
         internal PushButton(PushButtonData data, RibbonPanel panel) : base(data, panel) { AssemblyName = data.AssemblyName; ClassName = data.ClassName; AvailabilityClassName = data.AvailabilityClassName; }
         public string AssemblyName { get; set; }
@@ -66,7 +66,7 @@ namespace Autodesk.Revit.UI
         public string AvailabilityClassName { get; set; }
         public override RibbonItemType ItemType => RibbonItemType.PushButton;
     }
-    public class PulldownButton : RibbonButton
+    public partial class PulldownButton : RibbonButton
     {
         internal readonly List<PushButton> m_items = new List<PushButton>();
         internal PulldownButton(PulldownButtonData data, RibbonPanel panel) : base(data, panel) { }
@@ -75,7 +75,7 @@ namespace Autodesk.Revit.UI
         public void AddSeparator() { }
         public IList<PushButton> GetItems() => m_items.ToList();
     }
-    public class SplitButton : PulldownButton
+    public partial class SplitButton : PulldownButton
     {
         internal SplitButton(SplitButtonData data, RibbonPanel panel) : base(data, panel) { }
         public override RibbonItemType ItemType => RibbonItemType.SplitButton;
@@ -83,7 +83,7 @@ namespace Autodesk.Revit.UI
         public bool IsSynchronizedWithCurrentItem { get; set; } = true;
     }
 
-    public class RibbonPanel
+    public partial class RibbonPanel
     {
         private readonly List<RibbonItem> m_items = new List<RibbonItem>();
         internal RibbonPanel(string name, string tab) { Name = name; Title = name; TabName = tab; }
@@ -113,7 +113,7 @@ namespace Autodesk.Revit.UI
     public enum TaskDialogCommandLinkId { CommandLink1 = 1001, CommandLink2 = 1002, CommandLink3 = 1003, CommandLink4 = 1004 }
     public enum TaskDialogIcon { TaskDialogIconNone, TaskDialogIconWarning, TaskDialogIconError, TaskDialogIconInformation, TaskDialogIconShield }
 
-    public class TaskDialog : IDisposable
+    public partial class TaskDialog : IDisposable
     {
         private readonly List<(TaskDialogCommandLinkId id, string text)> m_links = new List<(TaskDialogCommandLinkId, string)>();
         public TaskDialog(string title) { Title = title; }

@@ -26,9 +26,9 @@ namespace Autodesk.Revit.UI
     {
         bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories);
     }
-    public class CategorySet { }
+    public partial class CategorySet { }
 
-    public class ExternalCommandData
+    public partial class ExternalCommandData
     {
         public ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; }
@@ -36,14 +36,14 @@ namespace Autodesk.Revit.UI
         public View View => Application.ActiveUIDocument?.ActiveView;
     }
 
-    public class AddInId
+    public partial class AddInId
     {
         public AddInId(Guid guid) { m_guid = guid; }
         private readonly Guid m_guid;
         public Guid GetGUID() => m_guid;
     }
 
-    public class UIApplication
+    public partial class UIApplication
     {
         internal static readonly List<(IExternalEventHandler handler, ExternalEvent ev)> sm_pending = new List<(IExternalEventHandler, ExternalEvent)>();
         private static Document sm_active;
@@ -85,13 +85,13 @@ namespace Autodesk.Revit.UI
         public Rectangle DrawingAreaExtents => new Rectangle(0, 0, 1920, 1080);
     }
 
-    public class Rectangle
+    public partial class Rectangle
     {
         public Rectangle(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
         public int Left { get; } public int Top { get; } public int Right { get; } public int Bottom { get; }
     }
 
-    public class UIControlledApplication
+    public partial class UIControlledApplication
     {
         private readonly Dictionary<string, List<RibbonPanel>> m_tabs = new Dictionary<string, List<RibbonPanel>>
         {
@@ -135,7 +135,7 @@ namespace Autodesk.Revit.UI
         public IList<string> GetRibbonTabs() => m_tabOrder.ToList();
     }
 
-    public class UIDocument
+    public partial class UIDocument
     {
         public UIDocument(Document document) { Document = document; }
         public Document Document { get; }
@@ -161,7 +161,7 @@ namespace Autodesk.Revit.UI
         public bool SaveAndClose() { if (Document.PathName != "") Document.Save(); return Document.Close(false); }
     }
 
-    public class UIView
+    public partial class UIView
     {
         internal UIView(View view) { ViewId = view?.Id ?? ElementId.InvalidElementId; }
         public ElementId ViewId { get; }
@@ -173,7 +173,7 @@ namespace Autodesk.Revit.UI
 
     public enum PostableCommand { Default = 0, TypeProperties, Properties, SaveAs, ExportIFC, Duct, Pipe, CableTray, Conduit, Wire }
 
-    public class RevitCommandId
+    public partial class RevitCommandId
     {
         private RevitCommandId(string name, int id) { Name = name; Id = id; }
         public string Name { get; }
@@ -190,7 +190,7 @@ namespace Autodesk.Revit.UI
         void Execute(UIApplication app);
         string GetName();
     }
-    public class ExternalEvent : IDisposable
+    public partial class ExternalEvent : IDisposable
     {
         private readonly IExternalEventHandler m_handler;
         private ExternalEvent(IExternalEventHandler handler) { m_handler = handler; }
@@ -208,11 +208,11 @@ namespace Autodesk.Revit.UI
 
 namespace Autodesk.Revit.UI.Events
 {
-    public class IdlingEventArgs : EventArgs
+    public partial class IdlingEventArgs : EventArgs
     {
         public void SetRaiseWithoutDelay() { }
     }
-    public class ViewActivatedEventArgs : EventArgs
+    public partial class ViewActivatedEventArgs : EventArgs
     {
         public ViewActivatedEventArgs(View previous, View current) { PreviousActiveView = previous; CurrentActiveView = current; Document = current?.Document; }
         public View PreviousActiveView { get; }
@@ -231,14 +231,14 @@ namespace Autodesk.Revit.UI.Selection
         bool AllowElement(Element elem);
         bool AllowReference(Reference reference, XYZ position);
     }
-    public class PickedBox
+    public partial class PickedBox
     {
         internal PickedBox(XYZ min, XYZ max) { Min = min; Max = max; }
         public XYZ Min { get; }
         public XYZ Max { get; }
     }
 
-    public class Selection
+    public partial class Selection
     {
         private readonly Document m_doc;
         internal Selection(Document doc) { m_doc = doc; }
