@@ -32,6 +32,8 @@ namespace Welvidor.BelviLix
             schematicLinkPanelTemplate = new CRevRibbonPanelTemplate("Schematic Links");
             schematicElectricalPanelTemplate = new CRevRibbonPanelTemplate("Schematic Electrical");
             utilityToolsPanelTemplate = new CRevRibbonPanelTemplate("Utilities");
+            contextualPanelTemplate = new CRevRibbonPanelTemplate("BelviLix")
+                .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.");
         }
 
         public CRevRibbonPanelTemplate commonProjectPanelTemplate { get; }
@@ -56,7 +58,7 @@ namespace Welvidor.BelviLix
         public CRevRibbonPanelTemplate schematicElectricalPanelTemplate { get; }
 
         /// <summary>
-        /// The panel under Revit's Modify tab; null while no command sits there.
+        /// The panel under Revit's Modify tab, for commands on the selection.
         /// </summary>
         public CRevRibbonPanelTemplate contextualPanelTemplate { get; }
 

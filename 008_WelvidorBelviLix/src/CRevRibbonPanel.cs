@@ -14,7 +14,22 @@ namespace Welvidor.BelviLix
     {
         public event EventHandler visibleChanged;
 
-        public bool isContextual { get; set; }
+        /// <summary>
+        /// A contextual panel is not folded: marking the panel contextual lays its commands out as
+        /// buttons of their own.
+        /// </summary>
+        public bool isContextual
+        {
+            get { return m_isContextual; }
+            set
+            {
+                if (value && !m_isContextual)
+                {
+                    addButtons(m_template.items);
+                }
+                m_isContextual = value;
+            }
+        }
 
         public RibbonPanel panel
         {
@@ -120,6 +135,8 @@ namespace Welvidor.BelviLix
         }
 
         private readonly CRevRibbonPanelTemplate m_template;
+
+        private bool m_isContextual;
 
         private readonly RibbonPanel m_panel;
 

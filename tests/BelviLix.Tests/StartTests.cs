@@ -26,6 +26,7 @@ namespace BelviLix.Tests
             PushButton about = panels.Single(p => p.Name == "Project").GetItems().OfType<PushButton>().Single(b => b.Name == "CExtAboutBelviLix");
             Assert.Equal(typeof(CExtAboutBelviLix).FullName, about.ClassName);
             Assert.Contains(panels.SelectMany(p => p.GetItems()), i => i.Name == "CExt3DSectionBox");
+            Assert.Contains(host.UIControlled.GetRibbonPanels("Modify").Single(p => p.Name == "BelviLix").GetItems(), i => i.Name == "CExt3DSectionBox");
 
             Assert.Equal(Result.Succeeded, addIn.OnShutdown(host.UIControlled));
         }
