@@ -18,7 +18,7 @@ namespace Welvidor.BelviLix.Electrical.RiserDiagram
     /// <summary>
     /// Gets the API element
     /// </summary>
-    public Element ApiElement { get; }
+    public Autodesk.Revit.DB.Element ApiElement { get; }
 
     /// <summary>
     /// Gets the family symbol

@@ -774,7 +774,7 @@ namespace Welvidor.BelviLix.Electrical.RiserDiagram
         // reordered.
         if (!string.IsNullOrEmpty(panel.TwoDSymbolInstanceId.UniqueId))
         {
-          Element trgElement = view.Document.GetElement(panel.TwoDSymbolInstanceId.UniqueId);
+          Autodesk.Revit.DB.Element trgElement = view.Document.GetElement(panel.TwoDSymbolInstanceId.UniqueId);
           if (trgElement != null && ElemId.GetCategoryValue(trgElement.Category.Id) == (int)BuiltInCategory.OST_DetailComponents)
           {
             DetailElementOrderUtils.BringToFront(view.Document, view, trgElement.Id);

@@ -19,6 +19,8 @@ namespace Welvidor.RevitCommonUtils
         kGenericDistributionBoxWidthP,
         kGenericDistributionBoxHeightP,
         kGenericDistributionBoxLengthP,
+        CablePacketParamId,
+        ConnectionNodeLinkParamId,
         maAdditionToSystemType,
         maGlobalClassificationCode,
         maLocalClassificationCode,

@@ -1,5 +1,7 @@
 using Autodesk.Revit.Attributes;
 using Welvidor.BelviLix.Command;
+using Autodesk.Revit.DB;
+using Welvidor.BelviLix.Features.Common;
 
 namespace Welvidor.BelviLix
 {
@@ -12,5 +14,13 @@ namespace Welvidor.BelviLix
   [ARevIgnoreViewChecking(false)]
   [ARevDatasetDemand(false)]
   public class CExtConnectionNodePipeLink : CExtBaseCommand
-  { }
+  {
+    /// <summary>
+    /// Links the two piping connection nodes the user picks.
+    /// </summary>
+    private protected override bool performCommandTasks()
+    {
+      return new ConnectionNodeLink(Domain.DomainPiping).linkPicked(m_uiDocument);
+    }
+  }
 }

@@ -11,6 +11,9 @@ using Autodesk.Revit.Attributes;
 using Welvidor.RevitAPI.Element;
 using Welvidor.RevitAPI.Common;
 using Welvidor.BelviLix.Command;
+using System.Collections.Generic;
+using Welvidor.BelviLix.Features.Common;
+using Welvidor.BelviLix.Features.Electrical;
 
 namespace Welvidor.BelviLix
 {
@@ -35,5 +38,30 @@ namespace Welvidor.BelviLix
         {
         } // End of constructor
         #endregion // End of constructors
+
+        /// <summary>
+        /// Connects the devices the user picks to the cable packet picked first and draws their
+        /// connection lines in the active view.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            CablePacket packet = CablePacket.pick(m_uiDocument);
+            IList<Reference> devices = m_uiDocument.Selection.PickObjects(ObjectType.Element, new ElementPredicateFilter(CablePacket.canConnect), "Select the devices to connect");
+            if (devices.Count == 0)
+            {
+                return false;
+            }
+            using (Transaction t = new Transaction(m_document, "Create Cable Packet Connection"))
+            {
+                t.Start();
+                foreach (Reference device in devices)
+                {
+                    packet.connect((FamilyInstance)m_document.GetElement(device));
+                }
+                packet.showConnections(m_document.ActiveView);
+                t.Commit();
+            }
+            return true;
+        }
     } // End of class CExtCreateCablePacketConnection
 } // End of namespace Welvidor.BelviLix

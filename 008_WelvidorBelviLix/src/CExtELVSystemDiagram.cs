@@ -13,6 +13,8 @@ using MCR.API.Operations.Context;
 using MCR.ELV.DTO.Parameters;
 using MCR.HVAC.DTO.Parameters;
 using MCR.API.DTO;
+using Welvidor.BelviLix.Electrical.Element;
+using Welvidor.BelviLix.Electrical.RiserDiagram;
 
 namespace Welvidor.BelviLix
 {
@@ -34,6 +36,15 @@ namespace Welvidor.BelviLix
         /// </summary>
         public CExtELVSystemDiagram()
         {
+        }
+
+        /// <summary>
+        /// Draws the ELV diagram of the main panels, their sub panels and the devices on their
+        /// circuits into the active drafting view.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            return CExtRiserDiagram.drawDiagram(m_document, ElectricalPanel.MainPanels(m_document), new Electrical.RiserDiagram.Settings(m_document, TypeOfELVSchematic.ELVSchematic), "ELV System Diagram");
         }
     }
 }

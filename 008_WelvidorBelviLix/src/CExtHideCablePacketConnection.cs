@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using Welvidor.RevitAPI.Element;
 using Welvidor.RevitAPI.Common;
 using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.Features.Electrical;
 
 namespace Welvidor.BelviLix
 {
@@ -25,5 +26,20 @@ namespace Welvidor.BelviLix
         {
         } // End of constructor
         #endregion // End of constructors
+
+        /// <summary>
+        /// Deletes the connection lines of the cable packet the user picks from every view.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            CablePacket packet = CablePacket.pick(m_uiDocument);
+            using (Transaction t = new Transaction(m_document, "Hide Cable Packet Connection"))
+            {
+                t.Start();
+                packet.hideConnections();
+                t.Commit();
+            }
+            return true;
+        }
     } // End of class CExtHideCablePacketConnection
 } // End of namespace Welvidor.BelviLix

@@ -1,9 +1,13 @@
+using System.Collections.Generic;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using MCR.HVAC.DTO.Parameters;
 using Welvidor.BelviLix.Command;
 using Welvidor.BelviLix.HVAC;
 using MCR.API.DTO;
+using Welvidor.BelviLix.Electrical.Element;
+using Welvidor.BelviLix.Electrical.RiserDiagram;
 
 namespace Welvidor.BelviLix
 {
@@ -23,6 +27,36 @@ namespace Welvidor.BelviLix
         public CExtRiserDiagram()
         {
 
+        }
+
+        /// <summary>
+        /// Draws the riser diagram of every main panel of the model, with its sub panels, into the
+        /// active drafting view.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            return drawDiagram(m_document, ElectricalPanel.MainPanels(m_document), new Electrical.RiserDiagram.Settings(m_document, TypeOfELVSchematic.NotELVSchematic), "Riser Diagram");
+        }
+
+        /// <summary>
+        /// Lays out and draws the diagram of the main panels into the active view in one
+        /// transaction; with no panel, nothing is drawn.
+        /// </summary>
+        internal static bool drawDiagram(Document document, List<ElectricalPanel> mainPanels, Electrical.RiserDiagram.Settings settings, string name)
+        {
+            if (mainPanels.Count == 0)
+            {
+                TaskDialog.Show("BelviLix", "The model has no electrical panel.");
+                return false;
+            }
+            Diagram diagram = DiagramBuilder.Build(mainPanels, settings);
+            using (Transaction t = new Transaction(document, name))
+            {
+                t.Start();
+                diagram.Draw(document.ActiveView);
+                t.Commit();
+            }
+            return true;
         }
     }
 }

@@ -6,6 +6,7 @@ using Autodesk.Revit.UI;
 using Welvidor.RevitAPI.Element;
 using Welvidor.RevitAPI.Common;
 using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.Features.Electrical;
 
 namespace Welvidor.BelviLix
 {
@@ -27,5 +28,20 @@ namespace Welvidor.BelviLix
         {
         } // End of constructor
         #endregion // End of constructors
+
+        /// <summary>
+        /// Draws the connection lines of the cable packet the user picks in the active view.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            CablePacket packet = CablePacket.pick(m_uiDocument);
+            using (Transaction t = new Transaction(m_document, "Show Cable Packet Connection"))
+            {
+                t.Start();
+                packet.showConnections(m_document.ActiveView);
+                t.Commit();
+            }
+            return true;
+        }
     } // End of class CExtShowCablePacketConnection
 } // End of namespace Welvidor.BelviLix

@@ -21,10 +21,21 @@ namespace Welvidor.BelviLix
             ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System");
             ventilationtPanelTemplate = new CRevRibbonPanelTemplate("Ventilation Tools");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System");
-            pipingPanelTemplate = new CRevRibbonPanelTemplate("Piping Tools");
-            electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools");
+            pipingPanelTemplate = new CRevRibbonPanelTemplate("Piping Tools")
+                .add(typeof(CExtConnectionNodePipeLink), "Connection Node Link", "Links two piping connection nodes.")
+                .add(typeof(CExtManageConnectionNodePipeLink), "Manage Connection Node Link", "Selects a piping connection node's linked node or removes the link.");
+            electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools")
+                .add(typeof(CExtCablePacketRoute), "Cable Packet Route", "Routes a cable packet along the picked cable trays.")
+                .add(typeof(CExtCreateCablePacketConnection), "Create Cable Packet Connection", "Connects devices to a cable packet and draws their connection lines.")
+                .add(typeof(CExtShowCablePacketConnection), "Show Cable Packet Connection", "Draws a cable packet's connection lines in the active view.")
+                .add(typeof(CExtHideCablePacketConnection), "Hide Cable Packet Connection", "Deletes a cable packet's connection lines from every view.")
+                .add(typeof(CExtHideConduit), "Hide Conduit", "Hides the conduits in the active view.")
+                .add(typeof(CExtUnhideConduit), "Unhide Conduit", "Shows the conduits hidden in the active view.")
+                .add(typeof(CExtConnectionNodeLink), "Connection Node Link", "Links two electrical connection nodes.");
             electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation");
-            circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits");
+            circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits")
+                .add(typeof(CExtRiserDiagram), "Riser Diagram", "Draws the riser diagram of the model's panels into the drafting view.")
+                .add(typeof(CExtELVSystemDiagram), "ELV System Diagram", "Draws the panels with the devices on their circuits into the drafting view.");
             schematicGeneralPanelTemplate = new CRevRibbonPanelTemplate("Schematic General");
             schematicCreatePanelTemplate = new CRevRibbonPanelTemplate("Schematic Create");
             schematicToolPanelTemplate = new CRevRibbonPanelTemplate("Schematic Tools");

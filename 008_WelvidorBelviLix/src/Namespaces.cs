@@ -7,3 +7,17 @@ namespace Welvidor.BelviLix.Market { }
 namespace Welvidor.RevitAPI.Communication { }
 namespace RevitCommonUtilsDotNet { }
 namespace Welvidor.WPFAPI.Utils { }
+namespace Welvidor.BelviLix.Controller { }
+namespace Welvidor.BelviLix.ELV.Tray { }
+namespace Welvidor.BelviLix.GroupsAndViews.View { }
+namespace Welvidor.BelviLix.LogicalSystems { }
+namespace Welvidor.BelviLix.HVAC { }
+namespace MCR.ELV.IFS.IFContainer { }
+namespace MCR.API.Services { }
+namespace MCR.API.Operations.Commands { }
+namespace MCR.API.Operations.Context { }
+namespace MCR.ELV.DTO.Parameters { }
+namespace MCR.HVAC.DTO.Parameters { }
+namespace MCR.API.DTO { }
+namespace Welvidor.RevitAPI.Common { }
+namespace Welvidor.Utilities { }

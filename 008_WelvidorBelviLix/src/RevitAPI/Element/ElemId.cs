@@ -11,5 +11,13 @@ namespace Welvidor.RevitAPI.Element
         {
             return id.Value;
         }
+
+        /// <summary>
+        /// The value of a category id, to compare with a BuiltInCategory's value.
+        /// </summary>
+        public static long GetCategoryValue(ElementId categoryId)
+        {
+            return categoryId.Value;
+        }
     }
 }
