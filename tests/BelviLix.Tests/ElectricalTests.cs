@@ -7,6 +7,7 @@ using Welvidor.BelviLix;
 using Welvidor.BelviLix.Electrical.Element;
 using Welvidor.BelviLix.Electrical.RiserDiagram;
 using Welvidor.BelviLix.Features.Common;
+using Welvidor.BelviLix.Features.Electrical;
 using Xunit;
 
 namespace BelviLix.Tests
@@ -46,7 +47,7 @@ namespace BelviLix.Tests
   { ""id"": 410, ""class"": ""FamilyInstance"", ""type"": 63, ""level"": 10, ""point"": [5.0, 5.0, 9.0], ""props"": { ""system"": 310 } },
   { ""id"": 411, ""class"": ""FamilyInstance"", ""type"": 63, ""level"": 11, ""point"": [5.0, 5.0, 21.0], ""props"": { ""system"": 310 } },
   { ""id"": 412, ""class"": ""FamilyInstance"", ""type"": 63, ""level"": 10, ""point"": [9.0, 5.0, 9.0], ""props"": { ""system"": 310 } },
-  { ""id"": 510, ""class"": ""CableTray"", ""level"": 10, ""curve"": [[0.0, -5.0, 10.0], [20.0, -5.0, 10.0]] },
+  { ""id"": 510, ""class"": ""CableTray"", ""level"": 10, ""curve"": [[0.0, -5.0, 10.0], [20.0, -5.0, 10.0]], ""parameters"": { ""RBS_CABLETRAY_WIDTH_PARAM"": 1.0, ""RBS_CABLETRAY_HEIGHT_PARAM"": 0.25 } },
   { ""id"": 511, ""class"": ""CableTray"", ""level"": 10, ""curve"": [[20.0, -5.0, 10.0], [20.0, 10.0, 10.0]] },
   { ""id"": 512, ""class"": ""CableTray"", ""level"": 10, ""curve"": [[30.0, -5.0, 10.0], [40.0, -5.0, 10.0]] },
   { ""id"": 520, ""class"": ""ConduitType"", ""name"": ""Packet"" },
@@ -217,6 +218,45 @@ namespace BelviLix.Tests
             }
             Assert.Null(ConnectionNodeLink.linkedNode(nodes[1]));
             Assert.Equal(nodes[0].Id, ConnectionNodeLink.linkedNode(nodes[2]).Id);
+        }
+
+        [Fact]
+        public void EffectiveDimensionsOfATrayAreItsInnerSizeInMillimetres()
+        {
+            Host host = Model(20);
+
+            CableTrayFilling.GetEffectiveDimensions(host.Get<Element>(510), out double width, out double height);
+            Assert.Equal(304.8, width, 6);
+            Assert.Equal(76.2, height, 6);
+            CableTrayFilling.GetEffectiveDimensions(host.Get<Element>(200), out width, out height);
+            Assert.Equal(0, width + height);
+        }
+
+        [Fact]
+        public void FillingSetsAreStoredByIdNeedANameAndComeBackFromTheirFile()
+        {
+            CableTrayFillingConfig config = new CableTrayFillingConfig();
+            CableTrayFillingConfigItem power = new CableTrayFillingConfigItem("Power", "1") { EffectiveWidth = 300, ReferenceCableTrayId = "tray" };
+            CableTraySlotItem slot = new CableTraySlotItem(1) { SlotInUse = true, Width = 300 };
+            slot.SystemCodes.Add("P1");
+            power.SlotItems.Add(slot);
+
+            Assert.True(config.SaveItem(power));
+            Assert.True(config.SaveItem(new CableTrayFillingConfigItem("Power 2", "1")));
+            Assert.False(config.SaveItem(new CableTrayFillingConfigItem("", "2")));
+            Assert.Equal(new[] { "Power 2" }, config.Items.Select(i => i.Name));
+            Assert.True(config.SaveItem(power));
+            Assert.False(config.DeleteItem("2"));
+
+            string path = System.IO.Path.GetTempFileName();
+            Assert.True(config.Save(path));
+            CableTrayFillingConfigItem loaded = CableTrayFillingConfig.Load(path).Items.Single();
+            Assert.Equal(new object[] { "Power", 300, "tray" }, new object[] { loaded.Name, loaded.EffectiveWidth, loaded.ReferenceCableTrayId });
+            Assert.True(loaded.GetSlotItem(1, out CableTraySlotItem loadedSlot));
+            Assert.Equal(new[] { "P1" }, loadedSlot.SystemCodes);
+            Assert.False(loaded.GetSlotItem(2, out _));
+            Assert.Empty(CableTrayFillingConfig.Load(path + ".none").Items);
+            System.IO.File.Delete(path);
         }
 
         private class XyzComparer : IEqualityComparer<XYZ>
