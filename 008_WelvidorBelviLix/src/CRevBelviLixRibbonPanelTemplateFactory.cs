@@ -14,7 +14,10 @@ namespace Welvidor.BelviLix
             clashPanelTemplate = new CRevRibbonPanelTemplate("Clash");
             commonExportImportPanelTemplate = new CRevRibbonPanelTemplate("Export and Import");
             commonToolsPanelTemplate = new CRevRibbonPanelTemplate("Tools")
-                .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.");
+                .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.")
+                .add(typeof(CExtSelectionArea), "Selection Area", "Defines, edits and saves selection areas.")
+                .add(typeof(CExtGenericSelectionFilter), "Selection Filter", "Keeps selected the groups of the selection that you tick.")
+                .add(typeof(CExtLodSelection), "LOD Selection", "Gives the views you tick a level of detail.");
 
             generalPanelTemplate = new CRevRibbonPanelTemplate("General");
             modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination");

@@ -19,6 +19,27 @@ namespace Welvidor.BelviLix
             return fallback;
         }
 
+        /// <summary>
+        /// The text without the characters a family name may not hold (\ / : * ? " &lt; &gt; | [ ] ; { } and
+        /// ~), trimmed; null gives an empty text.
+        /// </summary>
+        public static String replaceIllegalRfaCharacters(String text)
+        {
+            if (text == null)
+            {
+                return String.Empty;
+            }
+            System.Text.StringBuilder result = new System.Text.StringBuilder();
+            foreach (char c in text)
+            {
+                if ("\\/:*?\"<>|[];{}~".IndexOf(c) < 0 && !Char.IsControl(c))
+                {
+                    result.Append(c);
+                }
+            }
+            return result.ToString().Trim();
+        }
+
         private static Dictionary<int, String> sm_table;
     }
 }

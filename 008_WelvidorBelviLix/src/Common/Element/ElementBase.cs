@@ -12,5 +12,18 @@ namespace Welvidor.BelviLix.Common.Element
         {
             return element.Category == null ? -1 : element.Category.Id.Value;
         }
+
+        /// <summary>
+        /// Whether this user may change the element: the document is not read-only and, in a
+        /// workshared project, no other user owns the element.
+        /// </summary>
+        public static bool PermissionToEditElement(Autodesk.Revit.DB.Document document, Autodesk.Revit.DB.ElementId id)
+        {
+            if (document.IsReadOnly)
+            {
+                return false;
+            }
+            return !document.IsWorkshared || Autodesk.Revit.DB.WorksharingUtils.GetCheckoutStatus(document, id) != Autodesk.Revit.DB.CheckoutStatus.OwnedByOtherUser;
+        }
     }
 }

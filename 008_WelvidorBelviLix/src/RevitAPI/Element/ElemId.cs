@@ -11,5 +11,13 @@ namespace Welvidor.RevitAPI.Element
         {
             return id.Value;
         }
+
+        /// <summary>
+        /// The id's value; an invalid id's value (-1) when there is no id.
+        /// </summary>
+        public static long GetValueOrInvalid(ElementId id)
+        {
+            return (id ?? ElementId.InvalidElementId).Value;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 
@@ -23,6 +24,24 @@ namespace Welvidor.RevitAPI.Element
         public static Family Family(Document document, string familyName)
         {
             return new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().FirstOrDefault(f => f.Name == familyName);
+        }
+
+        /// <summary>
+        /// The families of the category.
+        /// </summary>
+        public static List<Family> Families(Document document, BuiltInCategory category)
+        {
+            return new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>()
+                .Where(f => f.FamilyCategory != null && f.FamilyCategory.Id.Value == (long)category).ToList();
+        }
+
+        /// <summary>
+        /// The first instance of the category whose family and type have these names, or null.
+        /// </summary>
+        public static FamilyInstance FamilyInstance(Document document, BuiltInCategory category, string familyName, string typeName)
+        {
+            return new FilteredElementCollector(document).OfCategory(category).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                .FirstOrDefault(i => i.Symbol != null && i.Symbol.FamilyName == familyName && i.Symbol.Name == typeName);
         }
     }
 }

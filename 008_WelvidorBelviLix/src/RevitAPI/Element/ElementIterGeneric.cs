@@ -16,5 +16,13 @@ namespace Welvidor.RevitAPI.Element
         {
             return new FilteredElementCollector(document).OfCategory(category).WhereElementIsElementType().OfType<T>().ToList();
         }
+
+        /// <summary>
+        /// The elements of class T that are not element types.
+        /// </summary>
+        public static List<T> Elements<T>(Document document) where T : Autodesk.Revit.DB.Element
+        {
+            return new FilteredElementCollector(document).OfClass(typeof(T)).WhereElementIsNotElementType().Cast<T>().ToList();
+        }
     }
 }

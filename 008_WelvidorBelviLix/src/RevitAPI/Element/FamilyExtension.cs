@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace Welvidor.RevitAPI.Element
@@ -13,6 +15,14 @@ namespace Welvidor.RevitAPI.Element
         public static bool HasSymbols(Family family)
         {
             return family.GetFamilySymbolIds().Count > 0;
+        }
+
+        /// <summary>
+        /// The family's types.
+        /// </summary>
+        public static List<FamilySymbol> Symbols(this Family family)
+        {
+            return family.GetFamilySymbolIds().Select(id => family.Document.GetElement(id)).OfType<FamilySymbol>().ToList();
         }
     }
 }

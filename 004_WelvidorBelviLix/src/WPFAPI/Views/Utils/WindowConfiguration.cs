@@ -1,0 +1,20 @@
+using Welvidor.WPFAPI.ViewModels;
+
+namespace Welvidor.WPFAPI.Views.Utils
+{
+    /// <summary>
+    /// How the window manager shows a modeless window: its view model and the id under which the
+    /// window's place is kept.
+    /// </summary>
+    public class WindowConfiguration
+    {
+        public static WindowConfiguration Create(WindowVM vm, string vmId)
+        {
+            return new WindowConfiguration { ViewModel = vm, VmId = vmId };
+        }
+
+        public WindowVM ViewModel { get; private set; }
+
+        public string VmId { get; private set; }
+    }
+}
