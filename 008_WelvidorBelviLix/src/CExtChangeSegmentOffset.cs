@@ -1,5 +1,6 @@
 using Autodesk.Revit.Attributes;
 using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.Features.Common;
 
 namespace Welvidor.BelviLix
 {
@@ -13,5 +14,13 @@ namespace Welvidor.BelviLix
   [CommandId(Command.CommandId.CmdChangeSegmentOffset)]
   [ARevVirtualDbCategories(Autodesk.Revit.DB.BuiltInCategory.OST_DuctTerminal)]
   public class CExtChangeSegmentOffset : CExtBaseCommand
-  { }
+  {
+    /// <summary>
+    /// The change segment offset tool runs until the user cancels a pick or the window.
+    /// </summary>
+    private protected override bool performCommandTasks()
+    {
+      return new ChangeSegmentOffsetManager(m_uiApplication).Do();
+    }
+  }
 }

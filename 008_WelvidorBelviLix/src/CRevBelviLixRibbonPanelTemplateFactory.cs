@@ -17,7 +17,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.")
                 .add(typeof(CExtSelectionArea), "Selection Area", "Defines, edits and saves selection areas.")
                 .add(typeof(CExtGenericSelectionFilter), "Selection Filter", "Keeps selected the groups of the selection that you tick.")
-                .add(typeof(CExtLodSelection), "LOD Selection", "Gives the views you tick a level of detail.");
+                .add(typeof(CExtLodSelection), "LOD Selection", "Gives the views you tick a level of detail.")
+                .add(typeof(CExtChangeSegmentOffset), "Change Segment Offset", "Moves a horizontal segment and the network joined to it up or down.");
 
             generalPanelTemplate = new CRevRibbonPanelTemplate("General");
             modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination");

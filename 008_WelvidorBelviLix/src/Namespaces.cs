@@ -22,3 +22,5 @@ namespace Welvidor.BelviLix.Electrical.Element { }
 namespace Welvidor.WPFAPI.Resources { }
 namespace Welvidor.BelviLix.Utility { }
 namespace CQpd { }
+namespace Welvidor.BelviLix.GUI.Interfaces { }
+namespace Welvidor.BelviLix.Lang { }

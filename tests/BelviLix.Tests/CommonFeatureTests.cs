@@ -6,6 +6,9 @@ using Welvidor.BelviLix.Features.Common;
 using Welvidor.BelviLix.ViewModels;
 using Xunit;
 
+// The add-in keeps per-document state in statics, as in Revit's one UI thread: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BelviLix.Tests
 {
     public class CommonFeatureTests

@@ -43,5 +43,14 @@ namespace Welvidor.RevitAPI.Element
             return new FilteredElementCollector(document).OfCategory(category).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
                 .FirstOrDefault(i => i.Symbol != null && i.Symbol.FamilyName == familyName && i.Symbol.Name == typeName);
         }
+
+        /// <summary>
+        /// The views of the category and view type that are not templates.
+        /// </summary>
+        public static List<View> ViewInstances(Document document, BuiltInCategory category, ViewType viewType)
+        {
+            return new FilteredElementCollector(document).OfCategory(category).OfClass(typeof(View)).Cast<View>()
+                .Where(v => !v.IsTemplate && v.ViewType == viewType).ToList();
+        }
     }
 }

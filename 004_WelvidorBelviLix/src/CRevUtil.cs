@@ -1,0 +1,32 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// Helpers on the host's window: a modeless tool gives Revit the focus and an Esc to end the
+    /// pick that Revit waits in.
+    /// </summary>
+    public static class CRevUtil
+    {
+        public static void setFocusToRevit()
+        {
+            SetForegroundWindow(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
+        }
+
+        public static void sendEscToRevit()
+        {
+            PostMessage(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle, WM_KEYDOWN, new IntPtr(VK_ESCAPE), IntPtr.Zero);
+        }
+
+        private const uint WM_KEYDOWN = 0x0100;
+
+        private const int VK_ESCAPE = 0x1B;
+
+        [DllImport("user32.dll")]
+        private static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        private static extern bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+    }
+}
