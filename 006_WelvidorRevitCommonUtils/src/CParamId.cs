@@ -6,6 +6,7 @@ namespace Welvidor.RevitCommonUtils
     public enum CParamId
     {
         paramid_manufacturer = 1,
-        paramid_part_type
+        paramid_part_type,
+        paramid_number_of_devices = 1046
     }
 }

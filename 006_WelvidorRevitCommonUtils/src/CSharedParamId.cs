@@ -25,6 +25,16 @@ namespace Welvidor.RevitCommonUtils
         maSystemCategory,
         maSystemType,
         sharedparam_user_code,
-        PartClassId
+        PartClassId,
+        sharedparam_flow,
+        sharedparam_velocity,
+        sharedparam_pressure_drop,
+        sharedparam_setting,
+        sharedparam_kv,
+        sharedparam_sound_level,
+        sharedparam_diversity_factor,
+        PROJECT_DOMESTIC_WATER_STANDARD,
+        PROJECT_GAS_STANDARD,
+        sharedparam_volume = 2470
     }
 }

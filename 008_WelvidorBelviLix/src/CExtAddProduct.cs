@@ -29,7 +29,44 @@ namespace Welvidor.BelviLix
     protected bool m_lineArrayInst = false;
     private partClassId m_pcId;
 
-    private protected abstract CRevProduct selectProduct();
+    /// <summary>
+    /// The product to add: the type of the product instance the user picks in the model.
+    /// </summary>
+    private protected virtual CRevProduct selectProduct()
+    {
+      Reference reference = m_uiDocument.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, "Select a product like the one to add");
+      FamilyInstance instance = m_document.GetElement(reference.ElementId) as FamilyInstance;
+      return instance == null ? null : new CRevProduct(instance.Symbol);
+    }
+
+    /// <summary>
+    /// Adds the selected product: checks that it shows and can be installed, asks its installation data
+    /// when it needs it, loads its type and installs it.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    private protected override unsafe bool performCommandTasks()
+    {
+      m_product = selectProduct();
+      if (m_product == null || !checkProductVisibility() || !isInstallationPossible())
+      {
+        return false;
+      }
+      CMrvDeviceInstallationInfo installationInfo = new CMrvDeviceInstallationInfo();
+      if (installationDataNeeded() && !getInstallationData(m_product, &installationInfo))
+      {
+        return false;
+      }
+      m_product.familySymbol = loadProduct(m_product);
+      return m_product.familySymbol != null && installProduct(m_product);
+    }
+
+    /// <summary>
+    /// The product's type in the project, ready to place.
+    /// </summary>
+    private protected virtual FamilySymbol loadProduct(CRevProduct product)
+    {
+      return product.familySymbol;
+    }
     [return: MarshalAs(UnmanagedType.U1)]
     private protected abstract unsafe bool getInstallationData(CRevProduct product, CMrvDeviceInstallationInfo* iData);
 

@@ -18,10 +18,27 @@ namespace Welvidor.BelviLix
 
             generalPanelTemplate = new CRevRibbonPanelTemplate("General");
             modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination");
-            ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System");
-            ventilationtPanelTemplate = new CRevRibbonPanelTemplate("Ventilation Tools");
-            pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System");
-            pipingPanelTemplate = new CRevRibbonPanelTemplate("Piping Tools");
+            ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System")
+                .add(typeof(CExtDuctWorkSizingNew), "Duct Sizing", "Sizes the ducts of the selected network.", true)
+                .add(typeof(CExtDuctWorkFlowAnalysisNew), "Flow Analysis", "Sums the terminals' flows through the selected duct network.")
+                .add(typeof(CExtDuctWorkPressureDropCalculationNew), "Pressure Drop", "Calculates the pressure drops of the selected duct network.")
+                .add(typeof(CExtDuctWorkBalancingNew), "Balancing", "Balances the terminals of the selected duct network.")
+                .add(typeof(CExtDuctWorkSoundCalcNew), "Sound", "Calculates the fan's sound level at each element of the selected duct network.");
+            ventilationtPanelTemplate = new CRevRibbonPanelTemplate("Ventilation Tools")
+                .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.");
+            pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
+                .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
+                .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
+                .add(typeof(CExtGasCalculationNew), "Gas", "Sizes the selected gas network by its simultaneous flows.")
+                .add(typeof(CExtpipeWorkPressureDropCalculationNew), "Pressure Drop", "Calculates the pressure drops of the selected pipe network.")
+                .add(typeof(CExtPipeWorkBalancingNew), "Balancing", "Balances the terminals of the selected pipe network.")
+                .add(typeof(CExtPipeWorkWaterBalancingNew), "Water Balancing", "Balances the selected network and gives each valve its Kv.")
+                .add(typeof(CExtDiversityFactors), "Diversity Factors", "Calculates the diversity factors of the selected domestic water network.")
+                .add(typeof(CExtGasDiversity), "Gas Diversity", "Calculates the diversity factors of the selected gas network.")
+                .add(typeof(CExtHeatingAndCoolingDiversity), "Heating and Cooling Diversity", "Calculates the diversity factors of the selected heating or cooling network.")
+                .add(typeof(CExtDrySprinklerCalculation), "Dry Sprinkler", "Calculates the flows, pressure and volume of the selected dry sprinkler network.");
+            pipingPanelTemplate = new CRevRibbonPanelTemplate("Piping Tools")
+                .add(typeof(CExtComponentSizingPiping), "Resize Components", "Gives the selected pipe components the size of their pipes.");
             electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools");
             electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation");
             circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits");

@@ -69,6 +69,37 @@ namespace Welvidor.BelviLix
             }
         }
 
+        /// <summary>
+        /// The domestic water standard the project is designed by, from Project Information; 0 when unset.
+        /// </summary>
+        public int domesticWaterStandard
+        {
+            get { return projectValue(CSharedParamId.PROJECT_DOMESTIC_WATER_STANDARD); }
+        }
+
+        /// <summary>
+        /// The gas standard the project is designed by, from Project Information; 0 when unset.
+        /// </summary>
+        public int gasStandard
+        {
+            get { return projectValue(CSharedParamId.PROJECT_GAS_STANDARD); }
+        }
+
+        /// <summary>
+        /// The transaction an add-product command has open on the document, if any.
+        /// </summary>
+        public Transaction activeTransaction { get; set; }
+
+        private int projectValue(CSharedParamId id)
+        {
+            int value = 0;
+            if (m_document.ProjectInformation != null)
+            {
+                CElementParameters.tryGetValue<int>(m_document.ProjectInformation, id, ref value);
+            }
+            return value;
+        }
+
         private CRevDocument(Document document)
         {
             m_document = document;

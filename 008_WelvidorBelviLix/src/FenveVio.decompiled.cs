@@ -26,6 +26,7 @@ using Autodesk.Revit.UI.Events;
 using Microsoft.Win32;
 using Welvidor.BelviLix.Command;
 using Welvidor.BelviLix.Command.Batch;
+using Welvidor.BelviLix.Features.Calculation;
 using Welvidor.BelviLix.Features.Ventilation;
 using Welvidor.RevitCommonUtils;
 using Welvidor.WPFAPI.ViewModels;
@@ -199,14 +200,14 @@ public class CExtIfcBatchExport : CExtBaseCommand, ITriggerEventSource
 		}
 	}
 
-	protected override ITriggerEventSource commandTrigger()
+	private protected override ITriggerEventSource commandTrigger()
 	{
 		ITriggerEventSource result = this;
 		GC.KeepAlive(this);
 		return result;
 	}
 
-	protected override Interfaces.IRevEnvironmentDemandProvider environmentDemands
+	private protected override Interfaces.IRevEnvironmentDemandProvider environmentDemands
 	{
 		get
 		{
@@ -217,11 +218,28 @@ public class CExtIfcBatchExport : CExtBaseCommand, ITriggerEventSource
 			return result;
 		}
 	}
+
+	private protected override bool performCommandTasks() => CommandNotImplemented.notify("IFC Batch Export");
 }
 [Journaling(JournalingMode.NoCommandData)]
 [Transaction(TransactionMode.Manual)]
 public class CommandNotImplemented : IExternalCommand
 {
+	/// <summary>
+	/// Runs in place of a command this version doesn't hold: tells the user so.
+	/// </summary>
+	public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+	{
+		notify("This command");
+		return Result.Cancelled;
+	}
+
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool notify(string command)
+	{
+		Autodesk.Revit.UI.TaskDialog.Show("BelviLix", command + " is not implemented in this version of BelviLix.");
+		return false;
+	}
 }
 [ARevDatasetDemand(false)]
 [Transaction(TransactionMode.Manual)]
@@ -238,6 +256,8 @@ public class CExtAddBendSymbols : CExtBaseCommand, Features.Common.IBatchFeature
 		BatchCommandContext result = new BatchCommandContext(this, BatchUtils.DefaultLogFileLocation("Add Bend Symbol"), environmentDemands);
 		return result;
 	}
+
+	private protected override bool performCommandTasks() => CommandNotImplemented.notify("Add Bend Symbols");
 }
 [CommandId(CommandId.CmdRevAddHydrantToDesignAreas)]
 [ARevDatasetDemand(true)]
@@ -245,6 +265,7 @@ public class CExtAddBendSymbols : CExtBaseCommand, Features.Common.IBatchFeature
 [Journaling(JournalingMode.NoCommandData)]
 public class CExtAddFireHydrantToDesignAreas : CExtBaseCommand
 {
+	private protected override bool performCommandTasks() => CommandNotImplemented.notify("Add Fire Hydrant to Design Areas");
 }
 [ARevDatasetDemand(false)]
 [Transaction(TransactionMode.Manual)]
@@ -689,6 +710,7 @@ public class CExtAddPipingConnectionNode : CExtAddConnectionNode
 [ARevDatasetDemand(false)]
 public class CExtBendChanger : CExtBaseCommand
 {
+	private protected override bool performCommandTasks() => CommandNotImplemented.notify("Bend Changer");
 }
 [Journaling(JournalingMode.NoCommandData)]
 [CommandId(CommandId.CmdRevPipeWorkWaterSizing)]

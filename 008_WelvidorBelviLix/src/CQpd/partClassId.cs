@@ -1,0 +1,9 @@
+namespace CQpd
+{
+    /// <summary>
+    /// The part class of a product in BelviLix's product data.
+    /// </summary>
+    public enum partClassId
+    {
+    }
+}
