@@ -50,7 +50,7 @@ namespace Welvidor.BelviLix.Features.Calculation
                     }
                     if (written.Count > 0)
                     {
-                        report.Add(m_elements[node.id].Name + " (" + node.id + "): " + String.Join(", ", written));
+                        report.Add(label(m_elements[node.id]) + ": " + String.Join(", ", written));
                     }
                 }
                 transaction.Commit();
@@ -155,7 +155,7 @@ namespace Welvidor.BelviLix.Features.Calculation
                 {
                     if (!connector.IsConnected && !isEnd(element))
                     {
-                        refusal = "The network has an open end at " + element.Name + " (" + element.Id + ").";
+                        refusal = "The network has an open end at " + label(element) + ".";
                         return null;
                     }
                     foreach (Connector other in connector.AllRefs)
@@ -209,7 +209,7 @@ namespace Welvidor.BelviLix.Features.Calculation
             }
             if (root.children.Count == 0)
             {
-                refusal = "The " + kind + " network isn't connected to its source " + source.Name + ".";
+                refusal = "The " + kind + " network isn't connected to its source " + label(source) + ".";
                 return null;
             }
             return new CRevCalcNetwork(root, medium(m_elements.Values.FirstOrDefault(e => e is MEPCurve) ?? start));
@@ -226,7 +226,7 @@ namespace Welvidor.BelviLix.Features.Calculation
             Element element = entered.Owner;
             if (m_elements.ContainsKey(element.Id.Value))
             {
-                return "The network has a loop at " + element.Name + " (" + element.Id + "): it can only calculate a tree.";
+                return "The network has a loop at " + label(element) + ": it can only calculate a tree.";
             }
             CRevCalcNode node = new CRevCalcNode(element.Id.Value, kindOf(element));
             m_elements[node.id] = element;
@@ -237,7 +237,7 @@ namespace Welvidor.BelviLix.Features.Calculation
             {
                 if (node.designFlow <= 0)
                 {
-                    return "The terminal " + element.Name + " (" + element.Id + ") has no flow.";
+                    return "The terminal " + label(element) + " has no flow.";
                 }
                 return null;
             }
@@ -287,6 +287,14 @@ namespace Welvidor.BelviLix.Features.Calculation
                 node.height = metres(entered.Height);
             }
             node.designFlow = UnitUtils.ConvertFromInternalUnits(entered.Flow, UnitTypeId.CubicMetersPerSecond);
+        }
+
+        /// <summary>
+        /// An element as the user knows it: its name, else its category's, and its id.
+        /// </summary>
+        private static String label(Element element)
+        {
+            return (String.IsNullOrEmpty(element.Name) ? element.Category?.Name : element.Name) + " (" + element.Id + ")";
         }
 
         private static double metres(double feet)
