@@ -1,14 +1,25 @@
 using System;
 using System.Runtime.InteropServices;
+using Autodesk.Revit.DB;
 
 namespace Welvidor.BelviLix
 {
     /// <summary>
-    /// Helpers on the host's window: a modeless tool gives Revit the focus and an Esc to end the
-    /// pick that Revit waits in.
+    /// Helpers on the host's window (a modeless tool gives Revit the focus and an Esc to end the
+    /// pick that Revit waits in) and on what the active view shows.
     /// </summary>
     public static class CRevUtil
     {
+        /// <summary>
+        /// Whether elements of the category show in the active view; allVisible tells the same.
+        /// </summary>
+        public static bool checkVisibility(Document document, BuiltInCategory category, ref bool allVisible)
+        {
+            Category revitCategory = Category.GetCategory(document, category);
+            allVisible = revitCategory == null || document.ActiveView == null || revitCategory.get_Visible(document.ActiveView);
+            return allVisible;
+        }
+
         public static void setFocusToRevit()
         {
             SetForegroundWindow(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);

@@ -50,6 +50,8 @@ namespace Welvidor.WPFAPI.ViewModels
 
         public bool IsEnabled { get => PropertyValue(() => IsEnabled); set => SetPropertyValue(() => IsEnabled, value); }
 
+        public string Description { get => PropertyValue(() => Description); set => SetPropertyValue(() => Description, value); }
+
         public int CompareTo(object obj)
         {
             return sm_comparer.Compare(Text1, (obj as SimpleItemVM)?.Text1);
