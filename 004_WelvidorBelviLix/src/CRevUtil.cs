@@ -20,6 +20,16 @@ namespace Welvidor.BelviLix
             return allVisible;
         }
 
+        /// <summary>
+        /// Whether the file or folder exists; false when the answer takes longer than the timeout, as a
+        /// network path that does not answer may.
+        /// </summary>
+        public static bool PathExistsWithTimeout(string path, int timeoutMs, BrowsePathType type)
+        {
+            System.Threading.Tasks.Task<bool> exists = System.Threading.Tasks.Task.Run(() => type == BrowsePathType.bt_Folder ? System.IO.Directory.Exists(path) : System.IO.File.Exists(path));
+            return exists.Wait(timeoutMs) && exists.Result;
+        }
+
         public static void setFocusToRevit()
         {
             SetForegroundWindow(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);

@@ -37,6 +37,7 @@ namespace Welvidor.RevitCommonUtils
         sharedparam_diversity_factor,
         PROJECT_DOMESTIC_WATER_STANDARD,
         PROJECT_GAS_STANDARD,
+        PROJECT_SETTINGS,
         sharedparam_volume = 2470
     }
 }

@@ -48,5 +48,24 @@ namespace Welvidor.BelviLix
     [CommandId(CommandId.DesignData)]
     public class CExtDesignData: CExtBaseCommand
     {
+        /// <summary>
+        /// Opens the system types of piping and ventilation, on the piping tab in a plumbing view;
+        /// OK applies the edits.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            Domain domain = m_document.ActiveView != null && m_document.ActiveView.Discipline == ViewDiscipline.Plumbing ? Domain.DomainPiping : Domain.DomainHvac;
+            using (Welvidor.BelviLix.ViewModels.SystemTypeManagerVM vm = new Welvidor.BelviLix.ViewModels.SystemTypeManagerVM(m_document, domain))
+            {
+                return showWindow(vm);
+            }
+        }
+
+        private static bool showWindow(Welvidor.BelviLix.ViewModels.SystemTypeManagerVM vm)
+        {
+            return Welvidor.WPFAPI.Views.Utils.WindowManager.Instance.ShowWindow(new SystemTypeManagerWindow(), vm, sm_vmId, true);
+        }
+
+        private static readonly string sm_vmId = System.Guid.NewGuid().ToString();
     }
 }

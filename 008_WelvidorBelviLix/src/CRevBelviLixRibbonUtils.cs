@@ -32,7 +32,19 @@ namespace Welvidor.BelviLix
             return true;
         }
 
+        /// <summary>
+        /// The contextual tab file the Options name, else the one in the user's settings folder.
+        /// </summary>
         public static String tabConfigPath
+        {
+            get
+            {
+                String file = CMrvAppSettings.read(CMrvAppSettings.Text.TabFile);
+                return String.IsNullOrEmpty(file) ? defaultTabConfigPath : file;
+            }
+        }
+
+        public static String defaultTabConfigPath
         {
             get
             {

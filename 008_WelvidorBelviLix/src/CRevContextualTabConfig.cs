@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Welvidor.BelviLix
 {
@@ -39,6 +40,32 @@ namespace Welvidor.BelviLix
                 config.m_disabled.Add(id);
             }
             return config;
+        }
+
+        public CRevContextualItem itemByCommandId(long commandId)
+        {
+            return new CRevContextualItem(this, commandId);
+        }
+
+        public void setItemEnabled(int commandId, bool enabled)
+        {
+            if (enabled)
+            {
+                m_disabled.Remove(commandId);
+            }
+            else
+            {
+                m_disabled.Add(commandId);
+            }
+        }
+
+        /// <summary>
+        /// Writes the disabled command ids, a line each, making the file's folder when needed.
+        /// </summary>
+        public void save(String path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+            File.WriteAllLines(path, m_disabled.OrderBy(id => id).Select(id => id.ToString()));
         }
 
         private readonly HashSet<int> m_disabled = new HashSet<int>();

@@ -40,6 +40,37 @@ namespace Welvidor.BelviLix
             return result.ToString().Trim();
         }
 
+        /// <summary>
+        /// The text with the number it ends in increased by one, keeping its leading zeros ("Supply 9"
+        /// gives "Supply 10", "A-009" gives "A-010"); a text that does not end in a digit is returned as
+        /// it is.
+        /// </summary>
+        public static String increaseNumberEndOfStr(String text)
+        {
+            int start = text.Length;
+            while (start > 0 && Char.IsDigit(text[start - 1]))
+            {
+                start--;
+            }
+            if (start == text.Length)
+            {
+                return text;
+            }
+            // Adds one digit by digit from the end, a 9 carrying over, so a number of any length works.
+            char[] digits = text.Substring(start).ToCharArray();
+            int i = digits.Length - 1;
+            while (i >= 0 && digits[i] == '9')
+            {
+                digits[i--] = '0';
+            }
+            if (i < 0)
+            {
+                return text.Substring(0, start) + "1" + new String(digits);
+            }
+            digits[i]++;
+            return text.Substring(0, start) + new String(digits);
+        }
+
         private static Dictionary<int, String> sm_table;
     }
 }

@@ -53,3 +53,5 @@ namespace Welvidor.BelviLix.Models.Common { }
 namespace Welvidor.BelviLix.InstallationTools { }
 namespace Welvidor.BelviLix.Features.Ventilation { }
 namespace Autodesk.Revit.DB.ExtensibleStorage { }
+namespace Welvidor.BelviLix.Models { }
+namespace Welvidor.BelviLix.Utils { }

@@ -428,6 +428,36 @@ namespace Welvidor.BelviLix.ViewModels
                 return;
             }
         }
+
+        /// <summary>
+        /// What applying the row does to the project: its values as they are now, for the type
+        /// itself, for the new type copied from it, or the type's deletion.
+        /// </summary>
+        public Features.Common.SystemTypeChange GetChange()
+        {
+            Features.Common.SystemTypeChange change = new Features.Common.SystemTypeChange
+            {
+                systemType = SystemType, isNew = IsNew, isDeleted = IsDeleted, name = Name.Value, abbreviation = Abbreviation
+            };
+            SimpleItemVM item = CalculationModeList.CurrentItem as SimpleItemVM;
+            if (item != null)
+                change.calculationLevel = (Autodesk.Revit.DB.Mechanical.SystemCalculationLevel)item.Id;
+            if (IsFluidAllowed && (item = FluidList.CurrentItem as SimpleItemVM) != null)
+                change.fluidTypeId = new ElementId(item.Id);
+            if (IsFluidAllowed && (item = TemperatureList.CurrentItem as SimpleItemVM) != null)
+                change.temperature = item.ValueDouble;
+            if (IsColorOverride && Color != null)
+                change.lineColor = new Autodesk.Revit.DB.Color(Color.Color.R, Color.Color.G, Color.Color.B);
+            if ((item = WeightList.CurrentItem as SimpleItemVM) != null)
+                change.lineWeight = (int)item.Id;
+            if ((item = PatternList.CurrentItem as SimpleItemVM) != null)
+                change.linePatternId = new ElementId(item.Id);
+            if ((item = MaterialList.CurrentItem as SimpleItemVM) != null)
+                change.materialId = new ElementId(item.Id);
+            if (Classification != null)
+                change.classification = new[] { Classification.Classification, Classification.Class, Classification.Code, Classification.Type, Classification.Abbreviation };
+            return change;
+        }
         #endregion
 
         #region Private Methods
@@ -994,10 +1024,9 @@ namespace Welvidor.BelviLix.ViewModels
                 valid = false;
             }
 
-            // Duplicate checking runs only when the name is otherwise valid. NameValidation must
-            // be assigned before any name is set, because the constructor's assignment to
-            // Name.Value can reach this line and the delegate is invoked without a null check.
-            if( valid && this != null && !NameValidation(this) )
+            // Duplicate checking runs only when the name is otherwise valid, and not before the
+            // list has assigned NameValidation (the constructor sets the first name before that).
+            if( valid && this != null && NameValidation?.Invoke(this) == false )
             {
                 str = CRevString.localStr(72616, "The system type name is already in use.");
                 valid = false;

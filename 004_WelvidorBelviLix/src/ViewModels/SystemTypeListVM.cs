@@ -146,6 +146,14 @@ namespace Welvidor.BelviLix.ViewModels
     {
       UnRegisterEvents();
     }
+
+    /// <summary>
+    /// The changes of the rows edited, added or marked deleted, those the filter hides too.
+    /// </summary>
+    public List<Features.Common.SystemTypeChange> GetChanges()
+    {
+      return systemTypeItems.Where(i => i.IsEdited || i.IsNew || i.IsDeleted).Select(i => i.GetChange()).ToList();
+    }
     #endregion
 
     #region Private Methods

@@ -194,6 +194,9 @@ namespace Welvidor.BelviLix.ViewModels
 
     private void OkClicked(object obj)
     {
+      List<Features.Common.SystemTypeChange> changes = PipingSystemTypes.GetChanges();
+      changes.AddRange(VentilationSystemTypes.GetChanges());
+      Features.Common.SystemTypeChange.apply(changes);
     }
     #endregion
   }

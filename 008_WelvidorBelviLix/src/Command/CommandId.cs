@@ -122,6 +122,7 @@ namespace Welvidor.BelviLix.Command
         cmd_selection_area = 1113,
         cmd_split_schematic = 1114,
         cmd_unlinker = 1115,
-        cmd_user_symbol = 1116
+        cmd_user_symbol = 1116,
+        Settings = 1117
     }
 }

@@ -275,15 +275,16 @@ namespace Autodesk.Revit.DB
         public override string ToString() => $"{GetType().Name} {Id} \"{Name}\"";
 
         internal virtual object captureState()
-            => new object[] { m_name, m_typeId, LevelId, Location?.clone(), m_params.Select(p => p.m_value).ToArray(), new Dictionary<string, object>(m_props), Pinned };
+            => new object[] { m_name, m_typeId, LevelId, Location?.clone(), m_params.Select(p => p.m_value).ToArray(), new Dictionary<string, object>(m_props), Pinned, m_params.ToList() };
         internal virtual void restoreState(object state)
         {
             object[] s = (object[])state;
             m_name = (string)s[0]; m_typeId = (ElementId)s[1]; LevelId = (ElementId)s[2]; Location = (Location)s[3];
             if (Location != null) Location.Owner = this;
             object[] values = (object[])s[4];
-            // Parameters added inside the transaction are dropped again.
-            if (m_params.Count > values.Length) m_params.RemoveRange(values.Length, m_params.Count - values.Length);
+            // Parameters added inside the transaction are dropped again, removed ones come back.
+            m_params.Clear();
+            m_params.AddRange((List<Parameter>)s[7]);
             for (int i = 0; i < values.Length; i++) m_params[i].m_value = values[i];
             m_props = (Dictionary<string, object>)s[5]; Pinned = (bool)s[6];
         }

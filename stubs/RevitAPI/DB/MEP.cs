@@ -188,7 +188,6 @@ namespace Autodesk.Revit.DB
         public Element BaseEquipment => m_props.TryGetValue("baseEquipment", out object b) ? Document.GetElement(new ElementId((long)b)) : null;
         public ConnectorManager ConnectorManager => null;
         public bool IsEmpty => Elements.IsEmpty;
-        public bool IsValid => true;
     }
 
     public partial class MEPSystemType : ElementType
@@ -203,8 +202,6 @@ namespace Autodesk.Revit.DB
             get => get_Parameter(BuiltInParameter.MECHANICAL_SYSTEM_ABBREVIATION_PARAM)?.AsString() ?? "";
             set { Document.checkModifiable(); SetBuiltIn(BuiltInParameter.MECHANICAL_SYSTEM_ABBREVIATION_PARAM, value); Document.markModified(this); }
         }
-        public Color LineColor { get; set; } = new Color(0, 0, 0);
-        public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
     }
 
     public partial class Color
@@ -213,8 +210,6 @@ namespace Autodesk.Revit.DB
         public byte Red { get; }
         public byte Green { get; }
         public byte Blue { get; }
-        public bool IsValid => true;
-        public static Color InvalidColorValue => new Color(0, 0, 0);
     }
 
     public partial class ElementSet : IEnumerable

@@ -90,7 +90,7 @@ namespace Autodesk.Revit.DB
 
     public partial class Units
     {
-        public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => new FormatOptions(specTypeId == SpecTypeId.Length ? UnitTypeId.Millimeters : UnitTypeId.General);
+        public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => projectFormat(specTypeId);
     }
     public partial class FormatOptions
     {

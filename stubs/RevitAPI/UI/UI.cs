@@ -171,7 +171,7 @@ namespace Autodesk.Revit.UI
         public Rectangle GetWindowRectangle() => new Rectangle(0, 0, 1920, 1080);
     }
 
-    public enum PostableCommand { Default = 0, TypeProperties, Properties, SaveAs, ExportIFC, Duct, Pipe, CableTray, Conduit, Wire }
+    public enum PostableCommand { Default = 0, TypeProperties, Properties, SaveAs, ExportIFC, Duct, Pipe, CableTray, Conduit, Wire, ProjectUnits }
 
     public partial class RevitCommandId
     {

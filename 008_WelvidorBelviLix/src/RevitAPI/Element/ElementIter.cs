@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.DB.Plumbing;
 
 namespace Welvidor.RevitAPI.Element
 {
@@ -51,6 +53,27 @@ namespace Welvidor.RevitAPI.Element
         {
             return new FilteredElementCollector(document).OfCategory(category).OfClass(typeof(View)).Cast<View>()
                 .Where(v => !v.IsTemplate && v.ViewType == viewType).ToList();
+        }
+
+        /// <summary>
+        /// Each system type of the discipline (piping for plumbing, else ventilation) with the systems
+        /// of that type; a type no system uses has an empty list.
+        /// </summary>
+        public static Dictionary<ElementId, List<MEPSystem>> MEPSystemsOfSystemTypeMapping(Document document, ViewDiscipline discipline)
+        {
+            bool piping = discipline == ViewDiscipline.Plumbing;
+            Dictionary<ElementId, List<MEPSystem>> mapping = new FilteredElementCollector(document)
+                .OfClass(piping ? typeof(PipingSystemType) : typeof(MechanicalSystemType)).ToElementIds()
+                .ToDictionary(id => id, id => new List<MEPSystem>());
+            foreach (MEPSystem system in new FilteredElementCollector(document).OfClass(piping ? typeof(PipingSystem) : typeof(MechanicalSystem)).Cast<MEPSystem>())
+            {
+                List<MEPSystem> systems;
+                if (mapping.TryGetValue(system.GetTypeId(), out systems))
+                {
+                    systems.Add(system);
+                }
+            }
+            return mapping;
         }
     }
 }

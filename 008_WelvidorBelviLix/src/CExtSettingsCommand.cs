@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using Autodesk.Revit.Attributes;
+using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.GUI.Views;
+using Welvidor.BelviLix.ViewModels;
+using Welvidor.WPFAPI.Views.Utils;
+
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// The Options: the user's settings and the active project's. Runs in any view, without a
+    /// dataset.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    [Journaling(JournalingMode.NoCommandData)]
+    [ARevDatasetDemand(false)]
+    [ARevIgnoreViewChecking(true)]
+    [CommandId(CommandId.Settings)]
+    public class CExtSettings : CExtBaseCommand
+    {
+        /// <summary>
+        /// Shows the Options on the user's and the project's settings. OK saves both: the user's in
+        /// the settings file, the project's in Project Information (a project without BelviLix's
+        /// parameters gets them first), and the ribbon takes the contextual tab's commands again.
+        /// </summary>
+        private protected override unsafe bool performCommandTasks()
+        {
+            CMrvAppSettings* appSettings = CMrvAppSettings.load(CMrvAppSettings.path);
+            CMrvProjectSettings* prjSettings = CMrvProjectSettings.load(m_document);
+            try
+            {
+                String files = CMrvSettingsText.get(CMrvAppSettings.text(appSettings, CMrvAppSettings.Text.SharedParameterFiles));
+                CRevBelviLixOptions options = new CRevBelviLixOptions(m_document, files.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToList());
+                CRevOptionsVM vm = new CRevOptionsVM(prjSettings, appSettings, options, m_uiApplication);
+                if (!showWindow(vm))
+                {
+                    return false;
+                }
+                vm.saveSettings();
+                CMrvAppSettings.save(appSettings, CMrvAppSettings.path);
+                if (!CMrvProjectSettings.save(prjSettings, m_document) && options.addSharedParameters())
+                {
+                    CMrvProjectSettings.save(prjSettings, m_document);
+                }
+                BelviLixforRevit.instance?.refreshRibbon();
+                return true;
+            }
+            finally
+            {
+                CMrvAppSettings.Delete(appSettings);
+                CMrvProjectSettings.Delete(prjSettings);
+            }
+        }
+
+        private static bool showWindow(CRevOptionsVM vm)
+        {
+            return WindowManager.Instance.ShowWindow(new CRevOptionsWindow(), vm, sm_vmId, true);
+        }
+
+        private static readonly string sm_vmId = Guid.NewGuid().ToString();
+    }
+}
