@@ -26,15 +26,19 @@ public unsafe struct CMrvProjectSettings
     }
 
     /// <summary>
-    /// The texts; a configuration folder's project override is at ConfigurationFolders plus its
-    /// ConfFolderId.
+    /// The texts; the project's configuration folders follow IfcFolder in the order of ConfFolderId.
     /// </summary>
     public enum Text
     {
         ProjectFolder,
         MarketArea,
         PressureDropCategories,
-        ConfigurationFolders
+        IfcFolder,
+        PMapFolder,
+        PMergeFolder,
+        BatchFolder,
+        RoomDatastoreFolder,
+        CableLayoutFolder
     }
 
     /// <summary>
@@ -103,5 +107,5 @@ public unsafe struct CMrvProjectSettings
 
     internal fixed int m_values[(int)Value.FolderOverrides + 1];
 
-    internal fixed char m_texts[((int)Text.ConfigurationFolders + (int)Welvidor.BelviLix.ConfFolderId.cfId_CABLE_LAYOUT + 1) * CMrvSettingsText.TextLength];
+    internal fixed char m_texts[((int)Text.CableLayoutFolder + 1) * CMrvSettingsText.TextLength];
 }

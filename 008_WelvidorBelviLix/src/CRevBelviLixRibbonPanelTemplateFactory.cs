@@ -9,7 +9,9 @@ namespace Welvidor.BelviLix
         public CRevBelviLixRibbonPanelTemplateFactory()
         {
             commonProjectPanelTemplate = new CRevRibbonPanelTemplate("Project")
-                .add(typeof(CExtAboutBelviLix), "About", "Shows the BelviLix version.", true);
+                .add(typeof(CExtAboutBelviLix), "About", "Shows the BelviLix version.", true)
+                .add(typeof(CExtSettings), "Options", "Sets BelviLix's options for you and for the project.")
+                .add(typeof(CExtDesignData), "System Types", "Edits the system types of piping and ventilation.");
             commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
             clashPanelTemplate = new CRevRibbonPanelTemplate("Clash");
             commonExportImportPanelTemplate = new CRevRibbonPanelTemplate("Export and Import");

@@ -44,7 +44,7 @@ namespace Welvidor.BelviLix
 
         private static unsafe char* slot(CMrvProjectSettings* settings, ConfFolderId id)
         {
-            return CMrvProjectSettings.text(settings, CMrvProjectSettings.Text.ConfigurationFolders) + (int)id * CMrvSettingsText.TextLength;
+            return CMrvProjectSettings.text(settings, CMrvProjectSettings.Text.IfcFolder + (int)id);
         }
     }
 }

@@ -267,10 +267,6 @@ namespace Welvidor.BelviLix.ViewModels
 		/// </summary>
 		private unsafe SimpleItemVM chooseStandard(ListCollectionView standards, CMrvProjectSettings.Value id)
 		{
-			if (standards == null)
-			{
-				return null;
-			}
 			int kept = *CMrvProjectSettings.value(m_prjSettings, id);
 			SimpleItemVM chosen = standards.Cast<SimpleItemVM>().FirstOrDefault(s => s.Role == kept);
 			standards.MoveCurrentTo(chosen);
@@ -322,10 +318,10 @@ namespace Welvidor.BelviLix.ViewModels
 				.Select(c => new CRevInputFieldWithUnitVM(c.name, "Pa/m", c.discipline, c.pressureDrop)).ToList();
 			ListCollectionView disciplineView = new ListCollectionView(disciplines);
 			ListCollectionView categoryView = new ListCollectionView(rows);
-			categoryView.Filter = new Predicate<object>(filterPressureDropCategory);
 			SetPropertyValue("pressureDropCategoriesVm", new CRevPressureDropByCategoryVM(disciplineView, categoryView));
 			disciplineView.MoveCurrentToPosition(Math.Min(m_previousDisciplineIndex, disciplines.Count - 1));
-			categoryView.Refresh();
+			// The filter reads the discipline shown, so it comes after the view model is set.
+			categoryView.Filter = new Predicate<object>(filterPressureDropCategory);
 			disciplineView.CurrentChanged += (sender, args) =>
 			{
 				m_previousDisciplineIndex = Math.Max(0, disciplineView.CurrentPosition);
