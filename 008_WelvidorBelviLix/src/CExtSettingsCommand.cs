@@ -20,10 +20,10 @@ namespace Welvidor.BelviLix
     public class CExtSettings : CExtBaseCommand
     {
         /// <summary>
-        /// Shows the Options on the user's and the project's settings. OK saves both: the user's in
-        /// the settings file, the project's in Project Information (a project without BelviLix's
-        /// parameters gets them first, from the Options' shared parameter files), and the ribbon
-        /// takes the contextual tab's commands again.
+        /// Shows the Options on the user's and the project's settings. OK saves both, the user's in
+        /// the settings file and the project's in Project Information (a notice tells when the
+        /// project lacks BelviLix's parameters), and the ribbon takes the contextual tab's commands
+        /// again.
         /// </summary>
         private protected override unsafe bool performCommandTasks()
         {
@@ -40,9 +40,9 @@ namespace Welvidor.BelviLix
                 }
                 vm.saveSettings();
                 CMrvAppSettings.save(appSettings, CMrvAppSettings.path);
-                if (!CMrvProjectSettings.save(prjSettings, m_document) && !(options.addSharedParameters() && CMrvProjectSettings.save(prjSettings, m_document)))
+                if (!CMrvProjectSettings.save(prjSettings, m_document))
                 {
-                    Autodesk.Revit.UI.TaskDialog.Show("BelviLix", "The project's settings were not kept: the project has no BelviLix parameters, and no shared parameter file of the Options can be opened to add them.");
+                    Autodesk.Revit.UI.TaskDialog.Show("BelviLix", "The project's settings were not kept: the project has no BelviLix parameters. Add them with Add Parameters to Project on the Options' Parameters page.");
                 }
                 BelviLixforRevit.instance?.refreshRibbon();
                 return true;
