@@ -28,6 +28,35 @@ namespace Welvidor.BelviLix
             get { return UnitUtils.ConvertFromInternalUnits(curve.Diameter > 0 ? curve.Diameter : curve.Height, UnitTypeId.Millimeters); }
         }
 
+        public double diameter_mm
+        {
+            get { return UnitUtils.ConvertFromInternalUnits(curve.Diameter, UnitTypeId.Millimeters); }
+        }
+
+        public double width_mm
+        {
+            get { return UnitUtils.ConvertFromInternalUnits(curve.Width, UnitTypeId.Millimeters); }
+        }
+
+        public double height_mm
+        {
+            get { return UnitUtils.ConvertFromInternalUnits(curve.Height, UnitTypeId.Millimeters); }
+        }
+
+        public bool isRound()
+        {
+            return curve.Diameter > 0;
+        }
+
+        /// <summary>
+        /// Whether the segment runs up or down, within a degree of the vertical.
+        /// </summary>
+        public bool isVertical()
+        {
+            Curve line = (curve.Location as LocationCurve)?.Curve;
+            return line != null && System.Math.Abs((line.GetEndPoint(1) - line.GetEndPoint(0)).Normalize().Z) > System.Math.Cos(System.Math.PI / 180);
+        }
+
         /// <summary>
         /// The elevation of the segment's centre line above its level, in internal units; false when
         /// the segment has no line.

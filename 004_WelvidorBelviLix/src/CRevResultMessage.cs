@@ -11,7 +11,9 @@ namespace Welvidor.BelviLix
         {
             Info,
             Warning,
-            Error
+            Error,
+            eRTInformation = Info,
+            kError = Error
         }
 
         public CRevResultMessage(string text, int code, ResultType type, Element element)

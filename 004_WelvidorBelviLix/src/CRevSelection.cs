@@ -10,7 +10,7 @@ namespace Welvidor.BelviLix
     /// Selects elements that pass every rule of its filter: from what is selected already, or by a
     /// pick, with the status bar tip as the prompt.
     /// </summary>
-    public class CRevSelection
+    public class CRevSelection : System.IDisposable
     {
         public CRevSelection(UIDocument uiDoc)
         {
@@ -45,6 +45,31 @@ namespace Welvidor.BelviLix
             }
             point = reference.GlobalPoint;
             return m_uiDoc.Document.GetElement(reference);
+        }
+
+        /// <summary>
+        /// The one selected element the filter allows, when preselection counts; else the element
+        /// the user picks, or null when the user cancels.
+        /// </summary>
+        public Element selectElement(bool usePreSelection, string prompt)
+        {
+            List<Element> selected = new List<Element>();
+            if (usePreSelection)
+            {
+                checkPreSelection(selected);
+                if (selected.Count == 1)
+                {
+                    return selected[0];
+                }
+            }
+            statusBarTip = prompt;
+            XYZ point = null;
+            Reference reference = null;
+            return selectElementSmart(ref point, ref reference);
+        }
+
+        public void Dispose()
+        {
         }
 
         private readonly UIDocument m_uiDoc;

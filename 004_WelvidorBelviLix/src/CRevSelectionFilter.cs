@@ -15,9 +15,14 @@ namespace Welvidor.BelviLix
             m_rules.Add(rule);
         }
 
+        /// <summary>
+        /// Whether direct shapes may pass; without it none does.
+        /// </summary>
+        public bool allowDirectShapes { get; set; }
+
         public bool AllowElement(Element elem)
         {
-            return m_rules.All(r => r.allow(elem));
+            return (allowDirectShapes || !(elem is DirectShape)) && m_rules.All(r => r.allow(elem));
         }
 
         public bool AllowReference(Reference reference, XYZ position)

@@ -12,6 +12,10 @@ using Welvidor;
 using Welvidor.BelviLix.Command;
 using Welvidor.RevitAPI.Common;
 using Welvidor.RevitAPI.Element;
+using System.Collections.Generic;
+using System.Linq;
+using Welvidor.BelviLix.Features.Common;
+using Welvidor.BelviLix.Features.Electrical;
 
 namespace Welvidor.BelviLix
 {
@@ -35,5 +39,20 @@ namespace Welvidor.BelviLix
         {
         }
         #endregion
+
+        /// <summary>
+        /// The selected cable packets, or those the user picks, fill a new cable tray filling; a
+        /// cable tray among them gives its size.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            List<Autodesk.Revit.DB.Element> elements = m_uiDocument.Selection.GetElementIds().Select(m_document.GetElement).ToList();
+            if (!elements.OfType<Conduit>().Any())
+            {
+                elements = m_uiDocument.Selection.PickObjects(ObjectType.Element, new ElementPredicateFilter(e => e is Conduit || e is CableTray), CRevString.localStr(73688, "Select the cable packets and a cable tray"))
+                    .Select(m_document.GetElement).ToList();
+            }
+            return CableTrayFilling.edit(m_uiDocument, CableTrayFilling.packets(elements), elements.OfType<CableTray>().FirstOrDefault()?.UniqueId, null, null);
+        }
     }
 }

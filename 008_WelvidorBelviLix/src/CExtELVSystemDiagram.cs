@@ -15,6 +15,11 @@ using MCR.HVAC.DTO.Parameters;
 using MCR.API.DTO;
 using Welvidor.BelviLix.Electrical.Element;
 using Welvidor.BelviLix.Electrical.RiserDiagram;
+using System.Collections.Generic;
+using System.Linq;
+using Welvidor.BelviLix.GUI.Views;
+using Welvidor.BelviLix.ViewModels;
+using Welvidor.WPFAPI.Views.Utils;
 
 namespace Welvidor.BelviLix
 {
@@ -39,12 +44,38 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
-        /// Draws the ELV diagram of the main panels, their sub panels and the devices on their
-        /// circuits into the active drafting view.
+        /// Lets the user choose main panels and draws their ELV diagram: the panels, their sub
+        /// panels and the devices on their circuits, into the active drafting view.
         /// </summary>
         private protected override bool performCommandTasks()
         {
-            return CExtRiserDiagram.drawDiagram(m_document, ElectricalPanel.MainPanels(m_document), new Electrical.RiserDiagram.Settings(m_document, TypeOfELVSchematic.ELVSchematic), "ELV System Diagram");
+            List<ElectricalPanel> mainPanels = ElectricalPanel.MainPanels(m_document);
+            if (mainPanels.Count == 0)
+            {
+                return draw(m_document, mainPanels);
+            }
+            SelectPanelsVM vm = new SelectPanelsVM(mainPanels);
+            if (!showWindow(vm))
+            {
+                return false;
+            }
+            List<ElectricalPanel> chosen = vm.selectionTree.Items.Where(i => i.IsChecked).Select(i => (ElectricalPanel)i.Tag).ToList();
+            return chosen.Count > 0 && draw(m_document, chosen);
         }
+
+        /// <summary>
+        /// Draws the ELV diagram of the main panels into the active drafting view.
+        /// </summary>
+        internal static bool draw(Document document, List<ElectricalPanel> mainPanels)
+        {
+            return CExtRiserDiagram.drawDiagram(document, mainPanels, new Electrical.RiserDiagram.Settings(document, TypeOfELVSchematic.ELVSchematic), "ELV System Diagram");
+        }
+
+        private static bool showWindow(SelectPanelsVM vm)
+        {
+            return WindowManager.Instance.ShowWindow(new SelectPanelsWindow(), vm, sm_vmId, true);
+        }
+
+        private static readonly string sm_vmId = System.Guid.NewGuid().ToString();
     }
 }

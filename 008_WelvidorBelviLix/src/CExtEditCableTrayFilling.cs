@@ -7,6 +7,9 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Welvidor.BelviLix.Command;
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Welvidor.BelviLix.Features.Electrical;
 
 namespace Welvidor.BelviLix
 {
@@ -56,6 +59,22 @@ namespace Welvidor.BelviLix
 
             return retVal;
         }
+        /// <summary>
+        /// Opens the filling the user selects with the set and cable packets it keeps, and draws it
+        /// anew in its place.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            DirectShape filling = selectElement() as DirectShape;
+            CableTrayFillingElementData data = filling == null ? null : CableTrayFilling.read(filling);
+            if (data == null)
+            {
+                return false;
+            }
+            List<Autodesk.Revit.DB.Element> conduits = data.PacketIds.Select(m_document.GetElement).Where(e => e != null).ToList();
+            return CableTrayFilling.edit(m_uiDocument, CableTrayFilling.packets(conduits), data.ConfigItem.ReferenceCableTrayId, data.ConfigItem, filling);
+        }
+
         #region Constructors
         public CExtEditCableTrayFilling() : base()
         {

@@ -52,11 +52,18 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtHideCablePacketConnection), "Hide Cable Packet Connection", "Deletes a cable packet's connection lines from every view.")
                 .add(typeof(CExtHideConduit), "Hide Conduit", "Hides the conduits in the active view.")
                 .add(typeof(CExtUnhideConduit), "Unhide Conduit", "Shows the conduits hidden in the active view.")
-                .add(typeof(CExtConnectionNodeLink), "Connection Node Link", "Links two electrical connection nodes.");
-            electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation");
+                .add(typeof(CExtConnectionNodeLink), "Connection Node Link", "Links two electrical connection nodes.")
+                .add(typeof(CExtManageConnectionNodeLink), "Manage Connection Node Link", "Shows the node an electrical connection node is linked to and selects it.")
+                .add(typeof(CExtCableTrayFilling), "Cable Tray Filling", "Draws how the cables of the chosen cable packets fill a cable tray's slots.")
+                .add(typeof(CExtEditCableTrayFilling), "Edit Cable Tray Filling", "Opens a cable tray filling again and draws it anew.")
+                .add(typeof(CExtCreateGenericDistributionBox), "Generic Distribution Box", "Places a distribution box of the sizes, height and classification you give.")
+                .add(typeof(CExtUpdateGenericDistributionBox), "Update Generic Distribution Box", "Gives the chosen distribution boxes new sizes, height and classification.");
+            electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation")
+                .add(typeof(CExtEKlimaxExport), "Export to EKlimax", "Exports the electrical equipment and devices to an EKlimax file.");
             circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits")
                 .add(typeof(CExtRiserDiagram), "Riser Diagram", "Draws the riser diagram of the model's panels into the drafting view.")
-                .add(typeof(CExtELVSystemDiagram), "ELV System Diagram", "Draws the panels with the devices on their circuits into the drafting view.");
+                .add(typeof(CExtELVSystemDiagram), "ELV System Diagram", "Draws the chosen panels with the devices on their circuits into the drafting view.")
+                .add(typeof(CExtPanelBorderArrow), "Panel Border Arrow", "Marks where a connection goes on from one panel to another.");
             schematicGeneralPanelTemplate = new CRevRibbonPanelTemplate("Schematic General");
             schematicCreatePanelTemplate = new CRevRibbonPanelTemplate("Schematic Create");
             schematicToolPanelTemplate = new CRevRibbonPanelTemplate("Schematic Tools");

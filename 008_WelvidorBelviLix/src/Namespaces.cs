@@ -38,6 +38,11 @@ namespace Welvidor.BelviLix.Utility { }
 namespace CQpd { }
 namespace Welvidor.BelviLix.GUI.Interfaces { }
 namespace Welvidor.BelviLix.Lang { }
+namespace Welvidor.BelviLix.Controls { }
+namespace Welvidor.BelviLix.ViewModels.Utils { }
+namespace BelviLix.Utils { }
+namespace MagiQpdAPI { }
+namespace Welvidor.BelviLix.Interop.MessageHandling { }
 namespace Welvidor.Common { }
 namespace Welvidor.BelviLix.Features.ProductInstall { }
 namespace Welvidor.BelviLix.UI { }

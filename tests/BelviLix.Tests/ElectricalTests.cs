@@ -120,11 +120,15 @@ namespace BelviLix.Tests
         {
             Host host = Model(23);
 
-            Assert.Equal(Result.Succeeded, host.Run(new CExtELVSystemDiagram(), out _));
+            // The command stops at its panel choice, a WPF window; then X1 alone is chosen.
+            Assert.Equal(Result.Failed, host.Run(new CExtELVSystemDiagram(), out string message));
+            Assert.Contains("PresentationFramework", message);
+            Assert.True(CExtELVSystemDiagram.draw(host.Doc, ElectricalPanel.MainPanels(host.Doc).Where(p => p.Name == "X1").ToList()));
 
             List<XYZ> detectors = Added<FamilyInstance>(host, 23).Where(s => s.Symbol.Name == "Detector").Select(s => ((LocationPoint)s.Location).Point).ToList();
-            // X1 starts at 13, right of M's network; its one circuit leaves at the symbol's end.
-            Assert.Equal(new[] { new XYZ(14, -2, 0), new XYZ(14, -4, 0), new XYZ(14, -6, 0) }, detectors, new XyzComparer());
+            // X1 starts at 0; its one circuit leaves at the symbol's end.
+            Assert.Equal(new[] { new XYZ(1, -2, 0), new XYZ(1, -4, 0), new XYZ(1, -6, 0) }, detectors, new XyzComparer());
+            Assert.DoesNotContain(Added<TextNote>(host, 23), t => t.Text == "M");
         }
 
         [Fact]

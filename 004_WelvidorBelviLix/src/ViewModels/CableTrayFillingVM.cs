@@ -925,7 +925,7 @@ namespace Welvidor.BelviLix.ViewModels
                 ReferenceCableTrayId = string.Empty;
                 return;
             }
-            if(ElemId.GetCategoryValue(cableTrayElement.Category.Id) != BuiltInCategory.OST_CableTray)
+            if(ElemId.GetCategoryValue(cableTrayElement.Category.Id) != (long)BuiltInCategory.OST_CableTray)
             {
                 ReferenceCableTrayId = string.Empty;
                 return;

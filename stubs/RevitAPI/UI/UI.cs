@@ -139,7 +139,7 @@ namespace Autodesk.Revit.UI
     {
         public UIDocument(Document document) { Document = document; }
         public Document Document { get; }
-        public Application Application => Document.Application;
+        public UIApplication Application => new UIApplication(Document.Application);
         public Selection.Selection Selection => new Selection.Selection(Document);
         public View ActiveView
         {

@@ -9,6 +9,8 @@ namespace Welvidor.BelviLix.Interop.Utils
     {
         public const int Note = 1;
 
+        public const int Error = 3;
+
         public static void WriteLine(int level, string text)
         {
             System.Diagnostics.Trace.WriteLine(text, "BelviLix " + level);

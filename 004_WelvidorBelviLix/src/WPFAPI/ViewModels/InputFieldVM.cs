@@ -19,6 +19,16 @@ namespace Welvidor.WPFAPI.ViewModels
             m_errorText = errorText;
             m_validation = validation;
             IsValueValid = true;
+            IsEnabled = true;
+        }
+
+        /// <summary>
+        /// A field that starts with the value, unchecked; the value is also its default.
+        /// </summary>
+        public InputFieldVM(string errorText, ValidationDelegate validation, T value) : this(errorText, validation)
+        {
+            DefaultValue = value;
+            SetValueInternal(value);
         }
 
         public T Value
@@ -26,9 +36,7 @@ namespace Welvidor.WPFAPI.ViewModels
             get => PropertyValue(() => Value);
             set
             {
-                string error = null;
-                IsValueValid = m_validation == null || m_validation(value, out error);
-                ErrorText = IsValueValid ? null : (string.IsNullOrEmpty(error) ? m_errorText : error);
+                validate(value);
                 SetPropertyValue(() => Value, value);
                 OnPropertyChanged("ValueString");
                 ValueChanged?.Invoke(this, EventArgs.Empty);
@@ -44,6 +52,37 @@ namespace Welvidor.WPFAPI.ViewModels
         public bool IsValueValid { get => PropertyValue(() => IsValueValid); private set => SetPropertyValue(() => IsValueValid, value); }
 
         public string ErrorText { get => PropertyValue(() => ErrorText); private set => SetPropertyValue(() => ErrorText, value); }
+
+        /// <summary>
+        /// The value the field started with.
+        /// </summary>
+        public T DefaultValue { get; private set; }
+
+        public bool IsEnabled { get => PropertyValue(() => IsEnabled); set => SetPropertyValue(() => IsEnabled, value); }
+
+        /// <summary>
+        /// Sets the value without checking it and without raising ValueChanged.
+        /// </summary>
+        public void SetValueInternal(T value)
+        {
+            SetPropertyValue(() => Value, value);
+            OnPropertyChanged("ValueString");
+        }
+
+        /// <summary>
+        /// Checks the value again, as what the validator reads may have changed.
+        /// </summary>
+        public void ForceValidation()
+        {
+            validate(Value);
+        }
+
+        private void validate(T value)
+        {
+            string error = null;
+            IsValueValid = m_validation == null || m_validation(value, out error);
+            ErrorText = IsValueValid ? null : (string.IsNullOrEmpty(error) ? m_errorText : error);
+        }
 
         string IDataErrorInfo.Error => ErrorText;
 

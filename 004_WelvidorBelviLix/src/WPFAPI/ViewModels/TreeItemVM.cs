@@ -23,6 +23,8 @@ namespace Welvidor.WPFAPI.ViewModels
 
         public ObservableCollection<TreeItemVM> Nodes { get; } = new ObservableCollection<TreeItemVM>();
 
+        public bool IsExpanded { get => PropertyValue(() => IsExpanded); set => SetPropertyValue(() => IsExpanded, value); }
+
         public bool IsChecked
         {
             get => PropertyValue(() => IsChecked);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
+using Welvidor.WPFAPI.ViewModels.Utils;
 
 namespace Welvidor.WPFAPI.ViewModels
 {
@@ -20,7 +21,8 @@ namespace Welvidor.WPFAPI.ViewModels
         /// </summary>
         public bool InUse
         {
-            get { return sm_windowsInUse > 0; }
+            get { return m_inUse ?? sm_windowsInUse > 0; }
+            set { m_inUse = value; }
         }
 
         protected T PropertyValue<T>(string name)
@@ -62,6 +64,67 @@ namespace Welvidor.WPFAPI.ViewModels
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
 
+        /// <summary>
+        /// True when no value the view model holds reports an error.
+        /// </summary>
+        protected bool ValidateProperties()
+        {
+            return System.Linq.Enumerable.All(System.Linq.Enumerable.OfType<IDataErrorInfo>(m_values.Values), v => string.IsNullOrEmpty(v.Error));
+        }
+
+        /// <summary>
+        /// The values of the restorable properties, a nested one's as its own state.
+        /// </summary>
+        public VMState GetRestorableState(string restorableVersion)
+        {
+            VMState state = new VMState(restorableVersion);
+            foreach (var property in restorableProperties())
+            {
+                object value = property.Key.GetValue(this);
+                state.Values[property.Key.Name] = property.Value.IsNested ? (value as VMBase)?.GetRestorableState(restorableVersion) : value;
+            }
+            return state;
+        }
+
+        /// <summary>
+        /// Gives the restorable properties the values of a state kept under the same version.
+        /// </summary>
+        public virtual void ApplyRestorableState(VMState state, string restorableVersion)
+        {
+            if (state == null || state.Version != restorableVersion)
+            {
+                return;
+            }
+            foreach (var property in restorableProperties())
+            {
+                object value;
+                if (!state.Values.TryGetValue(property.Key.Name, out value))
+                {
+                    continue;
+                }
+                if (property.Value.IsNested)
+                {
+                    (property.Key.GetValue(this) as VMBase)?.ApplyRestorableState(value as VMState, restorableVersion);
+                }
+                else if (property.Key.SetMethod != null)
+                {
+                    property.Key.SetValue(this, value);
+                }
+            }
+        }
+
+        private IEnumerable<KeyValuePair<System.Reflection.PropertyInfo, RestorablePropertyAttribute>> restorableProperties()
+        {
+            foreach (System.Reflection.PropertyInfo property in GetType().GetProperties())
+            {
+                RestorablePropertyAttribute attribute = (RestorablePropertyAttribute)Attribute.GetCustomAttribute(property, typeof(RestorablePropertyAttribute));
+                if (attribute != null)
+                {
+                    yield return new KeyValuePair<System.Reflection.PropertyInfo, RestorablePropertyAttribute>(property, attribute);
+                }
+            }
+        }
+
         internal static void windowInUse(bool inUse)
         {
             sm_windowsInUse += inUse ? 1 : -1;
@@ -75,5 +138,7 @@ namespace Welvidor.WPFAPI.ViewModels
         private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
         private static int sm_windowsInUse;
+
+        private bool? m_inUse;
     }
 }

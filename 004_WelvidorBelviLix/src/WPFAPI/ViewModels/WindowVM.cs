@@ -24,6 +24,14 @@ namespace Welvidor.WPFAPI.ViewModels
             }
         }
 
+        /// <summary>
+        /// The window has closed, with OK when result is true.
+        /// </summary>
+        public virtual void OnWindowClosed(bool result)
+        {
+            OnWindowClosed();
+        }
+
         private bool m_loaded;
     }
 }

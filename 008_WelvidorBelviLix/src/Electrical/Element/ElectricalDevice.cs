@@ -1,4 +1,6 @@
+using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
 
 namespace Welvidor.BelviLix.Electrical.Element
 {
@@ -26,6 +28,18 @@ namespace Welvidor.BelviLix.Electrical.Element
         public Level InstanceLevel
         {
             get { return m_instance.Document.GetElement(m_instance.LevelId) as Level; }
+        }
+
+        /// <summary>
+        /// Gets the circuit that feeds the device, or null
+        /// </summary>
+        public ElectricalSystem Circuit
+        {
+            get
+            {
+                return new FilteredElementCollector(m_instance.Document).OfClass(typeof(ElectricalSystem)).Cast<ElectricalSystem>()
+                    .FirstOrDefault(c => c.BaseEquipment?.Id != m_instance.Id && c.Elements.Cast<Autodesk.Revit.DB.Element>().Any(e => e.Id == m_instance.Id));
+            }
         }
 
         private readonly FamilyInstance m_instance;

@@ -106,6 +106,22 @@ namespace Welvidor.BelviLix.Electrical.Element
         }
 
         /// <summary>
+        /// Gets a value indicating whether the panel feeds other panels
+        /// </summary>
+        public bool HasSubPanels
+        {
+            get { return SubPanels != null; }
+        }
+
+        /// <summary>
+        /// Whether the calculations can take the panel: its type is one they handle.
+        /// </summary>
+        public bool IsValidForCalculation()
+        {
+            return IsSupportedPanelTypeForCalculation;
+        }
+
+        /// <summary>
         /// Whether the element is a panel: electrical equipment of a panel board, transformer,
         /// switch board or other panel family.
         /// </summary>

@@ -21,6 +21,14 @@ namespace Welvidor.RevitAPI.Element
         }
 
         /// <summary>
+        /// The id's value as text.
+        /// </summary>
+        public static string ValueToStr(ElementId id)
+        {
+            return id.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
         /// The id's value; an invalid id's value (-1) when there is no id.
         /// </summary>
         public static long GetValueOrInvalid(ElementId id)

@@ -68,7 +68,7 @@ namespace Welvidor.WPFAPI.Views.Utils
                 {
                     m_positions[vmId] = new Point(window.Left, window.Top);
                 }
-                vm.OnWindowClosed();
+                vm.OnWindowClosed(window.DialogResult == true);
             };
         }
 

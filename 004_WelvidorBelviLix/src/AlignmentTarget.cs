@@ -1,4 +1,4 @@
-namespace Welvidor.BelviLix.Features.Common.Utils
+namespace Welvidor.BelviLix
 {
     /// <summary>
     /// The part of a segment that an offset is given for: its centre, top or bottom; Default lets

@@ -1,0 +1,56 @@
+using Autodesk.Revit.DB;
+using Welvidor.BelviLix.Common.Element;
+using Welvidor.RevitCommonUtils;
+
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// An element with what BelviLix reads of it: its parameters and whether this user may edit it.
+    /// </summary>
+    public class CRevDetailedElement
+    {
+        public CRevDetailedElement(Autodesk.Revit.DB.Element element)
+        {
+            this.element = element;
+            Parameters = new CElementParameters(element);
+        }
+
+        public Autodesk.Revit.DB.Element element { get; private set; }
+
+        public CElementParameters Parameters { get; private set; }
+
+        public bool PermissionToEdit
+        {
+            get { return ElementBase.PermissionToEditElement(element.Document, element.Id); }
+        }
+
+        /// <summary>
+        /// The product part class of the element or its type; -1 when it has none.
+        /// </summary>
+        public int PartTypeQpd
+        {
+            get
+            {
+                Parameter parameter = new CRevElementSettings(element).find(CParamDefs.name(CSharedParamId.PartClassId));
+                return parameter == null || !parameter.HasValue ? -1 : parameter.AsInteger();
+            }
+        }
+
+        /// <summary>
+        /// Whether the element is a segment: a duct, pipe, cable tray or conduit.
+        /// </summary>
+        public bool isCurve()
+        {
+            return element is MEPCurve;
+        }
+
+        /// <summary>
+        /// Whether the element is a product made outside the dataset: its type names no
+        /// manufacturer.
+        /// </summary>
+        public bool isNonDataset3rdPartyProduct()
+        {
+            return string.IsNullOrEmpty(new CRevElementSettings(element).value(CParamDefs.name(CSharedParamId.ManufacturerParamId)));
+        }
+    }
+}
