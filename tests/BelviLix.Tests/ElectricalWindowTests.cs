@@ -167,6 +167,10 @@ namespace BelviLix.Tests
                 Assert.Equal("D1", box.Symbol.LookupParameter("maLocalClassificationCode").AsString());
                 Assert.Equal(2400 / 304.8, ((LocationPoint)box.Location).Point.Z, 6);
                 Assert.Equal(304.8 / 304.8, box.Symbol.LookupParameter("kGenericDistributionBoxWidthP").AsDouble(), 6);
+                Change(host, () => box.Symbol.LookupParameter("maLocalClassificationCode").Set(""));
+                vm.UpdateToProject.Execute(null);
+                Assert.Equal("D1", box.Symbol.LookupParameter("maLocalClassificationCode").AsString());
+                Assert.Contains("National classification shared parameters updated", TaskDialog.Shown.Last());
 
                 // Update starts from the box's sizes; the last height given is kept for the next dialog.
                 GenericDistributionBoxVM update = new GenericDistributionBoxVM(host.Doc, host.UIApp.ActiveUIDocument, GenericDistributionBox.PartClassId);

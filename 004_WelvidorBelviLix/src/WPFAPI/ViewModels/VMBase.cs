@@ -17,7 +17,7 @@ namespace Welvidor.WPFAPI.ViewModels
         /// <summary>
         /// True while a window shows a view model: a window's view model is in use from its load to
         /// its close, and so are the item view models it holds. Before that, change handlers of the
-        /// items stay quiet while the lists are filled.
+        /// items stay quiet while the lists are filled. A view model that sets it decides for itself.
         /// </summary>
         public bool InUse
         {
