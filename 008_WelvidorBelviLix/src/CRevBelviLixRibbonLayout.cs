@@ -518,6 +518,7 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 				m_ribbonLayout = new CRevBelviLixRibbonLayout(application, new CRevBelviLixRibbonPanelTemplateFactory());
 				m_ribbonLayout.create();
 				m_ribbonLayout.addSharedCommandsWhenInitialized();
+				new CRevTagTool.CUpdater(application.ActiveAddInId).registerUpdater();
 
 				application.ControlledApplication.DocumentSaving += new EventHandler<DocumentSavingEventArgs>(this.appDocumentSaving);
 				application.ControlledApplication.DocumentSavingAs += new EventHandler<DocumentSavingAsEventArgs>(this.appDocumentSavingAs);

@@ -9,7 +9,8 @@ namespace Welvidor.BelviLix
         public CRevBelviLixRibbonPanelTemplateFactory()
         {
             commonProjectPanelTemplate = new CRevRibbonPanelTemplate("Project")
-                .add(typeof(CExtAboutBelviLix), "About", "Shows the BelviLix version.", true);
+                .add(typeof(CExtAboutBelviLix), "About", "Shows the BelviLix version.", true)
+                .add(typeof(CExtTagTool), "Tag Tool", "Chooses the tag type that new tags get for each category and part class.");
             commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
             clashPanelTemplate = new CRevRibbonPanelTemplate("Clash");
             commonExportImportPanelTemplate = new CRevRibbonPanelTemplate("Export and Import");

@@ -1049,6 +1049,100 @@ namespace Welvidor.BelviLix
 		public static void closeDocument(Document rdoc)
 		{
 			sm_configs.Remove(rdoc);
+			CDialog2.closeDocument(rdoc);
+		}
+
+		/// <summary>
+		/// Shows the tag dialog with each taggable category of the document, its part classes
+		/// under it, the tag types loaded for it and the tags the document's configuration
+		/// holds. OK stores the chosen tags as the document's configuration.
+		/// </summary>
+		public static void editConfiguration(Document rdoc)
+		{
+			if (rdoc == null)
+				throw new ArgumentException("rdoc is null");
+
+			CTagConfig config = getConfig(rdoc);
+			List<CTaggableItem> items = new List<CTaggableItem>();
+			foreach (Category category in rdoc.Settings.Categories)
+			{
+				long categoryId = ElemId.GetValue(category.Id);
+				long tagCategory = getTagCategory(categoryId);
+				if (tagCategory == -1)
+					continue;
+
+				List<CTagType> tagsAvailable = getAvailableTags(rdoc, categoryId);
+				CCategory item = new CCategory(category.Name, null, null, tagCategory, tagsAvailable, getConfiguredTag(config, categoryId, -1, tagsAvailable), category.Id);
+				foreach (int partClassId in getPartClasses(categoryId))
+					item.addChild(new CPartClass("Part class " + partClassId, item, null, tagCategory, null, getConfiguredTag(config, categoryId, partClassId, tagsAvailable), partClassId));
+				items.Add(item);
+			}
+			items.Sort((o1, o2) => String.Compare(o1.name, o2.name, StringComparison.CurrentCulture));
+
+			using (CDialog2 dlg = new CDialog2(rdoc, items))
+			{
+				if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+					return;
+			}
+
+			config.clear();
+			foreach (CTaggableItem item in items)
+			{
+				long categoryId = ElemId.GetValue(((CCategory) item).id);
+				if (item.tag != null)
+					config.addTag(categoryId, -1, new CTagInfo(categoryId, -1, item.tag.familyName, item.tag.name));
+
+				foreach (CPartClass partClass in item.children)
+				{
+					if (partClass.tag != null)
+						config.addTag(categoryId, partClass.id, new CTagInfo(categoryId, partClass.id, partClass.tag.familyName, partClass.tag.name));
+				}
+			}
+			config.save(rdoc);
+		}
+
+		/// <summary>
+		/// The tag the configuration holds for exactly this category and part class, when its
+		/// type is among the loaded ones; else null.
+		/// </summary>
+		private static CTagType getConfiguredTag(CTagConfig config, long category, int partClassId, IList<CTagType> tagsAvailable)
+		{
+			CTagInfo tagInfo = config.findTag(category, partClassId);
+			if (tagInfo == null)
+				return null;
+
+			CTagType tag = new CTagType(tagInfo.tagFamily, tagInfo.tagType);
+			return isTagAvailable(tag, tagsAvailable) ? tag : null;
+		}
+
+		/// <summary>
+		/// The document's tag configuration, read when first asked for and kept until the
+		/// document closes.
+		/// </summary>
+		private static CTagConfig getConfig(Document rdoc)
+		{
+			CTagConfig config = null;
+			if (!sm_configs.TryGetValue(rdoc, out config))
+			{
+				config = new CTagConfig();
+				config.load(rdoc);
+				sm_configs[rdoc] = config;
+			}
+			return config;
+		}
+
+		/// <summary>
+		/// The preview image of the named tag type of the tag category, or null when the
+		/// document has no such type.
+		/// </summary>
+		private static System.Drawing.Image getPreviewImage(Document rdoc, long tagCategory, String tagFamily, String tagName)
+		{
+			foreach (FamilySymbol tagType in ElementIterGeneric.ElementTypes<FamilySymbol>(rdoc, (BuiltInCategory) tagCategory))
+			{
+				if (tagType.Family.Name == tagFamily && tagType.Name == tagName)
+					return tagType.GetPreviewImage(new System.Drawing.Size(128, 128));
+			}
+			return null;
 		}
 
 		/// <summary>

@@ -353,7 +353,7 @@ namespace Welvidor.BelviLix {
 		/// Registers for additions of IndependentTag elements only; changes to or deletion of tags
 		/// do not trigger it.
 		/// </summary>
-		internal class CUpdater : CRevUpdater {
+		internal partial class CUpdater : CRevUpdater {
 			public override void registerUpdater() {
 				base.registerUpdater();
 				this.addTriggers();

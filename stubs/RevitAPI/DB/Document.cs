@@ -215,6 +215,7 @@ namespace Autodesk.Revit.DB
         public TransactionStatus Commit()
         {
             if (m_status != TransactionStatus.Started) throw new Exceptions.InvalidOperationException("The transaction has not been started.");
+            UpdaterRegistry.executeUpdaters(m_doc);
             m_doc.m_transaction = null;
             m_status = TransactionStatus.Committed;
             var args = new DocumentChangedEventArgs(m_doc, Name, m_doc.m_added, m_doc.m_modified, m_doc.m_deleted);
