@@ -501,8 +501,9 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 		}
 
 		/// <summary>
-		/// Revit starts the add-in: keeps the instance, builds the ribbon and subscribes the document
-		/// handlers. The Revit application itself is known once Revit has initialized.
+		/// Revit starts the add-in: keeps the instance, builds the ribbon, registers the tag tool's
+		/// updater and subscribes the document handlers. The Revit application itself is known once
+		/// Revit has initialized.
 		/// </summary>
 		public virtual unsafe Result OnStartup(UIControlledApplication application)
 		{
