@@ -36,12 +36,6 @@ namespace Autodesk.Revit.UI
         public View View => Application.ActiveUIDocument?.ActiveView;
     }
 
-    public partial class AddInId
-    {
-        public AddInId(Guid guid) { m_guid = guid; }
-        private readonly Guid m_guid;
-        public Guid GetGUID() => m_guid;
-    }
 
     public partial class UIApplication
     {
@@ -203,6 +197,16 @@ namespace Autodesk.Revit.UI
             return ExternalEventRequest.Accepted;
         }
         public void Dispose() => UIApplication.sm_pending.RemoveAll(p => p.ev == this);
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public partial class AddInId
+    {
+        public AddInId(Guid guid) { m_guid = guid; }
+        private readonly Guid m_guid;
+        public Guid GetGUID() => m_guid;
     }
 }
 
