@@ -1,5 +1,5 @@
 // Revit's stand-in: what BelviLix's cable tray filling and distribution box commands call beside
-// Electrical/: a cable tray's shape, a type's preview image and direct shapes of Autodesk.Revit.DB.
+// Electrical/: a cable tray's shape and direct shapes of Autodesk.Revit.DB.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -22,22 +22,6 @@ namespace Autodesk.Revit.DB.Electrical
 
 namespace Autodesk.Revit.DB
 {
-    public partial class ElementType
-    {
-        /// <summary>The type's preview: a bitmap of the size with the type's name, as the type browser shows one.</summary>
-        public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size)
-        {
-            System.Drawing.Bitmap image = new System.Drawing.Bitmap(size.Width, size.Height);
-            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image))
-            {
-                g.Clear(System.Drawing.Color.White);
-                g.DrawRectangle(System.Drawing.Pens.Black, 0, 0, size.Width - 1, size.Height - 1);
-                g.DrawString(Name, System.Drawing.SystemFonts.DefaultFont, System.Drawing.Brushes.Black, new System.Drawing.RectangleF(1, 1, size.Width - 2, size.Height - 2));
-            }
-            return image;
-        }
-    }
-
     /// <summary>A model element of the category with the geometry given to it; its box is the geometry's extent.</summary>
     public partial class DirectShape : Element
     {
