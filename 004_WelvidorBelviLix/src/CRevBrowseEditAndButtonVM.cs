@@ -4,33 +4,35 @@ using Welvidor.WPFAPI.ViewModels;
 namespace Welvidor.BelviLix
 {
     /// <summary>
-    /// A path field with its Browse button: the button asks for a file or a folder and puts the
-    /// choice in the field. A validator, when set, checks the field's text whenever it changes.
+    /// A text field with a button beside it. Without a command of its own, the button lets the
+    /// user browse for a file to write, or a folder, whose path goes to the field. A validator,
+    /// when set, checks the field's text whenever it changes.
     /// </summary>
     public class CRevBrowseEditAndButtonVM : VMBase
     {
         /// <summary>
         /// Checks a text; false with an error message when it is not valid.
         /// </summary>
-        public delegate bool ValidationDelegate(String value, ref String error);
+        public delegate bool ValidationDelegate(string value, ref string error);
 
         /// <summary>
         /// Raised when the user has chosen a path with the button.
         /// </summary>
         public event EventHandler BrowseAccepted;
 
-        public CRevBrowseEditAndButtonVM(String buttonText)
+        public CRevBrowseEditAndButtonVM(string buttonText) : this(buttonText, null)
         {
-            ButtonText = buttonText;
-            TextField = "";
             ButtonCommand = new RelayCommand(p => ExecuteButtonCommand());
         }
 
-        public String ButtonText { get => PropertyValue(() => ButtonText); set => SetPropertyValue(() => ButtonText, value); }
+        public CRevBrowseEditAndButtonVM(string buttonText, RelayCommand buttonCommand)
+        {
+            ButtonText = buttonText;
+            ButtonCommand = buttonCommand;
+            TextField = string.Empty;
+        }
 
-        public RelayCommand ButtonCommand { get; private set; }
-
-        public String TextField
+        public string TextField
         {
             get => PropertyValue(() => TextField);
             set
@@ -42,6 +44,16 @@ namespace Welvidor.BelviLix
 
         public bool TextFieldReadOnly { get => PropertyValue(() => TextFieldReadOnly); set => SetPropertyValue(() => TextFieldReadOnly, value); }
 
+        public string ButtonText { get => PropertyValue(() => ButtonText); set => SetPropertyValue(() => ButtonText, value); }
+
+        public bool IsTextBoxTransparent { get => PropertyValue(() => IsTextBoxTransparent); set => SetPropertyValue(() => IsTextBoxTransparent, value); }
+
+        public double TextWidth { get => PropertyValue(() => TextWidth); set => SetPropertyValue(() => TextWidth, value); }
+
+        public double ButtonWidth { get => PropertyValue(() => ButtonWidth); set => SetPropertyValue(() => ButtonWidth, value); }
+
+        public RelayCommand ButtonCommand { get; private set; }
+
         /// <summary>
         /// Whether the button asks for a file or a folder.
         /// </summary>
@@ -52,7 +64,7 @@ namespace Welvidor.BelviLix
         /// <summary>
         /// The validator's message while the text is not valid, else null.
         /// </summary>
-        public String ErrorText { get => PropertyValue(() => ErrorText); private set => SetPropertyValue(() => ErrorText, value); }
+        public string ErrorText { get => PropertyValue(() => ErrorText); private set => SetPropertyValue(() => ErrorText, value); }
 
         /// <summary>
         /// Whether the user cancelled the last browse.
@@ -64,16 +76,16 @@ namespace Welvidor.BelviLix
         /// </summary>
         public void ForceValidation()
         {
-            String error = null;
+            string error = null;
             ErrorText = ValueValidation == null || ValueValidation(TextField, ref error) ? null : error;
         }
 
         /// <summary>
-        /// Asks for a file or folder, starting at the field's path.
+        /// Asks for a file or a folder, starting at the field's path.
         /// </summary>
         protected virtual void ExecuteButtonCommand()
         {
-            String chosen = null;
+            string chosen = null;
             if (BrowseType == BrowsePathType.bt_Folder)
             {
                 using (System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog { SelectedPath = TextField })
@@ -86,7 +98,7 @@ namespace Welvidor.BelviLix
             }
             else
             {
-                using (System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog { FileName = TextField, CheckFileExists = false })
+                using (System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog { FileName = TextField, OverwritePrompt = false })
                 {
                     if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {

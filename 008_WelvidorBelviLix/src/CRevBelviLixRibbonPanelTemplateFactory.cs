@@ -10,6 +10,7 @@ namespace Welvidor.BelviLix
         {
             commonProjectPanelTemplate = new CRevRibbonPanelTemplate("Project")
                 .add(typeof(CExtAboutBelviLix), "About", "Shows the BelviLix version.", true)
+                .add(typeof(CExtTagTool), "Tag Tool", "Chooses the tag type that new tags get for each category and part class.")
                 .add(typeof(CExtSettings), "Options", "Sets BelviLix's options for you and for the project.")
                 .add(typeof(CExtDesignData), "System Types", "Edits the system types of piping and ventilation.");
             commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
@@ -54,11 +55,18 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtHideCablePacketConnection), "Hide Cable Packet Connection", "Deletes a cable packet's connection lines from every view.")
                 .add(typeof(CExtHideConduit), "Hide Conduit", "Hides the conduits in the active view.")
                 .add(typeof(CExtUnhideConduit), "Unhide Conduit", "Shows the conduits hidden in the active view.")
-                .add(typeof(CExtConnectionNodeLink), "Connection Node Link", "Links two electrical connection nodes.");
-            electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation");
+                .add(typeof(CExtConnectionNodeLink), "Connection Node Link", "Links two electrical connection nodes.")
+                .add(typeof(CExtManageConnectionNodeLink), "Manage Connection Node Link", "Shows the node an electrical connection node is linked to and selects it.")
+                .add(typeof(CExtCableTrayFilling), "Cable Tray Filling", "Draws how the cables of the chosen cable packets fill a cable tray's slots.")
+                .add(typeof(CExtEditCableTrayFilling), "Edit Cable Tray Filling", "Opens a cable tray filling again and draws it anew.")
+                .add(typeof(CExtCreateGenericDistributionBox), "Generic Distribution Box", "Places a distribution box of the sizes, height and classification you give.")
+                .add(typeof(CExtUpdateGenericDistributionBox), "Update Generic Distribution Box", "Gives the chosen distribution boxes new sizes, height and classification.");
+            electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation")
+                .add(typeof(CExtEKlimaxExport), "Export to EKlimax", "Exports the electrical equipment and devices to an EKlimax file.");
             circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits")
                 .add(typeof(CExtRiserDiagram), "Riser Diagram", "Draws the riser diagram of the model's panels into the drafting view.")
-                .add(typeof(CExtELVSystemDiagram), "ELV System Diagram", "Draws the panels with the devices on their circuits into the drafting view.");
+                .add(typeof(CExtELVSystemDiagram), "ELV System Diagram", "Draws the chosen panels with the devices on their circuits into the drafting view.")
+                .add(typeof(CExtPanelBorderArrow), "Panel Border Arrow", "Marks where a connection goes on from one panel to another.");
             schematicGeneralPanelTemplate = new CRevRibbonPanelTemplate("Schematic General");
             schematicCreatePanelTemplate = new CRevRibbonPanelTemplate("Schematic Create");
             schematicToolPanelTemplate = new CRevRibbonPanelTemplate("Schematic Tools");

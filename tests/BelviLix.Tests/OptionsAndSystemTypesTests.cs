@@ -91,22 +91,29 @@ namespace BelviLix.Tests
         [Fact]
         public void AClassificationCodeComesFromTheDatasetsActiveClassification()
         {
-            Host host = new Host(Model);
-            string data = Path.Combine(Path.GetTempPath(), "belvilix-data-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(data, "Design", "Office"));
-            File.WriteAllLines(Path.Combine(data, "Design", "Office", "SystemClassification.txt"), new[]
-            {
-                "# system classification, classification, class, code, type, abbreviation",
-                "SupplyAir\tCCS\tL\t5711\tSupply\tSA", "ExhaustAir\tCCS\tL\t5712\tExhaust\tEA", "SupplyHydronic\tCCS\tH\t5411\tHeating\tHS"
-            });
+            string dataset = "belvilix-test-" + Guid.NewGuid().ToString("N");
+            Host host = new Host(Model.Replace("\"PROJECT_DATASET\": \"Office\"", "\"PROJECT_DATASET\": \"" + dataset + "\""));
+            CRevDocument rdoc = CRevDocument.get(host.Doc);
             List<int> air = new List<int> { (int)MEPSystemClassification.SupplyAir, (int)MEPSystemClassification.ExhaustAir };
             string cl = null, cd = null, co = null, ty = null, ab = null;
 
-            Assert.Empty(CRevClassificationHandler.systemClassificationCodes(CRevDocument.get(host.Doc), air));
-            Assert.False(CRevClassificationHandler.selectSystemClassification(CRevDocument.get(host.Doc), air, ref cl, ref cd, ref co, ref ty, ref ab, out var error));
+            Assert.False(CRevClassificationHandler.selectSystemClassification(rdoc, air, ref cl, ref cd, ref co, ref ty, ref ab, out var error));
             Assert.Equal(CRevClassificationHandler.AdditionalErrorCodes.ErrorNoClassifications, error);
-            WithUserDataFolder(data, () =>
-                Assert.Equal(new[] { "5711", "5712" }, CRevClassificationHandler.systemClassificationCodes(CRevDocument.get(host.Doc), air).Select(c => c[2])));
+            string folder = Path.GetDirectoryName(CRevClassificationHandler.classificationFile(rdoc));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllLines(Path.Combine(folder, "SystemClassification.txt"), new[]
+                {
+                    "# system classification, classification, class, code, type, abbreviation",
+                    "SupplyAir\tCCS\tL\t5711\tSupply\tSA", "ExhaustAir\tCCS\tL\t5712\tExhaust\tEA", "SupplyHydronic\tCCS\tH\t5411\tHeating\tHS"
+                });
+                Assert.Equal(new[] { "5711", "5712" }, CRevClassificationHandler.systemClassificationCodes(rdoc, air).Select(c => c[2]));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
@@ -194,25 +201,6 @@ namespace BelviLix.Tests
             Assert.True(CRevUnitUtils.getUnitLabel(airFlow.uiUnit, ref label));
             Assert.Equal(new object[] { 1, "L/s" }, new object[] { airFlow.decimalCount, label });
             Assert.False(CRevUnitUtils.getUnitLabel(UnitTypeId.General, ref label));
-        }
-
-        /// <summary>Runs the check with the user's settings naming the data folder, and puts the settings file back after.</summary>
-        private static unsafe void WithUserDataFolder(string folder, Action check)
-        {
-            string file = CMrvAppSettings.path;
-            byte[] kept = File.Exists(file) ? File.ReadAllBytes(file) : null;
-            try
-            {
-                CMrvAppSettings* settings = CMrvAppSettings.load(file);
-                CMrvSettingsText.set(Module1.MC_CONFIG_DATAFOLDER(settings), folder);
-                CMrvAppSettings.save(settings, file);
-                CMrvAppSettings.Delete(settings);
-                check();
-            }
-            finally
-            {
-                if (kept != null) File.WriteAllBytes(file, kept); else File.Delete(file);
-            }
         }
     }
 }
