@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using Autodesk.Revit.DB;
-using Welvidor.BelviLix.GUI.Dialogs;
 using Welvidor.BelviLix.GUI.Views;
 using Welvidor.BelviLix.ViewModels;
 using Welvidor.RevitCommonUtils;
@@ -162,16 +161,15 @@ namespace Welvidor.BelviLix
             {
                 return false;
             }
+            // The codes are offered in the classification window, each known by its row.
             string[] current = { classification, classCode, code, type, abbreviation };
-            string[] picked;
-            using (CRevClassificationDlg dialog = new CRevClassificationDlg(codes, codes.FirstOrDefault(c => c.SequenceEqual(current))))
+            List<CRevClassification> items = codes.Select((c, i) => new CRevClassification { Guid = i.ToString(), Program = c[0], ShortName = c[2], Description = c[3] + " (" + c[4] + ")" }).ToList();
+            ClassificationSelectVM vm = new ClassificationSelectVM(items, false, codes.FindIndex(c => c.SequenceEqual(current)).ToString());
+            if (!showWindow(vm) || vm.SelectedItem?.Attachment == null)
             {
-                if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK || dialog.selected == null)
-                {
-                    return false;
-                }
-                picked = dialog.selected;
+                return false;
             }
+            string[] picked = codes[int.Parse(vm.SelectedItem.Attachment.Guid)];
             classification = picked[0];
             classCode = picked[1];
             code = picked[2];
