@@ -74,6 +74,40 @@ namespace Welvidor.RevitCommonUtils
         {
         }
 
+        /// <summary>
+        /// Empties the parameter: a text becomes empty, a number zero and an element id none. False
+        /// when the element has no such writable parameter.
+        /// </summary>
+        public bool resetValue(BuiltInParameter id)
+        {
+            return reset(m_element.get_Parameter(id));
+        }
+
+        public bool resetValue(CSharedParamId id)
+        {
+            return reset(m_element.LookupParameter(CParamDefs.name(id)));
+        }
+
+        private static bool reset(Parameter parameter)
+        {
+            if (parameter == null || parameter.IsReadOnly)
+            {
+                return false;
+            }
+            switch (parameter.StorageType)
+            {
+                case StorageType.String:
+                    return parameter.Set("");
+                case StorageType.Double:
+                    return parameter.Set(0.0);
+                case StorageType.Integer:
+                    return parameter.Set(0);
+                case StorageType.ElementId:
+                    return parameter.Set(ElementId.InvalidElementId);
+            }
+            return false;
+        }
+
         private static bool read<T>(Parameter parameter, ref T value, ForgeTypeId unit)
         {
             if (parameter == null || !parameter.HasValue)

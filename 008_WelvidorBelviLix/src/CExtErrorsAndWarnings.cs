@@ -2,6 +2,11 @@ using Autodesk.Revit.Attributes;
 using Welvidor.BelviLix.Command;
 using System;
 using System.Runtime.InteropServices;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Welvidor.BelviLix.Features.Common;
 
 namespace Welvidor.BelviLix
 {
@@ -92,6 +97,53 @@ namespace Welvidor.BelviLix
     public CExtErrorsAndWarnings() : base()
     {
     }
+
+    /// <summary>
+    /// Checks the project's ducts or pipes and their parts, lists the errors and warnings found and
+    /// selects the elements they are on: an open connector is an error; a duct or pipe in no system
+    /// and a terminal without flow are warnings.
+    /// </summary>
+    private protected override bool performCommandTasks()
+    {
+      Domain domain = isPiping ? Domain.DomainPiping : Domain.DomainHvac;
+      List<String> errors = new List<String>(), warnings = new List<String>();
+      List<ElementId> faulty = new List<ElementId>();
+      foreach (Element element in new FilteredElementCollector(m_document).WhereElementIsNotElementType())
+      {
+        List<Connector> connectors = ChangeSegmentOffsetElements.connectorsOf(element).Where(c => c.Domain == domain).ToList();
+        int before = errors.Count + warnings.Count;
+        if (connectors.Any(c => !c.IsConnected))
+        {
+          errors.Add("Error: open end at " + label(element));
+        }
+        if (element is MEPCurve && ((MEPCurve)element).MEPSystem == null)
+        {
+          warnings.Add("Warning: " + label(element) + " is in no system");
+        }
+        if (connectors.Count == 1 && Array.IndexOf(isPiping ? sm_pipingTerminals : sm_ventilationTerminals, element.Category?.BuiltInCategory) >= 0 && connectors[0].Flow <= 0)
+        {
+          warnings.Add("Warning: the terminal " + label(element) + " has no flow");
+        }
+        if (errors.Count + warnings.Count > before)
+        {
+          faulty.Add(element.Id);
+        }
+      }
+      String network = isPiping ? "piping" : "ventilation";
+      TaskDialog.Show("Errors and Warnings", errors.Count + warnings.Count == 0 ? "The " + network + " has no errors or warnings."
+        : errors.Count + " errors and " + warnings.Count + " warnings in the " + network + ":\n" + String.Join("\n", errors.Concat(warnings)));
+      m_uiDocument.Selection.SetElementIds(faulty);
+      return true;
+    }
+
+    private static String label(Element element)
+    {
+      return (String.IsNullOrEmpty(element.Name) ? element.Category?.Name : element.Name) + " (" + element.Id + ")";
+    }
+
+    private static readonly BuiltInCategory?[] sm_ventilationTerminals = { BuiltInCategory.OST_DuctTerminal };
+
+    private static readonly BuiltInCategory?[] sm_pipingTerminals = { BuiltInCategory.OST_PlumbingFixtures, BuiltInCategory.OST_Sprinklers };
 
     private void removeResources()
     {

@@ -29,6 +29,8 @@ using Welvidor.BelviLix.UIAdapters;
 using Welvidor.RevitCommonUtils;
 using System.Windows;
 using Welvidor.RevitAPI.Element;
+using Welvidor.BelviLix.ViewModels;
+using Welvidor.WPFAPI.Views.Utils;
 
 namespace Welvidor.BelviLix
 {
@@ -44,5 +46,35 @@ namespace Welvidor.BelviLix
     [ARevDatasetDemand(false)]
     public class CExtManageDataset : CExtBaseCommand
     {
+        /// <summary>
+        /// Lets the user choose the project's dataset among those available; OK names it in
+        /// Project Information.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            CRevManageDatasetVM vm = new CRevManageDatasetVM(m_document);
+            if (vm.Datasets.Count == 0)
+            {
+                TaskDialog.Show("BelviLix", "There are no datasets: a dataset is a folder in " + CMrvProject.datasetsFolder + ".");
+                return false;
+            }
+            if (!showWindow(vm))
+            {
+                return false;
+            }
+            if (!vm.apply())
+            {
+                TaskDialog.Show("BelviLix", "The project's dataset was not kept: the project has no BelviLix parameters. Add them with Add Parameters to Project on the Options' Parameters page.");
+                return false;
+            }
+            return true;
+        }
+
+        private static bool showWindow(CRevManageDatasetVM vm)
+        {
+            return WindowManager.Instance.ShowWindow(new CRevManageDatasetWindow(), vm, sm_vmId, true);
+        }
+
+        private static readonly string sm_vmId = System.Guid.NewGuid().ToString();
     }
 }

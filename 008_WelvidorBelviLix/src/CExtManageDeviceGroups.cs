@@ -5,6 +5,7 @@ using Welvidor.BelviLix.Command;
 using Welvidor.BelviLix.Debug;
 using Welvidor.BelviLix.GUI.Dialogs;
 using Welvidor.BelviLix.Utility;
+using Welvidor.BelviLix.ViewModels;
 using Welvidor.RevitAPI.Common;
 using Welvidor.RevitCommonUtils;
 
@@ -29,7 +30,16 @@ namespace Welvidor.BelviLix
       Autodesk.Revit.DB.ViewType.DraftingView,
       Autodesk.Revit.DB.ViewType.ThreeD })]
   public class CExtManageDeviceGroups : CExtBaseCommand
-  {}
+  {
+    /// <summary>
+    /// Shows the project's device groups to select their members or ungroup them.
+    /// </summary>
+    private protected override bool performCommandTasks()
+    {
+      CExtCreateAndUpdateDeviceGroups.showGroups(new CRevDeviceGroupsVM(m_uiDocument, false));
+      return true;
+    }
+  }
 
   /// <summary>
   /// Same setup as the device groups command, under its own command id.
@@ -50,5 +60,14 @@ namespace Welvidor.BelviLix
       Autodesk.Revit.DB.ViewType.DraftingView,
       Autodesk.Revit.DB.ViewType.ThreeD })]
   public class CExtManageSymbolGroups : CExtBaseCommand
-  {}
+  {
+    /// <summary>
+    /// Shows the project's symbol groups to select their members or ungroup them.
+    /// </summary>
+    private protected override bool performCommandTasks()
+    {
+      CExtCreateAndUpdateDeviceGroups.showGroups(new CRevDeviceGroupsVM(m_uiDocument, true));
+      return true;
+    }
+  }
 }

@@ -29,5 +29,13 @@ namespace Welvidor.BelviLix
         {
 
         }
+
+        /// <summary>
+        /// Numbers the parts of the selected networks, or of all, in their Mark.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            return new CRevPartNumbering(m_document, Domain.DomainHvac).number(m_uiDocument.Selection.GetElementIds());
+        }
     }
 }

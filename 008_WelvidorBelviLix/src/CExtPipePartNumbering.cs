@@ -28,5 +28,13 @@ namespace Welvidor.BelviLix
         public CExtPipePartNumbering()
         {
         }
+
+        /// <summary>
+        /// Numbers the parts of the selected networks, or of all, in their Mark.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            return new CRevPartNumbering(m_document, Domain.DomainPiping).number(m_uiDocument.Selection.GetElementIds());
+        }
     }
 }

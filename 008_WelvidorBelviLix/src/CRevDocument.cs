@@ -29,9 +29,14 @@ namespace Welvidor.BelviLix
         /// <summary>
         /// Called with the id Revit reports when the document has closed.
         /// </summary>
-        public static void close(int documentId)
+        public static unsafe void close(int documentId)
         {
-            sm_documents.Remove(documentId);
+            CRevDocument rdoc;
+            if (sm_documents.TryGetValue(documentId, out rdoc))
+            {
+                CMrvProject.Delete(rdoc.m_datasetProject);
+                sm_documents.Remove(documentId);
+            }
         }
 
         public Document document
@@ -86,6 +91,29 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
+        /// The dataset the project names in Project Information, opened on first use and again when
+        /// the project names another; null when it names none.
+        /// </summary>
+        public unsafe CMrvProject* datasetProject()
+        {
+            String dataset = "";
+            if (m_document.ProjectInformation != null)
+            {
+                CElementParameters.tryGetValue<String>(m_document.ProjectInformation, CSharedParamId.PROJECT_DATASET, ref dataset);
+            }
+            if (m_datasetProject != null && CMrvProject.name(m_datasetProject) != dataset)
+            {
+                CMrvProject.Delete(m_datasetProject);
+                m_datasetProject = null;
+            }
+            if (m_datasetProject == null && !String.IsNullOrEmpty(dataset))
+            {
+                m_datasetProject = CMrvProject.open(dataset);
+            }
+            return m_datasetProject;
+        }
+
+        /// <summary>
         /// The transaction an add-product command has open on the document, if any.
         /// </summary>
         public Transaction activeTransaction { get; set; }
@@ -108,5 +136,7 @@ namespace Welvidor.BelviLix
         private static readonly Dictionary<int, CRevDocument> sm_documents = new Dictionary<int, CRevDocument>();
 
         private readonly Document m_document;
+
+        private unsafe CMrvProject* m_datasetProject;
     }
 }

@@ -11,7 +11,6 @@ namespace Welvidor.BelviLix.Controller { }
 namespace Welvidor.BelviLix.ELV.Tray { }
 namespace Welvidor.BelviLix.GroupsAndViews.View { }
 namespace Welvidor.BelviLix.LogicalSystems { }
-namespace Welvidor.BelviLix.HVAC { }
 namespace MCR.ELV.IFS.IFContainer { }
 namespace MCR.API.Services { }
 namespace MCR.API.Operations.Commands { }
@@ -60,3 +59,7 @@ namespace Welvidor.BelviLix.Features.Ventilation { }
 namespace Autodesk.Revit.DB.ExtensibleStorage { }
 namespace Welvidor.BelviLix.Models { }
 namespace Welvidor.BelviLix.Utils { }
+namespace Welvidor.BelviLix.Debug { }
+namespace MCRUTILS { }
+namespace MCR.APP.Collections { }
+namespace Autodesk.Revit.DB.Analysis { }

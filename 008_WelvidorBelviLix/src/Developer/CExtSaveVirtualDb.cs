@@ -32,6 +32,15 @@ namespace Welvidor.BelviLix.Developer
         {
         }
         #endregion
+
+        /// <summary>
+        /// Saves the virtual database of the command's categories and tells where.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            TaskDialog.Show("BelviLix", "The virtual database is saved in " + CRevVirtualDb.save(m_document, GetType()) + ".");
+            return true;
+        }
     } // End of class CExtSaveVirtualDb
 
     // Q-model extractor command
