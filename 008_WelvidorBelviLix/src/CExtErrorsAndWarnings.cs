@@ -116,7 +116,7 @@ namespace Welvidor.BelviLix
         {
           errors.Add("Error: open end at " + label(element));
         }
-        if (element is MEPCurve && ((MEPCurve)element).MEPSystem == null)
+        if (connectors.Count > 0 && element is MEPCurve && ((MEPCurve)element).MEPSystem == null)
         {
           warnings.Add("Warning: " + label(element) + " is in no system");
         }
@@ -129,7 +129,7 @@ namespace Welvidor.BelviLix
           faulty.Add(element.Id);
         }
       }
-      String network = isPiping ? "piping" : "ventilation";
+      String network = isPiping ? "pipework" : "ductwork";
       TaskDialog.Show("Errors and Warnings", errors.Count + warnings.Count == 0 ? "The " + network + " has no errors or warnings."
         : errors.Count + " errors and " + warnings.Count + " warnings in the " + network + ":\n" + String.Join("\n", errors.Concat(warnings)));
       m_uiDocument.Selection.SetElementIds(faulty);

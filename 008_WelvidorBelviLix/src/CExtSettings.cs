@@ -27,6 +27,15 @@ namespace Welvidor.BelviLix
     SharedCommand("56A4C964-1071-4052-81DD-6E0C0D9AA521")]
     public class CExtShowProductProperties : CExtBaseCommand
     {
+        /// <summary>
+        /// Shows the properties of the selected product, or of the one the user picks.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            CRevProductProperties.show(m_uiDocument, "Product Properties", null);
+            GC.KeepAlive(this);
+            return true;
+        }
     }
 
     /// <summary>
@@ -42,6 +51,16 @@ namespace Welvidor.BelviLix
         /// Application name that cloud property handling leaves out.
         /// </summary>
         protected static String ExcludedCloudApp = "CLOUD";    
+
+        /// <summary>
+        /// Shows the cloud properties of the selected product, or of the one the user picks.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            CRevProductProperties.show(m_uiDocument, "Cloud Properties", ExcludedCloudApp);
+            GC.KeepAlive(this);
+            return true;
+        }
     }
 
     /// <summary>

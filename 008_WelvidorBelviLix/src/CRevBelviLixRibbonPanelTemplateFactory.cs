@@ -12,7 +12,10 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtAboutBelviLix), "About", "Shows the BelviLix version.", true)
                 .add(typeof(CExtTagTool), "Tag Tool", "Chooses the tag type that new tags get for each category and part class.")
                 .add(typeof(CExtSettings), "Options", "Sets BelviLix's options for you and for the project.")
-                .add(typeof(CExtDesignData), "System Types", "Edits the system types of piping and ventilation.");
+                .add(typeof(CExtDesignData), "System Types", "Edits the system types of piping and ventilation.")
+                .add(typeof(CExtManageDataset), "Manage Dataset", "Chooses the project's dataset.")
+                .add(typeof(CExtCheckForUpdates), "Check for Updates", "Tells whether BelviLix needs an update for the project.")
+                .add(typeof(CExtProjectCleanUp), "Project Clean-Up", "Generalizes the project's product families and may leave it one new revision.");
             commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
             clashPanelTemplate = new CRevRibbonPanelTemplate("Clash");
             commonExportImportPanelTemplate = new CRevRibbonPanelTemplate("Export and Import");
@@ -21,7 +24,11 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtSelectionArea), "Selection Area", "Defines, edits and saves selection areas.")
                 .add(typeof(CExtGenericSelectionFilter), "Selection Filter", "Keeps selected the groups of the selection that you tick.")
                 .add(typeof(CExtLodSelection), "LOD Selection", "Gives the views you tick a level of detail.")
-                .add(typeof(CExtChangeSegmentOffset), "Change Segment Offset", "Moves a horizontal segment and the network joined to it up or down.");
+                .add(typeof(CExtChangeSegmentOffset), "Change Segment Offset", "Moves a horizontal segment and the network joined to it up or down.")
+                .add(typeof(CExtCreateAndUpdateDeviceGroups), "Create and Update Device Groups", "Groups the selected devices or symbols, or updates their group.")
+                .add(typeof(CExtManageDeviceGroups), "Device Groups", "Selects the members of device groups or ungroups them.")
+                .add(typeof(CExtManageSymbolGroups), "Symbol Groups", "Selects the members of symbol groups or ungroups them.")
+                .add(typeof(CExtManageUserSymbol), "User Symbols", "Adds and removes the dataset's user symbols.");
 
             generalPanelTemplate = new CRevRibbonPanelTemplate("General");
             modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination");
@@ -32,7 +39,9 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtDuctWorkBalancingNew), "Balancing", "Balances the terminals of the selected duct network.")
                 .add(typeof(CExtDuctWorkSoundCalcNew), "Sound", "Calculates the fan's sound level at each element of the selected duct network.");
             ventilationtPanelTemplate = new CRevRibbonPanelTemplate("Ventilation Tools")
-                .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.");
+                .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.")
+                .add(typeof(CExtPartNumbering), "Part Numbering", "Numbers the parts of the selected duct networks, or of all, in their Mark.")
+                .add(typeof(CExtErrorsAndWarningsVentilation), "Errors and Warnings", "Lists and selects the ventilation's open ends, ducts in no system and terminals without flow.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
@@ -47,7 +56,9 @@ namespace Welvidor.BelviLix
             pipingPanelTemplate = new CRevRibbonPanelTemplate("Piping Tools")
                 .add(typeof(CExtComponentSizingPiping), "Resize Components", "Gives the selected pipe components the size of their pipes.")
                 .add(typeof(CExtConnectionNodePipeLink), "Connection Node Link", "Links two piping connection nodes.")
-                .add(typeof(CExtManageConnectionNodePipeLink), "Manage Connection Node Link", "Selects a piping connection node's linked node or removes the link.");
+                .add(typeof(CExtManageConnectionNodePipeLink), "Manage Connection Node Link", "Selects a piping connection node's linked node or removes the link.")
+                .add(typeof(CExtPipePartNumbering), "Part Numbering", "Numbers the parts of the selected pipe networks, or of all, in their Mark.")
+                .add(typeof(CExtErrorsAndWarningsPiping), "Errors and Warnings", "Lists and selects the piping's open ends, pipes in no system and terminals without flow.");
             electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools")
                 .add(typeof(CExtCablePacketRoute), "Cable Packet Route", "Routes a cable packet along the picked cable trays.")
                 .add(typeof(CExtCreateCablePacketConnection), "Create Cable Packet Connection", "Connects devices to a cable packet and draws their connection lines.")
@@ -73,7 +84,9 @@ namespace Welvidor.BelviLix
             schematicEditPanelTemplate = new CRevRibbonPanelTemplate("Schematic Edit");
             schematicLinkPanelTemplate = new CRevRibbonPanelTemplate("Schematic Links");
             schematicElectricalPanelTemplate = new CRevRibbonPanelTemplate("Schematic Electrical");
-            utilityToolsPanelTemplate = new CRevRibbonPanelTemplate("Utilities");
+            utilityToolsPanelTemplate = new CRevRibbonPanelTemplate("Utilities")
+                .add(typeof(Developer.CExtSaveVirtualDb), "Save Virtual Database", "Saves the virtual database of the project's ventilation, piping and electrical elements.")
+                .add(typeof(Developer.CExtQmodelExtractor), "Qmodel Extractor", "Saves the project's Q-model, its virtual database.");
             contextualPanelTemplate = new CRevRibbonPanelTemplate("BelviLix")
                 .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.");
         }

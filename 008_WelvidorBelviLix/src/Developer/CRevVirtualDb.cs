@@ -43,7 +43,7 @@ namespace Welvidor.BelviLix.Developer
             List<BuiltInCategory> categories = CRevVirtualDb.categories(command);
             XElement root = new XElement("VirtualDb", new XAttribute("project", document.Title));
             foreach (Element element in new FilteredElementCollector(document).WhereElementIsNotElementType()
-                .Where(e => e.Category != null && categories.Contains(e.Category.BuiltInCategory)))
+                .Where(e => !(e is Family) && e.Category != null && categories.Contains(e.Category.BuiltInCategory)))
             {
                 XElement item = new XElement("Element", new XAttribute("id", element.Id.Value), new XAttribute("category", element.Category.BuiltInCategory),
                     new XAttribute("name", element.Name), new XAttribute("type", document.GetElement(element.GetTypeId())?.Name ?? ""));
