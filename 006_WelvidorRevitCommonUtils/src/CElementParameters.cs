@@ -70,6 +70,12 @@ namespace Welvidor.RevitCommonUtils
             return read(element.LookupParameter(CParamDefs.name(id)), ref value, null);
         }
 
+        public static bool tryGetValue<T>(Element element, CParamId id, out T value)
+        {
+            value = default(T);
+            return read(element.LookupParameter(CParamDefs.name(id)), ref value, null);
+        }
+
         public void Dispose()
         {
         }

@@ -1,5 +1,6 @@
 using Autodesk.Revit.Attributes;
 using Welvidor.BelviLix.Command;
+using Welvidor.BelviLix.Command.Batch;
 
 namespace Welvidor.BelviLix
 {
@@ -22,5 +23,13 @@ namespace Welvidor.BelviLix
     Autodesk.Revit.DB.ViewType.Legend,
     Autodesk.Revit.DB.ViewType.Detail })]
   public class CExtBatchManager : CExtBaseCommand
-  { }
+  {
+    /// <summary>
+    /// Runs the batchable commands of the batch configuration on each of its model files.
+    /// </summary>
+    private protected override bool performCommandTasks()
+    {
+      return BatchUtils.runConfigured(configuration => BatchUtils.run(m_uiApplication, BatchUtils.documents(configuration), BatchUtils.commands(configuration)));
+    }
+  }
 }

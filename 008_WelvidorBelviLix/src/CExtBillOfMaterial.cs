@@ -29,5 +29,19 @@ namespace Welvidor.BelviLix
       // demands apply.
       return new BatchCommandContext(this, BatchUtils.DefaultLogFileLocation("BOM"), environmentDemands);
     }
+
+    /// <summary>
+    /// Writes the bill of materials of the categories of the command's virtual database beside
+    /// the project and tells where, unless it runs in a batch.
+    /// </summary>
+    private protected override unsafe bool performCommandTasks()
+    {
+      string file = CRevBOM.export(m_document, m_rdocument.datasetProject(), Developer.CRevVirtualDb.categories(GetType()));
+      if (!m_inBatch)
+      {
+        Autodesk.Revit.UI.TaskDialog.Show("BelviLix", "The bill of materials is in " + file + ".");
+      }
+      return true;
+    }
   }
 }

@@ -20,5 +20,13 @@ namespace Welvidor.BelviLix
   [ARevVirtualDbContentId(VirtualDataContentId.SysDataMepAndArc)]
   [CommandId(CommandId.BomBatchExport)]
   public class CExtBillOfMaterialBatchExport : CExtBaseCommand
-  { }
+  {
+    /// <summary>
+    /// Writes the bill of materials of each model file of the batch configuration beside it.
+    /// </summary>
+    private protected override bool performCommandTasks()
+    {
+      return BatchUtils.runConfigured(configuration => BatchUtils.run(m_uiApplication, BatchUtils.documents(configuration), new System.Collections.Generic.List<IBatchCommand> { new CExtBillOfMaterial() }));
+    }
+  }
 }

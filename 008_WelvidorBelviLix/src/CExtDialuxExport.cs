@@ -2,6 +2,11 @@
 // Class to create a Dialux export command
 // *******************************************************************************************
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
 
 using Welvidor;
 using static MCREV.MrvGlobal;
@@ -84,6 +89,71 @@ namespace Welvidor.BelviLix
             }
         }
         #endregion
+
+        /// <summary>
+        /// Writes the placed rooms with the lighting fixtures in them to the DIALux file beside the
+        /// project (STF: a section a room with its corners and height, its luminaires' types,
+        /// positions and rotations, and a section a luminaire type), in metres and degrees, in the
+        /// coordinates coordinateTransform gives; a room is named by its number, or by its name
+        /// when the primary identifier is 1.
+        /// </summary>
+        private protected override bool performCommandTasks() {
+            List<Autodesk.Revit.DB.Architecture.Room> rooms = new FilteredElementCollector(m_document).OfCategory(BuiltInCategory.OST_Rooms)
+                .OfType<Autodesk.Revit.DB.Architecture.Room>().Where(r => r.GetBoundarySegments(new SpatialElementBoundaryOptions()).Count > 0).ToList();
+            m_rooms = new CGeneralListItemArray();
+            foreach (Autodesk.Revit.DB.Architecture.Room room in rooms) {
+                m_rooms.add(ElemId.GetValue(room.Id), m_primaryIdentifier == 1 ? room.get_Parameter(BuiltInParameter.ROOM_NAME)?.AsString() ?? "" : room.Number);
+            }
+            if (m_rooms.count() == 0) {
+                TaskDialog.Show("BelviLix", "The project has no placed rooms to export.");
+                return false;
+            }
+            Transform transform = coordinateTransform();
+            List<FamilyInstance> fixtures = new FilteredElementCollector(m_document).OfCategory(BuiltInCategory.OST_LightingFixtures).OfClass(typeof(FamilyInstance))
+                .Cast<FamilyInstance>().Where(f => f.Location is LocationPoint).ToList();
+            List<ElementId> types = new List<ElementId>();
+            StringBuilder roomSections = new StringBuilder();
+            for (int i = 0; i < m_rooms.count(); i++) {
+                Autodesk.Revit.DB.Architecture.Room room = rooms[i];
+                double floor = room.Level?.Elevation ?? 0.0;
+                List<XYZ> corners = room.GetBoundarySegments(new SpatialElementBoundaryOptions())[0].Select(segment => transform.OfPoint(segment.GetCurve().GetEndPoint(0))).ToList();
+                roomSections.Append("[ROOM.R" + (i + 1) + "]\nName=" + m_rooms.text(i) + "\nHeight=" + metres(room.UnboundedHeight) + "\nNrPoints=" + corners.Count + "\n");
+                for (int c = 0; c < corners.Count; c++) {
+                    roomSections.Append("Point" + (c + 1) + "=" + metres(corners[c].X) + " " + metres(corners[c].Y) + "\n");
+                }
+                List<FamilyInstance> inRoom = fixtures.Where(f => room.IsPointInRoom(((LocationPoint)f.Location).Point)).ToList();
+                roomSections.Append("NrLums=" + inRoom.Count + "\n");
+                for (int l = 0; l < inRoom.Count; l++) {
+                    LocationPoint location = (LocationPoint)inRoom[l].Location;
+                    if (!types.Contains(inRoom[l].GetTypeId())) {
+                        types.Add(inRoom[l].GetTypeId());
+                    }
+                    XYZ position = transform.OfPoint(location.Point);
+                    XYZ direction = transform.OfVector(new XYZ(Math.Cos(location.Rotation), Math.Sin(location.Rotation), 0));
+                    roomSections.Append("Lum" + (l + 1) + "=LUM.L" + (types.IndexOf(inRoom[l].GetTypeId()) + 1) + "\nLum" + (l + 1) + ".Pos=" + metres(position.X) + " " + metres(position.Y) + " "
+                        + metres(location.Point.Z - floor) + "\nLum" + (l + 1) + ".Rot=" + (Math.Atan2(direction.Y, direction.X) * 180 / Math.PI).ToString("0.0", CultureInfo.InvariantCulture) + "\n");
+                }
+            }
+            StringBuilder text = new StringBuilder("[VERSION]\nSTFF=1.0.5\nProgname=BelviLix\nProgvers=" + CRevApplication.version() + "\n[PROJECT]\nName=" + m_document.Title
+                + "\nDate=" + DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) + "\nNrRooms=" + m_rooms.count() + "\n");
+            for (int i = 0; i < m_rooms.count(); i++) {
+                text.Append("Room" + (i + 1) + "=ROOM.R" + (i + 1) + "\n");
+            }
+            text.Append(roomSections);
+            for (int t = 0; t < types.Count; t++) {
+                ElementType type = (ElementType)m_document.GetElement(types[t]);
+                text.Append("[LUM.L" + (t + 1) + "]\nName=" + type.Name + "\nManufacturer=" + (type.get_Parameter(BuiltInParameter.ALL_MODEL_MANUFACTURER)?.AsString() ?? "") + "\n");
+            }
+            string file = m_rdocument.fileBeside(".stf");
+            File.WriteAllText(file, text.ToString());
+            TaskDialog.Show("BelviLix", m_rooms.count() + " rooms exported to " + file + ".");
+            GC.KeepAlive(this);
+            return true;
+        }
+
+        private static string metres(double feet) {
+            return UnitUtils.ConvertFromInternalUnits(feet, UnitTypeId.Meters).ToString("0.000", CultureInfo.InvariantCulture);
+        }
 
         /// <summary>
         /// Frees the native room list when one was created.

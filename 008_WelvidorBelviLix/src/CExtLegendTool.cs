@@ -250,11 +250,18 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
+        /// Orders the types by their values of the property, as text.
+        /// </summary>
+        public int Compare(CRevLegendElementType x, CRevLegendElementType y) {
+            return string.Compare(stringParam(x.elemType), stringParam(y.elemType), StringComparison.CurrentCulture);
+        }
+
+        /// <summary>
         /// Shared parameters are found by guid. Type name, part type and manufacturer are read
         /// directly, and other Revit properties go through CRevProperty. Any missing value becomes
         /// an empty string.
         /// </summary>
-        private string stringParam(ElementType elemType) {
+        internal string stringParam(ElementType elemType) {
             string value = string.Empty;
             Parameter param = null;
             MrvProperty.CProperty prop = m_bomProp.property();

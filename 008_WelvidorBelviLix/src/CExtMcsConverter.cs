@@ -1,6 +1,12 @@
 // ******************************** Class CExtMcsConverter *********************************
 // Class to create a McsConverter command
 // *****************************************************************************************
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BelviLixConvertCommonData;
+using FenroRia;
 
 using Welvidor;
 using static MCREV.MrvGlobal;
@@ -45,5 +51,57 @@ namespace Welvidor.BelviLix
     [ARevDatasetDemand(false)]
     public class CExtMcsConverter : CExtBaseCommand
     {
+        /// <summary>
+        /// Makes the segments of the MCS file beside the project (the converter's segments, see
+        /// RevitMEPSegment.read) into ducts, pipes, flexible ones, cable trays and conduits: each of
+        /// the Revit type of its name in its category (else the first), on the highest level not
+        /// above its start.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            string file = m_rdocument.fileBeside(".mcs");
+            if (!File.Exists(file))
+            {
+                TaskDialog.Show("BelviLix", "There is no MCS file to convert: " + file + ".");
+                return false;
+            }
+            List<RevitMEPSegment> segments = RevitMEPSegment.read(file);
+            List<Level> levels = new FilteredElementCollector(m_document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToList();
+            if (levels.Count == 0)
+            {
+                TaskDialog.Show("BelviLix", "The project has no level for the converted segments.");
+                return false;
+            }
+            int converted = 0;
+            using (Transaction t = new Transaction(m_document, "MCS Converter"))
+            {
+                t.Start();
+                foreach (RevitMEPSegment segment in segments)
+                {
+                    Type typeClass;
+                    List<ElementType> types = sm_typeClasses.TryGetValue(segment.RevitCateGroup, out typeClass)
+                        ? new FilteredElementCollector(m_document).OfClass(typeClass).Cast<ElementType>().ToList() : new List<ElementType>();
+                    ElementType type = types.FirstOrDefault(candidate => candidate.Name == segment.TypeName) ?? types.FirstOrDefault();
+                    Level level = levels.LastOrDefault(l => l.Elevation <= segment.StartPoint.Z + 1e-9) ?? levels[0];
+                    if (type != null && RevitMEPCurve.CreateMEPCurve(m_document, segment, ElementId.InvalidElementId, type.Id, level.Id) != null)
+                    {
+                        converted++;
+                    }
+                }
+                t.Commit();
+            }
+            TaskDialog.Show("BelviLix", converted + " of " + segments.Count + " segments converted from " + file + ".");
+            return converted > 0;
+        }
+
+        private static readonly Dictionary<EnumRevitCategory, Type> sm_typeClasses = new Dictionary<EnumRevitCategory, Type>
+        {
+            [EnumRevitCategory.RCG_MechanicalDuct] = typeof(Autodesk.Revit.DB.Mechanical.DuctType),
+            [EnumRevitCategory.RCG_MechanicalFlexDuct] = typeof(Autodesk.Revit.DB.Mechanical.FlexDuctType),
+            [EnumRevitCategory.RCG_PlumbingPipe] = typeof(Autodesk.Revit.DB.Plumbing.PipeType),
+            [EnumRevitCategory.RCG_PlumbingFlexPipe] = typeof(Autodesk.Revit.DB.Plumbing.FlexPipeType),
+            [EnumRevitCategory.RCG_ElectricalTray] = typeof(Autodesk.Revit.DB.Electrical.CableTrayType),
+            [EnumRevitCategory.RCG_ElectricalConduit] = typeof(Autodesk.Revit.DB.Electrical.ConduitType)
+        };
     }
 }

@@ -51,7 +51,7 @@ namespace Welvidor.BelviLix
     {
         #region Proptected methods
         [return: MarshalAs(UnmanagedType.U1)]
-        private protected override bool performCommandTasks() {
+        private protected override unsafe bool performCommandTasks() {
             // The BOM dataset is updated first and the legend dataset second, both from the
             // project dataset. The schematic window is refreshed only after both updates.
             CRevBOM.updateDataset(m_document, m_rdocument.datasetProject());

@@ -21,7 +21,7 @@ namespace Welvidor.BelviLix
     [CommandId( CommandId.cmd_ifc_manage_types )]
     [ARevDatasetDemandAttribute( false )]
     [ARevIgnoreViewCheckingAttribute( true )]
-    public class CExtSetIfcTypeTool : CExtProjectProductBase
+    public partial class CExtSetIfcTypeTool : CExtProjectProductBase
     {
         private protected override CRevProjectProductItemFactory projectProductItemFactory
         {

@@ -502,8 +502,8 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 
 		/// <summary>
 		/// Revit starts the add-in: keeps the instance, builds the ribbon, registers the tag tool's
-		/// updater and subscribes the document handlers. The Revit application itself is known once
-		/// Revit has initialized.
+		/// updater and the IFC batch export's event, and subscribes the document handlers. The Revit
+		/// application itself is known once Revit has initialized.
 		/// </summary>
 		public virtual unsafe Result OnStartup(UIControlledApplication application)
 		{
@@ -520,6 +520,7 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 				m_ribbonLayout.create();
 				m_ribbonLayout.addSharedCommandsWhenInitialized();
 				new CRevTagTool.CUpdater(application.ActiveAddInId).registerUpdater();
+				CRevIfcBatchExportEvent.instance.registerApplicationInitializedEvent(application.ControlledApplication);
 
 				application.ControlledApplication.DocumentSaving += new EventHandler<DocumentSavingEventArgs>(this.appDocumentSaving);
 				application.ControlledApplication.DocumentSavingAs += new EventHandler<DocumentSavingAsEventArgs>(this.appDocumentSavingAs);

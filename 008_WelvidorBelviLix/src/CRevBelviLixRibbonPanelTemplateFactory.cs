@@ -15,10 +15,20 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtDesignData), "System Types", "Edits the system types of piping and ventilation.")
                 .add(typeof(CExtManageDataset), "Manage Dataset", "Chooses the project's dataset.")
                 .add(typeof(CExtCheckForUpdates), "Check for Updates", "Tells whether BelviLix needs an update for the project.")
-                .add(typeof(CExtProjectCleanUp), "Project Clean-Up", "Generalizes the project's product families and may leave it one new revision.");
+                .add(typeof(CExtProjectCleanUp), "Project Clean-Up", "Generalizes the project's product families and may leave it one new revision.")
+                .add(typeof(CExtModifyDataset), "Modify Dataset", "Applies the project's dataset again: the bill of materials' and the legend's columns.")
+                .add(typeof(CExtSetIfcTypeTool), "Set IFC Type", "Sets the IFC type that each product type of the project is exported as.")
+                .add(typeof(CExtLegendTool), "Legend Tool", "Draws the legend of the types shown in the active view into drafting views.");
             commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
             clashPanelTemplate = new CRevRibbonPanelTemplate("Clash");
-            commonExportImportPanelTemplate = new CRevRibbonPanelTemplate("Export and Import");
+            commonExportImportPanelTemplate = new CRevRibbonPanelTemplate("Export and Import")
+                .add(typeof(CExtBillOfMaterial), "Bill of Materials", "Writes the bill of materials of the project's pipes and pipe fittings beside the project.")
+                .add(typeof(CExtBillOfMaterialBatchExport), "BOM Batch Export", "Writes the bill of materials of each model of the batch configuration.")
+                .add(typeof(CExtIfcBatchExport), "IFC Batch Export", "Exports each model of the batch configuration to IFC.")
+                .add(typeof(CExtBatchManager), "Batch Manager", "Runs the batch configuration's commands on each of its models.")
+                .add(typeof(CExtDialuxExport), "DIALux Export", "Writes the rooms and their luminaires to a DIALux file beside the project.")
+                .add(typeof(CExtDialuxImport), "DIALux Import", "Places the luminaires of the DIALux file beside the project.")
+                .add(typeof(CExtMcsConverter), "MCS Converter", "Makes the segments of the MCS file beside the project into ducts, pipes, cable trays and conduits.");
             commonToolsPanelTemplate = new CRevRibbonPanelTemplate("Tools")
                 .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.")
                 .add(typeof(CExtSelectionArea), "Selection Area", "Defines, edits and saves selection areas.")

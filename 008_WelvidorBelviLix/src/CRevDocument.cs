@@ -114,6 +114,16 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
+        /// The file named after the project with the extension, beside the project's file; in the
+        /// temporary folder when the project was never saved.
+        /// </summary>
+        public String fileBeside(String extension)
+        {
+            String folder = String.IsNullOrEmpty(m_document.PathName) ? System.IO.Path.GetTempPath() : System.IO.Path.GetDirectoryName(m_document.PathName);
+            return System.IO.Path.Combine(folder, m_document.Title + extension);
+        }
+
+        /// <summary>
         /// The transaction an add-product command has open on the document, if any.
         /// </summary>
         public Transaction activeTransaction { get; set; }

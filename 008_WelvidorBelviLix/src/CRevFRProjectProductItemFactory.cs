@@ -87,7 +87,7 @@ namespace Welvidor.BelviLix
                     // Set the filter property for the user code.
                     if( CElementParameters.tryGetValue( fs,
                                                         CSharedParamId.sharedparam_user_code,
-                                                        out s ) )
+                                                        ref s ) )
                     {
                         projItem.userCode = s;
                     }
@@ -120,7 +120,7 @@ namespace Welvidor.BelviLix
                     // Set the filter property for the user code.
                     if( CElementParameters.tryGetValue( fs,
                                                         CSharedParamId.sharedparam_user_code,
-                                                        out s ) )
+                                                        ref s ) )
                     {
                         item_fs.userCode = s;
                     }

@@ -1,7 +1,9 @@
+using System.IO;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
+using Welvidor.BelviLix.Command.Batch;
 
 namespace Welvidor.BelviLix
 {
@@ -11,9 +13,19 @@ namespace Welvidor.BelviLix
     /// </summary>
     public partial class CRevIfcBatchExportEvent
     {
+        /// <summary>
+        /// Exports each model file of the batch configuration to IFC, as the command does, with
+        /// the batch reactor listening; without a batch configuration there is nothing to export.
+        /// </summary>
         public virtual void Execute(UIApplication app)
         {
-            CommandNotImplemented.notify("IFC Batch Export");
+            string configuration = BatchUtils.configurationFile();
+            if (File.Exists(configuration))
+            {
+                CExtIfcBatchExport command = new CExtIfcBatchExport();
+                BatchReactor.Default.SubscribeTriggeringEvents(command);
+                command.exportBatch(app.Application, configuration);
+            }
         }
 
         private void onApplicationInitialized(object sender, ApplicationInitializedEventArgs args)

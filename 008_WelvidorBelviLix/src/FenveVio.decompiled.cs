@@ -108,9 +108,9 @@ public partial class CRevIfcBatchExportEvent : IExternalEventHandler
 		text = new string(Module1.kyh());
 		text = "HKEY_CURRENT_USER\\Software\\Welvidor Oy\\BelviLix-RS\\" + text;
 		// A positive flag is a one-shot request: it is reset to 0 before returning true, so the
-		// next check returns false until something sets it again. A missing key or value yields
-		// the default 0, but a non-integer value would make the cast throw.
-		if ((int)Registry.GetValue(text, "EnableIFCBatchExport", 0) > 0)
+		// next check returns false until something sets it again. A missing value yields the
+		// default 0 and a missing key null, read as 0; a non-integer value would make the cast throw.
+		if ((int)(Registry.GetValue(text, "EnableIFCBatchExport", 0) ?? 0) > 0)
 		{
 			Registry.SetValue(text, "EnableIFCBatchExport", 0);
 			GC.KeepAlive(this);
@@ -219,7 +219,19 @@ public class CExtIfcBatchExport : CExtBaseCommand, ITriggerEventSource
 		}
 	}
 
-	private protected override bool performCommandTasks() => CommandNotImplemented.notify("IFC Batch Export");
+	/// <summary>
+	/// Exports each model file of the batch configuration to IFC.
+	/// </summary>
+	private protected override bool performCommandTasks() => BatchUtils.runConfigured(configuration => exportBatch(m_application, configuration));
+
+	/// <summary>
+	/// Exports each model file of the batch configuration to IFC beside it, raising OnBefore and
+	/// OnAfter around each.
+	/// </summary>
+	internal List<string> exportBatch(Autodesk.Revit.ApplicationServices.Application application, string configuration)
+	{
+		return Features.Export.IfcBatchExport.export(application, BatchUtils.documents(configuration), document => raise_OnBefore(this, document), document => raise_OnAfter(this, document));
+	}
 }
 [Journaling(JournalingMode.NoCommandData)]
 [Transaction(TransactionMode.Manual)]

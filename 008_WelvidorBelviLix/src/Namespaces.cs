@@ -1,6 +1,15 @@
 // Namespaces that the project's files import while none of their types is in the build yet. A
 // namespace leaves this list when a type of it is written.
 namespace Welvidor.BelviLix.Common.ErrorHandling { }
+namespace Welvidor.RevitAPI.Wrap { }
+namespace Welvidor.BelviLix.Exceptions { }
+namespace Welvidor.BelviLix.Con { }
+namespace Welvidor.BelviLix.GUI.Dialogs.Control.Legend { }
+namespace Welvidor.BelviLix.GUI.Dialogs.Control.CheckDialogue { }
+namespace Welvidor.BelviLix.GUI.Dialogs.Control.Converter { }
+namespace Welvidor.BelviLix.GUI.Views.Control.Converter { }
+namespace Welvidor.BelviLix.GUI.Views.ViewModel.Control.Converter { }
+namespace BelviLix.Revit.Common.Element { }
 namespace Welvidor.BelviLix.UIAdapters { }
 namespace Welvidor.BelviLix.Command.CommandTargets { }
 namespace Welvidor.BelviLix.Market { }
@@ -54,7 +63,6 @@ namespace MCREV_Interop { }
 namespace Welvidor.BelviLix.SelectionBox { }
 namespace Welvidor.BelviLix.Feature.Core.IFC { }
 namespace Welvidor.BelviLix.Models.Common { }
-namespace Welvidor.BelviLix.InstallationTools { }
 namespace Welvidor.BelviLix.Features.Ventilation { }
 namespace Autodesk.Revit.DB.ExtensibleStorage { }
 namespace Welvidor.BelviLix.Models { }

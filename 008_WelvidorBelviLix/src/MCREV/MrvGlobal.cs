@@ -5,5 +5,12 @@ namespace MCREV
     /// </summary>
     public static class MrvGlobal
     {
+        /// <summary>
+        /// A native text as .NET text; no text is empty.
+        /// </summary>
+        public static string mrvStringToStringEx(string text)
+        {
+            return text ?? "";
+        }
     }
 }

@@ -55,7 +55,8 @@ namespace Autodesk.Revit.UI
         public AddInId ActiveAddInId => new AddInId(Guid.Empty);
         public IntPtr MainWindowHandle => IntPtr.Zero;
         public bool IsValidObject => true;
-        public event EventHandler<IdlingEventArgs> Idling;
+        // Idling is the session's: each UIApplication of the application raises it to all.
+        public event EventHandler<IdlingEventArgs> Idling { add => Application.m_idling += value; remove => Application.m_idling -= value; }
         public event EventHandler<ViewActivatedEventArgs> ViewActivated;
         public UIDocument OpenAndActivateDocument(string path)
         {
@@ -70,7 +71,7 @@ namespace Autodesk.Revit.UI
         /// <summary>Lets the application idle, as the host does between commands: raises Idling and runs the raised external events.</summary>
         public void RaiseIdling()
         {
-            Idling?.Invoke(this, new IdlingEventArgs());
+            Application.m_idling?.Invoke(this, new IdlingEventArgs());
             var pending = sm_pending.ToList();
             sm_pending.Clear();
             foreach (var p in pending) p.handler.Execute(this);

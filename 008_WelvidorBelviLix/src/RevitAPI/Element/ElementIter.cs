@@ -21,6 +21,15 @@ namespace Welvidor.RevitAPI.Element
         }
 
         /// <summary>
+        /// The type of the category with the type name in the family of the family name, or null.
+        /// </summary>
+        public static FamilySymbol FamilySymbol(Document document, BuiltInCategory category, string typeName, string familyName)
+        {
+            return new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).OfCategory(category).Cast<FamilySymbol>()
+                .FirstOrDefault(s => s.Family != null && s.Family.Name == familyName && s.Name == typeName);
+        }
+
+        /// <summary>
         /// The named family, or null.
         /// </summary>
         public static Family Family(Document document, string familyName)

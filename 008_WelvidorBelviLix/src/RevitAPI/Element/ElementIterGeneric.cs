@@ -18,6 +18,14 @@ namespace Welvidor.RevitAPI.Element
         }
 
         /// <summary>
+        /// The element types of class T.
+        /// </summary>
+        public static List<T> ElementTypes<T>(Document document) where T : ElementType
+        {
+            return new FilteredElementCollector(document).OfClass(typeof(T)).Cast<T>().ToList();
+        }
+
+        /// <summary>
         /// The elements of class T that are not element types.
         /// </summary>
         public static List<T> Elements<T>(Document document) where T : Autodesk.Revit.DB.Element

@@ -12,7 +12,7 @@ namespace Welvidor.RevitAPI.Element
         /// <summary>
         /// Whether the family still has a type.
         /// </summary>
-        public static bool HasSymbols(Family family)
+        public static bool HasSymbols(this Family family)
         {
             return family.GetFamilySymbolIds().Count > 0;
         }
@@ -23,6 +23,14 @@ namespace Welvidor.RevitAPI.Element
         public static List<FamilySymbol> Symbols(this Family family)
         {
             return family.GetFamilySymbolIds().Select(id => family.Document.GetElement(id)).OfType<FamilySymbol>().ToList();
+        }
+
+        /// <summary>
+        /// The family's first type, or null.
+        /// </summary>
+        public static FamilySymbol LookupSymbol(this Family family)
+        {
+            return family.Symbols().OrderBy(symbol => symbol.Id.Value).FirstOrDefault();
         }
     }
 }
