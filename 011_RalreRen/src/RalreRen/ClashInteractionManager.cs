@@ -825,7 +825,7 @@ namespace RalreRen
                                 {
                                     continue;
                                 }
-                                BuiltInCategory cateInt = Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(cate.Id);
+                                BuiltInCategory cateInt = (BuiltInCategory)Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(cate.Id);
                                 OptionValue cateValue = null;
                                 isTrue = TreeOptionValue.GetCategoryOptionValue(element, ref cateValue);
                                 if (!isTrue)
@@ -838,7 +838,7 @@ namespace RalreRen
                                 {
                                     continue;
                                 }
-                                BuiltInCategory catIntType = Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(element.Category.Id);
+                                BuiltInCategory catIntType = (BuiltInCategory)Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(element.Category.Id);
                                 // Sizing-method types in the accessory categories are excluded by
                                 // exact family name so they do not appear as clashable families.
                                 if (catIntType == BuiltInCategory.OST_PipeAccessory)
@@ -967,7 +967,7 @@ namespace RalreRen
                                 {
                                     continue;
                                 }
-                                BuiltInCategory cateInt = Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(cate.Id);
+                                BuiltInCategory cateInt = (BuiltInCategory)Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(cate.Id);
                                 OptionValue fmlValue = null;
                                 isTrue = TreeOptionValue.GetFamilyOptionValue(element, ref fmlValue, false);
                                 if (!isTrue)
@@ -1105,7 +1105,7 @@ namespace RalreRen
             {
                 return null;
             }
-            BuiltInCategory cateInt = category.Id.GetCategoryValue();
+            BuiltInCategory cateInt = (BuiltInCategory)category.Id.GetCategoryValue();
             switch (cateInt)
             {
                 case BuiltInCategory.OST_PipeCurves:

@@ -385,11 +385,11 @@ namespace RalreRen
                             {
                                 if (cate.get_AllowsVisibilityControl(view3D))
                                 {
-                                    if (builtinCategories.Contains(Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(cate.Id)))
+                                    if (builtinCategories.Contains((BuiltInCategory)Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(cate.Id)))
                                     {
                                         cate.set_Visible(view3D, true);
                                     }
-                                    if (Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(cate.Id) == BuiltInCategory.OST_SectionBox)
+                                    if ((BuiltInCategory)Welvidor.RevitAPI.Element.ElemId.GetCategoryValue(cate.Id) == BuiltInCategory.OST_SectionBox)
                                     {
                                         cate.set_Visible(view3D, true);
                                     }

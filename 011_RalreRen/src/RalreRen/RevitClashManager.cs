@@ -11,7 +11,7 @@ namespace RalreRen
     /// <summary>
     /// This class is used to manage all the clash data
     /// </summary>
-    public class RevitClashManager : IDisposable
+    public partial class RevitClashManager : IDisposable
     {
         /// <summary>
         /// Shared by every instance through the static field.
@@ -519,7 +519,7 @@ namespace RalreRen
                     // Elements wholly above or below the view range are dropped. Roofs and floors
                     // are kept, because they set the grid's own top and bottom.
                     if (((bb.Min.Z >= viewTopOfsetFromLevel) || (bb.Max.Z <= viewBottomOfsetFromLevel))
-                        && (ElemId.GetCategoryValue(ele.Category.Id) != BuiltInCategory.OST_Roofs) && ele.GetType() != typeof(Floor))
+                        && ((BuiltInCategory)ElemId.GetCategoryValue(ele.Category.Id) != BuiltInCategory.OST_Roofs) && ele.GetType() != typeof(Floor))
                     {
                         continue;
                     }
@@ -687,7 +687,7 @@ namespace RalreRen
 
                 
                 ElementId categoryId = objectCategory.Id;
-                BuiltInCategory realTimeCategoryIdValue = ElemId.GetCategoryValue(categoryId);
+                BuiltInCategory realTimeCategoryIdValue = (BuiltInCategory)ElemId.GetCategoryValue(categoryId);
                 bool bHandled = false;
                 // Linear MEP segments, framing and slabs may be sloped. A handler that returns
                 // true has already written into the grid, and the box fallback is skipped.
@@ -1766,7 +1766,7 @@ namespace RalreRen
                 return false;
 
 
-            BuiltInCategory categoryId = ElemId.GetCategoryValue(cs.Id);
+            BuiltInCategory categoryId = (BuiltInCategory)ElemId.GetCategoryValue(cs.Id);
             List<ClashDiscipline> outList = RevitCategory.GetDisciplineListByCategory(categoryId);
             if (outList == null || outList.Count == 0)
             {
@@ -1946,7 +1946,7 @@ namespace RalreRen
                 return null;
             }
 
-            BuiltInCategory categoryElementType = ElemId.GetCategoryValue(category.Id);
+            BuiltInCategory categoryElementType = (BuiltInCategory)ElemId.GetCategoryValue(category.Id);
             
             // Insulation categories always return null. Their thickness is added to the pipe or
             // duct box below.
@@ -2504,7 +2504,7 @@ namespace RalreRen
                     return;
                 }
 
-                BuiltInCategory categoryId = ElemId.GetCategoryValue(category.Id);
+                BuiltInCategory categoryId = (BuiltInCategory)ElemId.GetCategoryValue(category.Id);
                 if (categoryId == BuiltInCategory.OST_DuctCurves ||
                     categoryId == BuiltInCategory.OST_DuctInsulations ||
                     categoryId == BuiltInCategory.OST_DuctFitting)
@@ -2625,7 +2625,7 @@ namespace RalreRen
                 }
 
 
-                BuiltInCategory categoryId = ElemId.GetCategoryValue(category.Id);
+                BuiltInCategory categoryId = (BuiltInCategory)ElemId.GetCategoryValue(category.Id);
                 if (categoryId == BuiltInCategory.OST_DuctFitting
                     || categoryId == BuiltInCategory.OST_PipeFitting 
                     || categoryId == BuiltInCategory.OST_CableTrayFitting)

@@ -313,6 +313,7 @@ namespace Autodesk.Revit.DB
         public IEnumerator<GeometryObject> GetEnumerator()
         {
             if (m_owner.Location is LocationCurve lc) yield return lc.Curve;
+            foreach (GeometryObject g in m_owner.solidGeometry()) yield return g;
         }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public BoundingBoxXYZ GetBoundingBox() => m_owner.get_BoundingBox(null);

@@ -7,7 +7,7 @@ namespace Welvidor.RevitAPI.Element
     /// </summary>
     public static class ElemId
     {
-        public static long GetValue(ElementId id)
+        public static long GetValue(this ElementId id)
         {
             return id.Value;
         }
@@ -15,7 +15,7 @@ namespace Welvidor.RevitAPI.Element
         /// <summary>
         /// The value of a category id, to compare with a BuiltInCategory's value.
         /// </summary>
-        public static long GetCategoryValue(ElementId categoryId)
+        public static long GetCategoryValue(this ElementId categoryId)
         {
             return categoryId.Value;
         }
@@ -34,6 +34,14 @@ namespace Welvidor.RevitAPI.Element
         public static long GetValueOrInvalid(ElementId id)
         {
             return (id ?? ElementId.InvalidElementId).Value;
+        }
+
+        /// <summary>
+        /// The id of the given value.
+        /// </summary>
+        public static ElementId Create(long value)
+        {
+            return new ElementId(value);
         }
     }
 }
