@@ -1,4 +1,5 @@
 using Autodesk.Revit.Attributes;
+using RalreRen;
 using Welvidor.BelviLix.Command;
 
 namespace Welvidor.BelviLix
@@ -13,5 +14,24 @@ namespace Welvidor.BelviLix
   [CommandId(Command.CommandId.NaviswClearanceAnalysisSettings)]
   [ARevVirtualDbContentId(VirtualDataContentId.SysDataMepAndArc)]
   public class CExtClearanceAnalysisSettings : CExtBaseCommand
-  { }
+  {
+    /// <summary>
+    /// Opens the clearance analysis's settings of the document; OK keeps them for its analyses.
+    /// </summary>
+    private protected override bool performCommandTasks()
+    {
+      ClearanceSettingsVM vm = new ClearanceSettingsVM(RevitClashManager.GetClashManager().GetClearanceSettingData().GetConfigureData(m_document.GetHashCode()));
+      if (!showWindow(vm))
+      {
+        return false;
+      }
+      vm.apply();
+      return true;
+    }
+
+    private static bool showWindow(ClearanceSettingsVM vm)
+    {
+      return new RalreRen.Views.ClearanceSettingsWindow { DataContext = vm }.ShowDialog() == true;
+    }
+  }
 }

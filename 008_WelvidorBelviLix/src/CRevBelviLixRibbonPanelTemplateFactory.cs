@@ -14,7 +14,12 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtSettings), "Options", "Sets BelviLix's options for you and for the project.")
                 .add(typeof(CExtDesignData), "System Types", "Edits the system types of piping and ventilation.");
             commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
-            clashPanelTemplate = new CRevRibbonPanelTemplate("Clash");
+            clashPanelTemplate = new CRevRibbonPanelTemplate("Clash")
+                .add(typeof(CExtClashTool), "Clash Tool", "Checks the selected elements, or those in the view, for clashes and selects those that clash.", true)
+                .add(typeof(CExtClashReport), "Clash Report", "Lists the clashes of the last clash check.")
+                .add(typeof(CExtClearanceAnalysisForGrids), "Clearance for Grids", "Colours a grid over the plan by its clear height.")
+                .add(typeof(CExtClearanceAnalysisForRegions), "Clearance for Regions", "Writes the clear height of rooms, spaces and regions and lists what stands lower than needed.")
+                .add(typeof(CExtClearanceAnalysisSettings), "Clearance Settings", "Sets the clearance analysis's grid, heights and colours.");
             commonExportImportPanelTemplate = new CRevRibbonPanelTemplate("Export and Import");
             commonToolsPanelTemplate = new CRevRibbonPanelTemplate("Tools")
                 .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.")

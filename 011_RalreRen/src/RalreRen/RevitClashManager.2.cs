@@ -14,6 +14,14 @@ namespace RalreRen
     public partial class RevitClashManager
     {
         /// <summary>
+        /// The server that draws over the view, null when nothing was drawn there.
+        /// </summary>
+        public RevitDirectContext3DRenderingServer GetDrawingServer(View view)
+        {
+            return m_viewIdAndD3DServerIdMap.TryGetValue(view.Id, out Guid id) ? DirectContext3DServerUtils.GetDirectContext3DServer(id) : null;
+        }
+
+        /// <summary>
         /// The elements that the clash check reads: of the setting's projects and categories, those
         /// given (all when none are), sorted into sources and targets, each with its solids and
         /// tolerances; they are the database's first pass. With bDetect it then finds the clashes:
@@ -158,7 +166,7 @@ namespace RalreRen
             ProgressManager.GetInstance().ProgressAddNewRange(views.Count, ProgressRatioForDrawing);
             foreach (View view in views)
             {
-                RevitDirectContext3DRenderingServer server = m_viewIdAndD3DServerIdMap.TryGetValue(view.Id, out Guid id) ? DirectContext3DServerUtils.GetDirectContext3DServer(id) : null;
+                RevitDirectContext3DRenderingServer server = GetDrawingServer(view);
                 if (server == null)
                 {
                     server = DirectContext3DServerUtils.AddDirectContext3DServer(null, view);

@@ -252,3 +252,16 @@ namespace Autodesk.Revit.DB.Mechanical
         public DuctInsulation() { m_category = BuiltInCategory.OST_DuctInsulations; }
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public partial class MEPCurve
+    {
+        /// <summary>The box of the swept section (a straight segment's), else as any element's.</summary>
+        public override BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            Solid s = m_props.ContainsKey("bbox") ? null : solidGeometry().OfType<Solid>().FirstOrDefault();
+            return s != null ? s.GetBoundingBox() : base.get_BoundingBox(view);
+        }
+    }
+}
