@@ -15,9 +15,9 @@ namespace BelviLixClashDetection
         private const string LegendTextTypeName = "Clearance Legend";
 
         /// <summary>
-        /// The legend's text notes in each view, replaced when the legend is drawn again.
+        /// The legend's text notes in each view (by document and view), replaced when the legend is drawn again.
         /// </summary>
-        private static readonly Dictionary<long, List<ElementId>> sm_legends = new Dictionary<long, List<ElementId>>();
+        private static readonly Dictionary<string, List<ElementId>> sm_legends = new Dictionary<string, List<ElementId>>();
 
         /// <summary>
         /// Writes a header and a line a band ("R, G, B: low - high m") going down from the origin;
@@ -38,7 +38,8 @@ namespace BelviLixClashDetection
             }
             Transaction transaction = startTransaction ? new Transaction(document, "Clearance Legend") : null;
             transaction?.Start();
-            if (sm_legends.TryGetValue(view.Id.Value, out List<ElementId> old))
+            string key = document.GetHashCode() + "|" + view.Id.Value;
+            if (sm_legends.TryGetValue(key, out List<ElementId> old))
             {
                 document.Delete(old.Where(id => document.GetElement(id) != null).ToList());
             }
@@ -54,7 +55,7 @@ namespace BelviLixClashDetection
             {
                 notes.Add(TextNote.Create(document, view.Id, origin.Subtract(new XYZ(0, textHeight * 2 * i * view.Scale, 0)), lines[i], type.Id).Id);
             }
-            sm_legends[view.Id.Value] = notes;
+            sm_legends[key] = notes;
             transaction?.Commit();
         }
 
