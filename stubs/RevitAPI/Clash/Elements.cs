@@ -1,7 +1,6 @@
 // Revit's stand-in: what the clash and clearance tools read of Autodesk.Revit.DB: element solids
 // (a duct's or pipe's section swept along it, else the element's box), floors, walls, roofs,
-// ceilings, filled regions, insulation, fabrication parts, links (their documents are not loaded
-// by the stand-in), worksets (all open), view ranges, view display settings and colours.
+// ceilings, filled regions, insulation, fabrication parts, a link's transform, worksets (all open), view ranges, view display settings and colours.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -104,21 +103,9 @@ namespace Autodesk.Revit.DB
         public bool IsAStraight() => Location is LocationCurve;
     }
 
-    public partial class Instance : Element
+    public partial class RevitLinkInstance
     {
-        public Transform GetTransform()
-        {
-            Transform t = Transform.CreateRotation(XYZ.BasisZ, (Location as LocationPoint)?.Rotation ?? 0);
-            t.Origin = (Location as LocationPoint)?.Point ?? XYZ.Zero;
-            return t;
-        }
-        public Transform GetTotalTransform() => GetTransform();
-    }
-
-    public partial class RevitLinkInstance : Instance
-    {
-        /// <summary>The linked document: the stand-in loads no links, so a link counts as unloaded.</summary>
-        public Document GetLinkDocument() => null;
+        public Transform GetTransform() => GetTotalTransform();
     }
 
     public partial class GeometryInstance : GeometryObject
