@@ -1,0 +1,4 @@
+/// <summary>
+/// A triangle of the clash engine's triangle meshes, held through pointers only.
+/// </summary>
+internal struct TmTriangle { }
