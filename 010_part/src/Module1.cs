@@ -105,9 +105,12 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe CGmVector* GmVectorInit(CGmVector* p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe CGmVector* GmVectorInit(CGmVector* p0, double p1, double p2, double p3);
+    internal static unsafe CGmVector* GmVectorInit(CGmVector* p0, double p1, double p2, double p3) {
+        p0->m_x = p1;
+        p0->m_y = p2;
+        p0->m_z = p3;
+        return p0;
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -427,15 +430,22 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe double GmVectorLength(CGmVector* p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
+    /// <summary>
+    /// The cosine of the vectors' angle is within the tolerance of 0.
+    /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool GmVectorIsPerpendicular(CGmVector* p0, CGmVector* p1, double p2);
+    internal static unsafe bool GmVectorIsPerpendicular(CGmVector* p0, CGmVector* p1, double p2) => Math.Abs(cosine(p0, p1)) <= p2;
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
+    private static unsafe double cosine(CGmVector* a, CGmVector* b) {
+        double la = Math.Sqrt(a->m_x * a->m_x + a->m_y * a->m_y + a->m_z * a->m_z), lb = Math.Sqrt(b->m_x * b->m_x + b->m_y * b->m_y + b->m_z * b->m_z);
+        return (a->m_x * b->m_x + a->m_y * b->m_y + a->m_z * b->m_z) / (la * lb);
+    }
+
+    /// <summary>
+    /// The cosine of the vectors' angle is within the tolerance of 1.
+    /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool GmVectorIsSameDirection(CGmVector* p0, CGmVector* p1, double p2);
+    internal static unsafe bool GmVectorIsSameDirection(CGmVector* p0, CGmVector* p1, double p2) => cosine(p0, p1) >= 1 - p2;
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -507,10 +517,11 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern unsafe bool GmPointArrayEquals(CGmPointArray* p0, CGmPointArray* p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
+    /// <summary>
+    /// The cosine of the vectors' angle is within the tolerance of 1 or -1.
+    /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool GmVectorIsParallel(CGmVector* p0, CGmVector* p1, double p2);
+    internal static unsafe bool GmVectorIsParallel(CGmVector* p0, CGmVector* p1, double p2) => Math.Abs(cosine(p0, p1)) >= 1 - p2;
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]

@@ -90,6 +90,43 @@ namespace Autodesk.Revit.DB
     public partial class InsulationLiningBase : Element
     {
         public ElementId HostElementId => m_props.TryGetValue("host", out object h) ? new ElementId(Convert.ToInt64(h)) : ElementId.InvalidElementId;
+        public double Thickness => get_Parameter(BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS)?.AsDouble() ?? 0;
+
+        /// <summary>Insulation of the given type and thickness on the host; the host's reference thickness is set to it.</summary>
+        internal static T create<T>(T insulation, Document document, ElementId hostId, ElementId typeId, double thickness) where T : InsulationLiningBase
+        {
+            document.checkModifiable();
+            Element host = document.GetElement(hostId) ?? throw new Exceptions.ArgumentException("The host does not exist.");
+            insulation.m_typeId = typeId;
+            insulation.m_props["host"] = hostId.Value;
+            insulation.SetBuiltIn(BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS, thickness);
+            insulation.Location = host.Location?.clone();
+            document.addElement(insulation, document.GetElement(typeId)?.Name ?? "Insulation");
+            host.SetBuiltIn(BuiltInParameter.RBS_REFERENCE_INSULATION_THICKNESS, thickness);
+            document.markModified(host);
+            return insulation;
+        }
+    }
+
+    public partial class MEPSystemType
+    {
+        internal static T create<T>(T type, Document document, MEPSystemClassification classification, string name) where T : MEPSystemType
+        {
+            document.checkModifiable();
+            type.m_props["classification"] = classification.ToString();
+            document.addElement(type, name);
+            return type;
+        }
+    }
+
+    public partial class ConnectorSet
+    {
+        public void Clear() => m_items.Clear();
+    }
+
+    public partial class Area : SpatialElement
+    {
+        public Area() { m_category = BuiltInCategory.OST_Areas; }
     }
 
     public enum ConnectorDomainType { Undefined, Hvac, Piping, Electrical, StructuralAnalytical, CableTrayConduit }
@@ -114,8 +151,8 @@ namespace Autodesk.Revit.DB
         private readonly Transform m_transform;
         internal GeometryInstance(Element symbol, Transform transform) { m_symbol = symbol; m_transform = transform; }
         public Transform Transform => m_transform;
-        public IEnumerable<GeometryObject> GetInstanceGeometry()
-            => m_symbol.get_Geometry(new Options()).Select(g => g is Solid s ? SolidUtils.CreateTransformed(s, m_transform) : g is Curve c ? c.CreateTransformed(m_transform) : g);
+        public GeometryElement GetInstanceGeometry()
+            => new GeometryElement(m_symbol, m_symbol.get_Geometry(new Options()).Select(g => g is Solid s ? SolidUtils.CreateTransformed(s, m_transform) : g is Curve c ? c.CreateTransformed(m_transform) : g).ToList());
     }
 
     public partial class WorksetId
@@ -226,17 +263,37 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Plumbing
 {
+    public partial class PipeInsulationType : ElementType { }
+
     public partial class PipeInsulation : InsulationLiningBase
     {
         public PipeInsulation() { m_category = BuiltInCategory.OST_PipeInsulations; }
+        public static PipeInsulation Create(Document document, ElementId pipeId, ElementId typeId, double thickness)
+            => InsulationLiningBase.create(new PipeInsulation(), document, pipeId, typeId, thickness);
+    }
+
+    public partial class PipingSystemType
+    {
+        public static PipingSystemType Create(Document document, MEPSystemClassification classification, string name)
+            => MEPSystemType.create(new PipingSystemType(), document, classification, name);
     }
 }
 
 namespace Autodesk.Revit.DB.Mechanical
 {
+    public partial class DuctInsulationType : ElementType { }
+
     public partial class DuctInsulation : InsulationLiningBase
     {
         public DuctInsulation() { m_category = BuiltInCategory.OST_DuctInsulations; }
+        public static DuctInsulation Create(Document document, ElementId ductId, ElementId typeId, double thickness)
+            => InsulationLiningBase.create(new DuctInsulation(), document, ductId, typeId, thickness);
+    }
+
+    public partial class MechanicalSystemType
+    {
+        public static MechanicalSystemType Create(Document document, MEPSystemClassification classification, string name)
+            => MEPSystemType.create(new MechanicalSystemType(), document, classification, name);
     }
 }
 

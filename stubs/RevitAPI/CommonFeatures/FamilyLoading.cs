@@ -19,9 +19,15 @@ namespace Autodesk.Revit.DB
                 return false;
             }
             if (!File.Exists(filename)) throw new Exceptions.ArgumentException("The family file does not exist: " + filename);
-            Document source = ModelFile.Load(Application, filename);
+            family = copyFamily(ModelFile.Load(Application, filename), name);
+            return true;
+        }
+
+        /// <summary>Adds the family of the family document, with its types, under the name.</summary>
+        internal Family copyFamily(Document source, string name)
+        {
             Family owner = source.OwnerFamily ?? throw new Exceptions.ArgumentException("The file holds no family.");
-            family = new Family { m_category = owner.m_category };
+            Family family = new Family { m_category = owner.m_category };
             addElement(family, name);
             foreach (FamilySymbol symbol in source.m_elements.Values.OfType<FamilySymbol>())
             {
@@ -31,7 +37,7 @@ namespace Autodesk.Revit.DB
                     copy.AddParameter(p.Definition.Name, p.StorageType, p.m_value, p.GUID, ((InternalDefinition)p.Definition).BuiltInParameter);
                 addElement(copy, symbol.Name);
             }
-            return true;
+            return family;
         }
     }
 }

@@ -309,9 +309,12 @@ namespace Autodesk.Revit.DB
     public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
     {
         private readonly Element m_owner;
+        private readonly IEnumerable<GeometryObject> m_items;
         internal GeometryElement(Element owner) { m_owner = owner; }
+        internal GeometryElement(Element owner, IEnumerable<GeometryObject> items) { m_owner = owner; m_items = items; }
         public IEnumerator<GeometryObject> GetEnumerator()
         {
+            if (m_items != null) { foreach (GeometryObject g in m_items) yield return g; yield break; }
             if (m_owner.Location is LocationCurve lc) yield return lc.Curve;
             foreach (GeometryObject g in m_owner.solidGeometry()) yield return g;
         }

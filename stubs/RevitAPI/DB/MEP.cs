@@ -266,7 +266,7 @@ namespace Autodesk.Revit.DB.Plumbing
     }
     public partial class FlexPipe : MEPCurve { public FlexPipe() { m_category = BuiltInCategory.OST_FlexPipeCurves; } }
     public partial class PipeType : MEPCurveType { }
-    public partial class PipeSegment : ElementType { }
+    public partial class PipeSegment : Segment { }
     public partial class PipingSystem : MEPSystem
     {
         public PipingSystem() { m_category = BuiltInCategory.OST_PipingSystem; }

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Resources;
+
+namespace BelviLixPluginsSHCommonData
+{
+    /// <summary>
+    /// The texts of the support and hanger tools, by the ids their code asks for.
+    /// </summary>
+    public class SHTexts : ResourceManager
+    {
+        private static readonly Dictionary<string, string> sm_texts = new Dictionary<string, string>
+        {
+            { "INTERACTION_PickSH", "Pick a support" },
+            { "INTERACTION_PickMultiSHs", "Pick supports" },
+        };
+
+        public override string GetString(string name)
+        {
+            return GetString(name, null);
+        }
+
+        public override string GetString(string name, CultureInfo culture)
+        {
+            return sm_texts.TryGetValue(name, out string text) ? text : name;
+        }
+    }
+}

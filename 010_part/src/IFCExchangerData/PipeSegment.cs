@@ -1,0 +1,9 @@
+namespace IFCExchangerData
+{
+    /// <summary>
+    /// A pipe segment of an IFC model.
+    /// </summary>
+    public class PipeSegment : FlowSegment
+    {
+    }
+}
