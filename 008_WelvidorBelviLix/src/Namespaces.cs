@@ -60,3 +60,5 @@ namespace Welvidor.BelviLix.Features.Ventilation { }
 namespace Autodesk.Revit.DB.ExtensibleStorage { }
 namespace Welvidor.BelviLix.Models { }
 namespace Welvidor.BelviLix.Utils { }
+namespace BelviLix.Plugins.Features1.UI.Common { }
+namespace BelviLix.Plugins.Features1.UI.Utils { }

@@ -30,7 +30,7 @@ namespace Autodesk.Revit.DB
         public bool IsModifiable => m_transaction != null || m_subs.Count > 0;
         public bool IsReadOnly => false;
         public bool IsModified { get; internal set; }
-        public bool IsLinked => false;
+        public bool IsLinked { get; internal set; }
         public bool IsWorkshared => false;
         public bool IsValidObject => Application != null && Application.m_documents.Contains(this);
         public Settings Settings { get; } = new Settings();

@@ -25,7 +25,7 @@ namespace Autodesk.Revit.DB
         OST_Windows = -2000014, OST_Wire = -2008039, OST_Sheets = -2003100, OST_GenericAnnotation = -2000150,
         OST_DetailComponentTags = -2000970, OST_DuctTags = -2008003, OST_PipeTags = -2008047, OST_MechanicalEquipmentTags = -2005020,
         OST_FabricationDuctwork = -2008193,
-        OST_DuctFittingTags = -2009900, OST_DuctTerminalTags = -2009901, OST_DuctAccessoryTags = -2009902, OST_PipeFittingTags = -2009903, OST_PipeAccessoryTags = -2009904, OST_SprinklerTags = -2009905, OST_PlumbingFixtureTags = -2009906, OST_ElectricalEquipmentTags = -2009907, OST_ElectricalFixtureTags = -2009908, OST_LightingFixtureTags = -2009909, OST_LightingDeviceTags = -2009910, OST_FireAlarmDeviceTags = -2009911, OST_DataDeviceTags = -2009912, OST_CommunicationDeviceTags = -2009913, OST_SecurityDeviceTags = -2009914, OST_TelephoneDeviceTags = -2009915, OST_NurseCallDeviceTags = -2009916, OST_CableTrayTags = -2009917, OST_CableTrayFittingTags = -2009918, OST_ConduitTags = -2009919, OST_ConduitFittingTags = -2009920, OST_GenericModelTags = -2009921, OST_FlexDuctTags = -2009922, OST_FlexPipeTags = -2009923, OST_WireTags = -2009924, OST_FabricationPipework = -2008208, OST_TextNotes = -2000300
+        OST_DuctFittingTags = -2009900, OST_DuctTerminalTags = -2009901, OST_DuctAccessoryTags = -2009902, OST_PipeFittingTags = -2009903, OST_PipeAccessoryTags = -2009904, OST_SprinklerTags = -2009905, OST_PlumbingFixtureTags = -2009906, OST_ElectricalEquipmentTags = -2009907, OST_ElectricalFixtureTags = -2009908, OST_LightingFixtureTags = -2009909, OST_LightingDeviceTags = -2009910, OST_FireAlarmDeviceTags = -2009911, OST_DataDeviceTags = -2009912, OST_CommunicationDeviceTags = -2009913, OST_SecurityDeviceTags = -2009914, OST_TelephoneDeviceTags = -2009915, OST_NurseCallDeviceTags = -2009916, OST_CableTrayTags = -2009917, OST_CableTrayFittingTags = -2009918, OST_ConduitTags = -2009919, OST_ConduitFittingTags = -2009920, OST_GenericModelTags = -2009921, OST_FlexDuctTags = -2009922, OST_FlexPipeTags = -2009923, OST_WireTags = -2009924, OST_FabricationPipework = -2008208, OST_TextNotes = -2000300, OST_RvtLinks = -2001352, OST_MEPSpaceSeparationLines = -2003238, OST_RoomSeparationLines = -2000066
     }
 
     public enum BuiltInParameter
@@ -50,7 +50,7 @@ namespace Autodesk.Revit.DB
         VIEW_SCALE_PULLDOWN_METRIC, VIEW_SUB_DISCIPLINE, VIEW_TEMPLATE, VOLUME_OF_INTEREST_NAME, WALL_KEY_REF_PARAM,
         FAMILY_CONTENT_PART_TYPE,
         FAMILY_LEVEL_PARAM, INSTANCE_ELEVATION_PARAM, INSTANCE_FREE_HOST_OFFSET_PARAM, PROJECT_NAME, PROJECT_NUMBER,
-        RBS_ELEC_PANEL_NAME, RBS_ELEC_CIRCUIT_NUMBER
+        RBS_ELEC_PANEL_NAME, RBS_ELEC_CIRCUIT_NUMBER, DATUM_VOLUME_OF_INTEREST
     }
 
     public enum ViewType

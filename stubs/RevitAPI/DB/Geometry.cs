@@ -150,7 +150,7 @@ namespace Autodesk.Revit.DB
         public XYZ XYZPoint { get; }
         public double Distance { get; }
         public double Parameter { get; }
-        public UV UVPoint => new UV(Parameter, 0);
+        public UV UVPoint => m_uv ?? new UV(Parameter, 0);
     }
 
     public partial class Line : Curve

@@ -165,7 +165,7 @@ namespace Autodesk.Revit.UI
         public Rectangle GetWindowRectangle() => new Rectangle(0, 0, 1920, 1080);
     }
 
-    public enum PostableCommand { Default = 0, TypeProperties, Properties, SaveAs, ExportIFC, Duct, Pipe, CableTray, Conduit, Wire, ProjectUnits }
+    public enum PostableCommand { Default = 0, TypeProperties, Properties, SaveAs, ExportIFC, Duct, Pipe, CableTray, Conduit, Wire, ProjectUnits, Grid, ManageMonitors }
 
     public partial class RevitCommandId
     {

@@ -93,5 +93,76 @@ namespace NorroVan.Utils
         {
             return a.DistanceTo(b) < 1.0 / 384.0;
         }
+
+        /// <summary>
+        /// The project base point and the survey point; false when the document lacks one.
+        /// </summary>
+        public static bool FilterBasePoint(Document doc, out BasePoint basePoint, out BasePoint surveyPoint)
+        {
+            List<BasePoint> points = new FilteredElementCollector(doc).OfClass(typeof(BasePoint)).OfType<BasePoint>().ToList();
+            basePoint = points.FirstOrDefault(p => !p.IsShared);
+            surveyPoint = points.FirstOrDefault(p => p.IsShared);
+            return basePoint != null && surveyPoint != null;
+        }
+
+        public static BoundingBoxXYZ GetInstanceBoundingBox(this Element element)
+        {
+            return element.get_BoundingBox(null);
+        }
+
+        /// <summary>
+        /// The level's elevation from the internal origin, in millimetres.
+        /// </summary>
+        public static double GetLevelElevation(this Document doc, Level level)
+        {
+            return level.ProjectElevation * 304.8;
+        }
+
+        /// <summary>
+        /// A linked model's level's elevation in the project, in millimetres.
+        /// </summary>
+        public static double GetLevelElevation(this Document doc, RevitLinkInstance linkInstance, Level level)
+        {
+            return linkInstance.GetTransform().OfPoint(new XYZ(0, 0, level.ProjectElevation)).Z * 304.8;
+        }
+
+        public static XYZ GetLocationPoint(this Element element)
+        {
+            return (element.Location as LocationPoint)?.Point;
+        }
+
+        /// <summary>
+        /// A point inside the room or space: its location point.
+        /// </summary>
+        public static XYZ GetSpaceInternalPoint(this Element element)
+        {
+            return element.GetLocationPoint();
+        }
+
+        /// <summary>
+        /// The curves of the room's or space's outer boundary, moved by the transform.
+        /// </summary>
+        public static List<Curve> CreateSpaceBoundaryLines(this Element element, Transform transform)
+        {
+            IList<BoundarySegment> loop = (element as SpatialElement)?.GetBoundarySegments(new SpatialElementBoundaryOptions()).FirstOrDefault();
+            return loop?.Select(s => s.GetCurve().CreateTransformed(transform)).ToList() ?? new List<Curve>();
+        }
+
+        /// <summary>
+        /// The curves join the same two points, either way round.
+        /// </summary>
+        public static bool AreCurvesEqual(this Curve a, Curve b)
+        {
+            XYZ a0 = a.GetEndPoint(0), a1 = a.GetEndPoint(1), b0 = b.GetEndPoint(0), b1 = b.GetEndPoint(1);
+            return (IsEqualEx(a0, b0) && IsEqualEx(a1, b1)) || (IsEqualEx(a0, b1) && IsEqualEx(a1, b0));
+        }
+
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            foreach (T item in items.ToList())
+            {
+                action(item);
+            }
+        }
     }
 }

@@ -16,6 +16,7 @@ using System.Reflection;
 using NorroVan.Utils;
 using NorroVan.Models;
 using NorroVan;
+using NorroVan.Views;
 
 
 namespace BelviLix.Plugins.Features1.UI.ViewModels

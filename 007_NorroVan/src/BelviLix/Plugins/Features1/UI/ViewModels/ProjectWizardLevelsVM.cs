@@ -952,7 +952,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                                         Parameter para = lvl.get_Parameter(BuiltInParameter.LEVEL_IS_BUILDING_STORY);
                                         if (null != para)
                                         {
-                                            para.Set(Convert.ToInt64(item.Storey));
+                                            para.Set(Convert.ToInt32(item.Storey));
                                         }
                                         Parameter para1 = lvlele.get_Parameter(BuiltInParameter.MODELGROUP_NAME);
                                         if (null != para1)
@@ -1033,7 +1033,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                                         }
                                         level.Pinned = !item.IsEnable;
                                         Parameter para = level.get_Parameter(BuiltInParameter.LEVEL_IS_BUILDING_STORY);
-                                        para.Set(Convert.ToInt64(item.Storey));
+                                        para.Set(Convert.ToInt32(item.Storey));
                                         ScopeBoxData.SetScopeBox(level, item.ScopeBox, dicViewNames);
                                         if (viewFamilyTypeId != ElementId.InvalidElementId && ElementId.InvalidElementId == level.FindAssociatedPlanViewId())
                                         {
@@ -1088,7 +1088,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
 
                                         destinationLituralLevel.Elevation = dDestinationElevation;
                                         Parameter para = destinationLituralLevel.get_Parameter(BuiltInParameter.LEVEL_IS_BUILDING_STORY);
-                                        para.Set(Convert.ToInt64(item.Storey));
+                                        para.Set(Convert.ToInt32(item.Storey));
                                         ScopeBoxData.SetScopeBox(destinationLituralLevel, item.ScopeBox, dicViewNames);
                                         if (viewFamilyTypeId != ElementId.InvalidElementId && ElementId.InvalidElementId == destinationLituralLevel.FindAssociatedPlanViewId())
                                         {

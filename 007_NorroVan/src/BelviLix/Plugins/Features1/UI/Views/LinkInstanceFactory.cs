@@ -86,7 +86,7 @@ namespace BelviLix.Plugins.Features1.UI.Views
                             if (attr != null)
                             {
                                 Parameter parameter = null;
-                                if (attr.Parameter == -1)
+                                if (attr.Parameter == BuiltInParameter.INVALID)
                                 {
                                     if (string.IsNullOrEmpty(attr.ParaName))
                                         continue;
@@ -286,7 +286,7 @@ namespace BelviLix.Plugins.Features1.UI.Views
                         if (attr != null)
                         {
                             Parameter parameter = null;
-                            if (attr.Parameter == -1)
+                            if (attr.Parameter == BuiltInParameter.INVALID)
                             {
                                 if (string.IsNullOrEmpty(attr.ParaName))
                                     continue;

@@ -92,6 +92,31 @@ namespace BelviLix.Plugins.Features1.UI.Views.Behavior
             columns.CollectionChanged += fill;
         }
 
+        /// <summary>
+        /// The grid's selected rows, given to the bound list property as a new list on each change.
+        /// </summary>
+        public static readonly DependencyProperty SelectedItemsProperty =
+            DependencyProperty.RegisterAttached("SelectedItems", typeof(IList), typeof(DataGridExtenders),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, onSelectedItemsChanged));
+
+        public static IList GetSelectedItems(DataGrid grid)
+        {
+            return (IList)grid.GetValue(SelectedItemsProperty);
+        }
+
+        public static void SetSelectedItems(DataGrid grid, IList value)
+        {
+            grid.SetValue(SelectedItemsProperty, value);
+        }
+
+        private static void onSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is DataGrid grid && e.OldValue == null)
+            {
+                grid.SelectionChanged += (s, a) => SetSelectedItems(grid, new ArrayList(grid.SelectedItems));
+            }
+        }
+
         private static void onSorting(object sender, DataGridSortingEventArgs e)
         {
             IComparer sorter = GetCustomSorter(e.Column);
