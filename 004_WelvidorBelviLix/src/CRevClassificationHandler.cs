@@ -25,7 +25,9 @@ namespace Welvidor.BelviLix
         {
             kNoError,
             kNoActiveClassification,
-            ErrorNoClassifications
+            ErrorNoClassifications,
+            NoAdditionalCodes = kNoError,
+            NoActiveClassification = kNoActiveClassification
         }
 
         /// <summary>
@@ -34,7 +36,8 @@ namespace Welvidor.BelviLix
         /// </summary>
         public enum AdditionalPropsId
         {
-            kCustomId3
+            kCustomId3,
+            AdditionalCommon
         }
 
         /// <summary>
@@ -86,6 +89,22 @@ namespace Welvidor.BelviLix
             }
             guid = vm.SelectedItem?.Attachment?.Guid ?? string.Empty;
             return true;
+        }
+
+        /// <summary>
+        /// selectNationalClassification, for callers that keep the error code in a variable of theirs.
+        /// </summary>
+        public static bool selectClassification(CRevDocument rdoc, int partClassId, bool allClasses, ref string guid, bool allowNone, ref AdditionalErrorCodes additionalErrorCode)
+        {
+            return selectNationalClassification(rdoc, partClassId, allClasses, ref guid, allowNone, out additionalErrorCode);
+        }
+
+        /// <summary>
+        /// updateClassificationParameters without reporting types that lack the parameters.
+        /// </summary>
+        public static bool updateClassificationParameters(CRevDocument rdoc, List<FamilySymbol> symbols, int partClassId, string guid, bool overwrite, AdditionalPropsId additionalProps, bool ownTransaction, CRevOperationResult result)
+        {
+            return updateClassificationParameters(rdoc, symbols, partClassId, guid, overwrite, additionalProps, ownTransaction, result, false);
         }
 
         /// <summary>

@@ -13,7 +13,9 @@ namespace Welvidor.BelviLix
             Warning,
             Error,
             eRTInformation = Info,
-            kError = Error
+            kError = Error,
+            eROK = Info,
+            eRError = Error
         }
 
         public CRevResultMessage(string text, int code, ResultType type, Element element)

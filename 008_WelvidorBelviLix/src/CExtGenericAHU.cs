@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI;
 
 namespace Welvidor.BelviLix
 {
@@ -12,5 +13,23 @@ namespace Welvidor.BelviLix
     Command.CommandId(Command.CommandId.RevitMVentGenericAHUCommand)]
     public class CExtGenericAHU : CExtBaseCommand
     {
+        private ExternalCommandData m_commandData;
+
+        public override Autodesk.Revit.UI.Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            m_commandData = commandData;
+            return base.Execute(commandData, ref message, elements);
+        }
+
+        /// <summary>
+        /// Starts the generic AHU plug-in.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            string message = "";
+            Autodesk.Revit.UI.Result result = new NorroVan.GenericAHU().Execute(m_commandData, ref message, new ElementSet());
+            setStatus(result);
+            return result == Autodesk.Revit.UI.Result.Succeeded;
+        }
     }
 }

@@ -2,6 +2,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
 using Welvidor.BelviLix.Command;
 using MCREV_Interop;
+using BelviLix.Modify.UI.ViewModels;
+using BelviLix.Modify.UI.Views;
+using BelviLixModifyUtility;
 
 namespace Welvidor.BelviLix
 {
@@ -14,7 +17,21 @@ namespace Welvidor.BelviLix
    [Transaction(TransactionMode.Manual)]
    [CommandId(CommandId.PipeWorkSegmentAdjustment)]
    [Journaling(JournalingMode.NoCommandData)]
-   public class CExtSegmentAdjustment : Command.CExtBaseCommand
+   public class CExtSegmentAdjustment : CExtBaseCommand
    {
+      /// <summary>
+      /// Shows the settings beside Revit and adjusts segments round after round until the user
+      /// presses Esc or closes the settings.
+      /// </summary>
+      private protected override bool performCommandTasks()
+      {
+         SegmentAdjustmentData data = new SegmentAdjustmentData();
+         SegmentAdjustmentVM vm = new SegmentAdjustmentVM(data);
+         SegmentAdjustmentView view = new SegmentAdjustmentView { DataContext = vm };
+         view.Show();
+         new SegmentAdjustment(m_uiDocument, data).Run(() => vm.WindowClosed);
+         view.Close();
+         return true;
+      }
    }
 }

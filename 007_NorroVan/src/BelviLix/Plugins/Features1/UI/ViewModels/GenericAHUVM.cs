@@ -431,7 +431,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
             excelLableStrs.Add(SelvaLin.GAHUExportLabel.LabelConnectionFlow, NorroVanRes.AHUExcel_LabelConnectionFlow);
             // The flow unit label follows the unit's flow setting; the value names and label texts
             // must be kept matched when either changes.
-            if (m_genericAHUData.FlowUnit == FlowUnitEnum.M3PSEC)
+            if (m_genericAHUData.FlowUnit == FlowUnitEnum.M3h)
             {
                 excelLableStrs.Add(SelvaLin.GAHUExportLabel.LabelConnectionFlowUnit, "m3/h");
             }
