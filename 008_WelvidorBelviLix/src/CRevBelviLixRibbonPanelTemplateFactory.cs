@@ -12,7 +12,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtAboutBelviLix), "About", "Shows the BelviLix version.", true)
                 .add(typeof(CExtTagTool), "Tag Tool", "Chooses the tag type that new tags get for each category and part class.")
                 .add(typeof(CExtSettings), "Options", "Sets BelviLix's options for you and for the project.")
-                .add(typeof(CExtDesignData), "System Types", "Edits the system types of piping and ventilation.");
+                .add(typeof(CExtDesignData), "System Types", "Edits the system types of piping and ventilation.")
+                .add(typeof(NorroVan.ProjectWizard), "Project Wizard", "Edits the project's scope boxes, levels, grids and spaces, or copies them from a linked model.");
             commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
             clashPanelTemplate = new CRevRibbonPanelTemplate("Clash");
             commonExportImportPanelTemplate = new CRevRibbonPanelTemplate("Export and Import");
@@ -21,10 +22,13 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtSelectionArea), "Selection Area", "Defines, edits and saves selection areas.")
                 .add(typeof(CExtGenericSelectionFilter), "Selection Filter", "Keeps selected the groups of the selection that you tick.")
                 .add(typeof(CExtLodSelection), "LOD Selection", "Gives the views you tick a level of detail.")
-                .add(typeof(CExtChangeSegmentOffset), "Change Segment Offset", "Moves a horizontal segment and the network joined to it up or down.");
+                .add(typeof(CExtChangeSegmentOffset), "Change Segment Offset", "Moves a horizontal segment and the network joined to it up or down.")
+                .add(typeof(NorroVan.ViewManagerCommand), "View Manager", "Lists the sections, drafting views and 3D views to rename, duplicate, create, delete and set.")
+                .add(typeof(NorroVan.SelectedView), "Selected View", "Lists the project's views to choose one from.");
 
             generalPanelTemplate = new CRevRibbonPanelTemplate("General");
-            modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination");
+            modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination")
+                .add(typeof(CExtSegmentAdjustment), "Segment Adjustment", "Aligns picked segments to a reference segment and spaces them beside it.");
             ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System")
                 .add(typeof(CExtDuctWorkSizingNew), "Duct Sizing", "Sizes the ducts of the selected network.", true)
                 .add(typeof(CExtDuctWorkFlowAnalysisNew), "Flow Analysis", "Sums the terminals' flows through the selected duct network.")
@@ -32,7 +36,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtDuctWorkBalancingNew), "Balancing", "Balances the terminals of the selected duct network.")
                 .add(typeof(CExtDuctWorkSoundCalcNew), "Sound", "Calculates the fan's sound level at each element of the selected duct network.");
             ventilationtPanelTemplate = new CRevRibbonPanelTemplate("Ventilation Tools")
-                .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.");
+                .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.")
+                .add(typeof(CExtGenericAHU), "Generic AHU", "Describes a generic air handling unit, updates placed units' classification and exports its report.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
