@@ -17,7 +17,7 @@ namespace BelviLixModifyUtility
     /// moves each segment up or down so its bottom, centre line or top is at the reference's (or the
     /// height given, above the segments' level); spacing sets the parallel segments beside the
     /// reference, in the order of their distance from it and each on its own side, the given
-    /// distance apart (centre to centre, or edge to edge rounded up to the round value).
+    /// distance apart (centre to centre, or edge to edge rounded to the round value).
     /// </summary>
     public class SegmentAdjustment
     {
@@ -126,8 +126,8 @@ namespace BelviLixModifyUtility
 
         /// <summary>
         /// The distance (feet) between the centre lines of two neighbouring segments: the centre to
-        /// centre value, or the edge to edge value plus their half widths, rounded up to the round
-        /// value when asked.
+        /// centre value, or the edge to edge value plus their half widths, rounded to the round value
+        /// when asked.
         /// </summary>
         public double Spacing(MEPCurve a, MEPCurve b)
         {
@@ -138,7 +138,7 @@ namespace BelviLixModifyUtility
             double distance = number(m_data.EdgeToEdgeValue) + (halfSize(a, false) + halfSize(b, false)) * sm_mm;
             if (m_data.IsRoundChecked && m_data.RoundValue > 0)
             {
-                distance = Math.Ceiling(distance / m_data.RoundValue - 1e-9) * m_data.RoundValue;
+                distance = Math.Round(distance / m_data.RoundValue) * m_data.RoundValue;
             }
             return distance / sm_mm;
         }

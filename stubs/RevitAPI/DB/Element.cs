@@ -225,7 +225,7 @@ namespace Autodesk.Revit.DB
                 case BuiltInParameter.VIEW_NAME: return this is View ? derived(bip, StorageType.String, Name) : null;
                 case BuiltInParameter.CURVE_ELEM_LENGTH: return (Location as LocationCurve)?.Curve is Curve c ? derived(bip, StorageType.Double, c.Length) : null;
             }
-            return null;
+            return standardParameter(bip);
         }
         private Parameter derived(BuiltInParameter bip, StorageType type, object value)
             => new Parameter(this, new InternalDefinition { Name = bip.ToString(), BuiltInParameter = bip, Id = new ElementId(bip) }, type, Guid.Empty, value) { IsReadOnly = true };

@@ -48,3 +48,34 @@ namespace Autodesk.Revit.DB
                 : new List<ElementId>();
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public partial class Element
+    {
+        /// <summary>
+        /// A view's parameters that the model file leaves out, with Revit's values for a new view: scale
+        /// 1:100, medium detail, original parts, coordination discipline, no template, scope box or
+        /// title, the last phase and the default phase filter. They are kept once read.
+        /// </summary>
+        private Parameter standardParameter(BuiltInParameter bip)
+        {
+            if (!(this is View) || Document == null) return null;
+            ElementId none = ElementId.InvalidElementId;
+            object value;
+            switch (bip)
+            {
+                case BuiltInParameter.VIEW_SCALE: case BuiltInParameter.VIEW_SCALE_PULLDOWN_METRIC: value = 100; break;
+                case BuiltInParameter.VIEW_DETAIL_LEVEL: value = 2; break;
+                case BuiltInParameter.VIEW_PARTS_VISIBILITY: value = 1; break;
+                case BuiltInParameter.VIEW_DISCIPLINE: value = 4095; break;
+                case BuiltInParameter.VIEW_DESCRIPTION: value = ""; break;
+                case BuiltInParameter.VIEW_TEMPLATE: case BuiltInParameter.VIEWER_VOLUME_OF_INTEREST_CROP: value = none; break;
+                case BuiltInParameter.VIEW_PHASE: value = Document.m_elements.Values.OfType<Phase>().LastOrDefault()?.Id ?? none; break;
+                case BuiltInParameter.VIEW_PHASE_FILTER: value = Document.m_elements.Values.OfType<PhaseFilter>().FirstOrDefault(f => f.IsDefault)?.Id ?? none; break;
+                default: return null;
+            }
+            return SetBuiltIn(bip, value);
+        }
+    }
+}

@@ -35,11 +35,11 @@ namespace NorroVan.Utils
         }
 
         /// <summary>
-        /// The instances of the class T.
+        /// The elements of the class T.
         /// </summary>
         public static List<T> GetElements<T>(this Document doc) where T : Element
         {
-            return new FilteredElementCollector(doc).OfClass(typeof(T)).WhereElementIsNotElementType().OfType<T>().ToList();
+            return new FilteredElementCollector(doc).OfClass(typeof(T)).OfType<T>().ToList();
         }
 
         /// <summary>
