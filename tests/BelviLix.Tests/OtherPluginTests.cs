@@ -82,6 +82,22 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void TheWizardHasItsPagesInOrderAndTheGridsPageRenamesAndRemoves()
+        {
+            Host host = open();
+            ProjectWizardVm wizard = ProjectWizardVm.Create(host.UIApp.ActiveUIDocument, new ExternalEventHelper(host.UIApp));
+            Assert.Equal(new[] { "Scope Boxes", "Levels", "Grids", "Spaces" }, wizard.Datas.Select(d => d.ExtraInfo.Name));
+            ProjectWizardGridsVM grids = (ProjectWizardGridsVM)wizard.Datas[2].BaseVm;
+            Assert.Equal(new[] { "A", "B" }, grids.ListGridInfos.Select(g => g.Name));
+            grids.ListGridInfos[1].Name = "C";
+            Assert.Equal("C", grids.ListGridInfos[1].Name);
+            Assert.True(grids.IsApplyBtnEnable);
+            grids.SelectedItems = new ArrayList { grids.ListGridInfos[0] };
+            grids.RemoveCmd.Execute(null);
+            Assert.Equal(new[] { new ElementId(12) }, grids.ListOfRemovedId);
+        }
+
+        [Fact]
         public void TheScopeBoxesPageRenamesPinsAndDeletes()
         {
             Host host = open();

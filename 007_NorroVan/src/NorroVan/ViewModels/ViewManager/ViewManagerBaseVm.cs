@@ -16,7 +16,14 @@ namespace NorroVan.ViewModels.ViewManager
     {
         public Document Doc { get; set; }
 
-        public DataGridBaseVm DataGridBaseVm { get; protected set; }
+        // Kept untyped: the grid's view model holds WPF columns, and the tab loads where WPF does not.
+        private object m_dataGridBaseVm;
+
+        public DataGridBaseVm DataGridBaseVm
+        {
+            get => (DataGridBaseVm)m_dataGridBaseVm;
+            protected set => m_dataGridBaseVm = value;
+        }
 
         /// <summary>
         /// Fills the grid from the document.

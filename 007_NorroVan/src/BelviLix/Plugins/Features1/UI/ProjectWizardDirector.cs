@@ -23,7 +23,11 @@ namespace BelviLix.Plugins.Features1.UI
         public void Execute(ExternalEventHelper externalEventHelper)
         {
             InvokeCommand.Application = m_uiDoc.Application;
-            ProjectWizardVm vm = ProjectWizardVm.Create(m_uiDoc, externalEventHelper);
+            show(ProjectWizardVm.Create(m_uiDoc, externalEventHelper));
+        }
+
+        private static void show(ProjectWizardVm vm)
+        {
             WinMain window = new WinMain { DataContext = vm };
             new WindowInteropHelper(window).Owner = Process.GetCurrentProcess().MainWindowHandle;
             window.Show();

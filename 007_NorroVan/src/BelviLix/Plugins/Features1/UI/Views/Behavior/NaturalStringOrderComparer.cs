@@ -9,7 +9,7 @@ namespace BelviLix.Plugins.Features1.UI.Views.Behavior
     {
         public int Compare(object x, object y)
         {
-            return Compare(x?.ToString(), y?.ToString());
+            return base.Compare(x?.ToString(), y?.ToString());
         }
     }
 }
