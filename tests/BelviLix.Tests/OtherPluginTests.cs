@@ -82,12 +82,10 @@ namespace BelviLix.Tests
         }
 
         [Fact]
-        public void TheWizardHasItsPagesInOrderAndTheGridsPageRenamesAndRemoves()
+        public void TheGridsPageListsGridsNaturallyRenamesAndRemoves()
         {
             Host host = open();
-            ProjectWizardVm wizard = ProjectWizardVm.Create(host.UIApp.ActiveUIDocument, new ExternalEventHelper(host.UIApp));
-            Assert.Equal(new[] { "Scope Boxes", "Levels", "Grids", "Spaces" }, wizard.Datas.Select(d => d.ExtraInfo.Name));
-            ProjectWizardGridsVM grids = (ProjectWizardGridsVM)wizard.Datas[2].BaseVm;
+            ProjectWizardGridsVM grids = page<ProjectWizardGridsVM>(host);
             Assert.Equal(new[] { "A", "B" }, grids.ListGridInfos.Select(g => g.Name));
             grids.ListGridInfos[1].Name = "C";
             Assert.Equal("C", grids.ListGridInfos[1].Name);

@@ -9,11 +9,14 @@ using NorroVan.Utils;
 namespace BelviLix.Plugins.Features1.UI.ViewModels
 {
     /// <summary>
-    /// The project wizard: its pages (the page view models that carry ProjectWizardVmAttribute, in
-    /// their order), each read from the document.
+    /// The project wizard: its pages, in the order of their ProjectWizardVmAttribute, each read from
+    /// the document.
     /// </summary>
     public class ProjectWizardVm : NotifyPropertyChanged
     {
+        // The pages; their attributes give their titles, order and styles.
+        private static readonly Type[] sm_pages = { typeof(ProjectWizardScopeBoxesVm), typeof(ProjectWizardLevelsVM), typeof(ProjectWizardGridsVM), typeof(ProjectWizardSpacesVm) };
+
         private ProjectWizardMainInfo m_selectedItem;
 
         public List<ProjectWizardMainInfo> Datas { get; } = new List<ProjectWizardMainInfo>();
@@ -27,28 +30,13 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
         public static ProjectWizardVm Create(UIDocument uiDoc, ExternalEventHelper externalEventHelper)
         {
             ProjectWizardVm vm = new ProjectWizardVm();
-            Type[] types;
-            try
+            foreach (Type type in sm_pages.OrderBy(t => t.GetCustomAttribute<ProjectWizardVmAttribute>().Order))
             {
-                types = typeof(ProjectWizardBaseVm).Assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(t => t != null).ToArray();
-            }
-            foreach (Type type in types.Where(t => t.IsSubclassOf(typeof(ProjectWizardBaseVm)) && !t.IsAbstract)
-                .OrderBy(t => t.GetCustomAttribute<ProjectWizardVmAttribute>()?.Order ?? int.MaxValue))
-            {
-                ProjectWizardVmAttribute attribute = type.GetCustomAttribute<ProjectWizardVmAttribute>();
-                if (attribute == null)
-                {
-                    continue;
-                }
                 ProjectWizardBaseVm page = (ProjectWizardBaseVm)Activator.CreateInstance(type);
                 page.UIDoc = uiDoc;
                 page.ExternalEventHelper = externalEventHelper;
                 page.InitData();
-                vm.Datas.Add(new ProjectWizardMainInfo { ExtraInfo = attribute, BaseVm = page });
+                vm.Datas.Add(new ProjectWizardMainInfo { ExtraInfo = type.GetCustomAttribute<ProjectWizardVmAttribute>(), BaseVm = page });
             }
             return vm;
         }
