@@ -15,7 +15,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtDesignData), "System Types", "Edits the system types of piping and ventilation.")
                 .add(typeof(CExtManageDataset), "Manage Dataset", "Chooses the project's dataset.")
                 .add(typeof(CExtCheckForUpdates), "Check for Updates", "Tells whether BelviLix needs an update for the project.")
-                .add(typeof(CExtProjectCleanUp), "Project Clean-Up", "Generalizes the project's product families and may leave it one new revision.");
+                .add(typeof(CExtProjectCleanUp), "Project Clean-Up", "Generalizes the project's product families and may leave it one new revision.")
+                .add(typeof(NorroVan.ProjectWizard), "Project Wizard", "Edits the project's scope boxes, levels, grids and spaces, or copies them from a linked model.");
             commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
             clashPanelTemplate = new CRevRibbonPanelTemplate("Clash")
                 .add(typeof(CExtClashTool), "Clash Tool", "Checks the selected elements, or those in the view, for clashes and selects those that clash.", true)
@@ -33,10 +34,13 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtCreateAndUpdateDeviceGroups), "Create and Update Device Groups", "Groups the selected devices or symbols, or updates their group.")
                 .add(typeof(CExtManageDeviceGroups), "Device Groups", "Selects the members of device groups or ungroups them.")
                 .add(typeof(CExtManageSymbolGroups), "Symbol Groups", "Selects the members of symbol groups or ungroups them.")
-                .add(typeof(CExtManageUserSymbol), "User Symbols", "Adds and removes the dataset's user symbols.");
+                .add(typeof(CExtManageUserSymbol), "User Symbols", "Adds and removes the dataset's user symbols.")
+                .add(typeof(NorroVan.ViewManagerCommand), "View Manager", "Lists the sections, drafting views and 3D views to rename, duplicate, create, delete and set.")
+                .add(typeof(NorroVan.SelectedView), "Selected View", "Lists the project's views to choose one from.");
 
             generalPanelTemplate = new CRevRibbonPanelTemplate("General");
-            modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination");
+            modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination")
+                .add(typeof(CExtSegmentAdjustment), "Segment Adjustment", "Aligns picked segments to a reference segment and spaces them beside it.");
             ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System")
                 .add(typeof(CExtDuctWorkSizingNew), "Duct Sizing", "Sizes the ducts of the selected network.", true)
                 .add(typeof(CExtDuctWorkFlowAnalysisNew), "Flow Analysis", "Sums the terminals' flows through the selected duct network.")
@@ -46,7 +50,8 @@ namespace Welvidor.BelviLix
             ventilationtPanelTemplate = new CRevRibbonPanelTemplate("Ventilation Tools")
                 .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.")
                 .add(typeof(CExtPartNumbering), "Part Numbering", "Numbers the parts of the selected duct networks, or of all, in their Mark.")
-                .add(typeof(CExtErrorsAndWarningsVentilation), "Errors and Warnings", "Lists and selects the ventilation's open ends, ducts in no system and terminals without flow.");
+                .add(typeof(CExtErrorsAndWarningsVentilation), "Errors and Warnings", "Lists and selects the ventilation's open ends, ducts in no system and terminals without flow.")
+                .add(typeof(CExtGenericAHU), "Generic AHU", "Describes a generic air handling unit, updates placed units' classification and exports its report.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")

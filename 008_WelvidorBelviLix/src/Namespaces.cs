@@ -63,3 +63,5 @@ namespace Welvidor.BelviLix.Debug { }
 namespace MCRUTILS { }
 namespace MCR.APP.Collections { }
 namespace Autodesk.Revit.DB.Analysis { }
+namespace BelviLix.Plugins.Features1.UI.Common { }
+namespace BelviLix.Plugins.Features1.UI.Utils { }

@@ -151,6 +151,7 @@ namespace Autodesk.Revit.DB
         private readonly Transform m_transform;
         internal GeometryInstance(Element symbol, Transform transform) { m_symbol = symbol; m_transform = transform; }
         public Transform Transform => m_transform;
+        public GeometryElement SymbolGeometry => m_symbol.get_Geometry(new Options());
         public GeometryElement GetInstanceGeometry()
             => new GeometryElement(m_symbol, m_symbol.get_Geometry(new Options()).Select(g => g is Solid s ? SolidUtils.CreateTransformed(s, m_transform) : g is Curve c ? c.CreateTransformed(m_transform) : g).ToList());
     }

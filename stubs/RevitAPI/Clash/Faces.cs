@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB
         public EdgeArrayArray EdgeLoops => new EdgeArrayArray(new[] { new EdgeArray(m_corners.Select((q, i) => new Edge(q, m_corners[(i + 1) % m_corners.Length]))) });
         public Reference Reference => null;
         public double Area => Solid.normalOf(m_corners).GetLength() / 2;
+        public XYZ ComputeNormal(UV point) => Solid.normalOf(m_corners).Normalize();
     }
 
     public partial class PlanarFace : Face
@@ -26,6 +27,33 @@ namespace Autodesk.Revit.DB
         internal PlanarFace(XYZ[] corners) : base(corners) { }
         public XYZ FaceNormal => Solid.normalOf(m_corners).Normalize();
         public XYZ Origin => m_corners[0];
+        // The face's own axes: along its first edge, and across it in its plane.
+        private XYZ uAxis => (m_corners[1] - m_corners[0]).Normalize();
+        private XYZ vAxis => FaceNormal.CrossProduct(uAxis);
+        private UV uvOf(XYZ p) => new UV((p - Origin).DotProduct(uAxis), (p - Origin).DotProduct(vAxis));
+
+        /// <summary>The point's projection on the face's plane, with its coordinates in the face.</summary>
+        public IntersectionResult Project(XYZ point)
+        {
+            XYZ q = point - FaceNormal * (point - Origin).DotProduct(FaceNormal);
+            return new IntersectionResult(q, q.DistanceTo(point), 0) { m_uv = uvOf(q) };
+        }
+
+        /// <summary>Whether face coordinates lie within the face's outline (on it counts).</summary>
+        public bool IsInside(UV point)
+        {
+            List<UV> poly = m_corners.Select(uvOf).ToList();
+            bool inside = false;
+            for (int i = 0, j = poly.Count - 1; i < poly.Count; j = i++)
+            {
+                UV a = poly[i], b = poly[j];
+                double cross = (b.U - a.U) * (point.V - a.V) - (b.V - a.V) * (point.U - a.U);
+                if (System.Math.Abs(cross) < 1e-9 && point.U >= System.Math.Min(a.U, b.U) - 1e-9 && point.U <= System.Math.Max(a.U, b.U) + 1e-9
+                    && point.V >= System.Math.Min(a.V, b.V) - 1e-9 && point.V <= System.Math.Max(a.V, b.V) + 1e-9) return true;
+                if ((a.V > point.V) != (b.V > point.V) && point.U < (b.U - a.U) * (point.V - a.V) / (b.V - a.V) + a.U) inside = !inside;
+            }
+            return inside;
+        }
     }
 
     /// <summary>The stand-in's solids have no curved faces; the type is there for callers that look for them.</summary>
