@@ -38,6 +38,8 @@ namespace Welvidor.RevitCommonUtils
         PROJECT_DOMESTIC_WATER_STANDARD,
         PROJECT_GAS_STANDARD,
         PROJECT_SETTINGS,
-        sharedparam_volume = 2470
+        sharedparam_volume = 2470,
+        SchematicLinkParamId,
+        PROJECT_SCHEMATIC_SETTINGS
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
@@ -34,5 +36,23 @@ namespace Welvidor.BelviLix
     public class CExtSchematicMove :
         CExtBaseCommand
     {
+        /// <summary>
+        /// Moves the selected or picked elements of the view from a picked point to another; the
+        /// lines joined to them follow.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            View view = m_document.ActiveView;
+            List<Element> elements = CRevSchematicLink.selectedOrPicked(m_uiDocument, e => CRevSchematicEdit.isOfView(view, e), "Pick the symbols to move", true);
+            XYZ from = m_uiDocument.Selection.PickPoint("Pick the point to move from");
+            XYZ to = m_uiDocument.Selection.PickPoint("Pick the point to move to");
+            using (Transaction t = new Transaction(m_document, "Schematic Move"))
+            {
+                t.Start();
+                CRevSchematicEdit.move(view, elements, to - from);
+                t.Commit();
+            }
+            return elements.Count > 0;
+        }
     }
 }

@@ -1,3 +1,4 @@
+using Welvidor.WPFAPI.Views.Utils;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -20,5 +21,29 @@ namespace Welvidor.BelviLix
     public class CExtSchematicSettings :
         CExtBaseCommand
     {
+        /// <summary>
+        /// Shows the project's parameter mappings to edit; OK keeps them in Project Information.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            SchematicSettingsVM vm = new SchematicSettingsVM(m_document);
+            if (!showWindow(vm))
+            {
+                return false;
+            }
+            if (!vm.save())
+            {
+                TaskDialog.Show("BelviLix", "The project lacks BelviLix's parameters. Add them in Options first.");
+                return false;
+            }
+            return true;
+        }
+
+        private static bool showWindow(SchematicSettingsVM vm)
+        {
+            return WindowManager.Instance.ShowWindow(new SchematicSettingsWindow(), vm, sm_vmId, true);
+        }
+
+        private static readonly string sm_vmId = System.Guid.NewGuid().ToString();
     }
 }

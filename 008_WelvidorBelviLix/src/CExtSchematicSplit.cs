@@ -1,3 +1,5 @@
+using Welvidor.BelviLix.Features.Common;
+using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using Welvidor.BelviLix.Command;
@@ -30,5 +32,24 @@ namespace Welvidor.BelviLix
     public class CExtSchematicSplit :
         CExtBaseCommand
     {
+        /// <summary>
+        /// Splits the picked line of the view where it is picked; both parts keep its values and
+        /// link.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            Reference picked = m_uiDocument.Selection.PickObject(ObjectType.Element, new ElementPredicateFilter(CRevSchematicEdit.isViewLine), "Pick the line where to split it");
+            using (Transaction t = new Transaction(m_document, "Schematic Split"))
+            {
+                t.Start();
+                if (CRevSchematicEdit.split(m_document.GetElement(picked), picked.GlobalPoint) == null)
+                {
+                    TaskDialog.Show("BelviLix", "A line can't be split at its end.");
+                    return false;
+                }
+                t.Commit();
+            }
+            return true;
+        }
     }
 }

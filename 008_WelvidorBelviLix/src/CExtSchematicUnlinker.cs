@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
@@ -42,5 +44,20 @@ namespace Welvidor.BelviLix
     public class CExtSchematicUnlinker :
         CExtBaseCommand
     {
+        /// <summary>
+        /// Ends the links of the selected or picked elements: a symbol's own, a model element's
+        /// symbols'.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            List<Element> elements = CRevSchematicLink.selectedOrPicked(m_uiDocument, CRevSchematicLink.isLinked, "Pick the linked symbols or model elements to unlink", true);
+            using (Transaction t = new Transaction(m_document, "Unlink"))
+            {
+                t.Start();
+                elements.ForEach(e => CRevSchematicLink.unlink(e));
+                t.Commit();
+            }
+            return elements.Count > 0;
+        }
     }
 }

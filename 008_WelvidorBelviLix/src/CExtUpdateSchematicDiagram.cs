@@ -34,5 +34,29 @@ namespace Welvidor.BelviLix
         public CExtUpdateSchematicDiagram()
         {
         }
+
+        /// <summary>
+        /// Copies the values the schematic settings map between the view's symbols and their
+        /// model elements, in one transaction, and tells how many were written.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            var mappings = CRevSchematicSettings.read(m_document);
+            if (mappings.Count == 0)
+            {
+                TaskDialog.Show("BelviLix", "The project maps no parameters. Map them in Schematic Settings first.");
+                return false;
+            }
+            int written;
+            using (Transaction t = new Transaction(m_document, "Update Schematic Diagram"))
+            {
+                t.Start();
+                written = CRevSchematicDiagram.update(m_document.ActiveView, mappings);
+                t.Commit();
+            }
+            TaskDialog.Show("BelviLix", "The schematic got " + written + " values.");
+            return true;
+        }
+
     }
 }

@@ -111,6 +111,7 @@ namespace Welvidor.BelviLix
             [CSharedParamId.PROJECT_DOMESTIC_WATER_STANDARD] = sm_projectInformation,
             [CSharedParamId.PROJECT_GAS_STANDARD] = sm_projectInformation,
             [CSharedParamId.PROJECT_SETTINGS] = sm_projectInformation,
+            [CSharedParamId.PROJECT_SCHEMATIC_SETTINGS] = sm_projectInformation,
             [CSharedParamId.maGlobalClassificationCode] = sm_systemTypes,
             [CSharedParamId.maLocalClassificationCode] = sm_systemTypes,
             [CSharedParamId.maSystemType] = sm_systemTypes,

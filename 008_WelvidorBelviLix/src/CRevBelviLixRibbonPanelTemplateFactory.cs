@@ -78,11 +78,22 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtRiserDiagram), "Riser Diagram", "Draws the riser diagram of the model's panels into the drafting view.")
                 .add(typeof(CExtELVSystemDiagram), "ELV System Diagram", "Draws the chosen panels with the devices on their circuits into the drafting view.")
                 .add(typeof(CExtPanelBorderArrow), "Panel Border Arrow", "Marks where a connection goes on from one panel to another.");
-            schematicGeneralPanelTemplate = new CRevRibbonPanelTemplate("Schematic General");
-            schematicCreatePanelTemplate = new CRevRibbonPanelTemplate("Schematic Create");
-            schematicToolPanelTemplate = new CRevRibbonPanelTemplate("Schematic Tools");
-            schematicEditPanelTemplate = new CRevRibbonPanelTemplate("Schematic Edit");
-            schematicLinkPanelTemplate = new CRevRibbonPanelTemplate("Schematic Links");
+            schematicGeneralPanelTemplate = new CRevRibbonPanelTemplate("Schematic General")
+                .add(typeof(CExtSchematicSettings), "Schematic Settings", "Maps parameters of model elements to parameters of their schematic symbols.")
+                .add(typeof(CExtUpdateSchematicDiagram), "Update Schematic Diagram", "Copies the mapped values between the drafting view's symbols and their model elements.");
+            schematicCreatePanelTemplate = new CRevRibbonPanelTemplate("Schematic Create")
+                .add(typeof(CExtSchematicCreateAssembly), "Create Assembly", "Makes an assembly of the chosen model elements, or of those the chosen symbols stand for.");
+            schematicToolPanelTemplate = new CRevRibbonPanelTemplate("Schematic Tools")
+                .add(typeof(CExtSchematicMatchProperties), "Match Properties", "Gives symbols the type and values of another symbol, keeping their links.")
+                .add(typeof(CExtSchematicSplit), "Split", "Splits a line of the view where it is picked; both parts keep its values and link.");
+            schematicEditPanelTemplate = new CRevRibbonPanelTemplate("Schematic Edit")
+                .add(typeof(CExtSchematicMove), "Move", "Moves symbols; the lines joined to them follow.")
+                .add(typeof(CExtSchematicAlign), "Align", "Lines symbols up with another symbol, in its row or column.")
+                .add(typeof(CExtSchematicDeleteObject), "Delete Object", "Deletes model elements together with their symbols.");
+            schematicLinkPanelTemplate = new CRevRibbonPanelTemplate("Schematic Links")
+                .add(typeof(CExtSchematicShowLink), "Show Link", "Selects what a symbol or a model element is linked with.")
+                .add(typeof(CExtSchematicUnlinker), "Unlink", "Ends the links of symbols or model elements.")
+                .add(typeof(CExtSchematicRepairLinks), "Repair Links", "Unlinks the symbols whose model element is gone.");
             schematicElectricalPanelTemplate = new CRevRibbonPanelTemplate("Schematic Electrical");
             utilityToolsPanelTemplate = new CRevRibbonPanelTemplate("Utilities")
                 .add(typeof(Developer.CExtSaveVirtualDb), "Save Virtual Database", "Saves the virtual database of the project's ventilation, piping and electrical elements.")

@@ -126,41 +126,4 @@ namespace Welvidor.BelviLix {
 			}
 		}
 	}
-	[ARevValidViewTypeAttribute(new Autodesk.Revit.DB.ViewType[] { Autodesk.Revit.DB.ViewType.DraftingView, Autodesk.Revit.DB.ViewType.FloorPlan, Autodesk.Revit.DB.ViewType.CeilingPlan, Autodesk.Revit.DB.ViewType.EngineeringPlan, Autodesk.Revit.DB.ViewType.AreaPlan, Autodesk.Revit.DB.ViewType.Elevation, Autodesk.Revit.DB.ViewType.Legend, Autodesk.Revit.DB.ViewType.Detail })]
-	[ARevDatasetDemandAttribute(false)]
-	[Autodesk.Revit.Attributes.JournalingAttribute(Autodesk.Revit.Attributes.JournalingMode.NoCommandData)]
-	[Autodesk.Revit.Attributes.TransactionAttribute(Autodesk.Revit.Attributes.TransactionMode.Manual)]
-	[Welvidor.BelviLix.Command.CommandIdAttribute(Welvidor.BelviLix.Command.CommandId.SchematicAlign)]
-	public class CExtSchematicAlign : CExtBaseCommand {
-	}
-	/// <summary>
-	/// Needs the dataset and requests a save; it may also run in drafting and legend views, but not
-	/// in 3D or section views.
-	/// </summary>
-	[ARevDatasetDemandAttribute(true)]
-	[ARevValidViewTypeAttribute(new Autodesk.Revit.DB.ViewType[] { Autodesk.Revit.DB.ViewType.DraftingView, Autodesk.Revit.DB.ViewType.FloorPlan, Autodesk.Revit.DB.ViewType.CeilingPlan, Autodesk.Revit.DB.ViewType.EngineeringPlan, Autodesk.Revit.DB.ViewType.AreaPlan, Autodesk.Revit.DB.ViewType.Elevation, Autodesk.Revit.DB.ViewType.Legend, Autodesk.Revit.DB.ViewType.Detail })]
-	[Autodesk.Revit.Attributes.JournalingAttribute(Autodesk.Revit.Attributes.JournalingMode.NoCommandData)]
-	[Autodesk.Revit.Attributes.TransactionAttribute(Autodesk.Revit.Attributes.TransactionMode.Manual)]
-	[ARevDatasetSaveDemandAttribute(true, 66284)]
-	[Welvidor.BelviLix.Command.CommandIdAttribute(Welvidor.BelviLix.Command.CommandId.SchematicCreateAssembly)]
-	public class CExtSchematicCreateAssembly : CExtBaseCommand {
-	}
-	/// <summary>
-	/// Deleting objects and showing links also allow sections and 3D views, unlike align and create
-	/// assembly.
-	/// </summary>
-	[ARevValidViewTypeAttribute(new Autodesk.Revit.DB.ViewType[] { Autodesk.Revit.DB.ViewType.FloorPlan, Autodesk.Revit.DB.ViewType.CeilingPlan, Autodesk.Revit.DB.ViewType.EngineeringPlan, Autodesk.Revit.DB.ViewType.AreaPlan, Autodesk.Revit.DB.ViewType.Elevation, Autodesk.Revit.DB.ViewType.Section, Autodesk.Revit.DB.ViewType.Legend, Autodesk.Revit.DB.ViewType.Detail, Autodesk.Revit.DB.ViewType.DraftingView, Autodesk.Revit.DB.ViewType.ThreeD })]
-	[ARevDatasetDemandAttribute(false)]
-	[Autodesk.Revit.Attributes.TransactionAttribute(Autodesk.Revit.Attributes.TransactionMode.Manual)]
-	[Autodesk.Revit.Attributes.JournalingAttribute(Autodesk.Revit.Attributes.JournalingMode.NoCommandData)]
-	[Welvidor.BelviLix.Command.CommandIdAttribute(Welvidor.BelviLix.Command.CommandId.SchematicDeleteObject)]
-	public class CExtSchematicDeleteObject : CExtBaseCommand {
-	}
-	[Welvidor.BelviLix.Command.CommandIdAttribute(Welvidor.BelviLix.Command.CommandId.SchematicShowLink)]
-	[Autodesk.Revit.Attributes.JournalingAttribute(Autodesk.Revit.Attributes.JournalingMode.NoCommandData)]
-	[Autodesk.Revit.Attributes.TransactionAttribute(Autodesk.Revit.Attributes.TransactionMode.Manual)]
-	[ARevDatasetDemandAttribute(false)]
-	[ARevValidViewTypeAttribute(new Autodesk.Revit.DB.ViewType[] { Autodesk.Revit.DB.ViewType.FloorPlan, Autodesk.Revit.DB.ViewType.CeilingPlan, Autodesk.Revit.DB.ViewType.EngineeringPlan, Autodesk.Revit.DB.ViewType.AreaPlan, Autodesk.Revit.DB.ViewType.Elevation, Autodesk.Revit.DB.ViewType.Section, Autodesk.Revit.DB.ViewType.ThreeD, Autodesk.Revit.DB.ViewType.DraftingView, Autodesk.Revit.DB.ViewType.Legend, Autodesk.Revit.DB.ViewType.Detail })]
-	public class CExtSchematicShowLink : CExtBaseCommand {
-	}
 }

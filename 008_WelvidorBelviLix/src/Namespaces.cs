@@ -26,7 +26,6 @@ namespace MCREV_Common { }
 namespace WPFAPI.Exception { }
 namespace RevitCommonUtils { }
 namespace Welvidor.BelviLix.GUI.Utilities { }
-namespace Welvidor.BelviLix.GUI.ViewModels { }
 namespace Welvidor.BelviLix.GUI.Views.Utilities { }
 namespace Welvidor.BelviLix.ReferenceXMLModel.GroupItems { }
 namespace Welvidor.RevitAPI.Selection { }
@@ -63,3 +62,5 @@ namespace Welvidor.BelviLix.Debug { }
 namespace MCRUTILS { }
 namespace MCR.APP.Collections { }
 namespace Autodesk.Revit.DB.Analysis { }
+namespace MagiQpdSrv { }
+namespace MCREV_Electrical { }

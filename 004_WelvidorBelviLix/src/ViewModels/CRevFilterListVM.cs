@@ -17,6 +17,14 @@ namespace Welvidor.BelviLix.ViewModels
             return new CRevFilterListVM(items);
         }
 
+        /// <summary>
+        /// The disciplines, each a bit of CRevCategory's discipline masks.
+        /// </summary>
+        public static CRevFilterListVM disciplineFilterList()
+        {
+            return new CRevFilterListVM(CRevCategory.disciplines.Select(d => new SimpleItemVM(d.Value, d.Key)).ToList());
+        }
+
         public List<SimpleItemVM> Items { get; private set; }
 
         public bool ShowSelectAllAndNoneButtons { get => PropertyValue(() => ShowSelectAllAndNoneButtons); private set => SetPropertyValue(() => ShowSelectAllAndNoneButtons, value); }
@@ -26,9 +34,9 @@ namespace Welvidor.BelviLix.ViewModels
         public RelayCommand SelectNoneCmd { get; private set; }
 
         /// <summary>
-        /// Called with the filter list whenever the ticked filters change.
+        /// Called with the bits of the ticked filters whenever they change.
         /// </summary>
-        public Action<object> actionChangedFilter { get; set; }
+        public Action<long> actionChangedFilter { get; set; }
 
         public void useSelectAllAndNoneButtons()
         {
@@ -41,7 +49,18 @@ namespace Welvidor.BelviLix.ViewModels
         public void refresh()
         {
             m_activeBits = Items.Where(i => i.IsSelected).Aggregate(0L, (bits, i) => bits | i.Id);
-            actionChangedFilter?.Invoke(this);
+            actionChangedFilter?.Invoke(m_activeBits);
+        }
+
+        /// <summary>
+        /// Ticks or unticks the filters whose bit is in the mask, and takes the ticked filters again.
+        /// </summary>
+        public void setFilterItemStates(long mask, bool ticked)
+        {
+            m_updating = true;
+            Items.Where(i => (i.Id & mask) != 0).ToList().ForEach(i => i.IsSelected = ticked);
+            m_updating = false;
+            refresh();
         }
 
         public bool isFilterItemActive(int filterId)

@@ -13,7 +13,5 @@ namespace Welvidor.BelviLix.ViewModels
         {
             IsActive = true;
         }
-
-        public bool IsActive { get => PropertyValue(() => IsActive); set => SetPropertyValue(() => IsActive, value); }
     }
 }

@@ -195,7 +195,7 @@ namespace Autodesk.Revit.DB
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
         public bool Pinned { get; set; }
         public bool IsValidObject => Document != null && Document.m_elements.ContainsKey(Id.Value);
-        public ElementId GroupId => ElementId.InvalidElementId;
+        public ElementId GroupId => Document?.groupIdOf(this) ?? ElementId.InvalidElementId;
         public ElementId AssemblyInstanceId => ElementId.InvalidElementId;
         public ParameterSet Parameters => new ParameterSet(m_params);
         public IList<Parameter> GetOrderedParameters() => m_params.ToList();

@@ -8,9 +8,13 @@ namespace Welvidor.BelviLix.Interop.Utils
     /// </summary>
     public sealed class MTraceFunc : IDisposable
     {
-        public MTraceFunc(MethodBase method)
+        public MTraceFunc(MethodBase method) : this(method.DeclaringType?.Name + "." + method.Name)
         {
-            m_name = method.DeclaringType?.Name + "." + method.Name;
+        }
+
+        public MTraceFunc(string name)
+        {
+            m_name = name;
             MTrace.WriteLine(MTrace.Note, "> " + m_name);
         }
 

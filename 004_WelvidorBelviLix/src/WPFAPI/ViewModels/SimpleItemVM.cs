@@ -62,6 +62,38 @@ namespace Welvidor.WPFAPI.ViewModels
             return Text1;
         }
 
+        /// <summary>
+        /// Whether the item is the active one of its list, as the chosen parameter of a parameter list.
+        /// </summary>
+        public bool IsActive { get => PropertyValue(() => IsActive); set => SetPropertyValue(() => IsActive, value); }
+
+        /// <summary>
+        /// A new item with this item's values.
+        /// </summary>
+        public virtual object Clone()
+        {
+            SimpleItemVM clone = new SimpleItemVM();
+            CloneTo(clone);
+            return clone;
+        }
+
+        /// <summary>
+        /// Gives the other item this item's values, its id included.
+        /// </summary>
+        protected void CloneTo(SimpleItemVM other)
+        {
+            other.Id = Id;
+            other.Text1 = Text1;
+            other.Text2 = Text2;
+            other.Text3 = Text3;
+            other.ValueDouble = ValueDouble;
+            other.Role = Role;
+            other.IsSelected = IsSelected;
+            other.IsEnabled = IsEnabled;
+            other.IsActive = IsActive;
+            other.Description = Description;
+        }
+
         private static readonly NaturalStringOrderComparer sm_comparer = new NaturalStringOrderComparer();
     }
 }

@@ -64,6 +64,11 @@ namespace Welvidor.WPFAPI.ViewModels
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
 
+        protected void NotifyPropertyChanged(string name)
+        {
+            OnPropertyChanged(name);
+        }
+
         /// <summary>
         /// True when no value the view model holds reports an error.
         /// </summary>
