@@ -53,8 +53,8 @@ namespace Welvidor.BelviLix
 
         /// <summary>
         /// Splits a line of a view (a detail line or a line-based detail component) at the point of
-        /// it nearest the given one: the line keeps the first part, a new line of its kind, with its
-        /// values, takes the rest. The new line, or null when the point is at an end.
+        /// it nearest the given one: the line keeps the first part, a copy of it, with its values and
+        /// link, takes the rest. The copy, or null when the point is at an end.
         /// </summary>
         public static Element split(Element line, XYZ point)
         {
@@ -67,11 +67,9 @@ namespace Welvidor.BelviLix
                 return null;
             }
             View view = (View)document.GetElement(line.OwnerViewId);
-            Element rest = line is FamilyInstance instance
-                ? document.Create.NewFamilyInstance(Line.CreateBound(at, end), instance.Symbol, view)
-                : (Element)document.Create.NewDetailCurve(view, Line.CreateBound(at, end));
+            Element rest = document.GetElement(ElementTransformUtils.CopyElements(view, new List<ElementId> { line.Id }, view, null, null).First());
             ((LocationCurve)line.Location).Curve = Line.CreateBound(start, at);
-            copyValues(line, rest, true);
+            ((LocationCurve)rest.Location).Curve = Line.CreateBound(at, end);
             return rest;
         }
 
@@ -102,13 +100,8 @@ namespace Welvidor.BelviLix
             {
                 target.ChangeTypeId(source.GetTypeId());
             }
-            copyValues(source, target, false);
-        }
-
-        private static void copyValues(Element source, Element target, bool withLink)
-        {
             string link = CParamDefs.name(CSharedParamId.SchematicLinkParamId);
-            foreach (Parameter from in source.Parameters.Cast<Parameter>().Where(p => !p.IsReadOnly && (withLink || p.Definition.Name != link)).ToList())
+            foreach (Parameter from in source.Parameters.Cast<Parameter>().Where(p => !p.IsReadOnly && p.Definition.Name != link).ToList())
             {
                 Parameter to = target.LookupParameter(from.Definition.Name);
                 if (to != null && to.StorageType == from.StorageType)

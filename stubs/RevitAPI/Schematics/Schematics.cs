@@ -1,5 +1,6 @@
 // Revit's stand-in: what the schematic commands call of Autodesk.Revit.DB: assemblies (AssemblyInstance; an assembly keeps
-// its members' ids in props "members") and the group an element is a member of (Element.GroupId).
+// its members' ids in props "members"), the group an element is a member of (Element.GroupId) and copying elements from a
+// view to a view of the same document.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -28,6 +29,33 @@ namespace Autodesk.Revit.DB
             assembly.m_props["namingCategory"] = namingCategoryId.Value;
             document.addElement(assembly, name + " " + n);
             return assembly;
+        }
+    }
+
+    public partial class CopyPasteOptions { }
+
+    public static partial class ElementTransformUtils
+    {
+        /// <summary>Copies elements into the destination view, a view-specific one as the destination's, moved by the transform; the copies' ids.</summary>
+        public static ICollection<ElementId> CopyElements(View sourceView, ICollection<ElementId> elementsToCopy, View destinationView, Transform additionalTransform, CopyPasteOptions options)
+        {
+            Document document = destinationView.Document;
+            document.checkModifiable();
+            List<ElementId> ids = new List<ElementId>();
+            foreach (Element e in elementsToCopy.Select(sourceView.Document.GetElement).ToList())
+            {
+                Element copy = (Element)System.Activator.CreateInstance(e.GetType(), true);
+                copy.m_category = e.m_category; copy.m_typeId = e.m_typeId; copy.LevelId = e.LevelId;
+                copy.OwnerViewId = e.ViewSpecific ? destinationView.Id : ElementId.InvalidElementId;
+                copy.m_props = new Dictionary<string, object>(e.m_props);
+                foreach (Parameter p in e.m_params) copy.AddParameter(p.Definition.Name, p.StorageType, p.m_value, p.GUID, ((InternalDefinition)p.Definition).BuiltInParameter);
+                copy.Location = e.Location?.clone();
+                if (additionalTransform != null && copy.Location is LocationPoint lp) lp.moveBy(additionalTransform.OfPoint(lp.Point) - lp.Point);
+                if (additionalTransform != null && copy.Location is LocationCurve lc) lc.setQuiet(lc.Curve.CreateTransformed(additionalTransform));
+                document.addElement(copy, e.Name);
+                ids.Add(copy.Id);
+            }
+            return ids;
         }
     }
 
