@@ -26,7 +26,6 @@ namespace MCREV_Common { }
 namespace WPFAPI.Exception { }
 namespace RevitCommonUtils { }
 namespace Welvidor.BelviLix.GUI.Utilities { }
-namespace Welvidor.BelviLix.GUI.ViewModels { }
 namespace Welvidor.BelviLix.GUI.Views.Utilities { }
 namespace Welvidor.BelviLix.ReferenceXMLModel.GroupItems { }
 namespace Welvidor.RevitAPI.Selection { }
@@ -65,3 +64,5 @@ namespace MCR.APP.Collections { }
 namespace Autodesk.Revit.DB.Analysis { }
 namespace BelviLix.Plugins.Features1.UI.Common { }
 namespace BelviLix.Plugins.Features1.UI.Utils { }
+namespace MagiQpdSrv { }
+namespace MCREV_Electrical { }
