@@ -5,23 +5,12 @@ using Welvidor.RevitCommonUtils;
 namespace Welvidor.BelviLix
 {
     /// <summary>
-    /// An element with what BelviLix reads of it: its parameters and whether this user may edit it.
+    /// An element with what BelviLix reads of it beside its parameters: its part class and kind.
     /// </summary>
-    public class CRevDetailedElement
+    public class CRevDetailedElement : CRevElement
     {
-        public CRevDetailedElement(Autodesk.Revit.DB.Element element)
+        public CRevDetailedElement(Autodesk.Revit.DB.Element element) : base(element)
         {
-            this.element = element;
-            Parameters = new CElementParameters(element);
-        }
-
-        public Autodesk.Revit.DB.Element element { get; private set; }
-
-        public CElementParameters Parameters { get; private set; }
-
-        public bool PermissionToEdit
-        {
-            get { return ElementBase.PermissionToEditElement(element.Document, element.Id); }
         }
 
         /// <summary>

@@ -38,6 +38,11 @@ namespace Welvidor.RevitCommonUtils
         PROJECT_DOMESTIC_WATER_STANDARD,
         PROJECT_GAS_STANDARD,
         PROJECT_SETTINGS,
-        sharedparam_volume = 2470
+        sharedparam_node_number,
+        sharedparam_vav_zone,
+        sharedparam_volume = 2470,
+        sharedparam_fire_hydrants_25 = 2661,
+        sharedparam_fire_hydrants_45,
+        sharedparam_fire_hydrants_70
     }
 }

@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
 
 namespace Welvidor.BelviLix
 {
@@ -13,5 +17,27 @@ namespace Welvidor.BelviLix
     Command.CommandId(Command.CommandId.RevitCommandUnion)]
     public class CExtDuctToUnion : CExtBaseCommand
     {
+        /// <summary>
+        /// Where two of the selected or picked ducts meet end to end without a fitting, a union
+        /// fitting joins them.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            List<Element> ducts = CRevModellingUtil.selectedOrPicked(m_uiDocument, e => e is Duct, CRevString.localStr(74470, "Select the ducts"));
+            using (Transaction transaction = new Transaction(m_document, CRevString.localStr(74471, "Duct to Union")))
+            {
+                transaction.Start();
+                foreach (Connector end in ducts.SelectMany(CRevElement.connectors))
+                {
+                    foreach (Connector other in end.AllRefs.Cast<Connector>().Where(c => c.Owner is Duct).ToList())
+                    {
+                        end.DisconnectFrom(other);
+                        m_document.Create.NewUnionFitting(end, other);
+                    }
+                }
+                transaction.Commit();
+            }
+            return true;
+        }
     }
 }

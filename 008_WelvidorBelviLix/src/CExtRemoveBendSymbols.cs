@@ -6,15 +6,22 @@ using Welvidor.BelviLix.Command;
 namespace Welvidor.BelviLix
 {
    /// <summary>
-   /// Removes bend symbols; the attribute limits the command to floor plan views, and the body
-   /// comes entirely from CExtBaseCommand.
+   /// Removes bend symbols; the attribute limits the command to floor plan views.
    /// </summary>
    [ARevDatasetDemand(false)]
    [ARevValidViewType(ViewType.FloorPlan)]
    [Transaction(TransactionMode.Manual)]
    [CommandId(CommandId.PipeWorkRemoveBendSymbols)]
    [Journaling(JournalingMode.NoCommandData)]
-   public class CExtRemoveBendSymbols : Command.CExtBaseCommand
+   public class CExtRemoveBendSymbols : CExtBaseCommand
    {
+      /// <summary>
+      /// Deletes the bend symbols of the active floor plan.
+      /// </summary>
+      private protected override bool performCommandTasks()
+      {
+         Welvidor.BelviLix.Features.Piping.BendSymbols.remove(m_document, m_document.ActiveView);
+         return true;
+      }
    }
 }

@@ -141,6 +141,15 @@ namespace Welvidor.BelviLix
          base.finishCommand();
       }
 
+      /// <summary>
+      /// Converts the selected pipes, or those the user picks, to flex pipes.
+      /// </summary>
+      private protected override bool performCommandTasks()
+      {
+         init();
+         return m_RigidToFlexPipeImp.convert();
+      }
+
       private Boolean m_executeStatus;
       private Boolean m_settingStatus;
       private Boolean m_confChanged;

@@ -24,7 +24,9 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtChangeSegmentOffset), "Change Segment Offset", "Moves a horizontal segment and the network joined to it up or down.");
 
             generalPanelTemplate = new CRevRibbonPanelTemplate("General");
-            modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination");
+            modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination")
+                .add(typeof(CExtCopyBranch), "Copy Branch", "Copies the branch you pick near its start to the point you pick.")
+                .add(typeof(CExtEraseBranch), "Erase Branch", "Deletes the branch you pick near its start.");
             ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System")
                 .add(typeof(CExtDuctWorkSizingNew), "Duct Sizing", "Sizes the ducts of the selected network.", true)
                 .add(typeof(CExtDuctWorkFlowAnalysisNew), "Flow Analysis", "Sums the terminals' flows through the selected duct network.")
@@ -32,7 +34,10 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtDuctWorkBalancingNew), "Balancing", "Balances the terminals of the selected duct network.")
                 .add(typeof(CExtDuctWorkSoundCalcNew), "Sound", "Calculates the fan's sound level at each element of the selected duct network.");
             ventilationtPanelTemplate = new CRevRibbonPanelTemplate("Ventilation Tools")
-                .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.");
+                .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.")
+                .add(typeof(CExtDuctToUnion), "Duct to Union", "Joins the ducts that meet end to end with union fittings.")
+                .add(typeof(CExtVAVZones), "VAV Zones", "Gives each VAV unit's air terminals its zone and the unit their flow.")
+                .add(typeof(CExtDuctProductionModelUpdaterNew), "Product Model Updater", "Gives the generic ducts and duct fittings a product type of the project.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
@@ -47,7 +52,13 @@ namespace Welvidor.BelviLix
             pipingPanelTemplate = new CRevRibbonPanelTemplate("Piping Tools")
                 .add(typeof(CExtComponentSizingPiping), "Resize Components", "Gives the selected pipe components the size of their pipes.")
                 .add(typeof(CExtConnectionNodePipeLink), "Connection Node Link", "Links two piping connection nodes.")
-                .add(typeof(CExtManageConnectionNodePipeLink), "Manage Connection Node Link", "Selects a piping connection node's linked node or removes the link.");
+                .add(typeof(CExtManageConnectionNodePipeLink), "Manage Connection Node Link", "Selects a piping connection node's linked node or removes the link.")
+                .add(typeof(CExtRigidToFlexPipe), "Convert to Flex Pipe", "Replaces the chosen pipes with flex pipes.")
+                .add(typeof(CExtAddBendSymbols), "Add Bend Symbols", "Marks the pipe elbows of the floor plan with bend symbols.")
+                .add(typeof(CExtRemoveBendSymbols), "Remove Bend Symbols", "Deletes the bend symbols of the floor plan.")
+                .add(typeof(CExtBendChanger), "Bend Changer", "Gives the bends you pick the type of the first bend you pick.")
+                .add(typeof(CExtAddFireHydrantToDesignAreas), "Add Fire Hydrant to Design Areas", "Counts the fire hydrant you pick in the design areas you pick.")
+                .add(typeof(CExtResetNodeNumber), "Reset Node Number", "Clears the node numbers of the chosen networks.");
             electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools")
                 .add(typeof(CExtCablePacketRoute), "Cable Packet Route", "Routes a cable packet along the picked cable trays.")
                 .add(typeof(CExtCreateCablePacketConnection), "Create Cable Packet Connection", "Connects devices to a cable packet and draws their connection lines.")

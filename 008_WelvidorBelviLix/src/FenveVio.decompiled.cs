@@ -5,6 +5,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
+using System.Linq;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -257,7 +258,14 @@ public class CExtAddBendSymbols : CExtBaseCommand, Features.Common.IBatchFeature
 		return result;
 	}
 
-	private protected override bool performCommandTasks() => CommandNotImplemented.notify("Add Bend Symbols");
+	/// <summary>
+	/// Places a bend symbol at each pipe elbow of the active floor plan that has none.
+	/// </summary>
+	private protected override bool performCommandTasks()
+	{
+		Features.Piping.BendSymbols.add(m_document, m_document.ActiveView);
+		return true;
+	}
 }
 [CommandId(CommandId.CmdRevAddHydrantToDesignAreas)]
 [ARevDatasetDemand(true)]
@@ -265,7 +273,28 @@ public class CExtAddBendSymbols : CExtBaseCommand, Features.Common.IBatchFeature
 [Journaling(JournalingMode.NoCommandData)]
 public class CExtAddFireHydrantToDesignAreas : CExtBaseCommand
 {
-	private protected override bool performCommandTasks() => CommandNotImplemented.notify("Add Fire Hydrant to Design Areas");
+	/// <summary>
+	/// The fire hydrant the user picks is counted in each design area the user picks then, under
+	/// its size: 25, 45 or 70 mm, the nearest to its connector's diameter.
+	/// </summary>
+	private protected override bool performCommandTasks()
+	{
+		Element hydrant = m_document.GetElement(m_uiDocument.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, new Features.Common.ElementPredicateFilter(e => CRevElement.connectors(e).Any(c => c.Domain == Domain.DomainPiping)), CRevString.localStr(74430, "Select the fire hydrant")));
+		double diameter = UnitUtils.ConvertFromInternalUnits(CRevElement.connectors(hydrant).First(c => c.Domain == Domain.DomainPiping).Radius * 2, UnitTypeId.Millimeters);
+		CSharedParamId count = diameter < 35 ? CSharedParamId.sharedparam_fire_hydrants_25 : diameter < 57.5 ? CSharedParamId.sharedparam_fire_hydrants_45 : CSharedParamId.sharedparam_fire_hydrants_70;
+		List<Element> areas = m_uiDocument.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, new Features.Common.ElementPredicateFilter(e => e.LookupParameter(CParamDefs.name(count)) != null), CRevString.localStr(74431, "Select the design areas")).Select(m_document.GetElement).ToList();
+		using (Transaction transaction = new Transaction(m_document, CRevString.localStr(74432, "Add Fire Hydrant to Design Areas")))
+		{
+			transaction.Start();
+			foreach (Element area in areas)
+			{
+				Parameter parameter = area.LookupParameter(CParamDefs.name(count));
+				parameter.Set(parameter.AsInteger() + 1);
+			}
+			transaction.Commit();
+		}
+		return areas.Count > 0;
+	}
 }
 [ARevDatasetDemand(false)]
 [Transaction(TransactionMode.Manual)]
@@ -710,7 +739,25 @@ public class CExtAddPipingConnectionNode : CExtAddConnectionNode
 [ARevDatasetDemand(false)]
 public class CExtBendChanger : CExtBaseCommand
 {
-	private protected override bool performCommandTasks() => CommandNotImplemented.notify("Bend Changer");
+	/// <summary>
+	/// Gives the elbows the user picks the type of the elbow the user picks first.
+	/// </summary>
+	private protected override bool performCommandTasks()
+	{
+		Features.Common.ElementPredicateFilter elbows = new Features.Common.ElementPredicateFilter(e => CRevModellingUtil.isFitting(e, PartType.Elbow));
+		Element model = m_document.GetElement(m_uiDocument.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, elbows, CRevString.localStr(74440, "Select the bend whose type to use")));
+		IList<Reference> changed = m_uiDocument.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, elbows, CRevString.localStr(74441, "Select the bends to change"));
+		using (Transaction transaction = new Transaction(m_document, CRevString.localStr(74442, "Bend Changer")))
+		{
+			transaction.Start();
+			foreach (Reference reference in changed)
+			{
+				m_document.GetElement(reference).ChangeTypeId(model.GetTypeId());
+			}
+			transaction.Commit();
+		}
+		return changed.Count > 0;
+	}
 }
 [Journaling(JournalingMode.NoCommandData)]
 [CommandId(CommandId.CmdRevPipeWorkWaterSizing)]

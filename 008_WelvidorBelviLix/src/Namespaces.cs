@@ -60,3 +60,14 @@ namespace Welvidor.BelviLix.Features.Ventilation { }
 namespace Autodesk.Revit.DB.ExtensibleStorage { }
 namespace Welvidor.BelviLix.Models { }
 namespace Welvidor.BelviLix.Utils { }
+namespace Welvidor.BelviLixProperties { }
+namespace Welvidor.BelviLix.Access.WebService { }
+namespace Welvidor.Common.Data.ProductData { }
+namespace Welvidor.BelviLix.MEPProject.Loader { }
+namespace Welvidor.BelviLix.MEPProject.ProductFinder.Matchers { }
+namespace Welvidor.BelviLix.MEPProject.ProductFinder.Data { }
+namespace Welvidor.BelviLix.MEPProject.ProductUpdater.Validation { }
+namespace Welvidor.BelviLix.Updater { }
+namespace Welvidor.RevitAPI.Common.ProductData { }
+namespace Welvidor.RevitAPI.MEPProject.ProductUpdater { }
+namespace Welvidor.RevitAPI.MEPProject.ProductFinder.Matchers { }

@@ -35,5 +35,13 @@ namespace Welvidor.RevitAPI.Element
         {
             return (id ?? ElementId.InvalidElementId).Value;
         }
+
+        /// <summary>
+        /// The id of the 64-bit value.
+        /// </summary>
+        public static ElementId Create(long value)
+        {
+            return new ElementId(value);
+        }
     }
 }
