@@ -16,6 +16,12 @@ namespace Welvidor.BelviLix
   [CommandId(CommandId.AddDuctSeries)]
   public class CExtCreateDuctSeries : CExtBaseCommand
   {
-
+    /// <summary>
+    /// Makes the duct types of the dataset's duct series that the project lacks.
+    /// </summary>
+    private protected override bool performCommandTasks()
+    {
+      return CRevSeries.create(m_rdocument, "Duct");
+    }
   }
 }

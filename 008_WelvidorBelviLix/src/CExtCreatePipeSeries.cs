@@ -46,6 +46,15 @@ namespace Welvidor.BelviLix
     public class CExtCreatePipeSeries : CExtBaseCommand
     {
         /// <summary>
+        /// Makes the pipe types of the dataset's pipe series that the project lacks, and gives
+        /// their segments the sizes they lack.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            return CRevSeries.create(m_rdocument, "Pipe");
+        }
+
+        /// <summary>
         /// Returns true when the segment lists a nominal diameter equal to the given one. Both
         /// values go from internal units to millimetres before comparing, so the 0.0001 tolerance
         /// means 0.0001 mm.

@@ -41,5 +41,15 @@ namespace Welvidor.BelviLix
     [ARevDatasetDemand(true)]
     [ARevVirtualDbCategories(BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_PipeFitting)]
     [CommandId(CommandId.SewerSeries)]
-    public class CExtCreateSewerSeries : CExtBaseCommand {}
+    public class CExtCreateSewerSeries : CExtBaseCommand
+    {
+        /// <summary>
+        /// Makes the pipe types of the dataset's sewer series that the project lacks, and gives
+        /// their segments the sizes they lack.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            return CRevSeries.create(m_rdocument, "Sewer");
+        }
+    }
 }

@@ -37,7 +37,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.")
                 .add(typeof(CExtDuctToUnion), "Duct to Union", "Joins the ducts that meet end to end with union fittings.")
                 .add(typeof(CExtVAVZones), "VAV Zones", "Gives each VAV unit's air terminals its zone and the unit their flow.")
-                .add(typeof(CExtDuctProductionModelUpdaterNew), "Product Model Updater", "Gives the generic ducts and duct fittings a product type of the project.");
+                .add(typeof(CExtDuctProductionModelUpdaterNew), "Product Model Updater", "Gives the generic ducts and duct fittings a product type of the project.")
+                .add(typeof(CExtCreateDuctSeries), "Duct Series", "Makes the duct types of the dataset's duct series.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
@@ -58,7 +59,10 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtRemoveBendSymbols), "Remove Bend Symbols", "Deletes the bend symbols of the floor plan.")
                 .add(typeof(CExtBendChanger), "Bend Changer", "Gives the bends you pick the type of the first bend you pick.")
                 .add(typeof(CExtAddFireHydrantToDesignAreas), "Add Fire Hydrant to Design Areas", "Counts the fire hydrant you pick in the design areas you pick.")
-                .add(typeof(CExtResetNodeNumber), "Reset Node Number", "Clears the node numbers of the chosen networks.");
+                .add(typeof(CExtResetNodeNumber), "Reset Node Number", "Clears the node numbers of the chosen networks.")
+                .add(typeof(CExtCreatePipeSeries), "Pipe Series", "Makes the pipe types of the dataset's pipe series.")
+                .add(typeof(CExtCreateSewerSeries), "Sewer Series", "Makes the pipe types of the dataset's sewer series.")
+                .add(typeof(CExtPipeSeriesDataInjection), "Pipe Series Updater", "Gives the pipes sizes their series list.");
             electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools")
                 .add(typeof(CExtCablePacketRoute), "Cable Packet Route", "Routes a cable packet along the picked cable trays.")
                 .add(typeof(CExtCreateCablePacketConnection), "Create Cable Packet Connection", "Connects devices to a cable packet and draws their connection lines.")

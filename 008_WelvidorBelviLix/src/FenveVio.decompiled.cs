@@ -874,4 +874,21 @@ public class CExtPipeSeriesDataInjection : CExtDataInjection
 			return result;
 		}
 	}
+
+	/// <summary>
+	/// A pipe whose diameter its series' segment doesn't list takes the segment's nearest size at
+	/// least as large, or its largest.
+	/// </summary>
+	private protected override bool inject(Element element)
+	{
+		Autodesk.Revit.DB.Plumbing.PipeSegment segment = (element as Autodesk.Revit.DB.Plumbing.Pipe)?.PipeSegment;
+		double diameter = (element as MEPCurve)?.Diameter ?? 0.0;
+		List<double> sizes = segment?.GetSizes().Select(s => s.NominalDiameter).OrderBy(d => d).ToList();
+		if (segment == null || sizes.Count == 0 || CExtCreatePipeSeries.hasSize(segment, diameter))
+		{
+			return false;
+		}
+		element.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(sizes.Where(d => d >= diameter).DefaultIfEmpty(sizes.Last()).First());
+		return true;
+	}
 }

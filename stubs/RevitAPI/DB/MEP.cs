@@ -260,7 +260,7 @@ namespace Autodesk.Revit.DB.Plumbing
     {
         public Pipe() { m_category = BuiltInCategory.OST_PipeCurves; }
         public PipeType PipeType => Document?.GetElement(m_typeId) as PipeType;
-        public PipeSegment PipeSegment => null;
+        public PipeSegment PipeSegment => Document?.GetElement(get_Parameter(BuiltInParameter.RBS_PIPE_SEGMENT_PARAM)?.AsElementId() ?? PipeType?.RoutingPreferenceManager.segmentId() ?? ElementId.InvalidElementId) as PipeSegment;
         public static Pipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, XYZ start, XYZ end)
             => MEPCurveFactory.create(new Pipe(), document, systemTypeId, pipeTypeId, levelId, start, end, "Pipe");
     }
