@@ -70,6 +70,19 @@ namespace Welvidor.RevitCommonUtils
             return read(element.LookupParameter(CParamDefs.name(id)), ref value, null);
         }
 
+        public bool setValue<T>(String name, T value)
+        {
+            return write(m_element.LookupParameter(name), value, null);
+        }
+
+        /// <summary>
+        /// Whether the element has a parameter of the name.
+        /// </summary>
+        public bool paramExists(String name)
+        {
+            return m_element.LookupParameter(name) != null;
+        }
+
         public void Dispose()
         {
         }

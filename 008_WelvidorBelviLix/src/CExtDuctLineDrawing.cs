@@ -68,6 +68,11 @@ namespace Welvidor.BelviLix
             return result;
         }
 
+        protected override Family loadLineFamilyFromDisk()
+        {
+            return CRevModellingUtil.family( m_document, "Duct Line" );
+        }
+
         protected static string m_VmId;
     }
 }

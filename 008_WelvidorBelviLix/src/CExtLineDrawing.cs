@@ -47,6 +47,35 @@ namespace Welvidor.BelviLix
         // Loads the line family from disk and returns it.
         protected abstract Family loadLineFamilyFromDisk();                        
 
+        /// <summary>
+        /// The user chooses a line type of the project's line families, loaded from disk when it
+        /// has none, and draws lines of it through the points picked.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            List< Family > families = Welvidor.BelviLix.Features.Common.LineDrawing.families( m_document, isSupportedLineType );
+            if( families.Count == 0 )
+            {
+                using( Transaction transaction = new Transaction( m_document, CRevString.localStr( 74522, "Load Line Family" ) ) )
+                {
+                    transaction.Start();
+                    families.Add( loadLineFamilyFromDisk() );
+                    transaction.Commit();
+                }
+            }
+            if( !chooseLineType( families ) )
+            {
+                return false;
+            }
+            return Welvidor.BelviLix.Features.Common.LineDrawing.draw( m_uiDocument, m_selectedFamilySymbol ) > 0;
+        }
+
+        // The window is made here, apart, so that the command runs up to it where WPF is missing.
+        private bool chooseLineType( List< Family > families )
+        {
+            return showWindow( new LineDrawingWindow(), families );
+        }
+
         //! Selected family symbol
         protected FamilySymbol m_selectedFamilySymbol;
 

@@ -67,6 +67,11 @@ namespace Welvidor.BelviLix
             return result;
         }
 
+        protected override Family loadLineFamilyFromDisk()
+        {
+            return CRevModellingUtil.family( m_document, "Wire Line" );
+        }
+
         protected static string m_VmId;
     }
 }

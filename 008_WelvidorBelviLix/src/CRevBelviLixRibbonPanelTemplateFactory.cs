@@ -38,7 +38,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtDuctToUnion), "Duct to Union", "Joins the ducts that meet end to end with union fittings.")
                 .add(typeof(CExtVAVZones), "VAV Zones", "Gives each VAV unit's air terminals its zone and the unit their flow.")
                 .add(typeof(CExtDuctProductionModelUpdaterNew), "Product Model Updater", "Gives the generic ducts and duct fittings a product type of the project.")
-                .add(typeof(CExtCreateDuctSeries), "Duct Series", "Makes the duct types of the dataset's duct series.");
+                .add(typeof(CExtCreateDuctSeries), "Duct Series", "Makes the duct types of the dataset's duct series.")
+                .add(typeof(CExtDuctLineDrawing), "Duct Line Drawing", "Draws duct lines of the chosen type through the points you pick.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
@@ -62,7 +63,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtResetNodeNumber), "Reset Node Number", "Clears the node numbers of the chosen networks.")
                 .add(typeof(CExtCreatePipeSeries), "Pipe Series", "Makes the pipe types of the dataset's pipe series.")
                 .add(typeof(CExtCreateSewerSeries), "Sewer Series", "Makes the pipe types of the dataset's sewer series.")
-                .add(typeof(CExtPipeSeriesDataInjection), "Pipe Series Updater", "Gives the pipes sizes their series list.");
+                .add(typeof(CExtPipeSeriesDataInjection), "Pipe Series Updater", "Gives the pipes sizes their series list.")
+                .add(typeof(CExtPipeLineDrawing), "Pipe Line Drawing", "Draws pipe lines of the chosen type through the points you pick.");
             electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools")
                 .add(typeof(CExtCablePacketRoute), "Cable Packet Route", "Routes a cable packet along the picked cable trays.")
                 .add(typeof(CExtCreateCablePacketConnection), "Create Cable Packet Connection", "Connects devices to a cable packet and draws their connection lines.")
@@ -75,7 +77,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtCableTrayFilling), "Cable Tray Filling", "Draws how the cables of the chosen cable packets fill a cable tray's slots.")
                 .add(typeof(CExtEditCableTrayFilling), "Edit Cable Tray Filling", "Opens a cable tray filling again and draws it anew.")
                 .add(typeof(CExtCreateGenericDistributionBox), "Generic Distribution Box", "Places a distribution box of the sizes, height and classification you give.")
-                .add(typeof(CExtUpdateGenericDistributionBox), "Update Generic Distribution Box", "Gives the chosen distribution boxes new sizes, height and classification.");
+                .add(typeof(CExtUpdateGenericDistributionBox), "Update Generic Distribution Box", "Gives the chosen distribution boxes new sizes, height and classification.")
+                .add(typeof(CExtWireLineDrawing), "Wire Line Drawing", "Draws wire lines of the chosen type through the points you pick.");
             electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation")
                 .add(typeof(CExtEKlimaxExport), "Export to EKlimax", "Exports the electrical equipment and devices to an EKlimax file.");
             circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits")

@@ -71,3 +71,8 @@ namespace Welvidor.BelviLix.Updater { }
 namespace Welvidor.RevitAPI.Common.ProductData { }
 namespace Welvidor.RevitAPI.MEPProject.ProductUpdater { }
 namespace Welvidor.RevitAPI.MEPProject.ProductFinder.Matchers { }
+namespace RevitCommonUtils.Logging { }
+namespace WPFAPI.VM.Interfaces { }
+namespace WPFAPI.GUI.Utilities { }
+namespace BelviLix.RevitAPI { }
+namespace BelviLix.Revit.Common.Element { }

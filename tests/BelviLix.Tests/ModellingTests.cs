@@ -131,5 +131,40 @@ namespace BelviLix.Tests
             Assert.Equal(Result.Succeeded, Run<CExtDuctProductionModelUpdaterNew>(host));
             Assert.All(new[] { 100, 101, 102 }, id => Assert.Equal(35, host.Get<Element>(id).GetTypeId().Value));
         }
+
+        [Theory]
+        [InlineData(typeof(CExtDuctLineDrawing), "Duct Line")]
+        [InlineData(typeof(CExtPipeLineDrawing), "Pipe Line")]
+        [InlineData(typeof(CExtWireLineDrawing), "Wire Line")]
+        public void ALineDrawingCommandLoadsItsLineFamilyAndReachesItsWindow(Type command, string family)
+        {
+            Host host = Model("");
+
+            // WPF does not run under Mono: the line type window is as far as the command gets here. The window type,
+            // met first in the override's signature, would fail the command's own load; the host's start-up meets it before.
+            try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(CExtLineDrawing).Assembly.GetType("Welvidor.BelviLix.GUI.Views.LineDrawingWindow").TypeHandle); } catch (Exception) { }
+            Assert.Equal(Result.Failed, host.Run((IExternalCommand)Activator.CreateInstance(command), out string message));
+            Assert.Contains("PresentationFramework", message);
+            Assert.Single(Welvidor.BelviLix.Features.Common.LineDrawing.families(host.Doc, s => s.LookupParameter(family + " Type") != null));
+        }
+
+        [Fact]
+        public void TheChosenLineTypeIsDrawnFromPointToPointUntilEsc()
+        {
+            Host host = Model("{ \"point\": [0, 0, 0] }, { \"point\": [10, 0, 0] }, { \"point\": [10, 5, 0] }");
+            using (Transaction t = new Transaction(host.Doc, "load"))
+            {
+                t.Start();
+                CRevModellingUtil.family(host.Doc, "Duct Line");
+                t.Commit();
+            }
+            var families = Welvidor.BelviLix.Features.Common.LineDrawing.families(host.Doc, s => s.LookupParameter("Duct Line Type") != null);
+            var vm = new Welvidor.BelviLix.ViewModels.CRevDuctLineDrawingVM(host.Doc, families);
+
+            Assert.Equal(2, Welvidor.BelviLix.Features.Common.LineDrawing.draw(host.UIApp.ActiveUIDocument, vm.selectedFamilySymbol));
+            FamilyInstance[] lines = new FilteredElementCollector(host.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(i => i.GetTypeId() == vm.selectedFamilySymbol.Id).ToArray();
+            Assert.Equal(new[] { 10.0, 5.0 }, lines.Select(l => ((LocationCurve)l.Location).Curve.Length));
+            Assert.All(lines, l => Assert.Equal(host.Doc.ActiveView.Id, l.OwnerViewId));
+        }
     }
 }
