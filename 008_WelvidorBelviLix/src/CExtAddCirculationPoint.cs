@@ -26,6 +26,33 @@ namespace Welvidor.BelviLix
     }
 
     /// <summary>
+    /// Installs the circulation point at the open end of the pipe the user picks, joined to it,
+    /// and sizes it by the pipe.
+    /// </summary>
+    private protected bool installProductNew(CRevProduct product)
+    {
+      Connector curveConnector;
+      FamilyInstance instance = new CRevProductInstaller(m_uiDocument, product).installAtOpenEnd(out curveConnector);
+      using (Transaction transaction = new Transaction(m_document, CRevString.localStr(74542, "Circulation point size")))
+      using (CRevElement revElement = new CRevElement(instance))
+      {
+        transaction.Start();
+        setSize(revElement);
+        transaction.Commit();
+      }
+      return true;
+    }
+
+    /// <summary>
+    /// A circulation point takes its size from its pipe, so nothing is asked.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    override private protected unsafe bool getInstallationData(CRevProduct product, CMrvDeviceInstallationInfo* iData)
+    {
+      return (true);
+    }
+
+    /// <summary>
     /// Sets MC_R to half the diameter of each adjoining pipe, looking through one fitting; for
     /// example a 0.1 diameter gives 0.05. With several pipes, the last one wins.
     /// </summary>

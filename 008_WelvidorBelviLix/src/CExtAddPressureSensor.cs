@@ -6,7 +6,8 @@ using Welvidor.BelviLix.Command;
 namespace Welvidor.BelviLix
 {
   /// <summary>
-  /// Placeholder command for adding a sensor; all behaviour comes from the base command.
+  /// Adds a sensor where the user picks on a duct or pipe: the family Pressure Sensor, loaded from
+  /// Families/Pressure Sensor.rfa beside the add-in when the project has none.
   /// </summary>
   [ARevDatasetDemand(false)]
   [Journaling(JournalingMode.UsingCommandData)]
@@ -14,6 +15,10 @@ namespace Welvidor.BelviLix
   [CommandId(CommandId.AddSensor)]
   public class CExtAddPressureSensor : CExtBaseCommand
   {
-
+    private protected override bool performCommandTasks()
+    {
+      CRevModellingUtil.placeOnCurve(m_uiDocument, "Pressure Sensor", CRevString.localStr(74531, "Add Pressure Sensor"));
+      return true;
+    }
   }
 }

@@ -7,7 +7,8 @@ using Welvidor.BelviLix.Command;
 namespace Welvidor.BelviLix
 {
   /// <summary>
-  /// Placeholder command for adding a sound source; all behaviour comes from the base command.
+  /// Adds a sound source where the user picks on a duct or pipe: the family Sound Source, loaded from
+  /// Families/Sound Source.rfa beside the add-in when the project has none.
   /// </summary>
   [ARevDatasetDemand(false)]
   [Journaling(JournalingMode.UsingCommandData)]
@@ -15,6 +16,10 @@ namespace Welvidor.BelviLix
   [CommandId(CommandId.AddSource)]
   public class CExtAddSoundSource : CExtBaseCommand
   {
-
+    private protected override bool performCommandTasks()
+    {
+      CRevModellingUtil.placeOnCurve(m_uiDocument, "Sound Source", CRevString.localStr(74531, "Add Sound Source"));
+      return true;
+    }
   }
 }

@@ -39,7 +39,10 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtVAVZones), "VAV Zones", "Gives each VAV unit's air terminals its zone and the unit their flow.")
                 .add(typeof(CExtDuctProductionModelUpdaterNew), "Product Model Updater", "Gives the generic ducts and duct fittings a product type of the project.")
                 .add(typeof(CExtCreateDuctSeries), "Duct Series", "Makes the duct types of the dataset's duct series.")
-                .add(typeof(CExtDuctLineDrawing), "Duct Line Drawing", "Draws duct lines of the chosen type through the points you pick.");
+                .add(typeof(CExtDuctLineDrawing), "Duct Line Drawing", "Draws duct lines of the chosen type through the points you pick.")
+                .add(typeof(Install.CExtVentilationProductInstall), "Install", "Installs a ventilation product like the one you pick at each point you pick.")
+                .add(typeof(CExtAddPressureSensor), "Add Pressure Sensor", "Adds a pressure sensor where you pick on a duct.")
+                .add(typeof(CExtAddSoundSource), "Add Sound Source", "Adds a sound source where you pick on a duct.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
@@ -64,7 +67,10 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtCreatePipeSeries), "Pipe Series", "Makes the pipe types of the dataset's pipe series.")
                 .add(typeof(CExtCreateSewerSeries), "Sewer Series", "Makes the pipe types of the dataset's sewer series.")
                 .add(typeof(CExtPipeSeriesDataInjection), "Pipe Series Updater", "Gives the pipes sizes their series list.")
-                .add(typeof(CExtPipeLineDrawing), "Pipe Line Drawing", "Draws pipe lines of the chosen type through the points you pick.");
+                .add(typeof(CExtPipeLineDrawing), "Pipe Line Drawing", "Draws pipe lines of the chosen type through the points you pick.")
+                .add(typeof(Install.CExtPipingProductInstall), "Install", "Installs a piping product like the one you pick at each point you pick.")
+                .add(typeof(CExtAddCirculationPoint), "Add Circulation Point", "Adds a circulation point like the one you pick at a pipe's open end.")
+                .add(typeof(CExtAddPipingConnectionNode), "Add Connection Node", "Adds a connection node with its design data at a pipe's open end.");
             electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools")
                 .add(typeof(CExtCablePacketRoute), "Cable Packet Route", "Routes a cable packet along the picked cable trays.")
                 .add(typeof(CExtCreateCablePacketConnection), "Create Cable Packet Connection", "Connects devices to a cable packet and draws their connection lines.")
@@ -78,7 +84,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtEditCableTrayFilling), "Edit Cable Tray Filling", "Opens a cable tray filling again and draws it anew.")
                 .add(typeof(CExtCreateGenericDistributionBox), "Generic Distribution Box", "Places a distribution box of the sizes, height and classification you give.")
                 .add(typeof(CExtUpdateGenericDistributionBox), "Update Generic Distribution Box", "Gives the chosen distribution boxes new sizes, height and classification.")
-                .add(typeof(CExtWireLineDrawing), "Wire Line Drawing", "Draws wire lines of the chosen type through the points you pick.");
+                .add(typeof(CExtWireLineDrawing), "Wire Line Drawing", "Draws wire lines of the chosen type through the points you pick.")
+                .add(typeof(Install.CExtElectricalProductInstall), "Install", "Installs an electrical product like the one you pick at each point you pick.");
             electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation")
                 .add(typeof(CExtEKlimaxExport), "Export to EKlimax", "Exports the electrical equipment and devices to an EKlimax file.");
             circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits")

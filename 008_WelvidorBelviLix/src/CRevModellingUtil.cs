@@ -48,6 +48,28 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
+        /// Places the first type of the family on the duct or pipe the user picks, where it is picked,
+        /// on the segment's level.
+        /// </summary>
+        public static FamilyInstance placeOnCurve(UIDocument uiDocument, string familyName, string transactionName)
+        {
+            Document document = uiDocument.Document;
+            Reference reference = uiDocument.Selection.PickObject(ObjectType.Element, new ElementPredicateFilter(e => e is Autodesk.Revit.DB.Mechanical.Duct || e is Autodesk.Revit.DB.Plumbing.Pipe),
+                CRevString.localStr(74530, "Select the point on a duct or pipe where to add it"));
+            MEPCurve curve = (MEPCurve)document.GetElement(reference);
+            XYZ point = ((LocationCurve)curve.Location).Curve.Project(reference.GlobalPoint).XYZPoint;
+            using (Transaction transaction = new Transaction(document, transactionName))
+            {
+                transaction.Start();
+                FamilySymbol symbol = family(document, familyName).Symbols()[0];
+                symbol.Activate();
+                FamilyInstance instance = document.Create.NewFamilyInstance(point, symbol, curve.ReferenceLevel, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                transaction.Commit();
+                return instance;
+            }
+        }
+
+        /// <summary>
         /// The family of the name, loaded from Families/&lt;name&gt;.rfa beside the add-in when the
         /// project has none, in the transaction open on the document.
         /// </summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
@@ -28,6 +29,30 @@ namespace Welvidor.BelviLix
                 FamilyInstance instance = document.Create.NewFamilyInstance(point, m_product.familySymbol, document.ActiveView?.GenLevel, StructuralType.NonStructural);
                 transaction.Commit();
                 return instance.Id;
+            }
+        }
+
+        /// <summary>
+        /// The product instance placed at the open end of the duct or pipe the user picks near it, on
+        /// its level, joined to it; the end's connector is given back.
+        /// </summary>
+        public FamilyInstance installAtOpenEnd(out Connector curveConnector)
+        {
+            Document document = m_uiDocument.Document;
+            Reference reference = m_uiDocument.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element,
+                new Features.Common.ElementPredicateFilter(e => e is MEPCurve && CRevElement.connectors(e).Any(c => !c.IsConnected)),
+                CRevString.localStr(74540, "Select a duct or pipe near its open end"));
+            MEPCurve curve = (MEPCurve)document.GetElement(reference);
+            curveConnector = CRevElement.connectors(curve).Where(c => !c.IsConnected).OrderBy(c => c.Origin.DistanceTo(reference.GlobalPoint)).First();
+            using (Transaction transaction = new Transaction(document, CRevString.localStr(74541, "Add Product")))
+            {
+                transaction.Start();
+                m_product.familySymbol.Activate();
+                FamilyInstance instance = document.Create.NewFamilyInstance(curveConnector.Origin, m_product.familySymbol, curve.ReferenceLevel, StructuralType.NonStructural);
+                Domain domain = curveConnector.Domain;
+                CRevElement.connectors(instance).FirstOrDefault(c => c.Domain == domain)?.ConnectTo(curveConnector);
+                transaction.Commit();
+                return instance;
             }
         }
 

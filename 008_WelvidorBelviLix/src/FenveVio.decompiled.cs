@@ -486,8 +486,72 @@ public class CExtAddConnectionNode : CExtAddProduct
 	[return: MarshalAs(UnmanagedType.U1)]
 	private protected override bool performCommandTasks()
 	{
+		if (!init())
+		{
+			return false;
+		}
 		bool result = base.performCommandTasks();
 		return result;
+	}
+
+	/// <summary>
+	/// The node is the first type of the family of the node's file, loaded from Families beside
+	/// the add-in when the project has none.
+	/// </summary>
+	private protected override CRevProduct selectProduct()
+	{
+		using (Transaction transaction = new Transaction(m_document, CRevString.localStr(62002, "Connection node")))
+		{
+			transaction.Start();
+			Family family = CRevModellingUtil.family(m_document, filename);
+			transaction.Commit();
+			return new CRevProduct(Welvidor.RevitAPI.Element.FamilyExtension.Symbols(family)[0]);
+		}
+	}
+
+	/// <summary>
+	/// Installs the node at the open end of the duct or pipe the user picks, joined to it; the
+	/// pipe's system gives the node's pipe type. Then the node's data are edited and saved.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	private protected override bool installProduct(CRevProduct product)
+	{
+		Connector connector;
+		familySymbol = product.familySymbol;
+		familyInstance = new CRevProductInstaller(m_uiDocument, product).installAtOpenEnd(out connector);
+		curveConnector = connector;
+		installationPoint = connector.Origin;
+		installationLevel = ((MEPCurve)connector.Owner).ReferenceLevel;
+		MEPSystemType systemType = m_document.GetElement(connector.Owner.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM)?.AsElementId() ?? ElementId.InvalidElementId) as MEPSystemType;
+		pipeType = pipeTypeOf(systemType?.SystemClassification ?? MEPSystemClassification.UndefinedSystemClassification);
+		return editData();
+	}
+
+	/// <summary>
+	/// The node's pipe type by its system: 11 heating and cooling, 21 domestic cold and 22 hot
+	/// water, 31 sprinkler, 40 drainage, 45 gas (other pipe); 0 for none of these.
+	/// </summary>
+	internal static int pipeTypeOf(MEPSystemClassification classification)
+	{
+		switch (classification)
+		{
+			case MEPSystemClassification.SupplyHydronic: case MEPSystemClassification.ReturnHydronic: return 11;
+			case MEPSystemClassification.DomesticColdWater: return 21;
+			case MEPSystemClassification.DomesticHotWater: return 22;
+			case MEPSystemClassification.FireProtectWet: case MEPSystemClassification.FireProtectDry: case MEPSystemClassification.FireProtectPreaction: case MEPSystemClassification.FireProtectOther: return 31;
+			case MEPSystemClassification.Sanitary: case MEPSystemClassification.Vent: case MEPSystemClassification.Storm: return 40;
+			case MEPSystemClassification.OtherPipe: return 45;
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// Edits the placed node's data and saves them; a node without data of its own only saves.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected virtual bool editData()
+	{
+		return saveData();
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -692,6 +756,58 @@ public class CExtAddPipingConnectionNode : CExtAddConnectionNode
 		{
 			((IDisposable)transaction)?.Dispose();
 		}
+	}
+
+	/// <summary>
+	/// The node is the piping connection node family.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected override bool init()
+	{
+		filename = "Piping Connection Node";
+		return base.init();
+	}
+
+	/// <summary>
+	/// The node data window edits the node's data; its OK saves them.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected override bool editData()
+	{
+		Welvidor.BelviLix.ViewModels.CRevPipingConnectionNodeVM vm = new Welvidor.BelviLix.ViewModels.CRevPipingConnectionNodeVM(pipeType);
+		return showNodeDataWindow(vm) && accept(vm);
+	}
+
+	// The window is made here, apart, so that the command runs up to it where WPF is missing.
+	private bool showNodeDataWindow(Welvidor.BelviLix.ViewModels.CRevPipingConnectionNodeVM vm)
+	{
+		return Welvidor.WPFAPI.Views.Utils.WindowManager.Instance.ShowWindow(new GUI.Views.PipingConnectionNodeWindow(), vm, pipeType == 31 ? m_VmIdSprinkler : m_VmId, true);
+	}
+
+	/// <summary>
+	/// Takes the data the window gives and saves them on the placed node.
+	/// </summary>
+	internal bool accept(Welvidor.BelviLix.ViewModels.CRevPipingConnectionNodeVM vm)
+	{
+		m_comments = vm.Comments;
+		m_qv = vm.Qv;
+		m_dp = vm.Dp;
+		m_nominalFlowSum = vm.NominalFlowSum;
+		m_maximumNominalFlow = vm.MaximumNominalFlow;
+		m_power = vm.Power;
+		m_sumOfLuOrCoefficient = vm.SumOfLuOrCoefficient;
+		m_numberOfDevices = vm.NumberOfDevices;
+		m_continuousFlow = vm.ContinuousFlow;
+		m_volume = vm.Volume;
+		m_useTemperatureDifference = vm.UseTemperatureDifference;
+		m_temperatureDifference = vm.TemperatureDifference;
+		m_useHigherHeating = vm.UseHigherHeating;
+		m_numberOfSprinklers = vm.NumberOfSprinklers;
+		m_uniEn10779InUse = vm.UniEn10779InUse;
+		m_numberOfFireHydrantsSize25 = vm.FireHydrantsSize25;
+		m_numberOfFireHydrantsSize45 = vm.FireHydrantsSize45;
+		m_numberOfFireHydrantsSize70 = vm.FireHydrantsSize70;
+		return saveData();
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

@@ -19,7 +19,6 @@ namespace MCR.API.Operations.Context { }
 namespace MCR.ELV.DTO.Parameters { }
 namespace MCR.HVAC.DTO.Parameters { }
 namespace MCR.API.DTO { }
-namespace Welvidor.RevitAPI.Common { }
 namespace Welvidor.Utilities { }
 namespace MCREV { }
 namespace MCREV_API { }
@@ -76,3 +75,4 @@ namespace WPFAPI.VM.Interfaces { }
 namespace WPFAPI.GUI.Utilities { }
 namespace BelviLix.RevitAPI { }
 namespace BelviLix.Revit.Common.Element { }
+namespace Welvidor.BelviLix.GUI.UserControls { }

@@ -21,6 +21,7 @@ namespace Autodesk.Revit.Creation
             m_doc.checkModifiable();
             FamilyInstance fi = new FamilyInstance { m_typeId = symbol.Id, Location = new LocationPoint(location) };
             fi.m_category = symbol.m_category;
+            Fittings.fromType(fi, symbol, location);
             m_doc.addElement(fi, symbol.Name);
             return fi;
         }

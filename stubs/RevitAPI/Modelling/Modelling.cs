@@ -59,6 +59,30 @@ namespace Autodesk.Revit.DB
 
     internal static class Fittings
     {
+        /// <summary>
+        /// What the family gives each new instance of the type: the instance parameters in its props
+        /// "instanceParameters" (name and default value pairs; a number is a double parameter, a text a text
+        /// one) and the connectors in its props "connectors" (eight numbers each: the offset from the
+        /// instance's point, the direction, the radius and the Domain).
+        /// </summary>
+        internal static void fromType(FamilyInstance instance, FamilySymbol symbol, XYZ location)
+        {
+            List<object> p = symbol.m_props.TryGetValue("instanceParameters", out object ps) ? (List<object>)ps : new List<object>();
+            for (int i = 0; i + 1 < p.Count; i += 2)
+                instance.AddParameter((string)p[i], Element.storageOf(p[i + 1]), p[i + 1], default, System.Enum.TryParse((string)p[i], out BuiltInParameter bip) ? bip : BuiltInParameter.INVALID);
+            if (!symbol.m_props.TryGetValue("connectors", out object c)) return;
+            List<double> v = ((List<object>)c).Select(System.Convert.ToDouble).ToList();
+            instance.m_connectors = new ConnectorManager(instance);
+            for (int i = 0; i + 7 < v.Count; i += 8)
+            {
+                Connector connector = instance.m_connectors.add();
+                connector.Origin = location.Add(new XYZ(v[i], v[i + 1], v[i + 2]));
+                connector.m_direction = new XYZ(v[i + 3], v[i + 4], v[i + 5]);
+                connector.Radius = v[i + 6];
+                connector.Domain = (Domain)(int)v[i + 7];
+            }
+        }
+
         internal static void copy(Connector from, Connector to, XYZ origin, XYZ direction)
         {
             to.Origin = origin; to.m_direction = direction; to.Domain = from.Domain; to.Shape = from.Shape; to.ConnectorType = from.ConnectorType;

@@ -25,5 +25,13 @@ namespace Welvidor.BelviLix.Common.Element
             }
             return !document.IsWorkshared || Autodesk.Revit.DB.WorksharingUtils.GetCheckoutStatus(document, id) != Autodesk.Revit.DB.CheckoutStatus.OwnedByOtherUser;
         }
+
+        /// <summary>
+        /// The id's 64-bit value.
+        /// </summary>
+        public static long GetValue(this Autodesk.Revit.DB.ElementId id)
+        {
+            return id.Value;
+        }
     }
 }

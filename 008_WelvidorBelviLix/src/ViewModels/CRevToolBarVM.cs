@@ -1,0 +1,11 @@
+using Welvidor.WPFAPI.ViewModels;
+
+namespace Welvidor.BelviLix.ViewModels
+{
+    /// <summary>
+    /// The view model of a tool window's tool bar.
+    /// </summary>
+    public class CRevToolBarVM : WindowVM
+    {
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Welvidor.BelviLix;
+using Welvidor.BelviLix.Install;
+using Welvidor.BelviLix.ViewModels;
+using Xunit;
+
+namespace BelviLix.Tests
+{
+    public class ProductTests
+    {
+        private static Host Model(string picks)
+        {
+            Host host = ModellingTests.Model(picks);
+            sm_loaded = new FilteredElementCollector(host.Doc).ToElementIds().Select(id => id.Value).ToArray();
+            return host;
+        }
+
+        private static long[] sm_loaded;
+
+        /// <summary>The instances passing the test that the model file doesn't hold.</summary>
+        private static FamilyInstance[] Added(Host host, Func<FamilyInstance, bool> test)
+            => new FilteredElementCollector(host.Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(i => !sm_loaded.Contains(i.Id.Value) && test(i)).ToArray();
+
+        [Fact]
+        public void ACirculationPointIsJoinedToThePipesOpenEndAndSizedByIt()
+        {
+            Host host = Model("{ \"element\": 190 }, { \"element\": 115, \"point\": [20.5, 11.9, 8.0] }");
+
+            Assert.Equal(Result.Succeeded, host.Run(new CExtAddCirculationPoint(), out _));
+            FamilyInstance point = Added(host, i => i.GetTypeId().Value == 61).Single();
+            Assert.True(new XYZ(20.5, 12.0, 8.0).IsAlmostEqualTo(((LocationPoint)point.Location).Point));
+            Assert.Equal(0.0443, point.LookupParameter("MC_R").AsDouble(), 6);
+        }
+
+        [Theory]
+        [InlineData(typeof(CExtAddPressureSensor), "Pressure Sensor")]
+        [InlineData(typeof(CExtAddSoundSource), "Sound Source")]
+        public void ASensorOrSoundSourceIsPlacedOnTheDuctWhereItIsPicked(Type command, string family)
+        {
+            Host host = Model("{ \"element\": 102, \"point\": [25.0, 0.1, 9.0] }");
+
+            Assert.Equal(Result.Succeeded, host.Run((IExternalCommand)Activator.CreateInstance(command), out _));
+            FamilyInstance added = Added(host, i => i.Symbol.Family?.Name == family).Single();
+            Assert.True(new XYZ(25.0, 0.0, 9.0).IsAlmostEqualTo(((LocationPoint)added.Location).Point));
+            Assert.Equal(10, added.LevelId.Value);
+        }
+
+        [Fact]
+        public void APipingConnectionNodeJoinsThePipeEndAndItsWindowsOkSavesTheDataOfThePipeType()
+        {
+            Host host = Model("{ \"element\": 110, \"point\": [0.1, 5.0, 8.0] }");
+            CExtAddPipingConnectionNode command = new CExtAddPipingConnectionNode();
+
+            // WPF does not run under Mono: the node data window is as far as the command gets here.
+            Assert.Equal(Result.Failed, host.Run(command, out string message));
+            Assert.Contains("PresentationFramework", message);
+            FamilyInstance node = Added(host, i => i.Symbol.Family?.Name == "Piping Connection Node").Single();
+            Assert.True(CRevElement.connectors(node)[0].IsConnectedTo(host.Get<MEPCurve>(110).ConnectorManager.Lookup(0)));
+
+            // The heating pipe makes the node one of pipe type 11: pressure drop, volume, power and temperature difference.
+            Assert.True(command.accept(new CRevPipingConnectionNodeVM(11) { Comments = "to building B", Dp = 12.0, Volume = 40.0, Power = 5000.0, Qv = 3.0 }));
+            Assert.Equal("to building B", node.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS).AsString());
+            Assert.Equal(12.0, UnitUtils.ConvertFromInternalUnits(node.LookupParameter("2065").AsDouble(), UnitTypeId.Kilopascals), 6);
+            Assert.Equal(40.0, UnitUtils.ConvertFromInternalUnits(node.LookupParameter("sharedparam_volume").AsDouble(), UnitTypeId.Liters), 6);
+            Assert.Equal(0.0, node.LookupParameter("2009").AsDouble());
+        }
+
+        [Theory]
+        [InlineData(MEPSystemClassification.ReturnHydronic, 11)]
+        [InlineData(MEPSystemClassification.DomesticHotWater, 22)]
+        [InlineData(MEPSystemClassification.FireProtectDry, 31)]
+        [InlineData(MEPSystemClassification.OtherPipe, 45)]
+        [InlineData(MEPSystemClassification.SupplyAir, 0)]
+        public void TheNodesPipeTypeFollowsItsSystem(MEPSystemClassification classification, int pipeType)
+        {
+            Assert.Equal(pipeType, CExtAddConnectionNode.pipeTypeOf(classification));
+        }
+
+        [Fact]
+        public void ProductInstallPlacesAProductOfItsDisciplineAtEachPickedPoint()
+        {
+            // The hydrant, a piping product, is refused by the ventilation install; the diffuser is taken.
+            Host host = Model("{ \"element\": 140 }, { \"element\": 170 }, { \"point\": [35.0, 5.0, 9.0] }, { \"point\": [35.0, 10.0, 9.0] }");
+
+            Assert.Equal(Result.Succeeded, host.Run(new CExtVentilationProductInstall(), out _));
+            Assert.Equal(new[] { 5.0, 10.0 }, Added(host, i => i.GetTypeId().Value == 52).Select(i => ((LocationPoint)i.Location).Point.Y));
+        }
+    }
+}
