@@ -98,7 +98,8 @@ namespace Welvidor.BelviLix
             schematicEditPanelTemplate = new CRevRibbonPanelTemplate("Schematic Edit");
             schematicLinkPanelTemplate = new CRevRibbonPanelTemplate("Schematic Links");
             schematicElectricalPanelTemplate = new CRevRibbonPanelTemplate("Schematic Electrical");
-            utilityToolsPanelTemplate = new CRevRibbonPanelTemplate("Utilities");
+            utilityToolsPanelTemplate = new CRevRibbonPanelTemplate("Utilities")
+                .add(typeof(Developer.CExtInstallGrid), "Install Grid", "Installs the picked elbow at each size and angle in a grid.");
             contextualPanelTemplate = new CRevRibbonPanelTemplate("BelviLix")
                 .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.");
         }

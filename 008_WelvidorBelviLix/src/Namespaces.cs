@@ -76,3 +76,5 @@ namespace WPFAPI.GUI.Utilities { }
 namespace BelviLix.RevitAPI { }
 namespace BelviLix.Revit.Common.Element { }
 namespace Welvidor.BelviLix.GUI.UserControls { }
+namespace Welvidor.RevitAPI.DocumentEvent { }
+namespace Welvidor.RevitAPI.Family { }

@@ -88,5 +88,20 @@ namespace BelviLix.Tests
             Assert.Equal(Result.Succeeded, host.Run(new CExtVentilationProductInstall(), out _));
             Assert.Equal(new[] { 5.0, 10.0 }, Added(host, i => i.GetTypeId().Value == 52).Select(i => ((LocationPoint)i.Location).Point.Y));
         }
+
+        [Fact]
+        public void TheInstallGridInstallsTheElbowAtEachSizeOfItsPipeTypeAndEachAngle()
+        {
+            Host host = Model("{ \"element\": 122 }, { \"point\": [0.0, 50.0, 0.0] }, { \"element\": 121 }, { \"point\": [0.0, 90.0, 0.0] }");
+
+            Assert.Equal(Result.Succeeded, host.Run(new Welvidor.BelviLix.Developer.CExtInstallGrid(), out _));
+            FamilyInstance[] elbows = Added(host, i => i.GetTypeId().Value == 41);
+            Assert.Equal(15, elbows.Length);
+            Assert.All(elbows, e => Assert.Equal(2, CRevElement.connectors(e).Count(c => c.IsConnected)));
+            Assert.Equal(new[] { 16.0, 20.0, 25.0 }, elbows.Take(3).Select(e => Math.Round(UnitUtils.ConvertFromInternalUnits(CRevElement.connectors(e)[0].Radius * 2, UnitTypeId.Millimeters))));
+
+            // No pipe type routes with the elbow of type 40.
+            Assert.Equal(Result.Cancelled, host.Run(new Welvidor.BelviLix.Developer.CExtInstallGrid(), out _));
+        }
     }
 }

@@ -37,6 +37,16 @@ namespace Welvidor.BelviLix.Developer
         private List<double> m_sizes;
         private List<double> m_angles;
         #region Constructor & Destructors
+        /// <summary>
+        /// The product data of the sizes at each angle, a row of the grid an angle.
+        /// </summary>
+        public CRevProductDataSource(List<double> sizes, List<double> angles)
+        {
+            m_sizes = sizes;
+            m_angles = angles;
+            m_sizesAndAnglesGrid = angles.Select(a => sizes.Select(s => Tuple.Create(s, a)).ToList()).ToList();
+        }
+
         // Private methods
         private void destroy() {
         } // End of dispose

@@ -299,6 +299,8 @@ namespace Autodesk.Revit.DB
             MEPCurve like = document.m_elements.Values.OfType<T>().FirstOrDefault(e => e.GetTypeId() == typeId);
             foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM })
                 if (like?.get_Parameter(bip) is Parameter p) curve.SetBuiltIn(bip, p.AsDouble());
+            // A pipe always has a diameter, as in Revit.
+            if ((curve is Plumbing.Pipe || curve is Plumbing.FlexPipe) && curve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.0);
             if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId) curve.SetBuiltIn(BuiltInParameter.RBS_SYSTEM_TYPE_PARAM, systemTypeId);
             document.addElement(curve, name);
             curve.placeEndConnectors();

@@ -1,6 +1,7 @@
 // Revit's stand-in: what the modelling commands call of Autodesk.Revit.DB and Autodesk.Revit.Creation: flex
-// pipes, fittings inserted between connectors (of the loaded fitting type of the part type; the stand-in's
-// fitting keeps no length, so the curves are not trimmed) and copying elements with their joints.
+// pipes, fittings inserted between connectors (the type the curve type's routing preferences give, else the
+// first loaded fitting type of the part type; the stand-in's fitting keeps no length, so the curves are not
+// trimmed), what a new family instance gets from its type, and copying elements with their joints.
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
@@ -13,9 +14,7 @@ namespace Autodesk.Revit.DB.Plumbing
         /// <summary>A flex pipe through the points, of the type's size: the stand-in keeps its first and last point as its line.</summary>
         public static FlexPipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, IList<XYZ> points)
         {
-            FlexPipe pipe = MEPCurveFactory.create(new FlexPipe(), document, systemTypeId, pipeTypeId, levelId, points[0], points[points.Count - 1], "Flex Pipe");
-            if (pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM) == null) pipe.SetBuiltIn(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.0);
-            return pipe;
+            return MEPCurveFactory.create(new FlexPipe(), document, systemTypeId, pipeTypeId, levelId, points[0], points[points.Count - 1], "Flex Pipe");
         }
     }
 }
@@ -97,7 +96,9 @@ namespace Autodesk.Revit.DB
             document.checkModifiable();
             BuiltInCategory category = owner is Mechanical.Duct || owner is Mechanical.FlexDuct ? BuiltInCategory.OST_DuctFitting
                 : owner is Electrical.CableTray ? BuiltInCategory.OST_CableTrayFitting : owner is Electrical.Conduit ? BuiltInCategory.OST_ConduitFitting : BuiltInCategory.OST_PipeFitting;
-            FamilySymbol symbol = document.m_elements.Values.OfType<FamilySymbol>().FirstOrDefault(s => s.m_category == category && s.m_props.TryGetValue("partType", out object p) && p.ToString() == partType.ToString())
+            RoutingPreferenceRuleGroupType group = partType == PartType.Elbow ? RoutingPreferenceRuleGroupType.Elbows : partType == PartType.Tee ? RoutingPreferenceRuleGroupType.Junctions : RoutingPreferenceRuleGroupType.Unions;
+            FamilySymbol symbol = document.GetElement((owner as MEPCurve)?.MEPCurveType?.RoutingPreferenceManager.GetMEPPartId(group, null) ?? ElementId.InvalidElementId) as FamilySymbol
+                ?? document.m_elements.Values.OfType<FamilySymbol>().FirstOrDefault(s => s.m_category == category && s.m_props.TryGetValue("partType", out object p) && p.ToString() == partType.ToString())
                 ?? throw new Exceptions.InvalidOperationException("No " + partType + " fitting type is loaded in " + Category.Get(category).Name + ".");
             XYZ centre = joined.Aggregate(XYZ.Zero, (s, c) => s.Add(c.Origin)).Divide(joined.Length);
             FamilyInstance fitting = new FamilyInstance { m_typeId = symbol.Id, m_category = category, Location = new LocationPoint(centre), LevelId = owner.LevelId };
@@ -106,6 +107,8 @@ namespace Autodesk.Revit.DB
             {
                 Connector own = fitting.m_connectors.add();
                 copy(c, own, c.Origin, c.m_direction.Negate());
+                // A segment's connector has the segment's present size.
+                if (c.Owner is MEPCurve curve) { own.Radius = curve.Diameter / 2; own.Width = curve.Width; own.Height = curve.Height; }
                 own.m_links.Add(c); c.m_links.Add(own);
             }
             document.addElement(fitting, symbol.Name);

@@ -5,5 +5,9 @@ namespace Welvidor.RevitAPI.Common
     /// </summary>
     public class DimensionData
     {
+        /// <summary>
+        /// The diameter of a round size, in internal units.
+        /// </summary>
+        public double diameter { get; set; }
     }
 }

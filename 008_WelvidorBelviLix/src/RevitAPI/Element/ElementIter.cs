@@ -6,6 +6,8 @@ using Autodesk.Revit.DB.Plumbing;
 
 namespace Welvidor.RevitAPI.Element
 {
+    using Family = Autodesk.Revit.DB.Family;
+
     /// <summary>
     /// Finds elements of a document by name and category.
     /// </summary>

@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 
 namespace Welvidor.RevitAPI.Element
 {
+    using Family = Autodesk.Revit.DB.Family;
+
     /// <summary>
     /// Helpers on families.
     /// </summary>
