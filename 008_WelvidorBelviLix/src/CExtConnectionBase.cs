@@ -27,6 +27,31 @@ namespace Welvidor.BelviLix {
 		}
 		protected virtual void init() {
 		}
+		/// <summary>
+		/// The connection wizard's run: the hosts the user picks, the settings, the routes the wizard
+		/// gives them, their drawing and what follows it.
+		/// </summary>
+		private protected override unsafe bool performCommandTasks() {
+			init();
+			global::CConnectionHostArray* hosts = askHosts(null);
+			if (hosts == null) {
+				return false;
+			}
+			try {
+				global::CRouteSettings settings;
+				if (!askSettings(&settings)) {
+					return false;
+				}
+				this.m_wizard = createRouteWizard();
+				bool drawn = drawRoute(global::CRouteWizard.route(this.m_wizard, hosts, &settings));
+				postOperations();
+				return drawn;
+			}
+			finally {
+				clearRouteArray();
+				global::CConnectionHostArray.delete(hosts);
+			}
+		}
 		protected virtual unsafe void clearRouteArray() {
 			// Passes the wizard pointer as it is; it starts out null in the constructor.
 			global::Module1.clearWizardRouteArray(this.m_wizard);

@@ -58,5 +58,35 @@ namespace Welvidor.BelviLix
             }
             base.finishCommand();
         }
+
+        //! The hosts the user picks and the segment they cross
+        protected override unsafe CConnectionHostArray* askHosts( CConnectionHostArray* hosts )
+        {
+            return m_crossingImp.askHosts();
+        }
+
+        //! The crossing's settings
+        protected override unsafe bool askSettings( CRouteSettings* settings )
+        {
+            return m_crossingImp.askSettings( settings );
+        }
+
+        //! The crossing route wizard
+        protected override unsafe CRouteWizard* createRouteWizard()
+        {
+            m_crossingWizard = ( CCrossingRouteWizard* )m_crossingImp.createRouteWizard();
+            return &m_crossingWizard->CRouteWizard;
+        }
+
+        //! Draws the routes
+        protected override unsafe bool drawRoute( CRouteArray* routes )
+        {
+            return m_crossingImp.drawRoute( routes );
+        }
+
+        //! Nothing follows the drawing of a crossing
+        protected override void postOperations()
+        {
+        }
     }
 }

@@ -24,6 +24,17 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
+        /// Crosses the picked segments with the picked one, in the direction it calls for.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            using( CRevMultiCrossingImp crossingImp = new CRevMultiCrossingImp( m_uiDocument ) )
+            {
+                return crossingImp.cross();
+            }
+        }
+
+        /// <summary>
         /// Public field with no use in this class.
         /// </summary>
         public int m_originalViewDetail;

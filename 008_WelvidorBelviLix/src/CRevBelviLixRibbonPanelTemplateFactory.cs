@@ -26,7 +26,11 @@ namespace Welvidor.BelviLix
             generalPanelTemplate = new CRevRibbonPanelTemplate("General");
             modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination")
                 .add(typeof(CExtCopyBranch), "Copy Branch", "Copies the branch you pick near its start to the point you pick.")
-                .add(typeof(CExtEraseBranch), "Erase Branch", "Deletes the branch you pick near its start.");
+                .add(typeof(CExtEraseBranch), "Erase Branch", "Deletes the branch you pick near its start.")
+                .add(typeof(CExtHorizontalCrossing), "Horizontal Crossing", "Takes the segment you pick sideways around the segment you pick next.")
+                .add(typeof(CExtMultiHorizontalCrossing), "Multi Horizontal Crossing", "Takes the segments you pick sideways around the segment you pick next.")
+                .add(typeof(CExtMultiVerticalCrossing), "Multi Vertical Crossing", "Takes the segments you pick up over the segment you pick next.")
+                .add(typeof(CExtMultiCrossing), "Multi Crossing", "Takes the segments you pick around the segment you pick next, sideways around a riser, else up.");
             ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System")
                 .add(typeof(CExtDuctWorkSizingNew), "Duct Sizing", "Sizes the ducts of the selected network.", true)
                 .add(typeof(CExtDuctWorkFlowAnalysisNew), "Flow Analysis", "Sums the terminals' flows through the selected duct network.")
@@ -42,7 +46,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtDuctLineDrawing), "Duct Line Drawing", "Draws duct lines of the chosen type through the points you pick.")
                 .add(typeof(Install.CExtVentilationProductInstall), "Install", "Installs a ventilation product like the one you pick at each point you pick.")
                 .add(typeof(CExtAddPressureSensor), "Add Pressure Sensor", "Adds a pressure sensor where you pick on a duct.")
-                .add(typeof(CExtAddSoundSource), "Add Sound Source", "Adds a sound source where you pick on a duct.");
+                .add(typeof(CExtAddSoundSource), "Add Sound Source", "Adds a sound source where you pick on a duct.")
+                .add(typeof(CExtDuctRoutingTool), "Duct Routing", "Routes ducts between two open ends you pick.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
@@ -70,7 +75,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtPipeLineDrawing), "Pipe Line Drawing", "Draws pipe lines of the chosen type through the points you pick.")
                 .add(typeof(Install.CExtPipingProductInstall), "Install", "Installs a piping product like the one you pick at each point you pick.")
                 .add(typeof(CExtAddCirculationPoint), "Add Circulation Point", "Adds a circulation point like the one you pick at a pipe's open end.")
-                .add(typeof(CExtAddPipingConnectionNode), "Add Connection Node", "Adds a connection node with its design data at a pipe's open end.");
+                .add(typeof(CExtAddPipingConnectionNode), "Add Connection Node", "Adds a connection node with its design data at a pipe's open end.")
+                .add(typeof(CExtPipeRoutingTool), "Pipe Routing", "Routes pipes between two open ends you pick.");
             electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools")
                 .add(typeof(CExtCablePacketRoute), "Cable Packet Route", "Routes a cable packet along the picked cable trays.")
                 .add(typeof(CExtCreateCablePacketConnection), "Create Cable Packet Connection", "Connects devices to a cable packet and draws their connection lines.")
@@ -85,7 +91,9 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtCreateGenericDistributionBox), "Generic Distribution Box", "Places a distribution box of the sizes, height and classification you give.")
                 .add(typeof(CExtUpdateGenericDistributionBox), "Update Generic Distribution Box", "Gives the chosen distribution boxes new sizes, height and classification.")
                 .add(typeof(CExtWireLineDrawing), "Wire Line Drawing", "Draws wire lines of the chosen type through the points you pick.")
-                .add(typeof(Install.CExtElectricalProductInstall), "Install", "Installs an electrical product like the one you pick at each point you pick.");
+                .add(typeof(Install.CExtElectricalProductInstall), "Install", "Installs an electrical product like the one you pick at each point you pick.")
+                .add(typeof(CExtCableTrayRoutingTool), "Cable Tray Routing", "Routes cable trays between two open ends you pick.")
+                .add(typeof(CExtConduitRoutingTool), "Conduit Routing", "Routes conduits between two open ends you pick.");
             electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation")
                 .add(typeof(CExtEKlimaxExport), "Export to EKlimax", "Exports the electrical equipment and devices to an EKlimax file.");
             circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits")

@@ -48,6 +48,32 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
+        /// A segment of the kind, type, system, level and size of the one given, between the points.
+        /// </summary>
+        public static MEPCurve segment(MEPCurve like, XYZ start, XYZ end)
+        {
+            Document document = like.Document;
+            ElementId typeId = like.GetTypeId();
+            MEPCurve curve = like is Autodesk.Revit.DB.Mechanical.Duct
+                ? Autodesk.Revit.DB.Mechanical.Duct.Create(document, like.get_Parameter(BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM)?.AsElementId() ?? ElementId.InvalidElementId, typeId, like.LevelId, start, end)
+                : like is Autodesk.Revit.DB.Plumbing.Pipe
+                ? Autodesk.Revit.DB.Plumbing.Pipe.Create(document, like.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM)?.AsElementId() ?? ElementId.InvalidElementId, typeId, like.LevelId, start, end)
+                : like is Autodesk.Revit.DB.Electrical.CableTray
+                ? (MEPCurve)Autodesk.Revit.DB.Electrical.CableTray.Create(document, typeId, start, end, like.LevelId)
+                : Autodesk.Revit.DB.Electrical.Conduit.Create(document, typeId, start, end, like.LevelId);
+            foreach (BuiltInParameter size in new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM,
+                BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM })
+            {
+                Parameter own = like.get_Parameter(size);
+                if (own != null)
+                {
+                    curve.get_Parameter(size)?.Set(own.AsDouble());
+                }
+            }
+            return curve;
+        }
+
+        /// <summary>
         /// Places the first type of the family on the duct or pipe the user picks, where it is picked,
         /// on the segment's level.
         /// </summary>

@@ -38,6 +38,24 @@ namespace Welvidor.BelviLix {
 			}
 			base.finishCommand();
 		}
+		protected override unsafe global::CConnectionHostArray* askHosts(global::CConnectionHostArray* hosts) {
+			return this.m_crossingImp.askHosts();
+		}
+		protected override unsafe bool askSettings(global::CRouteSettings* settings) {
+			return this.m_crossingImp.askSettings(settings);
+		}
+		protected override unsafe global::CRouteWizard* createRouteWizard() {
+			this.m_crossingWizard = (global::CCrossingRouteWizard*)this.m_crossingImp.createRouteWizard();
+			return &this.m_crossingWizard->CRouteWizard;
+		}
+		protected override unsafe bool drawRoute(global::CRouteArray* routes) {
+			return this.m_crossingImp.drawRoute(routes);
+		}
+		/// <summary>
+		/// Nothing follows the drawing of a crossing.
+		/// </summary>
+		protected override void postOperations() {
+		}
 	}
 	[Autodesk.Revit.Attributes.JournalingAttribute(Autodesk.Revit.Attributes.JournalingMode.NoCommandData)]
 	[Autodesk.Revit.Attributes.TransactionAttribute(Autodesk.Revit.Attributes.TransactionMode.Manual)]
@@ -57,6 +75,12 @@ namespace Welvidor.BelviLix {
 			set {
 				m_category = value;
 			}
+		}
+		/// <summary>
+		/// Routes segments of the tool's category between two open ends the user picks.
+		/// </summary>
+		private protected override bool performCommandTasks() {
+			return CRevRoutingTool.route(this.m_uiDocument, this.category);
 		}
 	}
 	[ARevDatasetDemandAttribute(true)]
@@ -132,6 +156,7 @@ namespace Welvidor.BelviLix {
 	[Autodesk.Revit.Attributes.TransactionAttribute(Autodesk.Revit.Attributes.TransactionMode.Manual)]
 	[Welvidor.BelviLix.Command.CommandIdAttribute(Welvidor.BelviLix.Command.CommandId.SchematicAlign)]
 	public class CExtSchematicAlign : CExtBaseCommand {
+		private protected override bool performCommandTasks() => CommandNotImplemented.notify("Schematic Align");
 	}
 	/// <summary>
 	/// Needs the dataset and requests a save; it may also run in drafting and legend views, but not
@@ -144,6 +169,7 @@ namespace Welvidor.BelviLix {
 	[ARevDatasetSaveDemandAttribute(true, 66284)]
 	[Welvidor.BelviLix.Command.CommandIdAttribute(Welvidor.BelviLix.Command.CommandId.SchematicCreateAssembly)]
 	public class CExtSchematicCreateAssembly : CExtBaseCommand {
+		private protected override bool performCommandTasks() => CommandNotImplemented.notify("Schematic Create Assembly");
 	}
 	/// <summary>
 	/// Deleting objects and showing links also allow sections and 3D views, unlike align and create
@@ -155,6 +181,7 @@ namespace Welvidor.BelviLix {
 	[Autodesk.Revit.Attributes.JournalingAttribute(Autodesk.Revit.Attributes.JournalingMode.NoCommandData)]
 	[Welvidor.BelviLix.Command.CommandIdAttribute(Welvidor.BelviLix.Command.CommandId.SchematicDeleteObject)]
 	public class CExtSchematicDeleteObject : CExtBaseCommand {
+		private protected override bool performCommandTasks() => CommandNotImplemented.notify("Schematic Delete Object");
 	}
 	[Welvidor.BelviLix.Command.CommandIdAttribute(Welvidor.BelviLix.Command.CommandId.SchematicShowLink)]
 	[Autodesk.Revit.Attributes.JournalingAttribute(Autodesk.Revit.Attributes.JournalingMode.NoCommandData)]
@@ -162,5 +189,6 @@ namespace Welvidor.BelviLix {
 	[ARevDatasetDemandAttribute(false)]
 	[ARevValidViewTypeAttribute(new Autodesk.Revit.DB.ViewType[] { Autodesk.Revit.DB.ViewType.FloorPlan, Autodesk.Revit.DB.ViewType.CeilingPlan, Autodesk.Revit.DB.ViewType.EngineeringPlan, Autodesk.Revit.DB.ViewType.AreaPlan, Autodesk.Revit.DB.ViewType.Elevation, Autodesk.Revit.DB.ViewType.Section, Autodesk.Revit.DB.ViewType.ThreeD, Autodesk.Revit.DB.ViewType.DraftingView, Autodesk.Revit.DB.ViewType.Legend, Autodesk.Revit.DB.ViewType.Detail })]
 	public class CExtSchematicShowLink : CExtBaseCommand {
+		private protected override bool performCommandTasks() => CommandNotImplemented.notify("Schematic Show Link");
 	}
 }

@@ -78,3 +78,4 @@ namespace BelviLix.Revit.Common.Element { }
 namespace Welvidor.BelviLix.GUI.UserControls { }
 namespace Welvidor.RevitAPI.DocumentEvent { }
 namespace Welvidor.RevitAPI.Family { }
+namespace MagiAPI.DatasetManagement.ConnectionRoutingCommands { }

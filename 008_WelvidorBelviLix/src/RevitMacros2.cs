@@ -47,5 +47,23 @@ namespace Welvidor.BelviLix {
 			}
 			base.finishCommand();
 		}
+		protected override unsafe global::CConnectionHostArray* askHosts(global::CConnectionHostArray* hosts) {
+			return this.m_crossingImp.askHosts();
+		}
+		protected override unsafe bool askSettings(global::CRouteSettings* settings) {
+			return this.m_crossingImp.askSettings(settings);
+		}
+		protected override unsafe global::CRouteWizard* createRouteWizard() {
+			this.m_crossingWizard = (global::CCrossingRouteWizard*)this.m_crossingImp.createRouteWizard();
+			return &this.m_crossingWizard->CRouteWizard;
+		}
+		protected override unsafe bool drawRoute(global::CRouteArray* routes) {
+			return this.m_crossingImp.drawRoute(routes);
+		}
+		/// <summary>
+		/// Nothing follows the drawing of a crossing.
+		/// </summary>
+		protected override void postOperations() {
+		}
 	}
 }

@@ -19,6 +19,15 @@ namespace Autodesk.Revit.DB.Plumbing
     }
 }
 
+namespace Autodesk.Revit.DB.Electrical
+{
+    public partial class CableTray
+    {
+        public static CableTray Create(Document document, ElementId cableTrayType, XYZ startPoint, XYZ endPoint, ElementId levelId)
+            => MEPCurveFactory.create(new CableTray(), document, null, cableTrayType, levelId, startPoint, endPoint, "Cable Tray");
+    }
+}
+
 namespace Autodesk.Revit.DB
 {
     public static partial class ElementTransformUtils

@@ -1,0 +1,33 @@
+using System;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// The hosts a connection tool hands the route wizard, in native memory.
+/// </summary>
+public unsafe struct CConnectionHostArray
+{
+    public int numberOfItems;
+    public CConnectionHost* items;
+
+    /// <summary>
+    /// An array of room for the number of hosts.
+    /// </summary>
+    public static CConnectionHostArray* create(int capacity)
+    {
+        CConnectionHostArray* array = (CConnectionHostArray*)Marshal.AllocHGlobal(sizeof(CConnectionHostArray));
+        array->numberOfItems = 0;
+        array->items = (CConnectionHost*)Marshal.AllocHGlobal(Math.Max(1, capacity) * sizeof(CConnectionHost));
+        return array;
+    }
+
+    public static void delete(CConnectionHostArray* array)
+    {
+        Marshal.FreeHGlobal((IntPtr)array->items);
+        Marshal.FreeHGlobal((IntPtr)array);
+    }
+
+    public CConnectionHost* itemAs(int index)
+    {
+        return items + index;
+    }
+}

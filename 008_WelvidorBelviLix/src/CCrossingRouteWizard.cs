@@ -1,0 +1,16 @@
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// The route wizard of the crossing commands.
+/// </summary>
+public unsafe struct CCrossingRouteWizard
+{
+    public CRouteWizard CRouteWizard;
+
+    public static CCrossingRouteWizard* create()
+    {
+        CCrossingRouteWizard* wizard = (CCrossingRouteWizard*)Marshal.AllocHGlobal(sizeof(CCrossingRouteWizard));
+        wizard->CRouteWizard.routes = null;
+        return wizard;
+    }
+}

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using Welvidor.BelviLix.Features.Common;
+
+namespace Welvidor.BelviLix
+{
+    /// <summary>
+    /// The routing tools: a route of segments of a category between two open ends the user picks,
+    /// running along x, then y, then z, of the first segment's type, size and system, with elbows
+    /// at the turns and joined at both ends.
+    /// </summary>
+    public static class CRevRoutingTool
+    {
+        public static bool route(UIDocument uiDocument, BuiltInCategory category)
+        {
+            Document document = uiDocument.Document;
+            ElementPredicateFilter open = new ElementPredicateFilter(e => e is MEPCurve && e.Category?.BuiltInCategory == category && CRevElement.connectors(e).Any(c => !c.IsConnected));
+            Connector from = openEnd(document, uiDocument.Selection.PickObject(ObjectType.Element, open, CRevString.localStr(65910, "Select the segment to route from near its open end")));
+            Connector to = openEnd(document, uiDocument.Selection.PickObject(ObjectType.Element, open, CRevString.localStr(65911, "Select the segment to route to near its open end")));
+            XYZ a = from.Origin, b = to.Origin;
+            List<XYZ> points = new List<XYZ> { a, new XYZ(b.X, a.Y, a.Z), new XYZ(b.X, b.Y, a.Z), b };
+            points = points.Where((p, i) => i == 0 || !p.IsAlmostEqualTo(points[i - 1])).ToList();
+            using (Transaction transaction = new Transaction(document, CRevString.localStr(65912, "Routing Tool")))
+            {
+                transaction.Start();
+                Connector previous = from;
+                for (int i = 1; i < points.Count; i++)
+                {
+                    MEPCurve segment = CRevModellingUtil.segment((MEPCurve)from.Owner, points[i - 1], points[i]);
+                    join(previous, segment.ConnectorManager.Lookup(0));
+                    previous = segment.ConnectorManager.Lookup(1);
+                }
+                join(previous, to);
+                transaction.Commit();
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Joins ends that run on in line directly, others with an elbow.
+        /// </summary>
+        private static void join(Connector a, Connector b)
+        {
+            if (System.Math.Abs(a.CoordinateSystem.BasisZ.DotProduct(b.CoordinateSystem.BasisZ)) > 0.999)
+            {
+                a.ConnectTo(b);
+            }
+            else
+            {
+                a.Owner.Document.Create.NewElbowFitting(a, b);
+            }
+        }
+
+        private static Connector openEnd(Document document, Reference reference)
+        {
+            return CRevElement.connectors(document.GetElement(reference)).Where(c => !c.IsConnected).OrderBy(c => c.Origin.DistanceTo(reference.GlobalPoint)).First();
+        }
+    }
+}

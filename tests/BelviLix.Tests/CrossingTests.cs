@@ -1,0 +1,58 @@
+using System;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Welvidor.BelviLix;
+using Xunit;
+
+namespace BelviLix.Tests
+{
+    public class CrossingTests
+    {
+        private static long[] Ids(Host host) => new FilteredElementCollector(host.Doc).ToElementIds().Select(id => id.Value).ToArray();
+
+        [Theory]
+        [InlineData(typeof(CExtHorizontalCrossing), "{ \"element\": 111 }", 117, 0, 1, 0)]
+        [InlineData(typeof(CExtMultiHorizontalCrossing), "{ \"elements\": [115] }", 119, -1, 0, 0)]
+        [InlineData(typeof(CExtMultiVerticalCrossing), "{ \"elements\": [100] }", 118, 0, 0, 1)]
+        [InlineData(typeof(CExtMultiCrossing), "{ \"elements\": [102] }", 114, 0, 0, 1)]
+        public void ACrossingDetoursTheHostAroundTheCrossedSegment(Type command, string hosts, long crossed, double x, double y, double z)
+        {
+            Host host = ModellingTests.Model(hosts + ", { \"element\": " + crossed + " }");
+            long hostId = long.Parse(new string(hosts.Where(char.IsDigit).ToArray()));
+            MEPCurve curve = host.Get<MEPCurve>(hostId), obstacle = host.Get<MEPCurve>(crossed);
+            XYZ far = ((LocationCurve)curve.Location).Curve.GetEndPoint(1);
+            Connector[] farJoints = curve.ConnectorManager.Lookup(1).AllRefs.Cast<Connector>().ToArray();
+            long[] before = Ids(host);
+
+            Assert.Equal(Result.Succeeded, host.Run((IExternalCommand)Activator.CreateInstance(command), out _));
+
+            // The host stops short of the crossed segment by half its size, its own size and the clearance; the detour
+            // leaves it at a right angle by the two sizes' halves and the clearance.
+            double size = Math.Max(curve.Diameter, curve.Width), other = obstacle.Diameter;
+            XYZ leave = ((LocationCurve)curve.Location).Curve.GetEndPoint(1);
+            Assert.Equal(other / 2 + size + CRevCrossingImp.clearance, ((LocationCurve)obstacle.Location).Curve.Project(leave).Distance, 6);
+            MEPCurve[] added = new FilteredElementCollector(host.Doc).OfClass(typeof(MEPCurve)).Cast<MEPCurve>().Where(c => !before.Contains(c.Id.Value)).ToArray();
+            XYZ turn = leave.Add(new XYZ(x, y, z).Multiply((size + other) / 2 + CRevCrossingImp.clearance));
+            Assert.Contains(added, c => ((LocationCurve)c.Location).Curve.GetEndPoint(0).IsAlmostEqualTo(turn, 1e-6));
+
+            // The last new segment ends where the host ended, joined where it was.
+            MEPCurve rest = added.Single(c => ((LocationCurve)c.Location).Curve.GetEndPoint(1).IsAlmostEqualTo(far));
+            Assert.Equal(farJoints, rest.ConnectorManager.Lookup(1).AllRefs.Cast<Connector>().ToArray());
+            Assert.True(curve.ConnectorManager.Lookup(1).IsConnected);
+        }
+
+        [Fact]
+        public void ARoutingToolRunsAlongTheAxesBetweenTwoOpenEndsWithElbowsAtTheTurns()
+        {
+            Host host = ModellingTests.Model("{ \"element\": 116, \"point\": [5.0, 30.0, 8.0] }, { \"element\": 118, \"point\": [5.0, 3.0, 9.0] }");
+            long[] before = Ids(host);
+
+            Assert.Equal(Result.Succeeded, host.Run(new CExtPipeRoutingTool(), out _));
+            MEPCurve[] route = new FilteredElementCollector(host.Doc).OfClass(typeof(MEPCurve)).Cast<MEPCurve>().Where(c => !before.Contains(c.Id.Value)).ToArray();
+            Assert.Equal(new[] { 27.0, 1.0 }, route.Select(c => Math.Round(((LocationCurve)c.Location).Curve.Length, 6)));
+            Assert.All(route, c => Assert.True(c.ConnectorManager.Connectors.Cast<Connector>().All(e => e.IsConnected)));
+            Assert.Equal(3, new FilteredElementCollector(host.Doc).OfClass(typeof(FamilyInstance)).Count(i => !before.Contains(i.Id.Value)));
+        }
+    }
+}
