@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 /// </summary>
 public unsafe struct CConnectionHostArray
 {
-    public int numberOfItems;
+    public CObjArray CObjArray;
     public CConnectionHost* items;
 
     /// <summary>
@@ -15,7 +15,7 @@ public unsafe struct CConnectionHostArray
     public static CConnectionHostArray* create(int capacity)
     {
         CConnectionHostArray* array = (CConnectionHostArray*)Marshal.AllocHGlobal(sizeof(CConnectionHostArray));
-        array->numberOfItems = 0;
+        array->CObjArray.numberOfItems = 0;
         array->items = (CConnectionHost*)Marshal.AllocHGlobal(Math.Max(1, capacity) * sizeof(CConnectionHost));
         return array;
     }

@@ -82,7 +82,7 @@ namespace Welvidor.BelviLix
             CConnectionHostArray* array = CConnectionHostArray.create(hosts.Count);
             foreach (MEPCurve host in hosts)
             {
-                CConnectionHost* item = array->itemAs(array->numberOfItems++);
+                CConnectionHost* item = array->itemAs(array->CObjArray.numberOfItems++);
                 item->hostId = host.Id.Value;
                 item->size = size(host);
                 line(host, item->line);

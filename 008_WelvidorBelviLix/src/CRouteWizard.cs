@@ -18,10 +18,10 @@ public unsafe struct CRouteWizard
     {
         global::Module1.clearWizardRouteArray(wizard);
         CRouteArray* array = (CRouteArray*)Marshal.AllocHGlobal(sizeof(CRouteArray));
-        array->numberOfItems = hosts->numberOfItems;
-        array->items = (CRoute*)Marshal.AllocHGlobal(Math.Max(1, hosts->numberOfItems) * sizeof(CRoute));
+        array->numberOfItems = hosts->CObjArray.numberOfItems;
+        array->items = (CRoute*)Marshal.AllocHGlobal(Math.Max(1, hosts->CObjArray.numberOfItems) * sizeof(CRoute));
         double* o = settings->obstacle;
-        for (int i = 0; i < hosts->numberOfItems; i++)
+        for (int i = 0; i < hosts->CObjArray.numberOfItems; i++)
         {
             CConnectionHost* host = hosts->itemAs(i);
             double* l = host->line;
