@@ -6,11 +6,27 @@ using CQpd;
 namespace Welvidor.BelviLix
 {
     /// <summary>
-    /// BelviLix's grouping of Revit's categories: the disciplines a category belongs to, each a bit
-    /// of a discipline mask, and the categories a product part class may be placed in.
+    /// A Revit category of a document, and BelviLix's grouping of Revit's categories: the
+    /// disciplines a category belongs to, each a bit of a discipline mask, and the categories a
+    /// product part class may be placed in.
     /// </summary>
-    public static class CRevCategory
+    public class CRevCategory
     {
+        public CRevCategory(BuiltInCategory category, Document document)
+        {
+            m_category = Category.GetCategory(document, category);
+        }
+
+        /// <summary>
+        /// The category's name; null when the document has no such category.
+        /// </summary>
+        public string name()
+        {
+            return m_category?.Name;
+        }
+
+        private readonly Category m_category;
+
         /// <summary>
         /// The disciplines by their bit: ventilation, piping, electrical and the other categories.
         /// </summary>

@@ -15,6 +15,13 @@ namespace Welvidor.BelviLix
     Command.CommandId(Command.CommandId.RevitCommandProjectWizard)]
     public class CExtProjectWizard : CExtBaseCommand
     {
+        /// <summary>
+        /// Starts the project wizard plug-in.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            return runPlugIn(new NorroVan.ProjectWizard());
+        }
     }
 
     /// <summary>

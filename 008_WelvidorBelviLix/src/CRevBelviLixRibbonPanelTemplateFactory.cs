@@ -16,7 +16,9 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtManageDataset), "Manage Dataset", "Chooses the project's dataset.")
                 .add(typeof(CExtCheckForUpdates), "Check for Updates", "Tells whether BelviLix needs an update for the project.")
                 .add(typeof(CExtProjectCleanUp), "Project Clean-Up", "Generalizes the project's product families and may leave it one new revision.")
-                .add(typeof(NorroVan.ProjectWizard), "Project Wizard", "Edits the project's scope boxes, levels, grids and spaces, or copies them from a linked model.");
+                .add(typeof(CExtProjectWizard), "Project Wizard", "Edits the project's scope boxes, levels, grids and spaces, or copies them from a linked model.")
+                .add(typeof(CExtSynchParameters), "Synch Parameters", "Copies the shared parameters' values of linked models' elements to the host's matching elements.")
+                .add(typeof(CExtShowCloudProperties), "Cloud Properties", "Shows the cloud properties of the selected product.");
             commonCreatePanelTemplate = new CRevRibbonPanelTemplate("Create");
             clashPanelTemplate = new CRevRibbonPanelTemplate("Clash")
                 .add(typeof(CExtClashTool), "Clash Tool", "Checks the selected elements, or those in the view, for clashes and selects those that clash.", true)
@@ -40,7 +42,13 @@ namespace Welvidor.BelviLix
 
             generalPanelTemplate = new CRevRibbonPanelTemplate("General");
             modellingCoordinationTemplate = new CRevRibbonPanelTemplate("Modelling and Coordination")
-                .add(typeof(CExtSegmentAdjustment), "Segment Adjustment", "Aligns picked segments to a reference segment and spaces them beside it.");
+                .add(typeof(CExtSegmentAdjustment), "Segment Adjustment", "Aligns picked segments to a reference segment and spaces them beside it.")
+                .add(typeof(CExtCopyBranch), "Copy Branch", "Copies the branch you pick near its start to the point you pick.")
+                .add(typeof(CExtEraseBranch), "Erase Branch", "Deletes the branch you pick near its start.")
+                .add(typeof(CExtHorizontalCrossing), "Horizontal Crossing", "Takes the segment you pick sideways around the segment you pick next.")
+                .add(typeof(CExtMultiHorizontalCrossing), "Multi Horizontal Crossing", "Takes the segments you pick sideways around the segment you pick next.")
+                .add(typeof(CExtMultiVerticalCrossing), "Multi Vertical Crossing", "Takes the segments you pick up over the segment you pick next.")
+                .add(typeof(CExtMultiCrossing), "Multi Crossing", "Takes the segments you pick around the segment you pick next, sideways around a riser, else up.");
             ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System")
                 .add(typeof(CExtDuctWorkSizingNew), "Duct Sizing", "Sizes the ducts of the selected network.", true)
                 .add(typeof(CExtDuctWorkFlowAnalysisNew), "Flow Analysis", "Sums the terminals' flows through the selected duct network.")
@@ -51,7 +59,16 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtComponentSizingVen), "Resize Components", "Gives the selected duct components the size of their ducts.")
                 .add(typeof(CExtPartNumbering), "Part Numbering", "Numbers the parts of the selected duct networks, or of all, in their Mark.")
                 .add(typeof(CExtErrorsAndWarningsVentilation), "Errors and Warnings", "Lists and selects the ventilation's open ends, ducts in no system and terminals without flow.")
-                .add(typeof(CExtGenericAHU), "Generic AHU", "Describes a generic air handling unit, updates placed units' classification and exports its report.");
+                .add(typeof(CExtGenericAHU), "Generic AHU", "Describes a generic air handling unit, updates placed units' classification and exports its report.")
+                .add(typeof(CExtDuctToUnion), "Duct to Union", "Joins the ducts that meet end to end with union fittings.")
+                .add(typeof(CExtVAVZones), "VAV Zones", "Gives each VAV unit's air terminals its zone and the unit their flow.")
+                .add(typeof(CExtDuctProductionModelUpdaterNew), "Product Model Updater", "Gives the generic ducts and duct fittings a product type of the project.")
+                .add(typeof(CExtCreateDuctSeries), "Duct Series", "Makes the duct types of the dataset's duct series.")
+                .add(typeof(CExtDuctLineDrawing), "Duct Line Drawing", "Draws duct lines of the chosen type through the points you pick.")
+                .add(typeof(Install.CExtVentilationProductInstall), "Install", "Installs a ventilation product like the one you pick at each point you pick.")
+                .add(typeof(CExtAddPressureSensor), "Add Pressure Sensor", "Adds a pressure sensor where you pick on a duct.")
+                .add(typeof(CExtAddSoundSource), "Add Sound Source", "Adds a sound source where you pick on a duct.")
+                .add(typeof(CExtDuctRoutingTool), "Duct Routing", "Routes ducts between two open ends you pick.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
@@ -68,7 +85,21 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtConnectionNodePipeLink), "Connection Node Link", "Links two piping connection nodes.")
                 .add(typeof(CExtManageConnectionNodePipeLink), "Manage Connection Node Link", "Selects a piping connection node's linked node or removes the link.")
                 .add(typeof(CExtPipePartNumbering), "Part Numbering", "Numbers the parts of the selected pipe networks, or of all, in their Mark.")
-                .add(typeof(CExtErrorsAndWarningsPiping), "Errors and Warnings", "Lists and selects the piping's open ends, pipes in no system and terminals without flow.");
+                .add(typeof(CExtErrorsAndWarningsPiping), "Errors and Warnings", "Lists and selects the piping's open ends, pipes in no system and terminals without flow.")
+                .add(typeof(CExtRigidToFlexPipe), "Convert to Flex Pipe", "Replaces the chosen pipes with flex pipes.")
+                .add(typeof(CExtAddBendSymbols), "Add Bend Symbols", "Marks the pipe elbows of the floor plan with bend symbols.")
+                .add(typeof(CExtRemoveBendSymbols), "Remove Bend Symbols", "Deletes the bend symbols of the floor plan.")
+                .add(typeof(CExtBendChanger), "Bend Changer", "Gives the bends you pick the type of the first bend you pick.")
+                .add(typeof(CExtAddFireHydrantToDesignAreas), "Add Fire Hydrant to Design Areas", "Counts the fire hydrant you pick in the design areas you pick.")
+                .add(typeof(CExtResetNodeNumber), "Reset Node Number", "Clears the node numbers of the chosen networks.")
+                .add(typeof(CExtCreatePipeSeries), "Pipe Series", "Makes the pipe types of the dataset's pipe series.")
+                .add(typeof(CExtCreateSewerSeries), "Sewer Series", "Makes the pipe types of the dataset's sewer series.")
+                .add(typeof(CExtPipeSeriesDataInjection), "Pipe Series Updater", "Gives the pipes sizes their series list.")
+                .add(typeof(CExtPipeLineDrawing), "Pipe Line Drawing", "Draws pipe lines of the chosen type through the points you pick.")
+                .add(typeof(Install.CExtPipingProductInstall), "Install", "Installs a piping product like the one you pick at each point you pick.")
+                .add(typeof(CExtAddCirculationPoint), "Add Circulation Point", "Adds a circulation point like the one you pick at a pipe's open end.")
+                .add(typeof(CExtAddPipingConnectionNode), "Add Connection Node", "Adds a connection node with its design data at a pipe's open end.")
+                .add(typeof(CExtPipeRoutingTool), "Pipe Routing", "Routes pipes between two open ends you pick.");
             electricalPanelTemplate = new CRevRibbonPanelTemplate("Electrical Tools")
                 .add(typeof(CExtCablePacketRoute), "Cable Packet Route", "Routes a cable packet along the picked cable trays.")
                 .add(typeof(CExtCreateCablePacketConnection), "Create Cable Packet Connection", "Connects devices to a cable packet and draws their connection lines.")
@@ -81,7 +112,11 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtCableTrayFilling), "Cable Tray Filling", "Draws how the cables of the chosen cable packets fill a cable tray's slots.")
                 .add(typeof(CExtEditCableTrayFilling), "Edit Cable Tray Filling", "Opens a cable tray filling again and draws it anew.")
                 .add(typeof(CExtCreateGenericDistributionBox), "Generic Distribution Box", "Places a distribution box of the sizes, height and classification you give.")
-                .add(typeof(CExtUpdateGenericDistributionBox), "Update Generic Distribution Box", "Gives the chosen distribution boxes new sizes, height and classification.");
+                .add(typeof(CExtUpdateGenericDistributionBox), "Update Generic Distribution Box", "Gives the chosen distribution boxes new sizes, height and classification.")
+                .add(typeof(CExtWireLineDrawing), "Wire Line Drawing", "Draws wire lines of the chosen type through the points you pick.")
+                .add(typeof(Install.CExtElectricalProductInstall), "Install", "Installs an electrical product like the one you pick at each point you pick.")
+                .add(typeof(CExtCableTrayRoutingTool), "Cable Tray Routing", "Routes cable trays between two open ends you pick.")
+                .add(typeof(CExtConduitRoutingTool), "Conduit Routing", "Routes conduits between two open ends you pick.");
             electricalCalcPanelTemplate = new CRevRibbonPanelTemplate("Electrical Calculation")
                 .add(typeof(CExtEKlimaxExport), "Export to EKlimax", "Exports the electrical equipment and devices to an EKlimax file.");
             circuitPanelTemplate = new CRevRibbonPanelTemplate("Circuits")
@@ -107,7 +142,8 @@ namespace Welvidor.BelviLix
             schematicElectricalPanelTemplate = new CRevRibbonPanelTemplate("Schematic Electrical");
             utilityToolsPanelTemplate = new CRevRibbonPanelTemplate("Utilities")
                 .add(typeof(Developer.CExtSaveVirtualDb), "Save Virtual Database", "Saves the virtual database of the project's ventilation, piping and electrical elements.")
-                .add(typeof(Developer.CExtQmodelExtractor), "Qmodel Extractor", "Saves the project's Q-model, its virtual database.");
+                .add(typeof(Developer.CExtQmodelExtractor), "Qmodel Extractor", "Saves the project's Q-model, its virtual database.")
+                .add(typeof(Developer.CExtInstallGrid), "Install Grid", "Installs the picked elbow at each size and angle in a grid.");
             contextualPanelTemplate = new CRevRibbonPanelTemplate("BelviLix")
                 .add(typeof(CExt3DSectionBox), "3D Section Box", "Sets a 3D view's section box around the selected elements.");
         }

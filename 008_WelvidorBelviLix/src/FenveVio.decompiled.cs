@@ -5,6 +5,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
+using System.Linq;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -257,7 +258,14 @@ public class CExtAddBendSymbols : CExtBaseCommand, Features.Common.IBatchFeature
 		return result;
 	}
 
-	private protected override bool performCommandTasks() => CommandNotImplemented.notify("Add Bend Symbols");
+	/// <summary>
+	/// Places a bend symbol at each pipe elbow of the active floor plan that has none.
+	/// </summary>
+	private protected override bool performCommandTasks()
+	{
+		Features.Piping.BendSymbols.add(m_document, m_document.ActiveView);
+		return true;
+	}
 }
 [CommandId(CommandId.CmdRevAddHydrantToDesignAreas)]
 [ARevDatasetDemand(true)]
@@ -265,7 +273,28 @@ public class CExtAddBendSymbols : CExtBaseCommand, Features.Common.IBatchFeature
 [Journaling(JournalingMode.NoCommandData)]
 public class CExtAddFireHydrantToDesignAreas : CExtBaseCommand
 {
-	private protected override bool performCommandTasks() => CommandNotImplemented.notify("Add Fire Hydrant to Design Areas");
+	/// <summary>
+	/// The fire hydrant the user picks is counted in each design area the user picks then, under
+	/// its size: 25, 45 or 70 mm, the nearest to its connector's diameter.
+	/// </summary>
+	private protected override bool performCommandTasks()
+	{
+		Element hydrant = m_document.GetElement(m_uiDocument.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, new Features.Common.ElementPredicateFilter(e => CRevElement.connectors(e).Any(c => c.Domain == Domain.DomainPiping)), CRevString.localStr(74430, "Select the fire hydrant")));
+		double diameter = UnitUtils.ConvertFromInternalUnits(CRevElement.connectors(hydrant).First(c => c.Domain == Domain.DomainPiping).Radius * 2, UnitTypeId.Millimeters);
+		CSharedParamId count = diameter < 35 ? CSharedParamId.sharedparam_fire_hydrants_25 : diameter < 57.5 ? CSharedParamId.sharedparam_fire_hydrants_45 : CSharedParamId.sharedparam_fire_hydrants_70;
+		List<Element> areas = m_uiDocument.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, new Features.Common.ElementPredicateFilter(e => e.LookupParameter(CParamDefs.name(count)) != null), CRevString.localStr(74431, "Select the design areas")).Select(m_document.GetElement).ToList();
+		using (Transaction transaction = new Transaction(m_document, CRevString.localStr(74432, "Add Fire Hydrant to Design Areas")))
+		{
+			transaction.Start();
+			foreach (Element area in areas)
+			{
+				Parameter parameter = area.LookupParameter(CParamDefs.name(count));
+				parameter.Set(parameter.AsInteger() + 1);
+			}
+			transaction.Commit();
+		}
+		return areas.Count > 0;
+	}
 }
 [ARevDatasetDemand(false)]
 [Transaction(TransactionMode.Manual)]
@@ -457,8 +486,72 @@ public class CExtAddConnectionNode : CExtAddProduct
 	[return: MarshalAs(UnmanagedType.U1)]
 	private protected override bool performCommandTasks()
 	{
+		if (!init())
+		{
+			return false;
+		}
 		bool result = base.performCommandTasks();
 		return result;
+	}
+
+	/// <summary>
+	/// The node is the first type of the family of the node's file, loaded from Families beside
+	/// the add-in when the project has none.
+	/// </summary>
+	private protected override CRevProduct selectProduct()
+	{
+		using (Transaction transaction = new Transaction(m_document, CRevString.localStr(62002, "Connection node")))
+		{
+			transaction.Start();
+			Family family = CRevModellingUtil.family(m_document, filename);
+			transaction.Commit();
+			return new CRevProduct(Welvidor.RevitAPI.Element.FamilyExtension.Symbols(family)[0]);
+		}
+	}
+
+	/// <summary>
+	/// Installs the node at the open end of the duct or pipe the user picks, joined to it; the
+	/// pipe's system gives the node's pipe type. Then the node's data are edited and saved.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	private protected override bool installProduct(CRevProduct product)
+	{
+		Connector connector;
+		familySymbol = product.familySymbol;
+		familyInstance = new CRevProductInstaller(m_uiDocument, product).installAtOpenEnd(out connector);
+		curveConnector = connector;
+		installationPoint = connector.Origin;
+		installationLevel = ((MEPCurve)connector.Owner).ReferenceLevel;
+		MEPSystemType systemType = m_document.GetElement(connector.Owner.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM)?.AsElementId() ?? ElementId.InvalidElementId) as MEPSystemType;
+		pipeType = pipeTypeOf(systemType?.SystemClassification ?? MEPSystemClassification.UndefinedSystemClassification);
+		return editData();
+	}
+
+	/// <summary>
+	/// The node's pipe type by its system: 11 heating and cooling, 21 domestic cold and 22 hot
+	/// water, 31 sprinkler, 40 drainage, 45 gas (other pipe); 0 for none of these.
+	/// </summary>
+	internal static int pipeTypeOf(MEPSystemClassification classification)
+	{
+		switch (classification)
+		{
+			case MEPSystemClassification.SupplyHydronic: case MEPSystemClassification.ReturnHydronic: return 11;
+			case MEPSystemClassification.DomesticColdWater: return 21;
+			case MEPSystemClassification.DomesticHotWater: return 22;
+			case MEPSystemClassification.FireProtectWet: case MEPSystemClassification.FireProtectDry: case MEPSystemClassification.FireProtectPreaction: case MEPSystemClassification.FireProtectOther: return 31;
+			case MEPSystemClassification.Sanitary: case MEPSystemClassification.Vent: case MEPSystemClassification.Storm: return 40;
+			case MEPSystemClassification.OtherPipe: return 45;
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// Edits the placed node's data and saves them; a node without data of its own only saves.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected virtual bool editData()
+	{
+		return saveData();
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -665,6 +758,58 @@ public class CExtAddPipingConnectionNode : CExtAddConnectionNode
 		}
 	}
 
+	/// <summary>
+	/// The node is the piping connection node family.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected override bool init()
+	{
+		filename = "Piping Connection Node";
+		return base.init();
+	}
+
+	/// <summary>
+	/// The node data window edits the node's data; its OK saves them.
+	/// </summary>
+	[return: MarshalAs(UnmanagedType.U1)]
+	protected override bool editData()
+	{
+		Welvidor.BelviLix.ViewModels.CRevPipingConnectionNodeVM vm = new Welvidor.BelviLix.ViewModels.CRevPipingConnectionNodeVM(pipeType);
+		return showNodeDataWindow(vm) && accept(vm);
+	}
+
+	// The window is made here, apart, so that the command runs up to it where WPF is missing.
+	private bool showNodeDataWindow(Welvidor.BelviLix.ViewModels.CRevPipingConnectionNodeVM vm)
+	{
+		return Welvidor.WPFAPI.Views.Utils.WindowManager.Instance.ShowWindow(new GUI.Views.PipingConnectionNodeWindow(), vm, pipeType == 31 ? m_VmIdSprinkler : m_VmId, true);
+	}
+
+	/// <summary>
+	/// Takes the data the window gives and saves them on the placed node.
+	/// </summary>
+	internal bool accept(Welvidor.BelviLix.ViewModels.CRevPipingConnectionNodeVM vm)
+	{
+		m_comments = vm.Comments;
+		m_qv = vm.Qv;
+		m_dp = vm.Dp;
+		m_nominalFlowSum = vm.NominalFlowSum;
+		m_maximumNominalFlow = vm.MaximumNominalFlow;
+		m_power = vm.Power;
+		m_sumOfLuOrCoefficient = vm.SumOfLuOrCoefficient;
+		m_numberOfDevices = vm.NumberOfDevices;
+		m_continuousFlow = vm.ContinuousFlow;
+		m_volume = vm.Volume;
+		m_useTemperatureDifference = vm.UseTemperatureDifference;
+		m_temperatureDifference = vm.TemperatureDifference;
+		m_useHigherHeating = vm.UseHigherHeating;
+		m_numberOfSprinklers = vm.NumberOfSprinklers;
+		m_uniEn10779InUse = vm.UniEn10779InUse;
+		m_numberOfFireHydrantsSize25 = vm.FireHydrantsSize25;
+		m_numberOfFireHydrantsSize45 = vm.FireHydrantsSize45;
+		m_numberOfFireHydrantsSize70 = vm.FireHydrantsSize70;
+		return saveData();
+	}
+
 	[return: MarshalAs(UnmanagedType.U1)]
 	protected bool isCiphe()
 	{
@@ -710,7 +855,25 @@ public class CExtAddPipingConnectionNode : CExtAddConnectionNode
 [ARevDatasetDemand(false)]
 public class CExtBendChanger : CExtBaseCommand
 {
-	private protected override bool performCommandTasks() => CommandNotImplemented.notify("Bend Changer");
+	/// <summary>
+	/// Gives the elbows the user picks the type of the elbow the user picks first.
+	/// </summary>
+	private protected override bool performCommandTasks()
+	{
+		Features.Common.ElementPredicateFilter elbows = new Features.Common.ElementPredicateFilter(e => CRevModellingUtil.isFitting(e, PartType.Elbow));
+		Element model = m_document.GetElement(m_uiDocument.Selection.PickObject(Autodesk.Revit.UI.Selection.ObjectType.Element, elbows, CRevString.localStr(74440, "Select the bend whose type to use")));
+		IList<Reference> changed = m_uiDocument.Selection.PickObjects(Autodesk.Revit.UI.Selection.ObjectType.Element, elbows, CRevString.localStr(74441, "Select the bends to change"));
+		using (Transaction transaction = new Transaction(m_document, CRevString.localStr(74442, "Bend Changer")))
+		{
+			transaction.Start();
+			foreach (Reference reference in changed)
+			{
+				m_document.GetElement(reference).ChangeTypeId(model.GetTypeId());
+			}
+			transaction.Commit();
+		}
+		return changed.Count > 0;
+	}
 }
 [Journaling(JournalingMode.NoCommandData)]
 [CommandId(CommandId.CmdRevPipeWorkWaterSizing)]
@@ -826,5 +989,22 @@ public class CExtPipeSeriesDataInjection : CExtDataInjection
 			GC.KeepAlive(this);
 			return result;
 		}
+	}
+
+	/// <summary>
+	/// A pipe whose diameter its series' segment doesn't list takes the segment's nearest size at
+	/// least as large, or its largest.
+	/// </summary>
+	private protected override bool inject(Element element)
+	{
+		Autodesk.Revit.DB.Plumbing.PipeSegment segment = (element as Autodesk.Revit.DB.Plumbing.Pipe)?.PipeSegment;
+		double diameter = (element as MEPCurve)?.Diameter ?? 0.0;
+		List<double> sizes = segment?.GetSizes().Select(s => s.NominalDiameter).OrderBy(d => d).ToList();
+		if (segment == null || sizes.Count == 0 || CExtCreatePipeSeries.hasSize(segment, diameter))
+		{
+			return false;
+		}
+		element.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).Set(sizes.Where(d => d >= diameter).DefaultIfEmpty(sizes.Last()).First());
+		return true;
 	}
 }

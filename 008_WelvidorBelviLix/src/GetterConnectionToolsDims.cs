@@ -38,6 +38,24 @@ namespace Welvidor.BelviLix {
 			}
 			base.finishCommand();
 		}
+		protected override unsafe global::CConnectionHostArray* askHosts(global::CConnectionHostArray* hosts) {
+			return this.m_crossingImp.askHosts();
+		}
+		protected override unsafe bool askSettings(global::CRouteSettings* settings) {
+			return this.m_crossingImp.askSettings(settings);
+		}
+		protected override unsafe global::CRouteWizard* createRouteWizard() {
+			this.m_crossingWizard = (global::CCrossingRouteWizard*)this.m_crossingImp.createRouteWizard();
+			return &this.m_crossingWizard->CRouteWizard;
+		}
+		protected override unsafe bool drawRoute(global::CRouteArray* routes) {
+			return this.m_crossingImp.drawRoute(routes);
+		}
+		/// <summary>
+		/// Nothing follows the drawing of a crossing.
+		/// </summary>
+		protected override void postOperations() {
+		}
 	}
 	[Autodesk.Revit.Attributes.JournalingAttribute(Autodesk.Revit.Attributes.JournalingMode.NoCommandData)]
 	[Autodesk.Revit.Attributes.TransactionAttribute(Autodesk.Revit.Attributes.TransactionMode.Manual)]
@@ -57,6 +75,12 @@ namespace Welvidor.BelviLix {
 			set {
 				m_category = value;
 			}
+		}
+		/// <summary>
+		/// Routes segments of the tool's category between two open ends the user picks.
+		/// </summary>
+		private protected override bool performCommandTasks() {
+			return CRevRoutingTool.route(this.m_uiDocument, this.category);
 		}
 	}
 	[ARevDatasetDemandAttribute(true)]

@@ -41,7 +41,7 @@ namespace BelviLix.Tests
         [Theory]
         [InlineData(typeof(NorroVan.SelectedView))]
         [InlineData(typeof(NorroVan.ViewManagerCommand))]
-        [InlineData(typeof(NorroVan.ProjectWizard))]
+        [InlineData(typeof(CExtProjectWizard))]
         [InlineData(typeof(CExtGenericAHU))]
         [InlineData(typeof(CExtSegmentAdjustment))]
         public void ACommandReachesItsWindow(Type command)

@@ -260,7 +260,7 @@ namespace Autodesk.Revit.DB.Plumbing
     {
         public Pipe() { m_category = BuiltInCategory.OST_PipeCurves; }
         public PipeType PipeType => Document?.GetElement(m_typeId) as PipeType;
-        public PipeSegment PipeSegment => null;
+        public PipeSegment PipeSegment => Document?.GetElement(get_Parameter(BuiltInParameter.RBS_PIPE_SEGMENT_PARAM)?.AsElementId() ?? PipeType?.RoutingPreferenceManager.segmentId() ?? ElementId.InvalidElementId) as PipeSegment;
         public static Pipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, XYZ start, XYZ end)
             => MEPCurveFactory.create(new Pipe(), document, systemTypeId, pipeTypeId, levelId, start, end, "Pipe");
     }
@@ -299,6 +299,8 @@ namespace Autodesk.Revit.DB
             MEPCurve like = document.m_elements.Values.OfType<T>().FirstOrDefault(e => e.GetTypeId() == typeId);
             foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM })
                 if (like?.get_Parameter(bip) is Parameter p) curve.SetBuiltIn(bip, p.AsDouble());
+            // A pipe always has a diameter, as in Revit.
+            if ((curve is Plumbing.Pipe || curve is Plumbing.FlexPipe) && curve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.0);
             if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId) curve.SetBuiltIn(BuiltInParameter.RBS_SYSTEM_TYPE_PARAM, systemTypeId);
             document.addElement(curve, name);
             curve.placeEndConnectors();
