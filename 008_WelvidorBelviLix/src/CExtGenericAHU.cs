@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
+using Autodesk.Revit.UI;
 
 namespace Welvidor.BelviLix
 {
@@ -12,5 +13,12 @@ namespace Welvidor.BelviLix
     Command.CommandId(Command.CommandId.RevitMVentGenericAHUCommand)]
     public class CExtGenericAHU : CExtBaseCommand
     {
+        /// <summary>
+        /// Starts the generic AHU plug-in.
+        /// </summary>
+        private protected override bool performCommandTasks()
+        {
+            return runPlugIn(new NorroVan.GenericAHU());
+        }
     }
 }

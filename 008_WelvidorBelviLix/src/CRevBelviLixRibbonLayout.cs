@@ -839,6 +839,7 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 		{
 			try
 			{
+				this.m_commandData = commandData;
 				this.init(commandData.Application);
 				this.m_initOk = true;
 				this.m_cmdId = CommandIdAttribute.of(GetType());
@@ -931,6 +932,8 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 
 		private protected object m_context;
 
+		private protected ExternalCommandData m_commandData;
+
 		private protected UIApplication m_uiApplication;
 
 		private protected UIDocument m_uiDocument;
@@ -986,6 +989,17 @@ contextualPanel.visibleChanged += new EventHandler(contextualPanelVisibleChanged
 
 		private protected virtual void finishCommand()
 		{
+		}
+
+		/// <summary>
+		/// Runs a plug-in's own command with this command's data; its result is this command's status.
+		/// </summary>
+		private protected bool runPlugIn(IExternalCommand plugIn)
+		{
+			string message = "";
+			Result result = plugIn.Execute(m_commandData, ref message, new ElementSet());
+			setStatus(result);
+			return result == Result.Succeeded;
 		}
 
 		// Shows the under-development notice at most once per incomplete-command id per session

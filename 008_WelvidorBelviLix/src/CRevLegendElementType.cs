@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using Welvidor.RevitAPI.Element;
 
 namespace Welvidor.BelviLix
 {

@@ -1,15 +1,15 @@
-using System;
-
 namespace Welvidor.BelviLix
 {
     /// <summary>
-    /// A node that groups products: a category, or a family whose types are the products.
+    /// A grouping item of a project item tree, such as a category, with the id of what it groups by.
     /// </summary>
     public class CRevProjectCategoryItem : CRevProjectItem
     {
-        public CRevProjectCategoryItem(long id, String name)
-            : base(id, name)
+        public CRevProjectCategoryItem(long id, string name) : base(name)
         {
+            this.id = id;
         }
+
+        public long id { get; private set; }
     }
 }

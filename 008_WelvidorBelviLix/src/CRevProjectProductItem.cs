@@ -9,7 +9,7 @@ namespace Welvidor.BelviLix
     public class CRevProjectProductItem : CRevProjectItem
     {
         public CRevProjectProductItem(Element element, bool hasInstances)
-            : base(element.Id.Value, element.Name)
+            : base(element.Name)
         {
             m_element = element;
             m_hasInstances = hasInstances;

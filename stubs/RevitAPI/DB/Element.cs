@@ -195,7 +195,7 @@ namespace Autodesk.Revit.DB
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
         public bool Pinned { get; set; }
         public bool IsValidObject => Document != null && Document.m_elements.ContainsKey(Id.Value);
-        public ElementId GroupId => ElementId.InvalidElementId;
+        public ElementId GroupId => Document?.groupIdOf(this) ?? ElementId.InvalidElementId;
         public ElementId AssemblyInstanceId => ElementId.InvalidElementId;
         public ParameterSet Parameters => new ParameterSet(m_params);
         public IList<Parameter> GetOrderedParameters() => m_params.ToList();
@@ -225,7 +225,7 @@ namespace Autodesk.Revit.DB
                 case BuiltInParameter.VIEW_NAME: return this is View ? derived(bip, StorageType.String, Name) : null;
                 case BuiltInParameter.CURVE_ELEM_LENGTH: return (Location as LocationCurve)?.Curve is Curve c ? derived(bip, StorageType.Double, c.Length) : null;
             }
-            return null;
+            return standardParameter(bip);
         }
         private Parameter derived(BuiltInParameter bip, StorageType type, object value)
             => new Parameter(this, new InternalDefinition { Name = bip.ToString(), BuiltInParameter = bip, Id = new ElementId(bip) }, type, Guid.Empty, value) { IsReadOnly = true };
@@ -309,10 +309,14 @@ namespace Autodesk.Revit.DB
     public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
     {
         private readonly Element m_owner;
+        private readonly IEnumerable<GeometryObject> m_items;
         internal GeometryElement(Element owner) { m_owner = owner; }
+        internal GeometryElement(Element owner, IEnumerable<GeometryObject> items) { m_owner = owner; m_items = items; }
         public IEnumerator<GeometryObject> GetEnumerator()
         {
+            if (m_items != null) { foreach (GeometryObject g in m_items) yield return g; yield break; }
             if (m_owner.Location is LocationCurve lc) yield return lc.Curve;
+            foreach (GeometryObject g in m_owner.solidGeometry()) yield return g;
         }
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public BoundingBoxXYZ GetBoundingBox() => m_owner.get_BoundingBox(null);

@@ -260,13 +260,13 @@ namespace Autodesk.Revit.DB.Plumbing
     {
         public Pipe() { m_category = BuiltInCategory.OST_PipeCurves; }
         public PipeType PipeType => Document?.GetElement(m_typeId) as PipeType;
-        public PipeSegment PipeSegment => null;
+        public PipeSegment PipeSegment => Document?.GetElement(get_Parameter(BuiltInParameter.RBS_PIPE_SEGMENT_PARAM)?.AsElementId() ?? PipeType?.RoutingPreferenceManager.segmentId() ?? ElementId.InvalidElementId) as PipeSegment;
         public static Pipe Create(Document document, ElementId systemTypeId, ElementId pipeTypeId, ElementId levelId, XYZ start, XYZ end)
             => MEPCurveFactory.create(new Pipe(), document, systemTypeId, pipeTypeId, levelId, start, end, "Pipe");
     }
     public partial class FlexPipe : MEPCurve { public FlexPipe() { m_category = BuiltInCategory.OST_FlexPipeCurves; } }
     public partial class PipeType : MEPCurveType { }
-    public partial class PipeSegment : ElementType { }
+    public partial class PipeSegment : Segment { }
     public partial class PipingSystem : MEPSystem
     {
         public PipingSystem() { m_category = BuiltInCategory.OST_PipingSystem; }
@@ -300,6 +300,8 @@ namespace Autodesk.Revit.DB
             foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM,
                 BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM })
                 if (like?.get_Parameter(bip) is Parameter p) curve.SetBuiltIn(bip, p.AsDouble());
+            // A pipe always has a diameter, as in Revit.
+            if ((curve is Plumbing.Pipe || curve is Plumbing.FlexPipe) && curve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.0);
             if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId) curve.SetBuiltIn(BuiltInParameter.RBS_SYSTEM_TYPE_PARAM, systemTypeId);
             document.addElement(curve, name);
             curve.placeEndConnectors();

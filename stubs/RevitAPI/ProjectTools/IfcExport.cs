@@ -1,6 +1,7 @@
 // Revit's stand-in: exporting a document to IFC (Document.Export with IFCExportOptions). Revit's IFC exporter
-// can't be had; this one writes a plain IFC4 file: the project and one entity per placed model element, of the
-// class its type's IFC_EXPORT_ELEMENT_TYPE_AS names (without "Type"), else IfcBuildingElementProxy.
+// can't be had; this one writes a plain IFC4 file: the project and one entity per placed model element (no lines,
+// rooms or spaces), of the class its type's IFC_EXPORT_ELEMENT_TYPE_AS names (without "Type"), else
+// IfcBuildingElementProxy.
 using System;
 using System.IO;
 using System.Linq;
@@ -22,7 +23,7 @@ namespace Autodesk.Revit.DB
             StringBuilder data = new StringBuilder();
             int n = 1;
             data.AppendLine($"#{n++}=IFCPROJECT('{ifcGuid(Title)}',$,{ifcText(Title)},$,$,$,$,$,$);");
-            foreach (Element e in m_elements.Values.Where(e => !(e is ElementType) && !(e is View) && !e.ViewSpecific && e.Location != null && e.m_category != BuiltInCategory.INVALID))
+            foreach (Element e in m_elements.Values.Where(e => !(e is ElementType) && !(e is View) && !(e is CurveElement) && !(e is SpatialElement) && !e.ViewSpecific && e.Location != null && e.m_category != BuiltInCategory.INVALID))
             {
                 string exportAs = GetElement(e.GetTypeId())?.get_Parameter(BuiltInParameter.IFC_EXPORT_ELEMENT_TYPE_AS)?.AsString();
                 string entity = string.IsNullOrEmpty(exportAs) ? "IfcBuildingElementProxy" : exportAs.EndsWith("Type") ? exportAs.Substring(0, exportAs.Length - 4) : exportAs;

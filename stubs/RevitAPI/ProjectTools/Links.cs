@@ -14,7 +14,7 @@ namespace Autodesk.Revit.DB
             if (m_linkDocument == null && m_props.TryGetValue("path", out object p))
             {
                 string path = Path.Combine(Path.GetDirectoryName(Document.PathName) ?? "", (string)p);
-                if (File.Exists(path)) m_linkDocument = ModelFile.Load(Document.Application, path);
+                if (File.Exists(path)) { m_linkDocument = ModelFile.Load(Document.Application, path); m_linkDocument.IsLinked = true; }
             }
             return m_linkDocument;
         }
@@ -23,7 +23,8 @@ namespace Autodesk.Revit.DB
         public Transform GetTotalTransform()
         {
             LocationPoint location = Location as LocationPoint;
-            if (location == null) return Transform.Identity;
+            if (location == null)
+                return Transform.CreateTranslation(m_props.TryGetValue("offset", out object o) && o is System.Collections.Generic.List<object> l ? new XYZ((double)l[0], (double)l[1], (double)l[2]) : XYZ.Zero);
             Transform t = Transform.CreateRotation(XYZ.BasisZ, location.Rotation);
             t.Origin = location.Point;
             return t;

@@ -76,8 +76,10 @@ namespace Welvidor.BelviLix.Command.Batch
             List<IBatchCommand> commands = new List<IBatchCommand>();
             foreach (String name in entries(configurationFile, "Command"))
             {
-                Type type = types.FirstOrDefault(t => typeof(IBatchCommand).IsAssignableFrom(t) && !t.IsAbstract
-                    && t.GetCustomAttributes(typeof(BatchableCommandAttribute), false).Cast<BatchableCommandAttribute>().Any(a => a.commandId.ToString() == name));
+                // The attribute is read first: a type that can't load here (a view model without its UI
+                // framework) carries none.
+                Type type = types.FirstOrDefault(t => t.GetCustomAttributes(typeof(BatchableCommandAttribute), false).Cast<BatchableCommandAttribute>().Any(a => a.commandId.ToString() == name)
+                    && typeof(IBatchCommand).IsAssignableFrom(t) && !t.IsAbstract);
                 if (type != null)
                 {
                     commands.Add((IBatchCommand)Activator.CreateInstance(type));
