@@ -43,6 +43,14 @@ namespace Welvidor.BelviLix
             get { return UnitUtils.ConvertFromInternalUnits(curve.Height, UnitTypeId.Millimeters); }
         }
 
+        /// <summary>
+        /// The segment's type; a duct's is a duct type.
+        /// </summary>
+        public CRevCurveType curveType
+        {
+            get { return curve is Autodesk.Revit.DB.Mechanical.Duct ? new CRevDuctType(curve.MEPCurveType) : new CRevCurveType(curve.MEPCurveType); }
+        }
+
         public bool isRound()
         {
             return curve.Diameter > 0;

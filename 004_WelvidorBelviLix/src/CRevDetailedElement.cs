@@ -34,6 +34,14 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
+        /// Whether the element is a fitting: a family instance of a fitting family.
+        /// </summary>
+        public bool isFitting()
+        {
+            return (element as FamilyInstance)?.MEPModel is MechanicalFitting;
+        }
+
+        /// <summary>
         /// Whether the element is a product made outside the dataset: its type names no
         /// manufacturer.
         /// </summary>

@@ -17,6 +17,10 @@ public unsafe struct CConnectionHostArray
         CConnectionHostArray* array = (CConnectionHostArray*)Marshal.AllocHGlobal(sizeof(CConnectionHostArray));
         array->CObjArray.numberOfItems = 0;
         array->items = (CConnectionHost*)Marshal.AllocHGlobal(Math.Max(1, capacity) * sizeof(CConnectionHost));
+        for (int i = 0; i < capacity; i++)
+        {
+            array->items[i] = default(CConnectionHost);
+        }
         return array;
     }
 

@@ -10,7 +10,7 @@ public unsafe struct CCrossingRouteWizard
     public static CCrossingRouteWizard* create()
     {
         CCrossingRouteWizard* wizard = (CCrossingRouteWizard*)Marshal.AllocHGlobal(sizeof(CCrossingRouteWizard));
-        wizard->CRouteWizard.routes = null;
+        wizard->CRouteWizard = default(CRouteWizard);
         return wizard;
     }
 }

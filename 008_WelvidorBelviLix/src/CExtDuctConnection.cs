@@ -13,6 +13,7 @@ using Welvidor.BelviLix.Command;
 using Welvidor.BelviLix.Features.Common.Data;
 using Welvidor.BelviLix.Features.Common.Utils;
 using Welvidor.BelviLix.GUI.Interfaces;
+using Welvidor.BelviLix.GUI.Interop;
 using Welvidor.BelviLix.GUI.Views;
 using Welvidor.BelviLix.ViewModels;
 using Welvidor.BelviLix.ViewModels.Interfaces;
@@ -30,7 +31,7 @@ namespace Welvidor.BelviLix
   [Journaling(JournalingMode.UsingCommandData)]
   [Transaction(TransactionMode.Manual)]
   [CommandId(CommandId.CreateDuctConnection)]
-  public class CExtDuctConnection : CExtSpecialConnections
+  public partial class CExtDuctConnection : CExtSpecialConnections
   {
     private CRevDetailedElement m_selectedCurvePart;
     private CRevDuctType m_selectedCurveType;

@@ -45,15 +45,15 @@ namespace Welvidor.BelviLix
     [ARevValidViewType(ViewType.FloorPlan, ViewType.CeilingPlan)]
     [ARevVirtualDbCategories(BuiltInCategory.OST_PipeCurves, BuiltInCategory.OST_FlexPipeCurves, BuiltInCategory.OST_MechanicalEquipment)]
     [CommandId(CommandId.FloorHeatInstall)]
-    public class CExtFloorHeatInstall : CExtBaseCommand
+    public unsafe partial class CExtFloorHeatInstall : CExtBaseCommand
     {
         /// <summary>
         /// Holds area points in millimetres, as the name says. This native object is freed in
         /// finishCommand.
         /// </summary>
-        private CGmPointArray m_areaPoints_mm;
-        private CGmCoordSystem m_viewCs;
-        private CMrvFloorHeatCircuit m_circuit;
+        private CGmPointArray* m_areaPoints_mm;
+        private CGmCoordSystem* m_viewCs;
+        private CMrvFloorHeatCircuit* m_circuit;
         private CRevFloorHeatManifold m_fhPointData;
         private ToolWindow m_toolWnd;
         private bool m_selModeChange;

@@ -78,7 +78,8 @@ namespace Welvidor.BelviLix
                 .add(typeof(Install.CExtVentilationProductInstall), "Install", "Installs a ventilation product like the one you pick at each point you pick.")
                 .add(typeof(CExtAddPressureSensor), "Add Pressure Sensor", "Adds a pressure sensor where you pick on a duct.")
                 .add(typeof(CExtAddSoundSource), "Add Sound Source", "Adds a sound source where you pick on a duct.")
-                .add(typeof(CExtDuctRoutingTool), "Duct Routing", "Routes ducts between two open ends you pick.");
+                .add(typeof(CExtDuctRoutingTool), "Duct Routing", "Routes ducts between two open ends you pick.")
+                .add(typeof(CExtDuctConnection), "Duct Connection", "Connects the devices you pick to the duct or duct fitting you pick.");
             pipingSystemPanelTemplate = new CRevRibbonPanelTemplate("Piping System")
                 .add(typeof(CExtPipeWorkSizingNew), "Pipe Sizing", "Sizes the pipes of the selected network.", true)
                 .add(typeof(CExtPipeWorkWaterSizingNew), "Water Sizing", "Sizes the selected domestic water network by its simultaneous flows.")
@@ -100,6 +101,7 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtAddBendSymbols), "Add Bend Symbols", "Marks the pipe elbows of the floor plan with bend symbols.")
                 .add(typeof(CExtRemoveBendSymbols), "Remove Bend Symbols", "Deletes the bend symbols of the floor plan.")
                 .add(typeof(CExtBendChanger), "Bend Changer", "Gives the bends you pick the type of the first bend you pick.")
+                .add(typeof(CExtFloorHeatInstall), "Floor Heat Install", "Lays a floor heat circuit from the manifold you pick over each area you pick.")
                 .add(typeof(CExtAddFireHydrantToDesignAreas), "Add Fire Hydrant to Design Areas", "Counts the fire hydrant you pick in the design areas you pick.")
                 .add(typeof(CExtResetNodeNumber), "Reset Node Number", "Clears the node numbers of the chosen networks.")
                 .add(typeof(CExtCreatePipeSeries), "Pipe Series", "Makes the pipe types of the dataset's pipe series.")

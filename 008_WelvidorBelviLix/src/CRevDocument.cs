@@ -45,6 +45,14 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
+        /// Whether the document holds an element of the id.
+        /// </summary>
+        public bool isValidElement(ElementId id)
+        {
+            return id != null && m_document.GetElement(id) != null;
+        }
+
+        /// <summary>
         /// The market area the project is designed for, from Project Information; empty when unset.
         /// </summary>
         public String marketArea

@@ -55,6 +55,24 @@ namespace Welvidor.BelviLix
                 .Where(e => e.Id.Value != excludedId && e.Id != element.Id).Distinct().ToList();
         }
 
+        public CRevEndConnectors endConnectors
+        {
+            get { return new CRevEndConnectors(element); }
+        }
+
+        public long category64
+        {
+            get { return element.Category?.Id.Value ?? -1; }
+        }
+
+        /// <summary>
+        /// Whether the element is there: given, and not deleted.
+        /// </summary>
+        public static explicit operator bool(CRevElement element)
+        {
+            return element != null && element.element != null && element.element.IsValidObject;
+        }
+
         public void Dispose()
         {
             Parameters.Dispose();

@@ -10,12 +10,21 @@ public unsafe struct CRouteWizard
     public CRouteArray* routes;
 
     /// <summary>
+    /// How many devices the wizard routes to their terminal; none for a crossing wizard.
+    /// </summary>
+    public int terminalCount;
+
+    /// <summary>
     /// The crossing of each host: where the host's line passes nearest the crossed segment, it
     /// leaves the line at a right angle by the two sizes' halves and the clearance, runs past
     /// the crossed segment and comes back; sideways in plan, or up.
     /// </summary>
     public static CRouteArray* route(CRouteWizard* wizard, CConnectionHostArray* hosts, CRouteSettings* settings)
     {
+        if (wizard->terminalCount > 0)
+        {
+            return CScRouteToTerminalDecorator.route(wizard, hosts, settings);
+        }
         global::Module1.clearWizardRouteArray(wizard);
         CRouteArray* array = (CRouteArray*)Marshal.AllocHGlobal(sizeof(CRouteArray));
         array->numberOfItems = hosts->CObjArray.numberOfItems;
@@ -49,12 +58,12 @@ public unsafe struct CRouteWizard
         return array;
     }
 
-    private static double dot(double[] a, double[] b)
+    internal static double dot(double[] a, double[] b)
     {
         return a[0] * b[0] + a[1] * b[1] + a[2] * b[2];
     }
 
-    private static double[] unit(double x, double y, double z)
+    internal static double[] unit(double x, double y, double z)
     {
         double length = Math.Sqrt(x * x + y * y + z * z);
         return new[] { x / length, y / length, z / length };

@@ -43,6 +43,7 @@ namespace Welvidor.WPFAPI.Resources { }
 namespace Welvidor.BelviLix.Utility { }
 namespace CQpd { }
 namespace Welvidor.BelviLix.GUI.Interfaces { }
+namespace Welvidor.BelviLix.ViewModels.Interfaces { }
 namespace Welvidor.BelviLix.Lang { }
 namespace Welvidor.BelviLix.Controls { }
 namespace Welvidor.BelviLix.ViewModels.Utils { }
@@ -62,7 +63,6 @@ namespace Welvidor.BelviLix.SelectionBox { }
 namespace Welvidor.BelviLix.Feature.Core.IFC { }
 namespace Welvidor.BelviLix.Models.Common { }
 namespace Welvidor.BelviLix.Features.Ventilation { }
-namespace Autodesk.Revit.DB.ExtensibleStorage { }
 namespace Welvidor.BelviLix.Models { }
 namespace Welvidor.BelviLix.Utils { }
 namespace Welvidor.BelviLix.Debug { }

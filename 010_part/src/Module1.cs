@@ -93,9 +93,12 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe CGmPoint* GmPointInit(CGmPoint* p0);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe CGmPoint* GmPointInit(CGmPoint* p0, double p1, double p2, double p3);
+    internal static unsafe CGmPoint* GmPointInit(CGmPoint* p0, double p1, double p2, double p3) {
+        p0->m_x = p1;
+        p0->m_y = p2;
+        p0->m_z = p3;
+        return p0;
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -120,14 +123,26 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void GmCoordSystemTransform(CGmCoordSystem* p0, CGmPoint* p1, CGmVector* p2, CGmVector* p3, CGmPoint* p4, CGmVector* p5, CGmVector* p6);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe CGmCoordSystem* GmCoordSystemInit(CGmCoordSystem* p0);
+    /// <summary>
+    /// The world's coordinate system: at the origin, along x, y and z.
+    /// </summary>
+    internal static unsafe CGmCoordSystem* GmCoordSystemInit(CGmCoordSystem* p0) {
+        GmPointInit(&p0->m_origin, 0, 0, 0);
+        GmVectorInit(&p0->m_xAxis, 1, 0, 0);
+        GmVectorInit(&p0->m_yAxis, 0, 1, 0);
+        GmVectorInit(&p0->m_zAxis, 0, 0, 1);
+        return p0;
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool GmPointArrayAppend(CGmPointArray* p0, CGmPoint* p1);
+    internal static unsafe bool GmPointArrayAppend(CGmPointArray* p0, CGmPoint* p1) {
+        if (p0->m_count == p0->m_capacity) {
+            p0->m_capacity = Math.Max(8, 2 * p0->m_capacity);
+            p0->m_points = (CGmPoint*)(p0->m_points == null ? Marshal.AllocHGlobal(p0->m_capacity * sizeof(CGmPoint)) : Marshal.ReAllocHGlobal((IntPtr)p0->m_points, (IntPtr)(p0->m_capacity * sizeof(CGmPoint))));
+        }
+        p0->m_points[p0->m_count++] = *p1;
+        return true;
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -150,13 +165,19 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe CGmVector* GmVectorCross(CGmVector* p0, CGmVector* p1, CGmVector* p2);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void GmPointArrayDestroy(CGmPointArray* p0);
+    internal static unsafe void GmPointArrayDestroy(CGmPointArray* p0) {
+        if (p0->m_points != null) {
+            Marshal.FreeHGlobal((IntPtr)p0->m_points);
+        }
+        GmPointArrayInit(p0);
+    }
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe CGmPointArray* GmPointArrayInit(CGmPointArray* p0);
+    internal static unsafe CGmPointArray* GmPointArrayInit(CGmPointArray* p0) {
+        p0->m_points = null;
+        p0->m_count = 0;
+        p0->m_capacity = 0;
+        return p0;
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -182,9 +203,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe CGmVector* GmVectorDivide(CGmVector* p0, CGmVector* p1, double p2);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int GmPointArrayCount(CGmPointArray* p0);
+    internal static unsafe int GmPointArrayCount(CGmPointArray* p0) => p0->m_count;
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -359,9 +378,16 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern unsafe bool GmVectorIsSameDirection(CGmVector* p0, CGmVector* p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe CGmPoint* GmPointArrayGetAt(CGmPointArray* p0, CGmPoint* p1, int p2);
+    /// <summary>
+    /// Copies the point at the index into p1; null when the array has no such point.
+    /// </summary>
+    internal static unsafe CGmPoint* GmPointArrayGetAt(CGmPointArray* p0, CGmPoint* p1, int p2) {
+        if (p2 < 0 || p2 >= p0->m_count) {
+            return null;
+        }
+        *p1 = p0->m_points[p2];
+        return p1;
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -375,9 +401,14 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void GmVectorToCoordSystem(CGmVector* p0, CGmCoordSystem* p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void GmPointToCoordSystem(CGmPoint* p0, CGmCoordSystem* p1);
+    /// <summary>
+    /// The point's coordinates in the coordinate system, in place.
+    /// </summary>
+    internal static unsafe void GmPointToCoordSystem(CGmPoint* p0, CGmCoordSystem* p1) {
+        double x = p0->m_x - p1->m_origin.m_x, y = p0->m_y - p1->m_origin.m_y, z = p0->m_z - p1->m_origin.m_z;
+        GmPointInit(p0, x * p1->m_xAxis.m_x + y * p1->m_xAxis.m_y + z * p1->m_xAxis.m_z, x * p1->m_yAxis.m_x + y * p1->m_yAxis.m_y + z * p1->m_yAxis.m_z,
+            x * p1->m_zAxis.m_x + y * p1->m_zAxis.m_y + z * p1->m_zAxis.m_z);
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -470,9 +501,14 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern unsafe bool GmPlaneProjectPoint(CGmPlane* p0, CGmPoint* p1, CGmPoint* p2);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void GmPointFromCoordSystem(CGmPoint* p0, CGmCoordSystem* p1);
+    /// <summary>
+    /// The world's coordinates of the point given in the coordinate system, in place.
+    /// </summary>
+    internal static unsafe void GmPointFromCoordSystem(CGmPoint* p0, CGmCoordSystem* p1) {
+        double x = p0->m_x, y = p0->m_y, z = p0->m_z;
+        GmPointInit(p0, p1->m_origin.m_x + x * p1->m_xAxis.m_x + y * p1->m_yAxis.m_x + z * p1->m_zAxis.m_x,
+            p1->m_origin.m_y + x * p1->m_xAxis.m_y + y * p1->m_yAxis.m_y + z * p1->m_zAxis.m_y, p1->m_origin.m_z + x * p1->m_xAxis.m_z + y * p1->m_yAxis.m_z + z * p1->m_zAxis.m_z);
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -499,9 +535,17 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe CGmPointArray* GmPointArrayConcat(CGmPointArray* p0, CGmPointArray* p1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged)]
-    [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void GmCoordSystemSet(CGmCoordSystem* p0, CGmPoint* p1, CGmVector* p2, CGmVector* p3);
+    /// <summary>
+    /// The coordinate system at the point with the x and y directions given (made unit), z across them.
+    /// </summary>
+    internal static unsafe void GmCoordSystemSet(CGmCoordSystem* p0, CGmPoint* p1, CGmVector* p2, CGmVector* p3) {
+        double lx = Math.Sqrt(p2->m_x * p2->m_x + p2->m_y * p2->m_y + p2->m_z * p2->m_z), ly = Math.Sqrt(p3->m_x * p3->m_x + p3->m_y * p3->m_y + p3->m_z * p3->m_z);
+        p0->m_origin = *p1;
+        GmVectorInit(&p0->m_xAxis, p2->m_x / lx, p2->m_y / lx, p2->m_z / lx);
+        GmVectorInit(&p0->m_yAxis, p3->m_x / ly, p3->m_y / ly, p3->m_z / ly);
+        GmVectorInit(&p0->m_zAxis, p0->m_xAxis.m_y * p0->m_yAxis.m_z - p0->m_xAxis.m_z * p0->m_yAxis.m_y, p0->m_xAxis.m_z * p0->m_yAxis.m_x - p0->m_xAxis.m_x * p0->m_yAxis.m_z,
+            p0->m_xAxis.m_x * p0->m_yAxis.m_y - p0->m_xAxis.m_y * p0->m_yAxis.m_x);
+    }
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]

@@ -89,6 +89,9 @@ namespace RevitHost
                 string type = (string)addIn.Attribute("Type");
                 string asmPath = Path.Combine(folder, (string)addIn.Element("Assembly"));
                 Assembly asm = Assembly.LoadFrom(asmPath);
+                // Mono sets up the add-in's types first, as far as they load: a command whose window
+                // field's type derives from one that can't load (WPF) then loads and runs up to its window.
+                try { asm.GetTypes(); } catch (ReflectionTypeLoadException) { }
                 object instance = asm.CreateInstance((string)addIn.Element("FullClassName"), false);
                 if (instance == null) throw new InvalidOperationException("No class " + (string)addIn.Element("FullClassName") + " in " + asmPath);
                 if (type == "Application")
@@ -133,18 +136,24 @@ namespace RevitHost
         {
             string className = null;
             Assembly asm = null;
+            string loadError = null;
             foreach (object a in addIns)
             {
                 Type[] types;
                 try { types = a.GetType().Assembly.GetTypes(); }
-                catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = e.Types.Where(x => x != null).ToArray();
+                    // A class whose field is of a type Mono can't load (WPF) is left out; its loader exception tells why.
+                    loadError = loadError ?? e.LoaderExceptions.FirstOrDefault(l => l != null && l.Message.Contains("." + name + ":"))?.Message;
+                }
                 Type t = types.FirstOrDefault(x => x.Name == name || x.FullName == name);
                 if (t != null) { className = t.FullName; asm = t.Assembly; break; }
             }
             if (className == null)
             {
                 PushButton button = s_buttons.FirstOrDefault(b => b.Name == name || b.ItemText == name);
-                if (button == null) { Console.WriteLine("No button or command class " + name); return Result.Failed; }
+                if (button == null) { Console.WriteLine("No button or command class " + name + (loadError == null ? "" : "; it can't load: " + loadError)); return Result.Failed; }
                 className = button.ClassName;
                 asm = Assembly.LoadFrom(button.AssemblyName);
             }

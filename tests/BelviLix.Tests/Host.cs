@@ -12,6 +12,14 @@ namespace BelviLix.Tests
         public readonly UIApplication UIApp;
         public readonly Document Doc;
 
+        /// <summary>Under Mono a class whose field's type derives from the add-in's tool window loads when the tool window,
+        /// whose base is WPF's, has failed to load first; then such a command runs up to its window, whichever test starts first.</summary>
+        static Host()
+        {
+            try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Welvidor.BelviLix.BelviLixforRevit).Assembly.GetType("Welvidor.BelviLix.GUI.Views.ToolWindow").TypeHandle); }
+            catch (System.Exception) { }
+        }
+
         public Host(string modelJson)
         {
             UIControlled = new UIControlledApplication(App);

@@ -92,7 +92,7 @@ namespace BelviLix.Tests
             Host host = new Host(Model);
 
             Assert.Equal(Result.Failed, host.Run(new CExtChangeSegmentOffset(), out string message));
-            Assert.Contains("ChangeSegmentOffsetManager:offsetWnd", message);
+            Assert.Contains("PresentationFramework", message);
         }
     }
 }

@@ -233,7 +233,11 @@ namespace Autodesk.Revit.DB
         public bool FacingFlipped => false;
         public bool HandFlipped => false;
         public bool Mirrored => false;
-        public MEPModel MEPModel => m_connectors == null ? null : new MechanicalFitting(this);
+        // Fittings and accessories are mechanical fittings; other MEP families, equipment and devices, mechanical equipment.
+        public MEPModel MEPModel => m_connectors == null ? null
+            : new[] { BuiltInCategory.OST_DuctFitting, BuiltInCategory.OST_PipeFitting, BuiltInCategory.OST_CableTrayFitting, BuiltInCategory.OST_ConduitFitting,
+                BuiltInCategory.OST_DuctAccessory, BuiltInCategory.OST_PipeAccessory }.Contains(m_category == BuiltInCategory.INVALID ? Symbol?.m_category ?? m_category : m_category)
+                || Symbol?.m_props.ContainsKey("partType") == true ? new MechanicalFitting(this) : (MEPModel)new Mechanical.MechanicalEquipment(this);
         public Architecture.Room Room => null;
         public Mechanical.Space Space => null;
         public ICollection<ElementId> GetSubComponentIds()

@@ -144,7 +144,11 @@ namespace Autodesk.Revit.DB
         public virtual double Diameter => paramDouble(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM);
         public virtual double Width => paramDouble(BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM);
         public virtual double Height => paramDouble(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM);
-        public Level ReferenceLevel => Document?.GetElement(LevelId) as Level;
+        public Level ReferenceLevel
+        {
+            get => Document?.GetElement(LevelId) as Level;
+            set { Document?.checkModifiable(); LevelId = value?.Id ?? ElementId.InvalidElementId; Document?.markModified(this); }
+        }
         public double LevelOffset => ((Location as LocationCurve)?.Curve.GetEndPoint(0).Z ?? 0) - (ReferenceLevel?.Elevation ?? 0);
         public MEPSystem MEPSystem => m_props.TryGetValue("system", out object s) ? Document.GetElement(new ElementId((long)s)) as MEPSystem : null;
         public MEPCurveType MEPCurveType => Document?.GetElement(m_typeId) as MEPCurveType;
@@ -300,7 +304,10 @@ namespace Autodesk.Revit.DB
             foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM,
                 BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM })
                 if (like?.get_Parameter(bip) is Parameter p) curve.SetBuiltIn(bip, p.AsDouble());
-            // A pipe always has a diameter, as in Revit.
+            // A duct always has its type's size parameters, a pipe a diameter, as in Revit.
+            if (curve is Mechanical.Duct || curve is Mechanical.FlexDuct)
+                foreach (BuiltInParameter bip in (document.GetElement(typeId) as MEPCurveType)?.Shape == ConnectorProfileType.Round ? new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM } : new[] { BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM })
+                    if (curve.get_Parameter(bip) == null) curve.SetBuiltIn(bip, 0.0);
             if ((curve is Plumbing.Pipe || curve is Plumbing.FlexPipe) && curve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.0);
             if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId) curve.SetBuiltIn(BuiltInParameter.RBS_SYSTEM_TYPE_PARAM, systemTypeId);
             document.addElement(curve, name);

@@ -27,6 +27,11 @@ namespace Welvidor.BelviLix.GUI.Interop
 
         public double toleranceOffset { get; set; }
 
+        /// <summary>
+        /// The model categories a temporary view shows; null shows all.
+        /// </summary>
+        public List<BuiltInCategory> previewCategories { get; set; }
+
         public void createTemporary3DView()
         {
             m_temporary = m_allowTemporary;
@@ -122,7 +127,15 @@ namespace Welvidor.BelviLix.GUI.Interop
                 return m_doc.GetElement(new ElementId(m_vm.SelectedView?.Id ?? -1)) as View3D;
             }
             ViewFamilyType type = new FilteredElementCollector(m_doc).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>().FirstOrDefault(v => v.ViewFamily == ViewFamily.ThreeDimensional);
-            return type == null ? null : View3D.CreateIsometric(m_doc, type.Id);
+            View3D view = type == null ? null : View3D.CreateIsometric(m_doc, type.Id);
+            foreach (Category category in view == null || previewCategories == null ? new Category[0] : m_doc.Settings.Categories.Cast<Category>())
+            {
+                if (category.CategoryType == CategoryType.Model && !previewCategories.Contains(category.BuiltInCategory) && view.CanCategoryBeHidden(category.Id))
+                {
+                    view.SetCategoryHidden(category.Id, true);
+                }
+            }
+            return view;
         }
 
         private readonly Document m_doc;

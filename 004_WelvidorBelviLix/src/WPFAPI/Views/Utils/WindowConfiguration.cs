@@ -13,6 +13,14 @@ namespace Welvidor.WPFAPI.Views.Utils
             return new WindowConfiguration { ViewModel = vm, VmId = vmId };
         }
 
+        /// <summary>
+        /// With UseSharedPositionFlag the window's place is kept under the id; without, it is not kept.
+        /// </summary>
+        public static WindowConfiguration Create(WindowVM vm, string vmId, WindowConfigurationFLags flags)
+        {
+            return Create(vm, (flags & WindowConfigurationFLags.UseSharedPositionFlag) != 0 ? vmId : null);
+        }
+
         public WindowVM ViewModel { get; private set; }
 
         public string VmId { get; private set; }
