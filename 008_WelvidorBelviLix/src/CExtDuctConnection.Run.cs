@@ -111,10 +111,7 @@ namespace Welvidor.BelviLix
     private protected override unsafe void finishCommand()
     {
       if (m_deviceWnd != null)
-      {
-        m_deviceWnd.CancelAction = null;
-        m_deviceWnd.Close();
-      }
+        closeWindow();
       if (m_previewController != null)
       {
         using (Transaction transaction = new Transaction(m_document, "Preview"))
@@ -132,6 +129,15 @@ namespace Welvidor.BelviLix
       }
       freeWizards();
       base.finishCommand();
+    }
+
+    /// <summary>
+    /// Closes the window without its closing being read as the user's.
+    /// </summary>
+    private void closeWindow()
+    {
+      m_deviceWnd.CancelAction = null;
+      m_deviceWnd.Close();
     }
 
     /// <summary>

@@ -16,9 +16,9 @@ namespace BelviLix.Tests
         /// pipe 112, elbow 121, pipe 113 to radiator 130), a fire hydrant 140, design areas 150 and 151, ducts 100
         /// and 101 end to end, VAV unit 160 feeding diffuser 170; with the picks and selection given.
         /// </summary>
-        internal static Host Model(string picks, string selection = "")
+        internal static Host Model(string picks, string selection = "", string model = "modelling-model.json")
         {
-            string json = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../examples/RevitHost/modelling-model.json"));
+            string json = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../examples/RevitHost/" + model));
             return new Host(json.Substring(0, json.IndexOf("\"picks\"")) + "\"selection\": [" + selection + "], \"picks\": [" + picks + "] }");
         }
 
