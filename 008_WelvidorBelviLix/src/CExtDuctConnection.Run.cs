@@ -79,6 +79,8 @@ namespace Welvidor.BelviLix
       getCurveData(ref reference, ref curveConnector);
       Connector end = m_selectedCurvePart.isFitting() ? m_selectedCurvePart.endConnectors.connectorById((*m_hostArray->itemAs(0))[0]->id).connector : curveConnector?.connector;
       long flexType = m_deviceVm.SelectedFlexDuctType?.Id ?? -1;
+      Curve line = ((LocationCurve)reference.curve.Location).Curve;
+      line = Line.CreateBound(line.GetEndPoint(0), line.GetEndPoint(1));
       List<MEPCurve> pieces = new List<MEPCurve> { reference.curve };
       using (Transaction transaction = new Transaction(m_document, "Duct Connection"))
       {
@@ -90,7 +92,7 @@ namespace Welvidor.BelviLix
           CConnectionHost* host = deviceHost(route->hostId);
           MEPCurve piece = pieces.FirstOrDefault(p => ((LocationCurve)p.Location).Curve.Distance(points[0]) < 1e-6) ?? reference.curve;
           List<Element> made = CRevDeviceConnection.draw(points, this[host].connector, piece, end, m_selectedCurveType.curveType.Id, new ElementId(flexType), m_newJunctionType);
-          pieces.AddRange(made.OfType<Duct>().Where(d => d.Id != piece.Id && ((LocationCurve)d.Location).Curve.Distance(points[0]) < 1e-6));
+          pieces.AddRange(made.OfType<Duct>().Where(d => line.Distance(((LocationCurve)d.Location).Curve.GetEndPoint(0)) < 1e-6 && line.Distance(((LocationCurve)d.Location).Curve.GetEndPoint(1)) < 1e-6));
         }
         transaction.Commit();
       }
@@ -137,14 +139,15 @@ namespace Welvidor.BelviLix
     private void closeWindow()
     {
       m_deviceWnd.CancelAction = null;
-      m_deviceWnd.Close();
+      if (m_deviceWnd.IsVisible)
+        m_deviceWnd.Close();
     }
 
     /// <summary>
     /// The picks of the devices and the duct part, in the host array: the duct part first (a curve's
     /// line, or the open end picked near: a curve's within a third of its length, a fitting's free
-    /// connector), then each device's free duct connector, connected to the duct part. With several
-    /// devices the connection always goes into the duct's line.
+    /// connector), then each device's free duct connector, connected to the duct part. Several
+    /// devices are always connected into a duct's line.
     /// </summary>
     private unsafe void pickHosts()
     {
@@ -157,7 +160,8 @@ namespace Welvidor.BelviLix
       ISelectionFilter deviceFilter = new ElementPredicateFilter(e => freeConnector(e) != null);
       List<Autodesk.Revit.DB.Element> devices = (multiple ? m_uiDocument.Selection.PickObjects(ObjectType.Element, deviceFilter, "Select the devices to connect")
         : new List<Reference> { m_uiDocument.Selection.PickObject(ObjectType.Element, deviceFilter, "Select the device to connect") }).Select(m_document.GetElement).ToList();
-      Reference picked = m_uiDocument.Selection.PickObject(ObjectType.Element, new ElementPredicateFilter(isCurvePart), "Select the duct or duct fitting to connect to");
+      Reference picked = multiple ? m_uiDocument.Selection.PickObject(ObjectType.Element, new ElementPredicateFilter(e => e is Duct), "Select the duct to connect to")
+        : m_uiDocument.Selection.PickObject(ObjectType.Element, new ElementPredicateFilter(isCurvePart), "Select the duct or duct fitting to connect to");
       Autodesk.Revit.DB.Element part = m_document.GetElement(picked);
       m_selectedCurvePart = part is MEPCurve ? new CRevCurveElement(part) : new CRevDetailedElement(part);
       Connector end = CRevElement.connectors(part).Where(c => c.ConnectorType == ConnectorType.End && !c.IsConnected).OrderBy(c => c.Origin.DistanceTo(picked.GlobalPoint)).FirstOrDefault();
