@@ -1131,9 +1131,27 @@ namespace BelviLix.Plugins.SH.UI.ViewModels
             get { return m_acceptCmd; }
         }
 
+        /// <summary>
+        /// The support the panel places copies of.
+        /// </summary>
+        public SHInstance ArraySupport { get; set; }
+
+        /// <summary>
+        /// With valid data, places the copies in Revit's API context (the external event) and
+        /// closes the panel.
+        /// </summary>
         public void acceptCommandExecute()
         {
-            
+            if (!ArrayNumDataValid() || !ArrayOffsetDataValid() || ArraySupport == null)
+            {
+                return;
+            }
+            SHInstance support = ArraySupport;
+            int count = ArrayNum;
+            double offset = BelviLixRevitSHInteraction.ConvertUtility.ConvertInchValue(ArrayOffset);
+            bool acrossFittings = AcrossFittingsFlag;
+            ExternalEventHelper.Invoke(app => SHInstallLogic.ArraySH(support, count, offset, acrossFittings), "Array Supports");
+            closeUI();
         }
 
         /// <summary>

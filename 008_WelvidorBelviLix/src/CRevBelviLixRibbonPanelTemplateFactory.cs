@@ -48,7 +48,9 @@ namespace Welvidor.BelviLix
                 .add(typeof(CExtHorizontalCrossing), "Horizontal Crossing", "Takes the segment you pick sideways around the segment you pick next.")
                 .add(typeof(CExtMultiHorizontalCrossing), "Multi Horizontal Crossing", "Takes the segments you pick sideways around the segment you pick next.")
                 .add(typeof(CExtMultiVerticalCrossing), "Multi Vertical Crossing", "Takes the segments you pick up over the segment you pick next.")
-                .add(typeof(CExtMultiCrossing), "Multi Crossing", "Takes the segments you pick around the segment you pick next, sideways around a riser, else up.");
+                .add(typeof(CExtMultiCrossing), "Multi Crossing", "Takes the segments you pick around the segment you pick next, sideways around a riser, else up.")
+                .add(typeof(CExtSHStressCalculate), "Support Stress Check", "Checks the stresses of the selected or picked supports under what they carry.")
+                .add(typeof(CExtArraySH), "Array Supports", "Places copies of the support you pick in a row along what it carries.");
             ventilationSystemPanelTemplate = new CRevRibbonPanelTemplate("Ventilation System")
                 .add(typeof(CExtDuctWorkSizingNew), "Duct Sizing", "Sizes the ducts of the selected network.", true)
                 .add(typeof(CExtDuctWorkFlowAnalysisNew), "Flow Analysis", "Sums the terminals' flows through the selected duct network.")

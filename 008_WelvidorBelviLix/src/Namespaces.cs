@@ -85,3 +85,5 @@ namespace Welvidor.BelviLix.GUI.UserControls { }
 namespace Welvidor.RevitAPI.DocumentEvent { }
 namespace Welvidor.RevitAPI.Family { }
 namespace MagiAPI.DatasetManagement.ConnectionRoutingCommands { }
+namespace BelviLixPluginsSHExportQPD { }
+namespace BelviLix.Plugins.SH.UI.Lang { }

@@ -21,5 +21,20 @@ namespace BelviLixPluginsSHCommonData
             double l = System.Math.Sqrt(x * x + y * y + z * z);
             return new Vector3D(x / l, y / l, z / l);
         }
+
+        public MEPModelData(Line3D location, string uniqueId) : this(location)
+        {
+            m_uniqueId = uniqueId;
+        }
+
+        /// <summary>
+        /// The element's unique id.
+        /// </summary>
+        public string UniqueIdentify()
+        {
+            return m_uniqueId;
+        }
+
+        private readonly string m_uniqueId;
     }
 }

@@ -39,5 +39,34 @@ namespace BelviLixPluginsSHCommonData
         {
             return m_mepIds.Skip(1).ToList();
         }
+
+        /// <summary>
+        /// The support's unique id.
+        /// </summary>
+        public string InstanceID => m_instance.UniqueId;
+
+        public FamilyInstance Instance => m_instance;
+
+        public SHFamilyProperty FamilyData => m_familyData ?? (m_familyData = new SHFamilyProperty(m_instance));
+
+        public string GetFamilyName()
+        {
+            return m_instance.Symbol?.FamilyName;
+        }
+
+        public string GetFamilySymbolName()
+        {
+            return m_instance.Symbol?.Name;
+        }
+
+        /// <summary>
+        /// The first part of a support assembly of its document.
+        /// </summary>
+        public bool IsAssemblyRootPart()
+        {
+            return BelviLixPluginsSHInteraction.SHInstanceDB.getAllAssemblySH(m_instance.Document.GetHashCode()).Any(a => a.FirstOrDefault() == InstanceID);
+        }
+
+        private SHFamilyProperty m_familyData;
     }
 }

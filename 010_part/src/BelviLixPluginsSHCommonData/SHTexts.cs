@@ -13,6 +13,12 @@ namespace BelviLixPluginsSHCommonData
         {
             { "INTERACTION_PickSH", "Pick a support" },
             { "INTERACTION_PickMultiSHs", "Pick supports" },
+            { "Stress_SatisfyStr", "Satisfied" },
+            { "Stress_DissatisfyStr", "Not satisfied" },
+            { "UI_IsCalSupported", "Calculable" },
+            { "UI_IsNotCalSupported", "Not calculable" },
+            { "UI_ArrayNum", "Count" },
+            { "UI_WaringTitle", "Warning" },
         };
 
         public override string GetString(string name)
