@@ -56,7 +56,7 @@ namespace BelviLixPluginsSHStressUtil
             string current = sh.FamilyData.CrossedSteel;
             List<string> specifications = new FilteredElementCollector(sh.Instance.Document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>()
                 .Where(RalreRen.RevitCommon.IsBelviLixSH).Select(s => s.LookupParameter("Crossed Steel")?.AsString())
-                .Where(s => SHSteelSection.Parse(s) != null && s[0] == current?[0]).Concat(new[] { current }).Distinct()
+                .Where(s => SHSteelSection.Parse(s) != null && SHSteelSection.Parse(current) != null && s[0] == current[0]).Concat(new[] { current }).Where(s => s != null).Distinct()
                 .OrderBy(s => SHSteelSection.Parse(s)?.W ?? 0).ToList();
             return new ElementGridData(sh, ConvertUtility.ConvertMetricValue(value(parameters, "Length")), value(parameters, "Allowable Stress"), specifications);
         }
