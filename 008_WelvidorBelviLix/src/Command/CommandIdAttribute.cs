@@ -24,7 +24,16 @@ namespace Welvidor.BelviLix.Command
         /// </summary>
         public static CommandId of(Type type)
         {
-            object[] attributes = type.GetCustomAttributes(typeof(CommandIdAttribute), false);
+            object[] attributes;
+            try
+            {
+                attributes = type.GetCustomAttributes(typeof(CommandIdAttribute), false);
+            }
+            catch (TypeLoadException)
+            {
+                // A command whose window field's type can't load here (WPF under Mono) keys no id.
+                return (CommandId)(-1);
+            }
             return attributes.Length == 0 ? (CommandId)(-1) : ((CommandIdAttribute)attributes[0]).id;
         }
 
