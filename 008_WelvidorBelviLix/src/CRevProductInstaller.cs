@@ -34,7 +34,7 @@ namespace Welvidor.BelviLix
 
         /// <summary>
         /// The product instance placed at the open end of the duct or pipe the user picks near it, on
-        /// its level, joined to it; the end's connector is given back.
+        /// its level, turned to face it and joined to it; the end's connector is given back.
         /// </summary>
         public FamilyInstance installAtOpenEnd(out Connector curveConnector)
         {
@@ -50,7 +50,13 @@ namespace Welvidor.BelviLix
                 m_product.familySymbol.Activate();
                 FamilyInstance instance = document.Create.NewFamilyInstance(curveConnector.Origin, m_product.familySymbol, curve.ReferenceLevel, StructuralType.NonStructural);
                 Domain domain = curveConnector.Domain;
-                CRevElement.connectors(instance).FirstOrDefault(c => c.Domain == domain)?.ConnectTo(curveConnector);
+                Connector connector = CRevElement.connectors(instance).FirstOrDefault(c => c.Domain == domain);
+                if (connector != null)
+                {
+                    // Turned about Z through the end, the instance's connector faces against the end's.
+                    instance.Location.Rotate(Line.CreateUnbound(curveConnector.Origin, XYZ.BasisZ), connector.CoordinateSystem.BasisZ.AngleOnPlaneTo(curveConnector.CoordinateSystem.BasisZ.Negate(), XYZ.BasisZ));
+                    connector.ConnectTo(curveConnector);
+                }
                 transaction.Commit();
                 return instance;
             }

@@ -361,8 +361,12 @@ namespace Autodesk.Revit.DB
         public override bool Rotate(Line axis, double angle)
         {
             Owner?.Document?.checkModifiable();
-            m_point = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin).OfPoint(m_point);
+            Transform rotation = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin);
+            m_point = rotation.OfPoint(m_point);
             Rotation += angle;
+            // An instance's connectors turn with it.
+            if (Owner is FamilyInstance instance && instance.m_connectors != null)
+                foreach (Connector connector in instance.m_connectors.m_items) { connector.Origin = rotation.OfPoint(connector.Origin); connector.m_direction = rotation.OfVector(connector.m_direction); }
             Owner?.Document?.markModified(Owner);
             return true;
         }
