@@ -33,11 +33,18 @@ namespace Welvidor.BelviLix
         {
             // Reset on each run so a cancel from an earlier run does not end this one at once.
             m_userCanceled = false;
-            // Only a failed visibility check sets the cancel flag, so each pass installs one more
-            // plug until then.
+            // A failed visibility check or Esc at a pick sets the cancel flag, so each pass installs
+            // one more plug until then.
             while (!m_userCanceled)
             {
-                base.performCommandTasks();
+                try
+                {
+                    base.performCommandTasks();
+                }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                {
+                    m_userCanceled = true;
+                }
             }
 
             // Always reports success, even when the user cancels.
@@ -52,6 +59,16 @@ namespace Welvidor.BelviLix
             return (product.familySymbol);
         }
 
+
+        /// <summary>
+        /// Installs the plug at the open end the user picks, joined to it.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        override private protected bool installProduct(CRevProduct product)
+        {
+            m_familyInstance = new CRevProductInstaller(m_uiDocument, product).installAtOpenEnd(out m_curveConnector);
+            return (true);
+        }
 
         [return: MarshalAs(UnmanagedType.U1)]
         override private protected bool checkProductVisibility()
