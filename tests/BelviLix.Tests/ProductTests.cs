@@ -35,6 +35,44 @@ namespace BelviLix.Tests
             Assert.Equal(0.0443, point.LookupParameter("MC_R").AsDouble(), 6);
         }
 
+        /// <summary>A pipe cap 200 and two pipes, 110 with its open end at (0, 10, 8) facing +y, 111 with its open end at (10, 0, 8) facing -x.</summary>
+        private static Host PlugModel(string picks)
+        {
+            Host host = new Host(@"{ ""activeView"": 20, ""elements"": [
+    { ""id"": 1, ""class"": ""ProjectInfo"", ""name"": ""Project Information"", ""parameters"": { ""PROJECT_BELVILIX_INSTALLATION_VERSION"": """" } },
+    { ""id"": 10, ""class"": ""Level"", ""name"": ""Level 1"", ""props"": { ""elevation"": 0.0 } },
+    { ""id"": 20, ""class"": ""ViewPlan"", ""name"": ""Level 1"", ""level"": 10, ""props"": { ""viewType"": ""FloorPlan"" } },
+    { ""id"": 31, ""class"": ""PipeType"", ""name"": ""Steel"" },
+    { ""id"": 70, ""class"": ""FamilySymbol"", ""name"": ""Pipe Cap"", ""category"": ""OST_PipeFitting"", ""props"": { ""partType"": ""Cap"", ""connectors"": [0.0, 0.0, 0.0, 1.0, 0.0, 0.0, 0.0443, 2] } },
+    { ""id"": 200, ""class"": ""FamilyInstance"", ""type"": 70, ""level"": 10, ""point"": [40.0, 30.0, 8.0],
+      ""connectors"": [ { ""origin"": [40.0, 30.0, 8.0], ""direction"": [1.0, 0.0, 0.0], ""domain"": ""DomainPiping"", ""radius"": 0.0443 } ] },
+    { ""id"": 110, ""class"": ""Pipe"", ""type"": 31, ""level"": 10, ""curve"": [[0.0, 0.0, 8.0], [0.0, 10.0, 8.0]], ""parameters"": { ""RBS_PIPE_DIAMETER_PARAM"": 0.0886 } },
+    { ""id"": 111, ""class"": ""Pipe"", ""type"": 31, ""level"": 10, ""curve"": [[10.0, 0.0, 8.0], [20.0, 0.0, 8.0]], ""parameters"": { ""RBS_PIPE_DIAMETER_PARAM"": 0.0886 } }
+  ], ""picks"": [" + picks + "] }");
+            sm_loaded = new FilteredElementCollector(host.Doc).ToElementIds().Select(id => id.Value).ToArray();
+            return host;
+        }
+
+        [Fact]
+        public void AddPlugJoinsAPlugToThePickedOpenEndAndKeepsItOnEsc()
+        {
+            Host host = PlugModel("{ \"element\": 200 }, { \"element\": 111, \"point\": [10.1, 0.0, 8.0] }");
+
+            Assert.Equal(Result.Succeeded, host.Run(new CExtAddPlug(), out _));
+            FamilyInstance plug = Added(host, i => true).Single();
+            Assert.True(new XYZ(10.0, 0.0, 8.0).IsAlmostEqualTo(((LocationPoint)plug.Location).Point));
+            Assert.True(CRevElement.connectors(plug)[0].IsConnectedTo(host.Get<MEPCurve>(111).ConnectorManager.Lookup(0)));
+        }
+
+        [Fact]
+        public void AProductAtAnOpenEndFacesAgainstIt()
+        {
+            Host host = PlugModel("{ \"element\": 200 }, { \"element\": 110, \"point\": [0.0, 9.9, 8.0] }");
+
+            Assert.Equal(Result.Succeeded, host.Run(new CExtAddPlug(), out _));
+            Assert.True(new XYZ(0.0, -1.0, 0.0).IsAlmostEqualTo(CRevElement.connectors(Added(host, i => true).Single())[0].CoordinateSystem.BasisZ));
+        }
+
         [Theory]
         [InlineData(typeof(CExtAddPressureSensor), "Pressure Sensor")]
         [InlineData(typeof(CExtAddSoundSource), "Sound Source")]
