@@ -37,7 +37,7 @@ namespace BelviLix.Tests
             Assert.Equal(101, parts.StretchedConnectors.Single().Owner.Id.Value);
             Assert.Equal(200, parts.CollarChangeableTerminal.Single().Id.Value);
 
-            var calculator = new SegmentMinMaxOffsetCalculator(parts);
+            var calculator = new SegmentMinMaxOffsetCalculator(parts, host.Get<Level>(10));
             Assert.True(calculator.CalculateMinMaxOffset(out double min, out double max, out double minSnap, out double maxSnap));
             // Not below the level (half the height), and the riser keeps the duct's height of length.
             Assert.Equal(new[] { 152.4, 4267.2, 160, 4260 }, new[] { min, max, minSnap, maxSnap }.Select(v => System.Math.Round(v, 1)));
@@ -71,6 +71,20 @@ namespace BelviLix.Tests
             Assert.Equal(new[] { 11.0, 15.0 }, new[] { riser.GetEndPoint(0).Z, riser.GetEndPoint(1).Z }.Select(z => System.Math.Round(z, 6)));
             Assert.Equal(9.0, ((LocationPoint)host.Get<FamilyInstance>(200).Location).Point.Z, 6);
             Assert.Equal(3.0, host.Get<FamilyInstance>(200).LookupParameter("Collar Length").AsDouble(), 6);
+        }
+
+        [Fact]
+        public void InAPlanOfALowerLevelTheLimitsAreAboveThePlansLevel()
+        {
+            // The network on a level at 5 ft, the plan's Level 1 at 0: the same limits as on Level 1.
+            Host host = new Host(Model.Replace(@"""level"": 10, ""curve""", @"""level"": 12, ""curve""")
+                .Replace(@"{ ""id"": 11,", @"{ ""id"": 12, ""class"": ""Level"", ""name"": ""Level 1.5"", ""props"": { ""elevation"": 5.0 } }, { ""id"": 11,"));
+            var calculator = new SegmentMinMaxOffsetCalculator(new ChangeSegmentOffsetElements(new CRevCurveElement(host.Get<Duct>(100))), host.Get<Level>(10));
+
+            Assert.True(calculator.CalculateMinMaxOffset(out double min, out double max, out double minSnap, out double maxSnap));
+            double fMin = min, fMax = max, fMinSnap = minSnap, fMaxSnap = maxSnap;
+            calculator.CalculateAirTerminalCollarMinAndMaxOffset(ref fMin, ref fMax, ref fMinSnap, ref fMaxSnap);
+            Assert.Equal(new[] { 1676.4, 4267.2, 1680, 4260, 2590.8, 3048.0 }, new[] { min, max, minSnap, maxSnap, fMin, fMax }.Select(v => System.Math.Round(v, 1)));
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace Welvidor.BelviLix.Features.Common
           // number, for example 3.5 ft gives 1066.8 mm and then 1066.
           offsetVm.AlignmentVm.Elevation = (int)UnitUtils.ConvertFromInternalUnits(referenceLevel.Elevation, UnitTypeId.Millimeters);
 
-          SegmentMinMaxOffsetCalculator segmentCalculator = new SegmentMinMaxOffsetCalculator(networkParts);
+          SegmentMinMaxOffsetCalculator segmentCalculator = new SegmentMinMaxOffsetCalculator(networkParts, referenceLevel);
           // Limits come from the connected network; when they cannot be found, the window is not
           // shown.
           bool calculatedOffset = segmentCalculator.CalculateMinMaxOffset(out double minOffset, out double maxOffset, out double minOffsetFromSnap, out double maxOffsetFromSnap);
@@ -138,7 +138,7 @@ namespace Welvidor.BelviLix.Features.Common
             // When the elevation cannot be read, no initial offset is set in the view model.
             if (selectedElement.getElevation(ref height))
             {
-              height =  UnitUtils.ConvertFromInternalUnits(height, UnitTypeId.Millimeters);
+              height =  UnitUtils.ConvertFromInternalUnits(height + (selectedElement.level?.Elevation ?? 0.0) - referenceLevel.Elevation, UnitTypeId.Millimeters);
               this.offsetVm.SetOffset(AlignmentTarget.Center, height);
             }
           }

@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 namespace Welvidor.BelviLix.Features.Common
 {
     /// <summary>
-    /// The range, in millimetres above the segment's level, in which the centre of the moving part
+    /// The range, in millimetres above the reference level, in which the centre of the moving part
     /// may be put: a stretched segment must keep at least the segment's outer height of length, the
     /// segment may not go below its level, nor above the next level up. The snap limits are the
     /// same range at whole 10 mm steps.
@@ -14,9 +14,10 @@ namespace Welvidor.BelviLix.Features.Common
     {
         public const double SnapStep_mm = 10.0;
 
-        public SegmentMinMaxOffsetCalculator(ChangeSegmentOffsetElements parts)
+        public SegmentMinMaxOffsetCalculator(ChangeSegmentOffsetElements parts, Level referenceLevel)
         {
             m_parts = parts;
+            m_referenceLevel = referenceLevel;
         }
 
         /// <summary>
@@ -28,12 +29,14 @@ namespace Welvidor.BelviLix.Features.Common
             m_parts.SelectedElement.getElevation(ref center);
             Level level = m_parts.SelectedElement.level;
             double levelElevation = level?.Elevation ?? 0.0;
+            double shift = levelElevation - (m_referenceLevel?.Elevation ?? 0.0);
+            center += shift;
             double halfHeight = UnitUtils.ConvertToInternalUnits(m_parts.SelectedElement.outerHeightWithInsulation_mm, UnitTypeId.Millimeters) / 2;
 
-            double min = halfHeight;
+            double min = shift + halfHeight;
             Level above = level == null ? null : new FilteredElementCollector(level.Document).OfClass(typeof(Level)).Cast<Level>()
                 .Where(l => l.Elevation > levelElevation).OrderBy(l => l.Elevation).FirstOrDefault();
-            double max = above == null ? double.PositiveInfinity : above.Elevation - levelElevation - halfHeight;
+            double max = above == null ? double.PositiveInfinity : above.Elevation - levelElevation - halfHeight + shift;
 
             foreach (Connector joined in m_parts.StretchedConnectors)
             {
@@ -65,6 +68,7 @@ namespace Welvidor.BelviLix.Features.Common
         {
             double center = 0.0;
             m_parts.SelectedElement.getElevation(ref center);
+            center += (m_parts.SelectedElement.level?.Elevation ?? 0.0) - (m_referenceLevel?.Elevation ?? 0.0);
             foreach (FamilyInstance terminal in m_parts.CollarChangeableTerminal)
             {
                 CRevElementSettings settings = new CRevElementSettings(terminal);
@@ -84,5 +88,7 @@ namespace Welvidor.BelviLix.Features.Common
         }
 
         private readonly ChangeSegmentOffsetElements m_parts;
+
+        private readonly Level m_referenceLevel;
     }
 }
