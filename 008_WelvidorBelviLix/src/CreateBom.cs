@@ -51,7 +51,7 @@ public class CreateBom
     /// The size Revit gives the element; for a segment without it, its diameter or width and
     /// height in millimetres.
     /// </summary>
-    private static String size(Element element)
+    internal static String size(Element element)
     {
         Parameter calculated = element.get_Parameter(BuiltInParameter.RBS_CALCULATED_SIZE);
         if (calculated != null && !String.IsNullOrEmpty(calculated.AsString()))

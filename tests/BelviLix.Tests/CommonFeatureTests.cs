@@ -20,9 +20,9 @@ namespace BelviLix.Tests
     { ""id"": 22, ""class"": ""View3D"", ""name"": ""{3D}"", ""props"": { ""sectionBox"": [[1.0, 2.0, 0.0], [5.0, 8.0, 9.0]], ""sectionBoxActive"": true } },
     { ""id"": 30, ""class"": ""DuctType"", ""name"": ""Rectangular"" },
     { ""id"": 31, ""class"": ""DuctType"", ""name"": ""Round"" },
-    { ""id"": 100, ""class"": ""Duct"", ""type"": 30, ""level"": 10, ""curve"": [[0.0, 0.0, 9.0], [20.0, 0.0, 9.0]] },
-    { ""id"": 101, ""class"": ""Duct"", ""type"": 30, ""level"": 10, ""curve"": [[20.0, 0.0, 9.0], [20.0, 15.0, 9.0]] },
-    { ""id"": 102, ""class"": ""Duct"", ""type"": 31, ""level"": 10, ""curve"": [[0.0, 5.0, 9.0], [9.0, 5.0, 9.0]] },
+    { ""id"": 100, ""class"": ""Duct"", ""type"": 30, ""level"": 10, ""curve"": [[0.0, 0.0, 9.0], [20.0, 0.0, 9.0]], ""parameters"": { ""RBS_CURVE_WIDTH_PARAM"": 2.0, ""RBS_CURVE_HEIGHT_PARAM"": 1.0 } },
+    { ""id"": 101, ""class"": ""Duct"", ""type"": 30, ""level"": 10, ""curve"": [[20.0, 0.0, 9.0], [20.0, 15.0, 9.0]], ""parameters"": { ""RBS_CURVE_WIDTH_PARAM"": 2.0, ""RBS_CURVE_HEIGHT_PARAM"": 1.0 } },
+    { ""id"": 102, ""class"": ""Duct"", ""type"": 31, ""level"": 10, ""curve"": [[0.0, 5.0, 9.0], [9.0, 5.0, 9.0]], ""parameters"": { ""RBS_CURVE_DIAMETER_PARAM"": 1.0 } },
     { ""id"": 40, ""class"": ""Family"", ""name"": ""A - Hall"", ""category"": ""OST_GenericModel"" },
     { ""id"": 41, ""class"": ""FamilySymbol"", ""name"": ""Selection Area"", ""category"": ""OST_GenericModel"", ""props"": { ""family"": 40 },
       ""parameters"": { ""Selection Area Code"": ""A"", ""Selection Area Description"": ""Hall"", ""Selection Area Coverage"": 1, ""Selection Area Pick Type"": 1,
@@ -50,13 +50,24 @@ namespace BelviLix.Tests
             SelectionFilterVM vm = new SelectionFilterVM(host.Doc, host.UIApp.ActiveUIDocument.Selection.GetElementIds());
 
             var groups = vm.Groups.Items.Single().Nodes;
-            Assert.Equal(new[] { "Level 1, Rectangular (2)", "Level 1, Round (1)" }, groups.Select(g => g.Text1));
+            Assert.Equal(new[] { "Level 1, Rectangular, 610x305 (2)", "Level 1, Round, Ø305 (1)" }, groups.Select(g => g.Text1));
             groups[1].IsChecked = false;
 
             Assert.Equal(new long[] { 100, 101 }, vm.CheckedElementIds().Select(id => id.Value));
             Assert.True(vm.Groups.Items[0].IsChecked);
             groups[0].IsChecked = false;
             Assert.False(vm.Groups.Items[0].IsChecked);
+        }
+
+        [Fact]
+        public void TheSelectionFilterGroupsBySize()
+        {
+            Host host = new Host(Model.Replace(@"[20.0, 15.0, 9.0]], ""parameters"": { ""RBS_CURVE_WIDTH_PARAM"": 2.0, ""RBS_CURVE_HEIGHT_PARAM"": 1.0",
+                @"[20.0, 15.0, 9.0]], ""parameters"": { ""RBS_CURVE_WIDTH_PARAM"": 1.0, ""RBS_CURVE_HEIGHT_PARAM"": 0.5"));
+            SelectionFilterVM vm = new SelectionFilterVM(host.Doc, host.UIApp.ActiveUIDocument.Selection.GetElementIds());
+
+            Assert.Equal(new[] { "Level 1, Rectangular, 305x152 (1)", "Level 1, Rectangular, 610x305 (1)", "Level 1, Round, Ø305 (1)" },
+                vm.Groups.Items.Single().Nodes.Select(g => g.Text1));
         }
 
         [Fact]

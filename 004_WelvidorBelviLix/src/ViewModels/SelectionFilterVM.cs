@@ -63,6 +63,7 @@ namespace Welvidor.BelviLix.ViewModels
             text = string.Empty;
             CElementParameters.tryGetValue(element, CSharedParamId.PartClassId, ref text);
             item.ProductClass = text ?? string.Empty;
+            item.Size = CreateBom.size(element);
             return item;
         }
 
