@@ -94,6 +94,24 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void ANewAreaTakesTheFamilyADeletedAreaLeft()
+        {
+            Host host = new Host(Model);
+            using (Transaction t = new Transaction(host.Doc, "delete"))
+            {
+                t.Start();
+                host.Doc.Delete(new ElementId(42));
+                t.Commit();
+            }
+            SelectionAreaVM vm = new SelectionAreaVM(host.Doc) { Code = "A", Description = "Hall", ValidArea = true };
+            Assert.True(vm.ConfirmOnOK());
+
+            FamilyInstance area = SelectionArea.save(host.Doc, vm, new Outline(new XYZ(0, 0, 0), new XYZ(2, 3, 0)));
+            Assert.Equal(40, area.Symbol.Family.Id.Value);
+            Assert.Equal(2.0, area.Symbol.LookupParameter("Width").AsDouble(), 6);
+        }
+
+        [Fact]
         public void ASelectionAreaNeedsACodeOfItsOwnAnOutlineAndAHeight()
         {
             Host host = new Host(Model);

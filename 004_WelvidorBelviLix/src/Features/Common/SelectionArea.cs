@@ -123,7 +123,11 @@ namespace Welvidor.BelviLix.Features.Common
                     string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), vm.FamilyName + ".rfa");
                     System.IO.File.Copy(templateFile, file, true);
                     Family family;
-                    doc.LoadFamily(file, out family);
+                    // The family of a deleted area of the same name stays in the project; it is used.
+                    if (!doc.LoadFamily(file, out family))
+                    {
+                        family = new FilteredElementCollector(doc).OfClass(typeof(Family)).Cast<Family>().First(f => f.Name == vm.FamilyName);
+                    }
                     System.IO.File.Delete(file);
                     symbol = family.Symbols().First();
                 }
