@@ -199,6 +199,23 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void AMappingOpensWithItsOwnParametersTicked()
+        {
+            SchematicSettingsVM vm = new SchematicSettingsVM(Model().Doc);
+            ParameterMappingEditVM editor = vm.Editor;
+            var parameters = editor.ModelParameters.ParameterListVm.Items.Concat(editor.SchematicParameters.ParameterListVm.Items);
+            vm.SelectedMapping = vm.Mappings[0];
+
+            vm.EditCommand.Execute(null);
+            Assert.Equal(new[] { "ALL_MODEL_MARK", "Label" }, parameters.Where(p => p.IsActive).Select(p => p.Text1));
+            editor.CancelCommand.Execute(null);
+            vm.NewCommand.Execute(null);
+            Assert.Empty(parameters.Where(p => p.IsActive));
+            parameters.First(p => p.Text1 == "ALL_MODEL_MARK").IsActive = true;
+            Assert.Equal("ALL_MODEL_MARK", editor.Mapping.LocalParameter.Text1);
+        }
+
+        [Fact]
         public void AMappingsGroupOptionsNeedInstanceNumbersAndOnlyGoFromTheModel()
         {
             Host host = Model();

@@ -65,15 +65,26 @@ namespace Welvidor.BelviLix.GUI.ViewModels
         }
 
         /// <summary>
-        /// The mapping the editor opens: the selected one to edit, a copy of it, or a new one.
+        /// The mapping the editor opens: the selected one to edit, a copy of it, or a new one; the
+        /// parameter lists tick its parameters alone.
         /// </summary>
         private ParameterMapItemVM mappingToEdit(bool edit)
         {
-            if (edit)
-            {
-                return SelectedMapping;
-            }
-            return Editor.Mode == MapItemEditMode.NewCopy && SelectedMapping != null ? (ParameterMapItemVM)SelectedMapping.Clone() : new ParameterMapItemVM();
+            ParameterMapItemVM mapping = edit ? SelectedMapping : Editor.Mode == MapItemEditMode.NewCopy && SelectedMapping != null ? (ParameterMapItemVM)SelectedMapping.Clone() : new ParameterMapItemVM();
+            tick(Editor.ModelParameters, mapping?.LocalParameter);
+            tick(Editor.SchematicParameters, mapping?.RemoteParameter);
+            return mapping;
+        }
+
+        /// <summary>
+        /// Ticks the list's item of the parameter and unticks the others. A tick changes the editor's
+        /// mapping, so a blank one takes the changes until the editor opens the mapping.
+        /// </summary>
+        private void tick(ParameterSelectionVM parameters, CRevParameterItemVM parameter)
+        {
+            Editor.Mapping = new ParameterMapItemVM();
+            parameters.ParameterListVm.Items.ForEach(p => p.IsActive = false);
+            parameters.ParameterListVm.Items.ForEach(p => p.IsActive = parameter != null && p.IdentifierString == parameter.IdentifierString && p.IsInstance == parameter.IsInstance);
         }
 
         /// <summary>
