@@ -39,6 +39,21 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void RigidToFlexMakesATemporary3DViewWhereThereIsNone()
+        {
+            Host host = Model("{ \"elements\": [113] }");
+            using (Transaction t = new Transaction(host.Doc, "no 3D view"))
+            {
+                t.Start();
+                host.Doc.Delete(new ElementId(22));
+                t.Commit();
+            }
+
+            Assert.Equal(Result.Succeeded, Run<CExtRigidToFlexPipe>(host));
+            Assert.Single(new FilteredElementCollector(host.Doc).OfClass(typeof(FlexPipe)));
+        }
+
+        [Fact]
         public void BendSymbolsMarkEachElbowOnceAndGoAgain()
         {
             Host host = Model("");

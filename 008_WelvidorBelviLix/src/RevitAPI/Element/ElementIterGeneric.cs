@@ -26,11 +26,11 @@ namespace Welvidor.RevitAPI.Element
         }
 
         /// <summary>
-        /// The elements of class T that are not element types.
+        /// The elements of class T, element types included when T is one.
         /// </summary>
         public static List<T> Elements<T>(Document document) where T : Autodesk.Revit.DB.Element
         {
-            return new FilteredElementCollector(document).OfClass(typeof(T)).WhereElementIsNotElementType().Cast<T>().ToList();
+            return new FilteredElementCollector(document).OfClass(typeof(T)).Cast<T>().ToList();
         }
     }
 }
