@@ -29,7 +29,7 @@ namespace Welvidor.BelviLix
                 transaction.Start();
                 foreach (Connector end in ducts.SelectMany(CRevElement.connectors))
                 {
-                    foreach (Connector other in end.AllRefs.Cast<Connector>().Where(c => c.Owner is Duct).ToList())
+                    foreach (Connector other in end.AllRefs.Cast<Connector>().Where(c => ducts.Any(d => d.Id == c.Owner.Id)).ToList())
                     {
                         end.DisconnectFrom(other);
                         m_document.Create.NewUnionFitting(end, other);

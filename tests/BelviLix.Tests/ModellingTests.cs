@@ -129,6 +129,15 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void DuctToUnionLeavesADuctThatWasNotChosen()
+        {
+            Host host = Model("{ \"elements\": [101] }");
+
+            Assert.Equal(Result.Succeeded, Run<CExtDuctToUnion>(host));
+            Assert.True(Joined(host.Get<Element>(100), host.Get<Element>(101)));
+        }
+
+        [Fact]
         public void VavZonesGiveTheTerminalsTheirUnitAndTheUnitTheirFlow()
         {
             Host host = Model("");
