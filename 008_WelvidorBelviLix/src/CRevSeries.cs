@@ -62,7 +62,7 @@ namespace Welvidor.BelviLix
                     MEPCurveType type = types.FirstOrDefault(t => t.Name == s.name);
                     if (kind != "Duct")
                     {
-                        s.segment(document, (PipeType)(type ?? types[0].Duplicate(s.name)));
+                        s.segment(document, (PipeType)(type ?? types[0].Duplicate(s.name)), type == null);
                     }
                     else if (type == null)
                     {
@@ -76,9 +76,10 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
-        /// The pipe type routes with the segment of the series' material, which gets the sizes it lacks.
+        /// The pipe type routes with the segment of the series' material, which gets the sizes it lacks;
+        /// a new type, duplicated with another's segment, gets a segment of its own.
         /// </summary>
-        private void segment(Document document, PipeType type)
+        private void segment(Document document, PipeType type, bool isNew)
         {
             RoutingPreferenceManager preferences = type.RoutingPreferenceManager;
             PipeSegment segment = null;
@@ -86,7 +87,7 @@ namespace Welvidor.BelviLix
             {
                 segment = document.GetElement(preferences.GetRule(RoutingPreferenceRuleGroupType.Segments, 0).MEPPartId) as PipeSegment;
             }
-            if (segment == null || document.GetElement(segment.MaterialId)?.Name != material)
+            if (isNew || segment == null || document.GetElement(segment.MaterialId)?.Name != material)
             {
                 while (preferences.GetNumberOfRules(RoutingPreferenceRuleGroupType.Segments) > 0)
                 {

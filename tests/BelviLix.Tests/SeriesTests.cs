@@ -42,6 +42,25 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void TwoPipeSeriesOfOneMaterialKeepTheirOwnSizes()
+        {
+            Host host = ModellingTests.Model("");
+            string file = Path.Combine(Path.GetDirectoryName(CRevClassificationHandler.classificationFile(CRevDocument.get(host.Doc))), "Series.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "Pipe\tSteel\tSteel\t15/13/15\nPipe\tSteel Heavy\tSteel\t20/16/20\n");
+            try
+            {
+                Assert.Equal(Result.Succeeded, host.Run(new CExtCreatePipeSeries(), out _));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            PipeSegment segment = host.Doc.GetElement(new FilteredElementCollector(host.Doc).OfClass(typeof(PipeType)).Cast<PipeType>().Single(t => t.Name == "Steel Heavy").RoutingPreferenceManager.GetRule(RoutingPreferenceRuleGroupType.Segments, 0).MEPPartId) as PipeSegment;
+            Assert.Equal(new[] { 20.0 }, segment.GetSizes().Select(z => Millimetres(z.NominalDiameter)));
+        }
+
+        [Fact]
         public void ThePipeSeriesUpdaterGivesAPipeItsSeriesNextSize()
         {
             Host host = ModellingTests.Model("");
