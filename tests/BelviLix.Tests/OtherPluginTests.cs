@@ -238,12 +238,12 @@ namespace BelviLix.Tests
         public void SegmentAdjustmentAlignsBottomsAndSpacesEdgeToEdgeRoundedUp()
         {
             Host host = open();
-            SegmentAdjustmentData data = new SegmentAdjustmentData { IsCheckedSpacing = true, EdgeToEdgeValue = "100", IsRoundChecked = true, RoundValue = 50 };
+            SegmentAdjustmentData data = new SegmentAdjustmentData { IsCheckedSpacing = true, EdgeToEdgeValue = "60", IsRoundChecked = true, RoundValue = 50 };
             Assert.Equal(1, new SegmentAdjustment(host.UIApp.ActiveUIDocument, data).Run(() => false));
             Line reference = (Line)((LocationCurve)host.Get<Duct>(100).Location).Curve, moved = (Line)((LocationCurve)host.Get<Duct>(101).Location).Curve;
             // Bottoms meet: 9 - 0.6562 / 2 = z - 0.3281 / 2.
             Assert.Equal(9 - 0.6562 / 2 + 0.3281 / 2, moved.GetEndPoint(0).Z, 6);
-            // Edges 100 mm apart plus the half widths (200 + 150 mm), rounded up to 450 mm.
+            // Edges 60 mm apart plus the half widths (200 + 150 mm), 410 mm, rounded up to 450 mm.
             Assert.Equal(450 / 304.8, moved.GetEndPoint(0).Y - reference.GetEndPoint(0).Y, 3);
         }
 

@@ -126,8 +126,8 @@ namespace BelviLixModifyUtility
 
         /// <summary>
         /// The distance (feet) between the centre lines of two neighbouring segments: the centre to
-        /// centre value, or the edge to edge value plus their half widths, rounded to the round value
-        /// when asked.
+        /// centre value, or the edge to edge value plus their half widths, rounded up to the round value
+        /// when asked (within 0.01 mm).
         /// </summary>
         public double Spacing(MEPCurve a, MEPCurve b)
         {
@@ -138,7 +138,7 @@ namespace BelviLixModifyUtility
             double distance = number(m_data.EdgeToEdgeValue) + (halfSize(a, false) + halfSize(b, false)) * sm_mm;
             if (m_data.IsRoundChecked && m_data.RoundValue > 0)
             {
-                distance = Math.Round(distance / m_data.RoundValue) * m_data.RoundValue;
+                distance = Math.Ceiling((distance - 0.01) / m_data.RoundValue) * m_data.RoundValue;
             }
             return distance / sm_mm;
         }
