@@ -213,13 +213,14 @@ namespace BelviLix.Tests
             Assert.Equal(1800, GAHUDataUtility.GetGenericAHUData(picked).SupplyAirConnection.Flow);
             Assert.Null(GAHUUtility.PickSingleGAHU(host.UIApp.ActiveUIDocument, ""));
 
-            string template = Path.Combine(Path.GetTempPath(), "gahu-template-" + Guid.NewGuid().ToString("N") + ".xlsx");
-            string report = Path.ChangeExtension(template, ".report.xlsx");
-            MiniExcelLibs.MiniExcel.SaveAs(template, new[] { new Dictionary<string, object> { ["A"] = "{{LabelAHUName}}", ["B"] = "{{AHUName}}", ["C"] = "{{SupplyAirFlow}}" } }, printHeader: false);
-            GAHUExport export = new GAHUExport(host.UIApp.ActiveUIDocument, data, new Dictionary<string, string> { [GAHUExportLabel.LabelAHUName] = "Name" });
+            // The template shipped beside the add-in, as the command hands it over.
+            string template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GAHU Report Template.xlsx");
+            string report = Path.Combine(Path.GetTempPath(), "gahu-report-" + Guid.NewGuid().ToString("N") + ".xlsx");
+            GAHUExport export = new GAHUExport(host.UIApp.ActiveUIDocument, data, new Dictionary<string, string> { [GAHUExportLabel.LabelAHUName] = "Name", [GAHUExportLabel.LabelConnectionFlow] = "Flow", [GAHUExportLabel.LabelConnectionFlowUnit] = "m3/h" });
             Assert.True(export.ExportExcel(template, report));
-            var row = (IDictionary<string, object>)MiniExcelLibs.MiniExcel.Query(report).First();
-            Assert.Equal(new object[] { "Name", "AHU 1", 1800.0 }, new[] { row["A"], row["B"], Convert.ToDouble(row["C"]) });
+            var rows = MiniExcelLibs.MiniExcel.Query(report).Cast<IDictionary<string, object>>().ToList();
+            Assert.Equal("AHU 1", rows.Single(r => Equals(r["A"], "Name"))["B"]);
+            Assert.Equal(1800.0, Convert.ToDouble(rows.Single(r => Equals(r["A"], "Flow (m3/h)"))["C"]));
         }
 
         [Fact]
