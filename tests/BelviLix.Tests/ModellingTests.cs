@@ -39,6 +39,21 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void RigidToFlexMakesATemporary3DViewWhereThereIsNone()
+        {
+            Host host = Model("{ \"elements\": [113] }");
+            using (Transaction t = new Transaction(host.Doc, "no 3D view"))
+            {
+                t.Start();
+                host.Doc.Delete(new ElementId(22));
+                t.Commit();
+            }
+
+            Assert.Equal(Result.Succeeded, Run<CExtRigidToFlexPipe>(host));
+            Assert.Single(new FilteredElementCollector(host.Doc).OfClass(typeof(FlexPipe)));
+        }
+
+        [Fact]
         public void BendSymbolsMarkEachElbowOnceAndGoAgain()
         {
             Host host = Model("");
@@ -111,6 +126,15 @@ namespace BelviLix.Tests
             FamilyInstance union = new FilteredElementCollector(host.Doc).OfCategory(BuiltInCategory.OST_DuctFitting).OfType<FamilyInstance>().Single();
             Assert.Equal(43, union.GetTypeId().Value);
             Assert.True(Joined(union, host.Get<Element>(100)) && Joined(union, host.Get<Element>(101)) && !Joined(host.Get<Element>(100), host.Get<Element>(101)));
+        }
+
+        [Fact]
+        public void DuctToUnionLeavesADuctThatWasNotChosen()
+        {
+            Host host = Model("{ \"elements\": [101] }");
+
+            Assert.Equal(Result.Succeeded, Run<CExtDuctToUnion>(host));
+            Assert.True(Joined(host.Get<Element>(100), host.Get<Element>(101)));
         }
 
         [Fact]
