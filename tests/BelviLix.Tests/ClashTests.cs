@@ -12,7 +12,7 @@ namespace BelviLix.Tests
     {
         /// <summary>
         /// A storey from 0 to 9 ft (the slab above), a duct 8 to 9 ft crossed by a pipe 8.25 to 8.75 ft
-        /// and by a beam 8.8 to 9 ft, a pipe 0.5 ft beside the beam, and a room 0 to 20 ft.
+        /// and by a beam 8.8 to 9 ft, a pipe 0.5 ft beside the beam, and a room 0 to 20 ft; the plan's view range reaches the slab.
         /// </summary>
         private static Host Model()
         {
@@ -20,7 +20,7 @@ namespace BelviLix.Tests
   { ""id"": 1, ""class"": ""ProjectInfo"" },
   { ""id"": 10, ""class"": ""Level"", ""name"": ""Level 1"", ""props"": { ""elevation"": 0.0 } },
   { ""id"": 11, ""class"": ""Level"", ""name"": ""Level 2"", ""props"": { ""elevation"": 10.0 } },
-  { ""id"": 20, ""class"": ""ViewPlan"", ""name"": ""Level 1"", ""level"": 10, ""props"": { ""viewType"": ""FloorPlan"" } },
+  { ""id"": 20, ""class"": ""ViewPlan"", ""name"": ""Level 1"", ""level"": 10, ""props"": { ""viewType"": ""FloorPlan"", ""viewRange"": [0.0, 9.0] } },
   { ""id"": 30, ""class"": ""TextNoteType"", ""name"": ""Text"" },
   { ""id"": 50, ""class"": ""Floor"", ""level"": 10, ""props"": { ""bbox"": [[0.0, 0.0, -1.0], [40.0, 20.0, 0.0]] } },
   { ""id"": 51, ""class"": ""Floor"", ""level"": 11, ""props"": { ""bbox"": [[0.0, 0.0, 9.0], [40.0, 20.0, 10.0]] } },

@@ -236,5 +236,14 @@ namespace BelviLix.Tests
                 Directory.Delete(Path.Combine(CMrvProject.datasetsFolder, name), true);
             }
         }
+
+        [Fact]
+        public void LegendToolFindsNothingInAnEmptyDraftingView()
+        {
+            Host h = new Host(Model.Replace("\"activeView\": 20,", "\"activeView\": 21,")
+                .Replace("{ \"id\": 30,", "{ \"id\": 21, \"class\": \"ViewDrafting\", \"name\": \"Notes\", \"type\": 17, \"props\": { \"viewType\": \"DraftingView\" } },\n    { \"id\": 30,"));
+            Assert.Equal(Result.Cancelled, h.Run(new CExtLegendTool(), out _));
+            Assert.Contains("The view shows nothing for a legend.", TaskDialog.Shown.Last());
+        }
     }
 }

@@ -155,10 +155,20 @@ namespace Autodesk.Revit.DB
         {
             m_doc = document;
             View view = document.GetElement(viewId) as View ?? throw new Exceptions.ArgumentException("viewId is not a view.");
-            // Elements visible in the view: not types, not other views' own elements, not hidden there.
+            // Elements visible in the view: not types, its own elements and the model elements it shows, not hidden there.
             m_query = document.m_elements.Values.Where(e => !(e is ElementType) && !(e is View) && !(e is Family)
-                && (e.OwnerViewId == ElementId.InvalidElementId || e.OwnerViewId == viewId)
+                && (e.OwnerViewId == viewId || e.OwnerViewId == ElementId.InvalidElementId && shows(view, e))
                 && !view.m_hidden.Contains(e.Id.Value) && (e.Category == null || !view.HiddenCategories.Contains(e.Category.Id.Value)));
+        }
+        // A drafting view or a sheet shows no model elements; a plan those of its level or within its view range; other views all.
+        private static bool shows(View view, Element e)
+        {
+            if (view is ViewDrafting || view is ViewSheet) return false;
+            if (!(view is ViewPlan plan) || e.LevelId == plan.LevelId) return true;
+            PlanViewRange range = plan.GetViewRange();
+            double elevation = plan.GenLevel?.Elevation ?? 0;
+            BoundingBoxXYZ box = e.get_BoundingBox(null);
+            return box != null && box.Max.Z >= elevation + range.GetOffset(PlanViewPlane.BottomClipPlane) && box.Min.Z <= elevation + range.GetOffset(PlanViewPlane.TopClipPlane);
         }
         public FilteredElementCollector(Document document, ICollection<ElementId> ids)
         {
