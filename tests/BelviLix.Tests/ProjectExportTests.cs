@@ -205,6 +205,23 @@ namespace BelviLix.Tests
             Assert.All(made.OfType<MEPCurve>(), curve => Assert.Equal(10L, curve.LevelId.Value));
         }
 
+        [Fact]
+        public void McsConverterSizesTheConduitAndTrayOfATypeNoSegmentHasYet()
+        {
+            Host h = new Host(Model);
+            using (Transaction t = new Transaction(h.Doc, "Delete"))
+            {
+                t.Start();
+                h.Doc.Delete(new List<ElementId> { new ElementId(130), new ElementId(131) });
+                t.Commit();
+            }
+            File.WriteAllText(beside(h, ".mcs"), File.ReadAllText(Path.Combine(Examples, "project-export-model.mcs")));
+            Assert.Equal(Result.Succeeded, h.Run(new Welvidor.BelviLix.CExtMcsConverter(), out _));
+            CableTray tray = new FilteredElementCollector(h.Doc).OfClass(typeof(CableTray)).Cast<CableTray>().Single();
+            Assert.Equal(new[] { 1.312, 0.328 }, new[] { tray.Width, tray.Height });
+            Assert.Equal(0.082, new FilteredElementCollector(h.Doc).OfClass(typeof(Conduit)).Single().get_Parameter(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM).AsDouble());
+        }
+
         /// <summary>The legend's rows, top down, its cells left to right.</summary>
         private static string[] legend(Host h)
         {

@@ -304,11 +304,15 @@ namespace Autodesk.Revit.DB
             foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM,
                 BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM })
                 if (like?.get_Parameter(bip) is Parameter p) curve.SetBuiltIn(bip, p.AsDouble());
-            // A duct always has its type's size parameters, a pipe a diameter, as in Revit.
+            // A duct always has its type's size parameters, a pipe and a conduit a diameter, a cable tray a width and height, as in Revit.
             if (curve is Mechanical.Duct || curve is Mechanical.FlexDuct)
                 foreach (BuiltInParameter bip in (document.GetElement(typeId) as MEPCurveType)?.Shape == ConnectorProfileType.Round ? new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM } : new[] { BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM })
                     if (curve.get_Parameter(bip) == null) curve.SetBuiltIn(bip, 0.0);
             if ((curve is Plumbing.Pipe || curve is Plumbing.FlexPipe) && curve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.0);
+            if (curve is Electrical.Conduit && curve.get_Parameter(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM, 0.0);
+            if (curve is Electrical.CableTray)
+                foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM })
+                    if (curve.get_Parameter(bip) == null) curve.SetBuiltIn(bip, 0.0);
             if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId) curve.SetBuiltIn(BuiltInParameter.RBS_SYSTEM_TYPE_PARAM, systemTypeId);
             document.addElement(curve, name);
             curve.placeEndConnectors();
