@@ -313,7 +313,8 @@ namespace Autodesk.Revit.DB
             if (curve is Electrical.CableTray)
                 foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM })
                     if (curve.get_Parameter(bip) == null) curve.SetBuiltIn(bip, 0.0);
-            if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId) curve.SetBuiltIn(BuiltInParameter.RBS_SYSTEM_TYPE_PARAM, systemTypeId);
+            if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId)
+                curve.SetBuiltIn(curve is Mechanical.Duct || curve is Mechanical.FlexDuct ? BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM : BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM, systemTypeId);
             document.addElement(curve, name);
             curve.placeEndConnectors();
             return curve;
