@@ -48,9 +48,11 @@ namespace Autodesk.Revit.DB
         public Domain Domain { get; internal set; } = Domain.DomainHvac;
         public ConnectorType ConnectorType { get; internal set; } = ConnectorType.End;
         public ConnectorProfileType Shape { get; internal set; } = ConnectorProfileType.Round;
-        public double Radius { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
+        // A size set from outside is a change of the owner, made in a transaction; the stand-in sets the fields.
+        internal double m_radius, m_width, m_height;
+        public double Radius { get => m_radius; set { Owner.Document?.checkModifiable(); m_radius = value; Owner.Document?.markModified(Owner); } }
+        public double Width { get => m_width; set { Owner.Document?.checkModifiable(); m_width = value; Owner.Document?.markModified(Owner); } }
+        public double Height { get => m_height; set { Owner.Document?.checkModifiable(); m_height = value; Owner.Document?.markModified(Owner); } }
         public double Flow { get; internal set; }
         public FlowDirectionType Direction { get; internal set; }
         public double Coefficient { get; internal set; }
@@ -162,7 +164,7 @@ namespace Autodesk.Revit.DB
             m_connectors.m_items[1].Origin = c.GetEndPoint(1); m_connectors.m_items[1].m_direction = d;
             foreach (Connector con in m_connectors.m_items)
             {
-                con.Radius = Diameter / 2; con.Width = Width; con.Height = Height;
+                con.m_radius = Diameter / 2; con.m_width = Width; con.m_height = Height;
                 con.Shape = Diameter > 0 ? ConnectorProfileType.Round : ConnectorProfileType.Rectangular;
                 con.Domain = this is Mechanical.Duct || this is Mechanical.FlexDuct ? Domain.DomainHvac
                     : this is Plumbing.Pipe || this is Plumbing.FlexPipe ? Domain.DomainPiping
