@@ -224,6 +224,12 @@ namespace Autodesk.Revit.DB
                     return derived(bip, StorageType.String, this is ElementType ? Name : Document.GetElement(m_typeId)?.Name);
                 case BuiltInParameter.VIEW_NAME: return this is View ? derived(bip, StorageType.String, Name) : null;
                 case BuiltInParameter.CURVE_ELEM_LENGTH: return (Location as LocationCurve)?.Curve is Curve c ? derived(bip, StorageType.Double, c.Length) : null;
+                // A view on no sheet has no sheet number (the stand-in places no views on sheets).
+                case BuiltInParameter.VIEWER_SHEET_NUMBER: return this is View ? derived(bip, StorageType.String, "") : null;
+                // Text that Revit gives each model element (Mark) and family type (Export Type to IFC As), empty until set; kept once read.
+                case BuiltInParameter.ALL_MODEL_MARK:
+                    return !ViewSpecific && (this is FamilyInstance || this is MEPCurve || this is HostObject) ? SetBuiltIn(bip, "") : null;
+                case BuiltInParameter.IFC_EXPORT_ELEMENT_TYPE_AS: return this is FamilySymbol || this is MEPCurveType ? SetBuiltIn(bip, "") : null;
             }
             return standardParameter(bip);
         }
