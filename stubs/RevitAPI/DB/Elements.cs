@@ -96,6 +96,8 @@ namespace Autodesk.Revit.DB
             copy.m_props = new Dictionary<string, object>(m_props) { ["hidden"] = new HashSet<long>(m_hidden) };
             copy.LevelId = LevelId;
             copy.m_typeId = m_typeId;
+            // A dependent duplicate belongs to this view.
+            if (option == ViewDuplicateOption.AsDependent) copy.m_props["primary"] = Id.Value;
             Document.addElement(copy, Name + " Copy 1");
             return copy.Id;
         }
