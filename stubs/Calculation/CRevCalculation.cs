@@ -34,7 +34,7 @@ namespace Welvidor.BelviLix.Interop.Calculation
 
         /// <summary>
         /// Each node's simultaneous flow from the number of terminals downstream and their design flows: the
-        /// sum times the medium's simultaneity factor, not under the largest single flow, which it returns.
+        /// sum times the medium's simultaneity factor, not under the largest single flow or a child's flow; it returns the flow.
         /// </summary>
         protected static double simultaneousFlows(CRevCalcNode node, CRevCalcMedium medium)
         {
@@ -48,7 +48,7 @@ namespace Welvidor.BelviLix.Interop.Calculation
                 node.nominalFlow += child.nominalFlow;
             }
             node.flow = Math.Min(node.nominalFlow, Math.Max(largest, simultaneity(medium, node.devices) * node.nominalFlow));
-            return largest;
+            return node.flow;
         }
 
         /// <summary>
