@@ -157,7 +157,9 @@ namespace RevitHost
                 className = button.ClassName;
                 asm = Assembly.LoadFrom(button.AssemblyName);
             }
-            IExternalCommand command = (IExternalCommand)asm.CreateInstance(className);
+            IExternalCommand command;
+            try { command = (IExternalCommand)asm.CreateInstance(className); }
+            catch (MissingMethodException e) { Console.WriteLine("Command class " + className + " can't be made: " + e.Message); return Result.Failed; }
             Console.WriteLine($"Run {className} in view \"{uiApp.ActiveUIDocument.Document.ActiveView?.Name}\"");
             string message = "";
             Result result;
