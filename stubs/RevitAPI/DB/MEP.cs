@@ -48,9 +48,11 @@ namespace Autodesk.Revit.DB
         public Domain Domain { get; internal set; } = Domain.DomainHvac;
         public ConnectorType ConnectorType { get; internal set; } = ConnectorType.End;
         public ConnectorProfileType Shape { get; internal set; } = ConnectorProfileType.Round;
-        public double Radius { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
+        // A size set from outside is a change of the owner, made in a transaction; the stand-in sets the fields.
+        internal double m_radius, m_width, m_height;
+        public double Radius { get => m_radius; set { Owner.Document?.checkModifiable(); m_radius = value; Owner.Document?.markModified(Owner); } }
+        public double Width { get => m_width; set { Owner.Document?.checkModifiable(); m_width = value; Owner.Document?.markModified(Owner); } }
+        public double Height { get => m_height; set { Owner.Document?.checkModifiable(); m_height = value; Owner.Document?.markModified(Owner); } }
         public double Flow { get; internal set; }
         public FlowDirectionType Direction { get; internal set; }
         public double Coefficient { get; internal set; }
@@ -162,7 +164,7 @@ namespace Autodesk.Revit.DB
             m_connectors.m_items[1].Origin = c.GetEndPoint(1); m_connectors.m_items[1].m_direction = d;
             foreach (Connector con in m_connectors.m_items)
             {
-                con.Radius = Diameter / 2; con.Width = Width; con.Height = Height;
+                con.m_radius = Diameter / 2; con.m_width = Width; con.m_height = Height;
                 con.Shape = Diameter > 0 ? ConnectorProfileType.Round : ConnectorProfileType.Rectangular;
                 con.Domain = this is Mechanical.Duct || this is Mechanical.FlexDuct ? Domain.DomainHvac
                     : this is Plumbing.Pipe || this is Plumbing.FlexPipe ? Domain.DomainPiping
@@ -304,12 +306,17 @@ namespace Autodesk.Revit.DB
             foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM,
                 BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM })
                 if (like?.get_Parameter(bip) is Parameter p) curve.SetBuiltIn(bip, p.AsDouble());
-            // A duct always has its type's size parameters, a pipe a diameter, as in Revit.
+            // A duct always has its type's size parameters, a pipe and a conduit a diameter, a cable tray a width and height, as in Revit.
             if (curve is Mechanical.Duct || curve is Mechanical.FlexDuct)
                 foreach (BuiltInParameter bip in (document.GetElement(typeId) as MEPCurveType)?.Shape == ConnectorProfileType.Round ? new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM } : new[] { BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM })
                     if (curve.get_Parameter(bip) == null) curve.SetBuiltIn(bip, 0.0);
             if ((curve is Plumbing.Pipe || curve is Plumbing.FlexPipe) && curve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.0);
-            if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId) curve.SetBuiltIn(BuiltInParameter.RBS_SYSTEM_TYPE_PARAM, systemTypeId);
+            if (curve is Electrical.Conduit && curve.get_Parameter(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM, 0.0);
+            if (curve is Electrical.CableTray)
+                foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM })
+                    if (curve.get_Parameter(bip) == null) curve.SetBuiltIn(bip, 0.0);
+            if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId)
+                curve.SetBuiltIn(curve is Mechanical.Duct || curve is Mechanical.FlexDuct ? BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM : BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM, systemTypeId);
             document.addElement(curve, name);
             curve.placeEndConnectors();
             return curve;
