@@ -17,7 +17,7 @@ public unsafe struct CRouteWizard
     /// <summary>
     /// The crossing of each host: where the host's line passes nearest the crossed segment, it
     /// leaves the line at a right angle by the two sizes' halves and the clearance, runs past
-    /// the crossed segment and comes back; sideways in plan, or up.
+    /// the crossed segment and comes back; sideways in plan (a riser across the crossed segment), or up.
     /// </summary>
     public static CRouteArray* route(CRouteWizard* wizard, CConnectionHostArray* hosts, CRouteSettings* settings)
     {
@@ -40,7 +40,8 @@ public unsafe struct CRouteWizard
             double[] w = { l[0] - o[0], l[1] - o[1], l[2] - o[2] };
             double b = dot(u, v), d = dot(u, w), e = dot(v, w), denominator = 1 - b * b;
             double t = denominator < 1e-9 ? -d : (b * e - d) / denominator;
-            double[] n = settings->vertical ? new double[] { 0, 0, 1 } : unit(-u[1], u[0], 0);
+            // A riser goes sideways across the crossed segment in plan; another host up, or to its left in plan.
+            double[] n = Math.Abs(u[2]) > Math.Cos(Math.PI / 180) ? unit(-v[1], v[0], 0) : settings->vertical ? new double[] { 0, 0, 1 } : unit(-u[1], u[0], 0);
             double offset = (host->size + o[6]) / 2 + settings->clearance;
             double half = o[6] / 2 + host->size + settings->clearance;
             CRoute* route = array->items + i;

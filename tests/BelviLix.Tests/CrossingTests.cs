@@ -16,6 +16,9 @@ namespace BelviLix.Tests
         [InlineData(typeof(CExtMultiHorizontalCrossing), "{ \"elements\": [115] }", 119, -1, 0, 0)]
         [InlineData(typeof(CExtMultiVerticalCrossing), "{ \"elements\": [100] }", 118, 0, 0, 1)]
         [InlineData(typeof(CExtMultiCrossing), "{ \"elements\": [102] }", 114, 0, 0, 1)]
+        // A riser goes sideways across the crossed segment in plan, whichever the command.
+        [InlineData(typeof(CExtHorizontalCrossing), "{ \"element\": 117 }", 111, 0, 1, 0)]
+        [InlineData(typeof(CExtMultiCrossing), "{ \"elements\": [117] }", 111, 0, 1, 0)]
         public void ACrossingDetoursTheHostAroundTheCrossedSegment(Type command, string hosts, long crossed, double x, double y, double z)
         {
             Host host = ModellingTests.Model(hosts + ", { \"element\": " + crossed + " }");
