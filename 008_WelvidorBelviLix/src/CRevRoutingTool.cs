@@ -20,8 +20,33 @@ namespace Welvidor.BelviLix
             ElementPredicateFilter open = new ElementPredicateFilter(e => e is MEPCurve && e.Category?.BuiltInCategory == category && CRevElement.connectors(e).Any(c => !c.IsConnected));
             Connector from = openEnd(document, uiDocument.Selection.PickObject(ObjectType.Element, open, CRevString.localStr(65910, "Select the segment to route from near its open end")));
             Connector to = openEnd(document, uiDocument.Selection.PickObject(ObjectType.Element, open, CRevString.localStr(65911, "Select the segment to route to near its open end")));
-            XYZ a = from.Origin, b = to.Origin;
-            List<XYZ> points = new List<XYZ> { a, new XYZ(b.X, a.Y, a.Z), new XYZ(b.X, b.Y, a.Z), b };
+            XYZ a = from.Origin, b = to.Origin, start = a, end = b, outOfFrom = from.CoordinateSystem.BasisZ, outOfTo = to.CoordinateSystem.BasisZ;
+            // A first leg that would run back into the end routed from leaves it along the end's own direction
+            // first, by twice the segment's size, and its axis comes last; a last leg that would run back into the
+            // end routed to comes into it that way, its axis first.
+            List<int> axes = new List<int> { 0, 1, 2 };
+            double step = 2 * System.Math.Max(((MEPCurve)from.Owner).Diameter, ((MEPCurve)from.Owner).Width);
+            int axis = axes.FirstOrDefault(k => System.Math.Abs(b[k] - a[k]) > 1e-9);
+            if (System.Math.Sign(b[axis] - a[axis]) * outOfFrom[axis] < -0.999)
+            {
+                start = a.Add(outOfFrom.Multiply(step));
+                axes.Remove(axis);
+                axes.Add(axis);
+            }
+            axis = axes.LastOrDefault(k => System.Math.Abs(b[k] - start[k]) > 1e-9);
+            if (System.Math.Sign(b[axis] - start[axis]) * outOfTo[axis] > 0.999)
+            {
+                end = b.Add(outOfTo.Multiply(step));
+                axes.Remove(axis);
+                axes.Insert(0, axis);
+            }
+            List<XYZ> points = new List<XYZ> { a, start };
+            foreach (int k in axes)
+            {
+                XYZ last = points[points.Count - 1];
+                points.Add(new XYZ(k == 0 ? end.X : last.X, k == 1 ? end.Y : last.Y, k == 2 ? end.Z : last.Z));
+            }
+            points.Add(b);
             points = points.Where((p, i) => i == 0 || !p.IsAlmostEqualTo(points[i - 1])).ToList();
             using (Transaction transaction = new Transaction(document, CRevString.localStr(65912, "Routing Tool")))
             {
@@ -44,7 +69,7 @@ namespace Welvidor.BelviLix
         /// </summary>
         private static void join(Connector a, Connector b)
         {
-            if (System.Math.Abs(a.CoordinateSystem.BasisZ.DotProduct(b.CoordinateSystem.BasisZ)) > 0.999)
+            if (a.CoordinateSystem.BasisZ.DotProduct(b.CoordinateSystem.BasisZ) < -0.999)
             {
                 a.ConnectTo(b);
             }

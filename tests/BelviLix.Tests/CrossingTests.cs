@@ -57,5 +57,23 @@ namespace BelviLix.Tests
             Assert.All(route, c => Assert.True(c.ConnectorManager.Connectors.Cast<Connector>().All(e => e.IsConnected)));
             Assert.Equal(3, new FilteredElementCollector(host.Doc).OfClass(typeof(FamilyInstance)).Count(i => !before.Contains(i.Id.Value)));
         }
+
+        [Theory]
+        [InlineData("{ \"element\": 116, \"point\": [0.0, 30.0, 8.0] }", 116)]
+        [InlineData("{ \"element\": 118, \"point\": [5.0, 3.0, 9.0] }", 118)]
+        public void ARouteLeavesThePickedEndsAlongTheirOwnDirectionNotBackOverTheirSegments(string from, long fromId)
+        {
+            // To riser 117's bottom end, facing down; from pipe 116's start, facing -x, or pipe 118's end, facing +y.
+            Host host = ModellingTests.Model(from + ", { \"element\": 117, \"point\": [15.0, 5.0, 0.0] }");
+            long[] before = Ids(host);
+
+            Assert.Equal(Result.Succeeded, host.Run(new CExtPipeRoutingTool(), out _));
+            Curve[] route = new FilteredElementCollector(host.Doc).OfClass(typeof(MEPCurve)).Where(c => !before.Contains(c.Id.Value)).Select(c => ((LocationCurve)c.Location).Curve).ToArray();
+            foreach (Connector end in new[] { fromId, 117 }.SelectMany(id => host.Get<MEPCurve>(id).ConnectorManager.Connectors.Cast<Connector>()))
+            {
+                Assert.All(route.Where(c => c.GetEndPoint(0).IsAlmostEqualTo(end.Origin) || c.GetEndPoint(1).IsAlmostEqualTo(end.Origin)),
+                    c => Assert.True(c.GetEndPoint(0).Add(c.GetEndPoint(1)).Subtract(end.Origin.Multiply(2)).DotProduct(end.CoordinateSystem.BasisZ) > -1e-9));
+            }
+        }
     }
 }

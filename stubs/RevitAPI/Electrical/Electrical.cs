@@ -1,4 +1,4 @@
-// Revit's stand-in: what BelviLix's electrical commands call beside MEP.cs: conduit creation, text notes,
+// Revit's stand-in: what BelviLix's electrical commands call beside MEP.cs: conduit creation and diameter, text notes,
 // line-based detail instances, the draw order of detail elements and UV boxes of Autodesk.Revit.DB.
 using System;
 using System.Collections.Generic;
@@ -11,6 +11,9 @@ namespace Autodesk.Revit.DB.Electrical
     {
         public static Conduit Create(Document document, ElementId conduitType, XYZ startPoint, XYZ endPoint, ElementId levelId)
             => MEPCurveFactory.create(new Conduit(), document, null, conduitType, levelId, startPoint, endPoint, "Conduit");
+
+        /// <summary>A conduit's diameter is its conduit diameter parameter, as in Revit.</summary>
+        public override double Diameter => get_Parameter(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM)?.AsDouble() ?? 0.0;
     }
 }
 
