@@ -129,6 +129,7 @@ namespace Welvidor.BelviLix
                     MEPCurve rest = CRevModellingUtil.segment(host, points[3], line.GetEndPoint(1));
                     CRevModellingUtil.reconnect(host.ConnectorManager.Lookup(1), rest.ConnectorManager.Lookup(1));
                     ((LocationCurve)host.Location).Curve = Line.CreateBound(line.GetEndPoint(0), points[0]);
+                    CRevModellingUtil.reconnectTaps(host, rest);
                     MEPCurve previous = host;
                     foreach (MEPCurve next in new[] { CRevModellingUtil.segment(host, points[0], points[1]), CRevModellingUtil.segment(host, points[1], points[2]), CRevModellingUtil.segment(host, points[2], points[3]), rest })
                     {

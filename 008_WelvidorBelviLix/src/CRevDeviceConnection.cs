@@ -81,6 +81,7 @@ namespace Welvidor.BelviLix
                 MEPCurve rest = CRevModellingUtil.segment(curve, points[0], line.GetEndPoint(1));
                 CRevModellingUtil.reconnect(curve.ConnectorManager.Lookup(1), rest.ConnectorManager.Lookup(1));
                 ((LocationCurve)curve.Location).Curve = Line.CreateBound(line.GetEndPoint(0), points[0]);
+                CRevModellingUtil.reconnectTaps(curve, rest);
                 made.Add(rest);
                 made.Add(document.Create.NewTeeFitting(curve.ConnectorManager.Lookup(1), rest.ConnectorManager.Lookup(0), start));
             }

@@ -40,6 +40,21 @@ namespace Welvidor.BelviLix
         }
 
         /// <summary>
+        /// Moves the taps on the curve's connectors that the other curve holds over to it: a curve
+        /// connector stays on its curve, so each such tap is made anew on the other curve.
+        /// </summary>
+        public static void reconnectTaps(MEPCurve from, MEPCurve to)
+        {
+            Curve line = ((LocationCurve)to.Location).Curve;
+            foreach (Connector tap in from.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.Curve && line.Distance(c.Origin) < 1e-6).SelectMany(c => c.AllRefs.Cast<Connector>()).ToList())
+            {
+                Connector branch = CRevElement.connectors(tap.Owner).Where(c => c != tap).SelectMany(c => c.AllRefs.Cast<Connector>()).First();
+                from.Document.Delete(tap.Owner.Id);
+                from.Document.Create.NewTakeoffFitting(branch, to);
+            }
+        }
+
+        /// <summary>
         /// Whether the element is a fitting of the given part type, an elbow or a tee.
         /// </summary>
         public static bool isFitting(Autodesk.Revit.DB.Element element, PartType partType)

@@ -121,6 +121,28 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void ATeeThatSplitsTheDuctLeavesTheTapsBeyondItOnThePieceThatHoldsThem()
+        {
+            Host host = Model("");
+            Duct main = host.Get<Duct>(100);
+            Func<long, Connector> device = id => CRevElement.connectors(host.Get<Element>(id))[0];
+            List<Element> tee;
+            using (Transaction t = new Transaction(host.Doc, "connect"))
+            {
+                t.Start();
+                CRevDeviceConnection.draw(new[] { new XYZ(20, 0, 9), new XYZ(20, 0, 9), new XYZ(20, -4, 9), new XYZ(20, -4, 8) }, device(201), main, null, new ElementId(30), ElementId.InvalidElementId, PreferredJunctionType.Tap);
+                tee = CRevDeviceConnection.draw(new[] { new XYZ(10, 0, 9), new XYZ(10, 0, 9), new XYZ(10, 4, 9), new XYZ(10, 4, 8) }, device(200), main, null, new ElementId(30), ElementId.InvalidElementId, PreferredJunctionType.Tee);
+                t.Commit();
+            }
+            // Duct 100 ends at the tee at x = 10; the tap at x = 20 is on the piece beyond, joined to it and to its branch.
+            Duct rest = tee.OfType<Duct>().Single(d => End(d, 1).IsAlmostEqualTo(new XYZ(30, 0, 9)));
+            Connector onRest = rest.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.ConnectorType == ConnectorType.Curve);
+            Assert.True(onRest.Origin.IsAlmostEqualTo(new XYZ(20, 0, 9)));
+            Assert.All(CRevElement.connectors(onRest.AllRefs.Cast<Connector>().Single().Owner), c => Assert.True(c.IsConnected));
+            Assert.DoesNotContain(main.ConnectorManager.Connectors.Cast<Connector>(), c => c.ConnectorType == ConnectorType.Curve);
+        }
+
+        [Fact]
         public void AReducerIsNeededBetweenOtherSizesAndTakesTheLengthOfTheTypesTransition()
         {
             Host host = Model("");

@@ -71,7 +71,16 @@ namespace Autodesk.Revit.DB
             m_links.Remove(other); other.m_links.Remove(this);
             Owner.Document.markModified(Owner); Owner.Document.markModified(other.Owner);
         }
-        internal void disconnectAll() { foreach (Connector c in m_links.ToList()) { c.m_links.Remove(this); } m_links.Clear(); }
+        internal void disconnectAll()
+        {
+            foreach (Connector c in m_links.ToList())
+            {
+                c.m_links.Remove(this);
+                // A curve connector (a tap's on a duct) is there only while something is joined to it, as in Revit.
+                if (c.ConnectorType == ConnectorType.Curve && !c.IsConnected) c.ConnectorManager.m_items.Remove(c);
+            }
+            m_links.Clear();
+        }
     }
 
     public partial class ConnectorSet : IEnumerable
@@ -106,7 +115,7 @@ namespace Autodesk.Revit.DB
         public Connector Lookup(int index) => m_items.FirstOrDefault(c => c.Id == index);
         internal Connector add()
         {
-            Connector c = new Connector(this, m_items.Count);
+            Connector c = new Connector(this, m_items.Count == 0 ? 0 : m_items.Max(i => i.Id) + 1);
             m_items.Add(c);
             return c;
         }

@@ -59,12 +59,13 @@ namespace Autodesk.Revit.DB
                 }
                 foreach (JProperty p in (j["props"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
                     e.m_props[p.Name] = readProp(p.Name, p.Value);
-                if (e is FamilyInstance fi && j["connectors"] is JArray cons)
+                // A duct's or pipe's connectors are its curve connectors, after its two ends.
+                if ((e is FamilyInstance || e is MEPCurve) && j["connectors"] is JArray cons)
                 {
-                    fi.m_connectors = new ConnectorManager(fi);
+                    ConnectorManager manager = e is MEPCurve mc ? mc.m_connectors : ((FamilyInstance)e).m_connectors = new ConnectorManager(e);
                     foreach (JObject cj in cons)
                     {
-                        Connector con = fi.m_connectors.add();
+                        Connector con = manager.add();
                         con.Origin = xyz(cj["origin"]);
                         con.m_direction = cj["direction"] != null ? xyz(cj["direction"]) : XYZ.BasisX;
                         if (cj["domain"] != null) con.Domain = (Domain)Enum.Parse(typeof(Domain), (string)cj["domain"]);
@@ -172,8 +173,8 @@ namespace Autodesk.Revit.DB
                     }
                 }
                 if (props.Count > 0) j["props"] = props;
-                if (e is FamilyInstance fi && fi.m_connectors != null)
-                    j["connectors"] = new JArray(fi.m_connectors.m_items.Select(c => new JObject
+                if (e is FamilyInstance fi && fi.m_connectors != null || e is MEPCurve mc && mc.m_connectors.m_items.Count > 2)
+                    j["connectors"] = new JArray(connectorsOf(e).Skip(e is MEPCurve ? 2 : 0).Select(c => new JObject
                     {
                         ["origin"] = arr(c.Origin), ["direction"] = arr(c.CoordinateSystem.BasisZ), ["domain"] = c.Domain.ToString(), ["shape"] = c.Shape.ToString(),
                         ["flowDirection"] = c.Direction.ToString(), ["type"] = c.ConnectorType.ToString(),
@@ -181,7 +182,7 @@ namespace Autodesk.Revit.DB
                     }));
                 foreach (Connector c in connectorsOf(e))
                     foreach (Connector o in c.m_links)
-                        if (o.Owner.Id.Value > e.Id.Value) links.Add(new JArray(e.Id.Value, c.Id, o.Owner.Id.Value, o.Id));
+                        if (o.Owner.Id.Value > e.Id.Value) links.Add(new JArray(e.Id.Value, connectorsOf(e).ToList().IndexOf(c), o.Owner.Id.Value, connectorsOf(o.Owner).ToList().IndexOf(o)));
                 elements.Add(j);
             }
             JObject root = new JObject { ["title"] = doc.Title, ["family"] = doc.IsFamilyDocument };
