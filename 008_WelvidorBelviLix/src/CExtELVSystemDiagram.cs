@@ -20,6 +20,7 @@ using System.Linq;
 using Welvidor.BelviLix.GUI.Views;
 using Welvidor.BelviLix.ViewModels;
 using Welvidor.WPFAPI.Views.Utils;
+using Welvidor.WPFAPI.ViewModels;
 
 namespace Welvidor.BelviLix
 {
@@ -59,8 +60,37 @@ namespace Welvidor.BelviLix
             {
                 return false;
             }
-            List<ElectricalPanel> chosen = vm.selectionTree.Items.Where(i => i.IsChecked).Select(i => (ElectricalPanel)i.Tag).ToList();
+            List<ElectricalPanel> chosen = chosenPanels(vm.selectionTree);
             return chosen.Count > 0 && draw(m_document, chosen);
+        }
+
+        /// <summary>
+        /// The main panels of the panel choice that are ticked or have a ticked panel under them, each
+        /// without the sub panels that have neither.
+        /// </summary>
+        internal static List<ElectricalPanel> chosenPanels(TreeVM tree)
+        {
+            return tree.Items.Where(ticked).Select(i => (ElectricalPanel)i.Tag).ToList();
+        }
+
+        /// <summary>
+        /// Whether the item or a panel under it is ticked; leaves the sub panels of which neither is out of its panel.
+        /// </summary>
+        private static bool ticked(TreeItemVM item)
+        {
+            bool any = item.IsChecked;
+            foreach (TreeItemVM node in item.Nodes)
+            {
+                if (ticked(node))
+                {
+                    any = true;
+                }
+                else
+                {
+                    ((ElectricalPanel)item.Tag).SubPanels.Remove((ElectricalPanel)node.Tag);
+                }
+            }
+            return any;
         }
 
         /// <summary>

@@ -8,6 +8,8 @@ using Welvidor.BelviLix.Electrical.Element;
 using Welvidor.BelviLix.Electrical.RiserDiagram;
 using Welvidor.BelviLix.Features.Common;
 using Welvidor.BelviLix.Features.Electrical;
+using Welvidor.BelviLix.ViewModels;
+using Welvidor.WPFAPI.ViewModels;
 using Xunit;
 
 namespace BelviLix.Tests
@@ -129,6 +131,25 @@ namespace BelviLix.Tests
             // X1 starts at 0; its one circuit leaves at the symbol's end.
             Assert.Equal(new[] { new XYZ(1, -2, 0), new XYZ(1, -4, 0), new XYZ(1, -6, 0) }, detectors, new XyzComparer());
             Assert.DoesNotContain(Added<TextNote>(host, 23), t => t.Text == "M");
+        }
+
+        [Fact]
+        public void ElvSystemDiagramLeavesTheUntickedSubPanelsOut()
+        {
+            Host host = Model(23);
+            // The panel choice's tree as its view model makes it (its window, WPF, can't open here), all ticked.
+            SelectPanelsVM vm = (SelectPanelsVM)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(SelectPanelsVM));
+            TreeVM tree = new TreeVM();
+            ElectricalPanel.MainPanels(host.Doc).ForEach(p => tree.Items.Add(vm.CreatePanelVM(tree, null, p)));
+            tree.CheckAllCmd.Execute(null);
+
+            // S2 of M's three sub panels, and both of S3's.
+            TreeItemVM m = tree.Items.Single(i => i.Text1 == "M");
+            m.Nodes.Single(n => n.Text1 == "S2").IsChecked = false;
+            m.Nodes.Single(n => n.Text1 == "S3").Nodes.ToList().ForEach(n => n.IsChecked = false);
+
+            Assert.True(CExtELVSystemDiagram.draw(host.Doc, CExtELVSystemDiagram.chosenPanels(tree)));
+            Assert.Equal(new[] { "M", "S1", "S3", "X1" }, Added<TextNote>(host, 23).Select(t => t.Text).OrderBy(n => n));
         }
 
         [Fact]

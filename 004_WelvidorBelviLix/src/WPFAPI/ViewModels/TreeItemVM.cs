@@ -4,7 +4,8 @@ namespace Welvidor.WPFAPI.ViewModels
 {
     /// <summary>
     /// An item of a tree: its text, the object it stands for, and the nodes below it. Checking an
-    /// item checks all below it; an item is checked while any node below it is.
+    /// item checks all below it; an item that stands for no object, a group, is checked while any node
+    /// below it is.
     /// </summary>
     public class TreeItemVM : SimpleItemVM
     {
@@ -38,7 +39,7 @@ namespace Welvidor.WPFAPI.ViewModels
                         node.IsChecked = value;
                     }
                 }
-                if (Parent != null)
+                if (Parent != null && Parent.Tag == null)
                 {
                     Parent.SetPropertyValue("IsChecked", System.Linq.Enumerable.Any(Parent.Nodes, n => n.IsChecked));
                 }
