@@ -81,6 +81,17 @@ namespace BelviLix.Tests
             Assert.Equal(SHCalculateSatisfy.UNCHECK, StressCalLogic.Calculate(new[] { row }, loads));
         }
 
+        [Fact]
+        public void ASupportsOwnLengthGoesBeforeItsTypes()
+        {
+            // Support 202's type is 1000 mm long, the support itself 1500 mm.
+            Host host = new Host(Model.Replace(@"""uniqueId"": ""support-202"",", @"""uniqueId"": ""support-202"", ""parameters"": { ""Length"": 4.92126 },"));
+            SHInstance sh = support(host, 202);
+
+            Assert.Equal(1500.0, StressCalLogic.NewElementGridData(sh).Length, 1);
+            Assert.Equal(628.08, StressCalLogic.NewMEPGridDatas(sh)[0].Position, 2);
+        }
+
         [Theory]
         [InlineData("C41x41x2.5", 4184.98, 90.0)]
         [InlineData("I100x68x4.5x7.6", 48796.15, 381.6)]

@@ -22,11 +22,11 @@ namespace BelviLixPluginsSHCommonData
         public SHInstanceData InstanceData { get; } = new SHInstanceData();
 
         /// <summary>
-        /// The support's number parameters (its own and its type's) by name.
+        /// The support's number parameters (its own, else its type's) by name.
         /// </summary>
         public Dictionary<string, double> GetAllParameters()
         {
-            IEnumerable<Parameter> parameters = m_instance.Parameters.Concat(m_instance.Symbol?.Parameters ?? Enumerable.Empty<Parameter>());
+            IEnumerable<Parameter> parameters = (m_instance.Symbol?.Parameters ?? Enumerable.Empty<Parameter>()).Concat(m_instance.Parameters);
             Dictionary<string, double> values = new Dictionary<string, double>();
             foreach (Parameter p in parameters.Where(p => p.StorageType == StorageType.Double))
             {
