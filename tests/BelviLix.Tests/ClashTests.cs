@@ -12,9 +12,9 @@ namespace BelviLix.Tests
     {
         /// <summary>
         /// A storey from 0 to 9 ft (the slab above), a duct 8 to 9 ft crossed by a pipe 8.25 to 8.75 ft
-        /// and by a beam 8.8 to 9 ft, a pipe 0.5 ft beside the beam, and a room 0 to 20 ft.
+        /// and by a beam 8.8 to 9 ft, a pipe 0.5 ft beside the beam, and a room 0 to 20 ft; then the elements given.
         /// </summary>
-        private static Host Model()
+        private static Host Model(string elements = "")
         {
             return new Host(@"{ ""activeView"": 20, ""elements"": [
   { ""id"": 1, ""class"": ""ProjectInfo"" },
@@ -29,7 +29,7 @@ namespace BelviLix.Tests
   { ""id"": 102, ""class"": ""FamilyInstance"", ""name"": ""Beam"", ""category"": ""OST_StructuralFraming"", ""point"": [25.5, 10.0, 8.9], ""props"": { ""bbox"": [[25.0, 0.0, 8.8], [26.0, 20.0, 9.0]] } },
   { ""id"": 103, ""class"": ""Pipe"", ""name"": ""Pipe"", ""level"": 10, ""curve"": [[26.5, 12.0, 8.5], [35.0, 12.0, 8.5]], ""parameters"": { ""RBS_PIPE_DIAMETER_PARAM"": 0.5 } },
   { ""id"": 300, ""class"": ""Room"", ""category"": ""OST_Rooms"", ""level"": 10, ""point"": [10.0, 10.0, 0.0], ""parameters"": { ""ROOM_NAME"": ""Office"", ""ROOM_NUMBER"": ""101"" },
-    ""props"": { ""area"": 400.0, ""bbox"": [[0.0, 0.0, 0.0], [20.0, 20.0, 9.0]] } }
+    ""props"": { ""area"": 400.0, ""bbox"": [[0.0, 0.0, 0.0], [20.0, 20.0, 9.0]] } }" + elements + @"
 ] }");
         }
 
@@ -82,6 +82,15 @@ namespace BelviLix.Tests
             Assert.Equal(255u, colourAt(server, 10, 5).GetRed());
             Assert.Equal(0u, colourAt(server, 10, 15).GetRed());
             Assert.Equal(4, new FilteredElementCollector(host.Doc).OfClass(typeof(TextNote)).Count(n => n.OwnerViewId.Value == 20));
+        }
+
+        [Fact]
+        public void GridClearanceTakesNoWallForAnObstacle()
+        {
+            Host host = Model(@", { ""id"": 40, ""class"": ""Wall"", ""level"": 10, ""curve"": [[0, 10, 0], [40, 10, 0]], ""props"": { ""bbox"": [[0, 9.75, 0], [40, 10.25, 9]] } }");
+            Assert.Equal(Result.Succeeded, host.Run(new CExtClearanceAnalysisForGrids(), out _));
+            // Along the wall the slab's 9 ft is clear, green.
+            Assert.Equal(0u, colourAt(RevitClashManager.GetClashManager().GetDrawingServer(host.Get<View>(20)), 10, 10).GetRed());
         }
 
         private static ColorWithTransparency colourAt(RevitDirectContext3DRenderingServer server, double x, double y)

@@ -87,10 +87,14 @@ namespace RalreRen
 
         /// <summary>
         /// The box is an obstacle in the cells it covers where it stands above the floor and below
-        /// the top less the ignored gap.
+        /// the top less the ignored gap; a wall's is none, walls give the outline.
         /// </summary>
         public void UpdateGridClearHeightByAABB(Category category, BoundingBoxXYZ box, double ignoreTop)
         {
+            if (category?.BuiltInCategory == BuiltInCategory.OST_Walls)
+            {
+                return;
+            }
             foreach ((int i, int j) in cellsUnder(box))
             {
                 lowerTo(i, j, box.Min.Z, ignoreTop);
