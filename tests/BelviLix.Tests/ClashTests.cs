@@ -72,6 +72,18 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void AnOverlapWithinTheToleranceClashesSoftWithASoftDistance()
+        {
+            Host host = Model();
+            ConfigureData config = RevitClashManager.GetClashManager().GetClashSettingData().GetConfigureData(host.Doc.GetHashCode());
+            config.m_hardClashTolerance = 0.6;
+            config.m_softClashToleranceOfPiping = 1.0;
+            RevitClashManager.GetClashManager().UpdateDatabaseWithoutSetting(host.Doc, false);
+            // Pipe 101 goes 0.5 ft into the duct.
+            Assert.False(clashes(host).Single(c => c.m_source.m_elementId == 100 && c.m_target.m_elementId == 101 || c.m_source.m_elementId == 101 && c.m_target.m_elementId == 100).m_isHard);
+        }
+
+        [Fact]
         public void GridClearanceColoursCellsByTheirLowestObstacle()
         {
             Host host = Model();

@@ -155,7 +155,7 @@ namespace RalreRen
             pair.m_depth = depth;
             pair.m_isHard = depth > Math.Max(pair.m_source.m_hardTolerance, pair.m_target.m_hardTolerance);
             bool soft = pair.m_source.m_softWidth + pair.m_source.m_softTop + pair.m_source.m_softBottom + pair.m_target.m_softWidth + pair.m_target.m_softTop + pair.m_target.m_softBottom > 0;
-            return pair.m_isHard || (soft && depth == 0);
+            return pair.m_isHard || soft;
         }
 
         private void drawClashes(Document document, ClashDatabase db)
