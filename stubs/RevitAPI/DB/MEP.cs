@@ -50,9 +50,10 @@ namespace Autodesk.Revit.DB
         public ConnectorProfileType Shape { get; internal set; } = ConnectorProfileType.Round;
         // A size set from outside is a change of the owner, made in a transaction; the stand-in sets the fields.
         internal double m_radius, m_width, m_height;
-        public double Radius { get => m_radius; set { Owner.Document?.checkModifiable(); m_radius = value; Owner.Document?.markModified(Owner); } }
-        public double Width { get => m_width; set { Owner.Document?.checkModifiable(); m_width = value; Owner.Document?.markModified(Owner); } }
-        public double Height { get => m_height; set { Owner.Document?.checkModifiable(); m_height = value; Owner.Document?.markModified(Owner); } }
+        public double Radius { get => m_radius; set => resize(ref m_radius, value); }
+        public double Width { get => m_width; set => resize(ref m_width, value); }
+        public double Height { get => m_height; set => resize(ref m_height, value); }
+        private void resize(ref double size, double value) { Owner.Document?.checkModifiable(); size = value; Owner.Document?.markModified(Owner); }
         public double Flow { get; internal set; }
         public FlowDirectionType Direction { get; internal set; }
         public double Coefficient { get; internal set; }
@@ -316,14 +317,14 @@ namespace Autodesk.Revit.DB
                 BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM })
                 if (like?.get_Parameter(bip) is Parameter p) curve.SetBuiltIn(bip, p.AsDouble());
             // A duct always has its type's size parameters, a pipe and a conduit a diameter, a cable tray a width and height, as in Revit.
-            if (curve is Mechanical.Duct || curve is Mechanical.FlexDuct)
-                foreach (BuiltInParameter bip in (document.GetElement(typeId) as MEPCurveType)?.Shape == ConnectorProfileType.Round ? new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM } : new[] { BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM })
-                    if (curve.get_Parameter(bip) == null) curve.SetBuiltIn(bip, 0.0);
-            if ((curve is Plumbing.Pipe || curve is Plumbing.FlexPipe) && curve.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, 0.0);
-            if (curve is Electrical.Conduit && curve.get_Parameter(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM) == null) curve.SetBuiltIn(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM, 0.0);
-            if (curve is Electrical.CableTray)
-                foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM })
-                    if (curve.get_Parameter(bip) == null) curve.SetBuiltIn(bip, 0.0);
+            BuiltInParameter[] sizes = curve is Mechanical.Duct || curve is Mechanical.FlexDuct
+                    ? (document.GetElement(typeId) as MEPCurveType)?.Shape == ConnectorProfileType.Round ? new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM } : new[] { BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM }
+                : curve is Plumbing.Pipe || curve is Plumbing.FlexPipe ? new[] { BuiltInParameter.RBS_PIPE_DIAMETER_PARAM }
+                : curve is Electrical.Conduit ? new[] { BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM }
+                : curve is Electrical.CableTray ? new[] { BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM }
+                : new BuiltInParameter[0];
+            foreach (BuiltInParameter bip in sizes)
+                if (curve.get_Parameter(bip) == null) curve.SetBuiltIn(bip, 0.0);
             if (systemTypeId != null && systemTypeId != ElementId.InvalidElementId)
                 curve.SetBuiltIn(curve is Mechanical.Duct || curve is Mechanical.FlexDuct ? BuiltInParameter.RBS_DUCT_SYSTEM_TYPE_PARAM : BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM, systemTypeId);
             document.addElement(curve, name);

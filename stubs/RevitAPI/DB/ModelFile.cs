@@ -173,16 +173,17 @@ namespace Autodesk.Revit.DB
                     }
                 }
                 if (props.Count > 0) j["props"] = props;
+                List<Connector> own = connectorsOf(e).ToList();
                 if (e is FamilyInstance fi && fi.m_connectors != null || e is MEPCurve mc && mc.m_connectors.m_items.Count > 2)
-                    j["connectors"] = new JArray(connectorsOf(e).Skip(e is MEPCurve ? 2 : 0).Select(c => new JObject
+                    j["connectors"] = new JArray(own.Skip(e is MEPCurve ? 2 : 0).Select(c => new JObject
                     {
                         ["origin"] = arr(c.Origin), ["direction"] = arr(c.CoordinateSystem.BasisZ), ["domain"] = c.Domain.ToString(), ["shape"] = c.Shape.ToString(),
                         ["flowDirection"] = c.Direction.ToString(), ["type"] = c.ConnectorType.ToString(),
                         ["radius"] = c.Radius, ["width"] = c.Width, ["height"] = c.Height, ["flow"] = c.Flow, ["coefficient"] = c.Coefficient
                     }));
-                foreach (Connector c in connectorsOf(e))
+                foreach (Connector c in own)
                     foreach (Connector o in c.m_links)
-                        if (o.Owner.Id.Value > e.Id.Value) links.Add(new JArray(e.Id.Value, connectorsOf(e).ToList().IndexOf(c), o.Owner.Id.Value, connectorsOf(o.Owner).ToList().IndexOf(o)));
+                        if (o.Owner.Id.Value > e.Id.Value) links.Add(new JArray(e.Id.Value, own.IndexOf(c), o.Owner.Id.Value, connectorsOf(o.Owner).ToList().IndexOf(o)));
                 elements.Add(j);
             }
             JObject root = new JObject { ["title"] = doc.Title, ["family"] = doc.IsFamilyDocument };

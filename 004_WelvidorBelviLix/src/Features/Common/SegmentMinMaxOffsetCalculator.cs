@@ -29,7 +29,7 @@ namespace Welvidor.BelviLix.Features.Common
             m_parts.SelectedElement.getElevation(ref center);
             Level level = m_parts.SelectedElement.level;
             double levelElevation = level?.Elevation ?? 0.0;
-            double shift = levelElevation - (m_referenceLevel?.Elevation ?? 0.0);
+            double shift = levelAboveReference;
             center += shift;
             double halfHeight = UnitUtils.ConvertToInternalUnits(m_parts.SelectedElement.outerHeightWithInsulation_mm, UnitTypeId.Millimeters) / 2;
 
@@ -68,7 +68,7 @@ namespace Welvidor.BelviLix.Features.Common
         {
             double center = 0.0;
             m_parts.SelectedElement.getElevation(ref center);
-            center += (m_parts.SelectedElement.level?.Elevation ?? 0.0) - (m_referenceLevel?.Elevation ?? 0.0);
+            center += levelAboveReference;
             foreach (FamilyInstance terminal in m_parts.CollarChangeableTerminal)
             {
                 CRevElementSettings settings = new CRevElementSettings(terminal);
@@ -81,6 +81,11 @@ namespace Welvidor.BelviLix.Features.Common
             minOffsetFromSnap = Math.Max(minOffsetFromSnap, Math.Ceiling(minOffset / SnapStep_mm) * SnapStep_mm);
             maxOffsetFromSnap = Math.Min(maxOffsetFromSnap, Math.Floor(maxOffset / SnapStep_mm) * SnapStep_mm);
         }
+
+        /// <summary>
+        /// How far the segment's level stands above the reference level, feet.
+        /// </summary>
+        private double levelAboveReference => (m_parts.SelectedElement.level?.Elevation ?? 0.0) - (m_referenceLevel?.Elevation ?? 0.0);
 
         private static double millimetres(double feet)
         {

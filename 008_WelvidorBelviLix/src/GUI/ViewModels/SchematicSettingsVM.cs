@@ -71,18 +71,18 @@ namespace Welvidor.BelviLix.GUI.ViewModels
         private ParameterMapItemVM mappingToEdit(bool edit)
         {
             ParameterMapItemVM mapping = edit ? SelectedMapping : Editor.Mode == MapItemEditMode.NewCopy && SelectedMapping != null ? (ParameterMapItemVM)SelectedMapping.Clone() : new ParameterMapItemVM();
+            // A tick changes the editor's mapping, so a blank one takes the changes until the editor opens the mapping.
+            Editor.Mapping = new ParameterMapItemVM();
             tick(Editor.ModelParameters, mapping?.LocalParameter);
             tick(Editor.SchematicParameters, mapping?.RemoteParameter);
             return mapping;
         }
 
         /// <summary>
-        /// Ticks the list's item of the parameter and unticks the others. A tick changes the editor's
-        /// mapping, so a blank one takes the changes until the editor opens the mapping.
+        /// Ticks the list's item of the parameter and unticks the others.
         /// </summary>
         private void tick(ParameterSelectionVM parameters, CRevParameterItemVM parameter)
         {
-            Editor.Mapping = new ParameterMapItemVM();
             parameters.ParameterListVm.Items.ForEach(p => p.IsActive = false);
             parameters.ParameterListVm.Items.ForEach(p => p.IsActive = parameter != null && p.IdentifierString == parameter.IdentifierString && p.IsInstance == parameter.IsInstance);
         }
