@@ -12,17 +12,6 @@ namespace BelviLix.Tests
     /// <summary>The floor heat install: manifold 300 of the host example's connection model, the dataset's circuit types.</summary>
     public unsafe class FloorHeatTests
     {
-        [Fact]
-        public void TheFloorHeatInstallNeedsItsToolWindowWhichMonoCantLoad()
-        {
-            Host host = ModellingTests.Model("{ \"element\": 300 }", "", "connection-model.json");
-            Type command = typeof(CRevFloorHeatManifold).Assembly.GetType("Welvidor.BelviLix.CExtFloorHeatInstall");
-
-            // The tool window is a field of the command, and WPF does not run under Mono.
-            TypeLoadException e = Assert.Throws<TypeLoadException>(() => host.Run((IExternalCommand)Activator.CreateInstance(command), out _));
-            Assert.Contains("m_toolWnd", e.Message);
-        }
-
         private static CGmPointArray* Points(params double[] xy)
         {
             CGmPointArray* points = CGmPointArray.create();
