@@ -41,16 +41,32 @@ namespace Welvidor.BelviLix
 
         /// <summary>
         /// Moves the taps on the curve's connectors that the other curve holds over to it: a curve
-        /// connector stays on its curve, so each such tap is made anew on the other curve.
+        /// connector stays on its curve, so each such tap is made anew on the other curve. A tap
+        /// whose branch is open is made on a short stub of the other curve's kind at its branch
+        /// connector, which goes again, leaving the new tap's branch open.
         /// </summary>
         public static void reconnectTaps(MEPCurve from, MEPCurve to)
         {
             Curve line = ((LocationCurve)to.Location).Curve;
             foreach (Connector tap in from.ConnectorManager.Connectors.Cast<Connector>().Where(c => c.ConnectorType == ConnectorType.Curve && line.Distance(c.Origin) < 1e-6).SelectMany(c => c.AllRefs.Cast<Connector>()).ToList())
             {
-                Connector branch = CRevElement.connectors(tap.Owner).Where(c => c != tap).SelectMany(c => c.AllRefs.Cast<Connector>()).First();
+                Connector open = CRevElement.connectors(tap.Owner).First(c => c != tap);
+                Connector branch = open.AllRefs.Cast<Connector>().FirstOrDefault();
+                MEPCurve stub = branch == null ? segment(to, open.Origin, open.Origin.Add(open.CoordinateSystem.BasisZ)) : null;
+                if (stub != null)
+                {
+                    // The stub has the branch's size, which the new tap takes.
+                    bool round = open.Shape == ConnectorProfileType.Round;
+                    stub.get_Parameter(round ? BuiltInParameter.RBS_CURVE_DIAMETER_PARAM : BuiltInParameter.RBS_CURVE_WIDTH_PARAM)?.Set(round ? open.Radius * 2 : open.Width);
+                    stub.get_Parameter(round ? BuiltInParameter.RBS_PIPE_DIAMETER_PARAM : BuiltInParameter.RBS_CURVE_HEIGHT_PARAM)?.Set(round ? open.Radius * 2 : open.Height);
+                    branch = stub.ConnectorManager.Lookup(0);
+                }
                 from.Document.Delete(tap.Owner.Id);
                 from.Document.Create.NewTakeoffFitting(branch, to);
+                if (stub != null)
+                {
+                    from.Document.Delete(stub.Id);
+                }
             }
         }
 

@@ -46,6 +46,29 @@ namespace BelviLix.Tests
         }
 
         [Fact]
+        public void ATapBeyondTheCrossingWhoseBranchIsOpenGoesOnTheAxisOfTheNewSegment()
+        {
+            // Pipe 111 gets a tap at x = 18, beyond riser 117; its branch starts off the axis and is deleted, so the tap's branch is open.
+            Host host = ModellingTests.Model("{ \"element\": 111 }, { \"element\": 117 }");
+            using (Transaction t = new Transaction(host.Doc, "tap"))
+            {
+                t.Start();
+                MEPCurve branch = Autodesk.Revit.DB.Plumbing.Pipe.Create(host.Doc, new ElementId(33), new ElementId(31), new ElementId(10), new XYZ(18, 5.1, 8), new XYZ(18, 7, 8));
+                host.Doc.Create.NewTakeoffFitting(branch.ConnectorManager.Lookup(0), host.Get<MEPCurve>(111));
+                host.Doc.Delete(branch.Id);
+                t.Commit();
+            }
+            long[] before = Ids(host);
+
+            Assert.Equal(Result.Succeeded, host.Run(new CExtHorizontalCrossing(), out _));
+            MEPCurve rest = new FilteredElementCollector(host.Doc).OfClass(typeof(MEPCurve)).Cast<MEPCurve>()
+                .Single(c => !before.Contains(c.Id.Value) && ((LocationCurve)c.Location).Curve.GetEndPoint(1).IsAlmostEqualTo(new XYZ(20, 5, 8)));
+            Connector onRest = rest.ConnectorManager.Connectors.Cast<Connector>().Single(c => c.ConnectorType == ConnectorType.Curve);
+            Assert.True(onRest.Origin.IsAlmostEqualTo(new XYZ(18, 5, 8)));
+            Assert.Single(CRevElement.connectors(onRest.AllRefs.Cast<Connector>().Single().Owner), c => !c.IsConnected);
+        }
+
+        [Fact]
         public void ARoutingToolRunsAlongTheAxesBetweenTwoOpenEndsWithElbowsAtTheTurns()
         {
             Host host = ModellingTests.Model("{ \"element\": 116, \"point\": [5.0, 30.0, 8.0] }, { \"element\": 118, \"point\": [5.0, 3.0, 9.0] }");

@@ -153,6 +153,8 @@ namespace Autodesk.Revit.DB
             if (type != StorageType) throw new Exceptions.InvalidOperationException("The parameter's storage type is " + StorageType + ".");
             Element?.Document?.checkModifiable();
             m_value = value;
+            // A duct's or pipe's end connectors take its new size.
+            if (Element is MEPCurve curve && MEPCurveFactory.s_sizes.Contains(m_definition.BuiltInParameter)) curve.placeEndConnectors();
             Element?.Document?.markModified(Element);
             return true;
         }

@@ -305,6 +305,8 @@ namespace Autodesk.Revit.DB
 {
     internal static class MEPCurveFactory
     {
+        internal static readonly BuiltInParameter[] s_sizes = { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM,
+            BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM };
         internal static T create<T>(T curve, Document document, ElementId systemTypeId, ElementId typeId, ElementId levelId, XYZ start, XYZ end, string name) where T : MEPCurve
         {
             document.checkModifiable();
@@ -313,8 +315,7 @@ namespace Autodesk.Revit.DB
             curve.Location = new LocationCurve(Line.CreateBound(start, end));
             // A new curve takes the size of its type's first sized curve, as Revit takes the routing preference's.
             MEPCurve like = document.m_elements.Values.OfType<T>().FirstOrDefault(e => e.GetTypeId() == typeId);
-            foreach (BuiltInParameter bip in new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM, BuiltInParameter.RBS_CURVE_HEIGHT_PARAM,
-                BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM })
+            foreach (BuiltInParameter bip in s_sizes)
                 if (like?.get_Parameter(bip) is Parameter p) curve.SetBuiltIn(bip, p.AsDouble());
             // A duct always has its type's size parameters, a pipe and a conduit a diameter, a cable tray a width and height, as in Revit.
             BuiltInParameter[] sizes = curve is Mechanical.Duct || curve is Mechanical.FlexDuct

@@ -1,7 +1,7 @@
 // Revit's stand-in: what the duct connection and the floor heat install call of Autodesk.Revit.DB and
 // Autodesk.Revit.Creation: the MEP model of equipment and devices, a duct type's preferred junction (props "preferredJunctionType", Tee unless
 // given), takeoffs (a tap fitting joined to the branch and to a curve connector added on the main
-// duct at the branch's end) and transitions between connectors, and flex pipes through points (the
+// duct's line where the branch's end falls on it) and transitions between connectors, and flex pipes through points (the
 // line from the first point to the last; all points kept in props "points"; the bottom elevation is
 // kept as the parameter it is set to, the pipe is not moved by it).
 using System;
@@ -40,7 +40,7 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewTakeoffFitting(Connector connector, MEPCurve curve)
         {
             Connector onCurve = curve.ConnectorManager.add();
-            Fittings.copy(connector, onCurve, connector.Origin, connector.m_direction.Negate());
+            Fittings.copy(connector, onCurve, ((LocationCurve)curve.Location).Curve.Project(connector.Origin).XYZPoint, connector.m_direction.Negate());
             onCurve.ConnectorType = ConnectorType.Curve;
             FamilyInstance tap = Fittings.insert(PartType.TapPerpendicular, connector, onCurve);
             return tap;
