@@ -104,19 +104,20 @@ BRANCH
         }
 
         [Fact]
-        public void ASelectedEquipmentCalculatesTheNetworkJoinedToItsConnector()
+        public void ASelectedEquipmentCalculatesTheNetworkJoinedToItsOutlet()
         {
-            // An air handling unit 200 with a supply duct 100 to diffuser 230 and a return duct 101 to grille 231, 400 l/s each.
+            // An air handling unit 200 with a return duct 101 to grille 231 on its first connector and a supply duct 100 to
+            // diffuser 230 on its outlet, 400 l/s each.
             string side = "{'id':10Y,'class':'Duct','type':30,'curve':[[0,Y,9],[10,Y,9]],'parameters':{'sharedparam_flow':0.0,'RBS_CURVE_DIAMETER_PARAM':1.0}},"
                 + "{'id':23Y,'class':'FamilyInstance','category':'OST_DuctTerminal','point':[10,Y,9],'connectors':[{'origin':[10,Y,9],'direction':[-1,0,0],'shape':'Round','radius':0.5,'flow':14.12587}]}";
             Host host = new Host(("{'activeView':20,'selection':[200],'elements':[{'id':20,'class':'ViewPlan','props':{'viewType':'FloorPlan'}},{'id':30,'class':'DuctType'},"
                 + "{'id':200,'class':'FamilyInstance','category':'OST_MechanicalEquipment','point':[0,0,9],'parameters':{'sharedparam_flow':0.0},'connectors':["
-                + "{'origin':[0,0,9],'direction':[1,0,0],'shape':'Round','radius':0.5},{'origin':[0,1,9],'direction':[1,0,0],'shape':'Round','radius':0.5}]},"
+                + "{'origin':[0,1,9],'direction':[1,0,0],'shape':'Round','radius':0.5,'flowDirection':'In'},{'origin':[0,0,9],'direction':[1,0,0],'shape':'Round','radius':0.5,'flowDirection':'Out'}]},"
                 + side.Replace("Y", "0") + "," + side.Replace("Y", "1") + "]}").Replace('\'', '"'));
 
             Assert.Equal(Result.Succeeded, host.Run(new CExtDuctWorkFlowAnalysisNew(), out _));
 
-            Assert.Equal(400.0, Read(host, 200, "sharedparam_flow", UnitTypeId.LitersPerSecond), 2);
+            Assert.Equal(400.0, Read(host, 100, "sharedparam_flow", UnitTypeId.LitersPerSecond), 2);
             Assert.Equal(0.0, Read(host, 101, "sharedparam_flow", UnitTypeId.LitersPerSecond));
         }
 

@@ -132,10 +132,10 @@ namespace Welvidor.BelviLix.Features.Calculation
                 refusal = "Nothing to calculate: select a part of the " + kind + " network.";
                 return null;
             }
-            // Selected equipment or a terminal: the network is that of the element joined to its (first) connector.
+            // Selected equipment or a terminal: the network is that of the element joined to its outlet, else to its first connector.
             if (isEnd(start))
             {
-                start = connectors(start).SelectMany(c => c.AllRefs.Cast<Connector>()).Select(c => c.Owner).FirstOrDefault(e => connectors(e).Any()) ?? start;
+                start = connectors(start).OrderBy(c => c.Direction != FlowDirectionType.Out).SelectMany(c => c.AllRefs.Cast<Connector>()).Select(c => c.Owner).FirstOrDefault(e => connectors(e).Any()) ?? start;
             }
 
             // The part of the network between its source and terminals, and the ends met on its border.
