@@ -23,28 +23,35 @@ namespace Welvidor.BelviLix
             XYZ a = from.Origin, b = to.Origin, start = a, end = b, outOfFrom = from.CoordinateSystem.BasisZ, outOfTo = to.CoordinateSystem.BasisZ;
             // A first leg that would run back into the end routed from leaves it along the end's own direction
             // first, by twice the segment's size, and its axis comes last; a last leg that would run back into the
-            // end routed to comes into it that way, its axis first.
+            // end routed to comes into it that way, its axis first. Where both ends are left so on the same axis,
+            // the legs between first go halfway along the other axis that differs most, clear of both segments' lines.
             List<int> axes = new List<int> { 0, 1, 2 };
             double step = 2 * System.Math.Max(((MEPCurve)from.Owner).Diameter, ((MEPCurve)from.Owner).Width);
-            int axis = axes.FirstOrDefault(k => System.Math.Abs(b[k] - a[k]) > 1e-9);
+            int axis = axes.FirstOrDefault(k => System.Math.Abs(b[k] - a[k]) > 1e-9), leftAlong = -1;
             if (System.Math.Sign(b[axis] - a[axis]) * outOfFrom[axis] < -0.999)
             {
                 start = a.Add(outOfFrom.Multiply(step));
                 axes.Remove(axis);
                 axes.Add(axis);
+                leftAlong = axis;
             }
+            List<XYZ> points = new List<XYZ> { a, start };
+            System.Func<XYZ, int, double, XYZ> moved = (p, k, v) => new XYZ(k == 0 ? v : p.X, k == 1 ? v : p.Y, k == 2 ? v : p.Z);
             axis = axes.LastOrDefault(k => System.Math.Abs(b[k] - start[k]) > 1e-9);
             if (System.Math.Sign(b[axis] - start[axis]) * outOfTo[axis] > 0.999)
             {
                 end = b.Add(outOfTo.Multiply(step));
                 axes.Remove(axis);
                 axes.Insert(0, axis);
+                if (axis == leftAlong)
+                {
+                    int across = axes.Skip(1).OrderByDescending(k => System.Math.Abs(b[k] - a[k])).First();
+                    points.Add(moved(start, across, (a[across] + b[across]) / 2));
+                }
             }
-            List<XYZ> points = new List<XYZ> { a, start };
             foreach (int k in axes)
             {
-                XYZ last = points[points.Count - 1];
-                points.Add(new XYZ(k == 0 ? end.X : last.X, k == 1 ? end.Y : last.Y, k == 2 ? end.Z : last.Z));
+                points.Add(moved(points[points.Count - 1], k, end[k]));
             }
             points.Add(b);
             points = points.Where((p, i) => i == 0 || !p.IsAlmostEqualTo(points[i - 1])).ToList();

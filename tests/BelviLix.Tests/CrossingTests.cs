@@ -81,6 +81,21 @@ namespace BelviLix.Tests
             Assert.Equal(3, new FilteredElementCollector(host.Doc).OfClass(typeof(FamilyInstance)).Count(i => !before.Contains(i.Id.Value)));
         }
 
+        [Fact]
+        public void ARouteBetweenEndsThatBothFaceAwayOnOneAxisRunsClearOfBothSegments()
+        {
+            // From pipe 116's end (5, 30, 8), facing +x, to pipe 110's start (0, 5, 8), facing -x.
+            Host host = ModellingTests.Model("{ \"element\": 116, \"point\": [5.0, 30.0, 8.0] }, { \"element\": 110, \"point\": [0.0, 5.0, 8.0] }");
+            long[] before = Ids(host);
+
+            Assert.Equal(Result.Succeeded, host.Run(new CExtPipeRoutingTool(), out _));
+            XYZ[] middles = { new XYZ(2.5, 30, 8), new XYZ(5, 5, 8) };
+            Assert.All(new FilteredElementCollector(host.Doc).OfClass(typeof(MEPCurve)).Where(c => !before.Contains(c.Id.Value)),
+                c => Assert.All(middles, m => Assert.True(((LocationCurve)c.Location).Curve.Distance(m) > 0.1)));
+            Assert.All(new FilteredElementCollector(host.Doc).OfClass(typeof(FamilyInstance)).Where(i => !before.Contains(i.Id.Value)),
+                elbow => Assert.True(CRevElement.connectors(elbow)[0].CoordinateSystem.BasisZ.DotProduct(CRevElement.connectors(elbow)[1].CoordinateSystem.BasisZ) < 0.999));
+        }
+
         [Theory]
         [InlineData("{ \"element\": 116, \"point\": [0.0, 30.0, 8.0] }", 116)]
         [InlineData("{ \"element\": 118, \"point\": [5.0, 3.0, 9.0] }", 118)]
