@@ -41,15 +41,7 @@ namespace Welvidor.BelviLix
                 MEPCurve leg = i == points.Count - 1 && flexTypeId != ElementId.InvalidElementId
                     ? (MEPCurve)FlexDuct.Create(document, system, flexTypeId, curve.LevelId, new List<XYZ> { points[i - 1], points[i] })
                     : Duct.Create(document, system, ductTypeId, curve.LevelId, points[i - 1], points[i]);
-                if (device.Shape == ConnectorProfileType.Round)
-                {
-                    leg.get_Parameter(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM)?.Set(device.Radius * 2);
-                }
-                else
-                {
-                    leg.get_Parameter(BuiltInParameter.RBS_CURVE_WIDTH_PARAM)?.Set(device.Width);
-                    leg.get_Parameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM)?.Set(device.Height);
-                }
+                CRevModellingUtil.sizeLike(leg, device);
                 if (previous != null)
                 {
                     made.Add(document.Create.NewElbowFitting(previous.ConnectorManager.Lookup(1), leg.ConnectorManager.Lookup(0)));

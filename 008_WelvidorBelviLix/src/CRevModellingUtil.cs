@@ -56,9 +56,7 @@ namespace Welvidor.BelviLix
                 if (stub != null)
                 {
                     // The stub has the branch's size, which the new tap takes.
-                    bool round = open.Shape == ConnectorProfileType.Round;
-                    stub.get_Parameter(round ? BuiltInParameter.RBS_CURVE_DIAMETER_PARAM : BuiltInParameter.RBS_CURVE_WIDTH_PARAM)?.Set(round ? open.Radius * 2 : open.Width);
-                    stub.get_Parameter(round ? BuiltInParameter.RBS_PIPE_DIAMETER_PARAM : BuiltInParameter.RBS_CURVE_HEIGHT_PARAM)?.Set(round ? open.Radius * 2 : open.Height);
+                    sizeLike(stub, open);
                     branch = stub.ConnectorManager.Lookup(0);
                 }
                 from.Document.Delete(tap.Owner.Id);
@@ -67,6 +65,22 @@ namespace Welvidor.BelviLix
                 {
                     from.Document.Delete(stub.Id);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Gives the curve the connector's size: its diameter, or its width and height.
+        /// </summary>
+        public static void sizeLike(MEPCurve curve, Connector connector)
+        {
+            if (connector.Shape == ConnectorProfileType.Round)
+            {
+                curve.get_Parameter(curve is Autodesk.Revit.DB.Plumbing.Pipe ? BuiltInParameter.RBS_PIPE_DIAMETER_PARAM : BuiltInParameter.RBS_CURVE_DIAMETER_PARAM)?.Set(connector.Radius * 2);
+            }
+            else
+            {
+                curve.get_Parameter(BuiltInParameter.RBS_CURVE_WIDTH_PARAM)?.Set(connector.Width);
+                curve.get_Parameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM)?.Set(connector.Height);
             }
         }
 
