@@ -409,7 +409,7 @@ namespace BelviLix.Plugins.SH.UI.ViewModels
 
                 string TheLeadChildPipeID = GetPipeIDOfSHWithOnlyOnePipe(TheLeadChild);
                 XMLMepLoadTem lTemplateTemOfLeadChild = null;
-                if (elementId2MHistoryDatas.ContainsKey(TheLeadChildPipeID))
+                if (TheLeadChildPipeID != null && elementId2MHistoryDatas.ContainsKey(TheLeadChildPipeID))
                 {
                     lTemplateTemOfLeadChild = elementId2MHistoryDatas[TheLeadChildPipeID];
                 }
@@ -423,6 +423,10 @@ namespace BelviLix.Plugins.SH.UI.ViewModels
                     if (child != null && child.IsIgnored == isIgnored)
                     {
                         string pipeID = GetPipeIDOfSHWithOnlyOnePipe(child);
+                        if (pipeID == null)
+                        {
+                            continue;
+                        }
 
                         // Only UserDefineValue and Materials are carried over to the child's load
                         // template.
@@ -1291,6 +1295,7 @@ namespace BelviLix.Plugins.SH.UI.ViewModels
             }
 
             m_isCloseByProgram = false;
+            m_view = null;
         }
     }
 
