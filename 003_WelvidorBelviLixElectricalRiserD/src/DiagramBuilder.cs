@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Autodesk.Revit.DB;
 using Welvidor.BelviLix.Electrical.Element;
 
@@ -24,7 +23,6 @@ namespace Welvidor.BelviLix.Electrical.RiserDiagram
       foreach (ElectricalPanel mainPanel in mainPanels)
       {
         ShematicPanelNetwork network = new ShematicPanelNetwork(mainPanel, settings);
-        network.NumberOfRows = network.AllPanels.Max(p => p.Row);
         if (isELV)
         {
           network.SetSymbols();

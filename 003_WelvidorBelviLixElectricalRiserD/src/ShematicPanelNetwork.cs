@@ -433,6 +433,7 @@ namespace Welvidor.BelviLix.Electrical.RiserDiagram
 
             panel.PassingNmbOfExtraSolts = circuitCount;
             panel.NumberOfAllDownwardExtraSolts = circuitCount;
+            changedPanels.Add(panel);
           }
         }
       }
@@ -877,6 +878,11 @@ namespace Welvidor.BelviLix.Electrical.RiserDiagram
     {
       subPnl.LayOutDefaultSettings = this.defaultSettings;
       subPnl.FeederPanel = parentPanel;
+      if (subPnl.Row > this.NumberOfRows)
+      {
+        this.NumberOfRows = subPnl.Row;
+      }
+
       this.connectedPanels.Add(ElemId.GetValue(subPnl.ElcPanel.Instance.Id), subPnl);
     }
 
