@@ -127,14 +127,14 @@ namespace Welvidor.BelviLix.Features.Common
     }
 
     /// <summary>
-    /// System, SymbolGroup and DetailedElement are not copied, so a clone can differ from its
-    /// source under SelectionEqualityComparer.
+    /// SymbolGroup and DetailedElement are not copied.
     /// </summary>
     public void CopyFrom(SelectionFilterItem source)
     {
       Level = source.Level;
       Category = source.Category;
       Type = source.Type;
+      System = source.System;
       SystemCode = source.SystemCode;
       Size = source.Size;
       UserCode = source.UserCode;
