@@ -160,6 +160,10 @@ namespace BelviLix.Tests
                 Assert.Equal(new[] { 500, 304.8, 76.2 }, new[] { vm.Length.Value, vm.Width.Value, vm.Height.Value });
                 Assert.Equal(new[] { 2438, 2362 }, new[] { vm.AlignmentVm.TopOffset.Value, vm.AlignmentVm.BottomOffset.Value });
                 vm.OnWindowClosed(true);
+                // A new dialog starts from the sizes the last one closed with.
+                GenericDistributionBoxVM again = new GenericDistributionBoxVM(host.Doc, host.UIApp.ActiveUIDocument, GenericDistributionBox.PartClassId);
+                again.OnWindowLoaded();
+                Assert.Equal(new[] { 500, 304.8, 76.2 }, new[] { again.Length.Value, again.Width.Value, again.Height.Value });
                 vm.HasPreviousSessionElevations = true;
                 FamilyInstance box = GenericDistributionBox.create(host.Doc, vm, new XYZ(4, 5, 0), host.Get<Level>(10));
 

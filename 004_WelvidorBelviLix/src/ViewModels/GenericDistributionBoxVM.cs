@@ -445,14 +445,13 @@ namespace Welvidor.BelviLix.ViewModels
     private static bool hasPreviousSessionDimensions = false;
     private void UsePreviousSessionDimension()
     {
-      // The flag is static and set on every close, but the sizes come from instance fields. A new
-      // instance therefore restores its own field values, which are still 0 unless they were set
-      // on this instance.
+      // The flag and the stored sizes are static and set on every close, so a new instance
+      // restores the sizes from the previous dialog.
       if (GenericDistributionBoxVM.hasPreviousSessionDimensions)
       {
-        Length.Value = this.previousLength;
-        Width.Value = this.previousWidth;
-        Height.Value = this.previousHeight;
+        Length.Value = GenericDistributionBoxVM.previousLength;
+        Width.Value = GenericDistributionBoxVM.previousWidth;
+        Height.Value = GenericDistributionBoxVM.previousHeight;
 
         UpdateDimensionField();
 
@@ -513,9 +512,9 @@ namespace Welvidor.BelviLix.ViewModels
       UsePreviousSessionDimension();
     }
 
-    private double previousLength;
-    private double previousWidth;
-    private double previousHeight;
+    private static double previousLength;
+    private static double previousWidth;
+    private static double previousHeight;
 
     private static int previousTopOffset;
     private static int previousCenterOffset;
