@@ -213,6 +213,8 @@ namespace BelviLix.Tests
             Assert.Empty(parameters.Where(p => p.IsActive));
             parameters.First(p => p.Text1 == "ALL_MODEL_MARK").IsActive = true;
             Assert.Equal("ALL_MODEL_MARK", editor.Mapping.LocalParameter.Text1);
+            parameters.First(p => p.Text1 == "ALL_MODEL_MARK").IsActive = false;
+            Assert.Null(editor.Mapping.LocalParameter);
         }
 
         [Fact]

@@ -625,6 +625,10 @@ namespace Welvidor.BelviLix.ViewModels
             {
                 Mapping.LocalParameter = param;
             }
+            else if (param.Equals(Mapping.LocalParameter))
+            {
+                Mapping.LocalParameter = null;
+            }
         }
 
         private void SchemaParamSelected(object sender, EventArgs e)
@@ -678,9 +682,9 @@ namespace Welvidor.BelviLix.ViewModels
 			        }
 		        }
 
-		        // The list is cleared only when the selection shrank or kept its size; when it
-		        // grew, the existing categories stay and AddCategory skips duplicates.
-		        if (cats.Count <= Mapping?.Categories?.Count)
+		        // The list is cleared and rebuilt from the current selection; AddCategory skips
+		        // duplicates.
+		        if (Mapping?.Categories != null)
 		        {
 			        Mapping.Clearategories();
 		        }
