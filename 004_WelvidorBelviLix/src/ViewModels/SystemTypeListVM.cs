@@ -327,6 +327,11 @@ namespace Welvidor.BelviLix.ViewModels
         selfChange = true;
         ListCollectionView lcv = (ListCollectionView)sender;
         SimpleItemVM current = (SimpleItemVM)lcv.CurrentItem;
+        if (current == null)
+        {
+          selfChange = false;
+          return;
+        }
 
         foreach (SystemTypeItemVM item in SystemTypesLcv)
         {
