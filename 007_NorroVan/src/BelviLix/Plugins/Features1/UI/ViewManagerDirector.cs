@@ -77,9 +77,10 @@ namespace BelviLix.Plugins.Features1.UI
 
                         trans.Assimilate();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
                         trans.RollBack();
+                        TaskDialog.Show("View Manager", ex.Message);
                     }
                 }
             }
