@@ -93,6 +93,10 @@ namespace BelviLix.Tests
             grids.SelectedItems = new ArrayList { grids.ListGridInfos[0] };
             grids.RemoveCmd.Execute(null);
             Assert.Equal(new[] { new ElementId(12) }, grids.ListOfRemovedId);
+            // Undone, the grid is back and no longer deleted on Apply.
+            grids.UndoChanges(null);
+            Assert.Equal(new[] { "A", "B" }, grids.ListGridInfos.Select(g => g.Name));
+            Assert.Empty(grids.ListOfRemovedId);
         }
 
         [Fact]

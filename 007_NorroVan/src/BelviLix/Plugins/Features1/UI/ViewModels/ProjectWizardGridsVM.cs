@@ -392,7 +392,8 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
             foreach (var item in lstData)
             {
                 ElementId id = item.ElementId;
-                if (!ListOfRemovedId.Contains(id)) ListOfRemovedId.Add(id);
+                bool isLinked = item.Element != null && item.Element.IsValidObject && item.Element.Document.IsLinked;
+                if (!isLinked && !ListOfRemovedId.Contains(id)) ListOfRemovedId.Add(id);
                 m_listGridInfos.Remove(item);
             }
             UpdateBtnStatus();
@@ -618,7 +619,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                                     {
                                         nameParam.Set(gridInfo.Name);
                                     }
-                                    Parameter symbolParam = multiGrid.get_Parameter(BuiltInParameter.SYMBOL_ID_PARAM);
+                                    Parameter symbolParam = multiGrid.get_Parameter(BuiltInParameter.ELEM_TYPE_PARAM);
                                     if (null != symbolParam)
                                     {
                                         symbolParam.Set(gridTypeElementId);
@@ -881,6 +882,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
         {
             // The property is set afterwards to a new collection, so the view is notified once.
             m_listGridInfos = null;
+            ListOfRemovedId.Clear();
             List<GridInfo> list = m_initialGridInfos.Select(item =>
             {
                 // Each baseline row is cloned, and then every readable and writable property is
