@@ -66,6 +66,11 @@ namespace BelviLix.Tests
             ProjectWizardLevelsVM vm = page<ProjectWizardLevelsVM>(host);
             Assert.Equal(new[] { "Level 2", "Level 1" }, vm.ListOfLevels.Select(l => l.Name));
             Assert.False(vm.IsApplyBtnEnable);
+            // A level removed and then undone is no longer deleted on Apply.
+            vm.SelectedItems = new ArrayList { vm.ListOfLevels[1] };
+            vm.RemoveCmd.Execute(null);
+            vm.UndoChanges(null);
+            Assert.Empty(vm.ListOfRemovedLevelsElementId);
             vm.DuplicateCmd.Execute(vm.ListOfLevels[0]);
             ProjectWizardLevel copy = vm.ListOfLevels.Single(l => l.Name == "Level 2 (2)");
             copy.Elevation = 7000;

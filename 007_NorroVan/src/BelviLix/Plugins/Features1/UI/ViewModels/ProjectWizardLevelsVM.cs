@@ -312,8 +312,11 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                                 }
                             }
                             // The existing row with the same name is removed before the new row is
-                            // added. Only the row object leaves the list: its project id is not
-                            // queued for deletion.
+                            // added. If it is a project level, its id is queued for deletion.
+                            if (m_listOfLevels[index].IsLevelInCurrProj && !ListOfRemovedLevelsElementId.Contains(m_listOfLevels[index].LevelElementId))
+                            {
+                                ListOfRemovedLevelsElementId.Add(m_listOfLevels[index].LevelElementId);
+                            }
                             m_listOfLevels.RemoveAt(index);
                         }
 
@@ -993,7 +996,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                                 {
                                     trans.RollBack();
                                 }
-
+                                throw;
                             }
 
 
@@ -1140,7 +1143,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                         else
                         {
                             tg.RollBack();
-                            m_listOfLevels = new ObservableCollection<ProjectWizardLevel>(listofLevelsBak);
+                            ListOfLevels = new ObservableCollection<ProjectWizardLevel>(listofLevelsBak);
                         }
 
                     }
@@ -1149,7 +1152,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                         if (tg.HasStarted())
                         {
                             tg.RollBack();
-                            m_listOfLevels = new ObservableCollection<ProjectWizardLevel>(listofLevelsBak);
+                            ListOfLevels = new ObservableCollection<ProjectWizardLevel>(listofLevelsBak);
                         }
 
                     }
@@ -1273,6 +1276,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
         private void RestoreLevels()
         {
             InitScopeBox();
+            ListOfRemovedLevelsElementId.Clear();
             ListOfLevels = new ObservableCollection<ProjectWizardLevel>(m_initListOfLevels);
             foreach (ProjectWizardLevel level in ListOfLevels)
             {
