@@ -365,14 +365,11 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
 
                                 CopyPasteOptions options = new CopyPasteOptions();
                                 options.SetDuplicateTypeNamesHandler(new CopyEventHandler());
+                                // The full link transform is applied, so a rotated link gives
+                                // copies that are rotated as well as moved.
                                 copyElementIds = ElementTransformUtils.CopyElements(element.LinkDoc,
-                            linkModelElements.Select(t => t.Element.Id).ToList(), doc, null,
+                            linkModelElements.Select(t => t.Element.Id).ToList(), doc, element.Transform,
                             options).ToList();
-
-                                // The copies are moved by the link transform's origin only, so a
-                                // rotated link would give copies that are translated but not
-                                // rotated.
-                                ElementTransformUtils.MoveElements(doc, copyElementIds, element.Transform.Origin);
                             }, "Copy ScopeBoxes");
                         }
 
