@@ -377,9 +377,9 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                             minDis = distance;
                             data.SelectedLevel = level;
                             data.LimitOffset = space;
-                            // The millimetre gap goes back to feet and is negated, so a level 3048
-                            // mm from the box bottom gives a base offset of -10.
-                            data.BaseOffset = distance / -304.8;
+                            // The signed millimetre gap goes back to feet, so a box bottom 3048 mm
+                            // above the level gives a base offset of 10, and below it -10.
+                            data.BaseOffset = (height - elevation) / 304.8;
                             XYZ location = data.Element.GetSpaceInternalPoint();
                             // When no internal point can be found, the centre of the bounding box
                             // is used as the placement point.
@@ -403,6 +403,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
         {
             // The callback IsCheckRepeatScopeBoxesInfo stores the dialog's view model in spaceVm;
             // spaceVm is therefore only set once the user confirms the dialog.
+            spaceVm = null;
             var linkInstanceVm = LinkInstanceFactory.GetLinkInstanceData<SpaceModel>(m_doc, param as Window,
                 new List<BuiltInCategory>() { BuiltInCategory.OST_Rooms, BuiltInCategory.OST_MEPSpaces, BuiltInCategory.OST_IOSModelGroups },
                 PreDealDatas, data => IsCheckRepeatScopeBoxesInfo(data));
@@ -442,6 +443,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                         // Spaces whose level has no match in this model get no boundary lines.
                         if (currentLevel == null) continue;
                         var view = doc.GetElement(currentLevel.FindAssociatedPlanViewId()) as Autodesk.Revit.DB.View;
+                        if (view == null) continue;
                         var plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, currentLevel.ProjectElevation));
                         var parameter = view.GetParameter(BuiltInParameter.VIEW_PHASE);
                         var phaseId = parameter.AsElementId();
@@ -598,7 +600,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                                         {
                                             newspace.get_Parameter(BuiltInParameter.ROOM_UPPER_LEVEL).Set(limit.Id);
                                         }
-                                        newspace.Pinned = sm.Element.Pinned;
+                                        newspace.Pinned = !sm.IsEnable;
                                         // Pointing the row at the new space lets the post-Apply
                                         // loop build its baseline from the element that now exists
                                         // in this model.
@@ -770,6 +772,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                 UpdateSpaceInfos(ref listSpaceInfos, false, false);
                 return true;
             }
+            spaceVm = null;
             return false;
         }
 
@@ -1008,8 +1011,9 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                 var find = DatasNoDeleted.FirstOrDefault(t => SpaceInfo.IsSame(t));
                 if (find != null)
                 {
-                    // Dictionary.Add throws when two incoming rows match the same existing row.
-                    result.Add(find.Id, SpaceInfo);
+                    // When two incoming rows match the same existing row, the first one is kept.
+                    if (!result.ContainsKey(find.Id))
+                        result.Add(find.Id, SpaceInfo);
                 }
             }
             return result;
