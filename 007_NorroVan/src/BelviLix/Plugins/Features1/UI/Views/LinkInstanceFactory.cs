@@ -115,9 +115,9 @@ namespace BelviLix.Plugins.Features1.UI.Views
                                     }
                                     else if (propertie.PropertyType == typeof(Element))
                                     {
-                                        // The element id is resolved against the host document,
-                                        // not the linked document the element came from.
-                                        propertie.SetValue(data, linkinstanceData.Document.GetElement(parameter.AsElementId()));
+                                        // The element id is resolved against the linked document
+                                        // the element came from.
+                                        propertie.SetValue(data, linkdoc.GetElement(parameter.AsElementId()));
                                     }
                                     else
                                     {
@@ -313,7 +313,7 @@ namespace BelviLix.Plugins.Features1.UI.Views
                                 }
                                 else if (propertie.PropertyType == typeof(Element))
                                 {
-                                    propertie.SetValue(data, linkinstanceData.Document.GetElement(parameter.AsElementId()));
+                                    propertie.SetValue(data, linkdoc.GetElement(parameter.AsElementId()));
                                 }
                                 else
                                 {
