@@ -41,8 +41,8 @@ namespace BelviLix.Plugins.Features1.UI.Views
         {
             string webAddress = "https://help.example/";
             // Shell execution opens the address in the default browser. The returned Process is
-            // disposed at once because it is not needed.
-            System.Diagnostics.Process.Start(new ProcessStartInfo { FileName = webAddress, UseShellExecute = true }).Dispose();
+            // disposed at once, when one is returned, because it is not needed.
+            System.Diagnostics.Process.Start(new ProcessStartInfo { FileName = webAddress, UseShellExecute = true })?.Dispose();
         }
     }
 }
