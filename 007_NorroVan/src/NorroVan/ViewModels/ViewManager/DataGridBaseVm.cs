@@ -666,9 +666,9 @@ namespace NorroVan.ViewModels.ViewManager
         }
 
         /// <summary>
-        /// Empty names are rejected. A name is a duplicate only when a visible, unselected row
-        /// already uses it, so a selected row being renamed is not compared with itself. A
-        /// duplicate also shows a message box.
+        /// Empty names are rejected. A name is a duplicate when any row, hidden or selected ones
+        /// included, already uses it; a row keeping its own name is never checked. A duplicate
+        /// also shows a message box.
         /// </summary>
         protected bool IsUniqueName(string name)
         {
@@ -677,7 +677,7 @@ namespace NorroVan.ViewModels.ViewManager
                 return false;
             }
 
-            var item = ShowViewModels.FirstOrDefault(t => t.IsVisible && !t.IsSelected && t.Name.Data == name);
+            var item = ShowViewModels.FirstOrDefault(t => t.Name.Data == name);
             if (item !=  null)
             {
                 MessageBox.Show(NorroVanRes.DuplicateNameContext, NorroVanRes.DuplicateNameTitle);
@@ -911,6 +911,10 @@ namespace NorroVan.ViewModels.ViewManager
             if (style == null)
             {
                 style = new Style(typeof(DataGridCell));
+            }
+            else
+            {
+                style = new Style(style.TargetType, style);
             }
 
             // The loop stops right after Remove, so the collection is never enumerated after it
