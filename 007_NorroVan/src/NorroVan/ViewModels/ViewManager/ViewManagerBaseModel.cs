@@ -206,7 +206,7 @@ namespace NorroVan.ViewModels.ViewManager
                     // A new type applies its default template. InvalidElementId selects the "no
                     // template" entry. A template not found in StaticData.ViewTemplates leaves the
                     // current one unchanged.
-                    if (floorPlanTypeSelected.Data != null)
+                    if (floorPlanTypeSelected?.Data != null)
                     {
                         var id = this.floorPlanTypeSelected.Data.DefaultTemplateId;
                         if (id == ElementId.InvalidElementId)
