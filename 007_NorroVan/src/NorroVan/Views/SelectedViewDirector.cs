@@ -52,7 +52,7 @@ namespace NorroVan.Views
 
             // If the dialog is cancelled, or no view matches and the selection is null, the active
             // view stays as it was.
-            if (win.ShowDialog() == true)
+            if (win.ShowDialog() == true && vm.SelectedView != null)
             {
                 _uiDoc.ActiveView = vm.SelectedView;
             }
