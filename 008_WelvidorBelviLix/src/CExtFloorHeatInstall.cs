@@ -65,12 +65,15 @@ namespace Welvidor.BelviLix
         private protected override void finishCommand() {
             if (m_areaPoints_mm != null) {
                 CGmPointArray.delete(m_areaPoints_mm);
+                m_areaPoints_mm = null;
             }
             if (m_circuit != null) {
                 CMrvFloorHeatCircuit.delete(m_circuit);
+                m_circuit = null;
             }
             if (m_viewCs != null) {
                 CGmCoordSystem.delete(m_viewCs);
+                m_viewCs = null;
             }
             // The window is closed before its DataContext is cleared and it is disposed. The field
             // is then set to null so that a second call skips this block.
