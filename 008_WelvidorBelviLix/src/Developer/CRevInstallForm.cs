@@ -249,7 +249,7 @@ namespace Welvidor.BelviLix.Developer
             // example after undo or after switching documents.
             if(document != null) {
                 if(m_bigWall != null) {
-                    if(!m_bigWall.IsValidObject) {
+                    if(!m_bigWall.IsValidObject || !m_bigWall.Document.Equals(document)) {
                         m_bigWall = createBaseHostWall(document);
                     }
                 }
