@@ -28,7 +28,15 @@ namespace SelvaLin
       m_familyDoc = m_projectDoc.EditFamily(boxInstance.Symbol.Family);
       m_boxFaces = new Dictionary<string, PlanarFace>();
       m_existingConnectors = new List<ConnectorDataByInstanceCS>();
-      init();
+      try
+      {
+        init();
+      }
+      catch
+      {
+        Dispose();
+        throw;
+      }
     }
 
     void si()
@@ -465,6 +473,8 @@ namespace SelvaLin
     {
       if (disposing)
       {
+        if (null != m_familyDoc && m_familyDoc.IsValidObject)
+          m_familyDoc.Close(false);
         m_familyDoc = null;
       }
     }
