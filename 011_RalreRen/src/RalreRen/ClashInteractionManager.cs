@@ -496,16 +496,16 @@ namespace RalreRen
                                     Parameter levelIdParam = host1.get_Parameter(BuiltInParameter.INSTANCE_REFERENCE_LEVEL_PARAM);
                                     if (levelIdParam != null && levelIdParam.HasValue)
                                     {
-                                        // Levels are looked up in the host document even for
-                                        // linked elements, so a linked element's level id only
-                                        // matches if it also resolves to a Level in the host.
-                                        level = _uidoc.Document.GetElement(levelIdParam.AsElementId()) as Level;
+                                        // Levels are looked up in the document that owns the
+                                        // element, so a linked element's level id resolves in
+                                        // its link document.
+                                        level = doc.GetElement(levelIdParam.AsElementId()) as Level;
                                     }
                                 }
                             }
                             else
                             {
-                                level = _uidoc.Document.GetElement(host1.LevelId) as Level;
+                                level = doc.GetElement(host1.LevelId) as Level;
                             }
                             if (level == null)
                             {
