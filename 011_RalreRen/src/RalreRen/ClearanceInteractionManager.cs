@@ -65,6 +65,8 @@ namespace RalreRen
                 return false;
 
             Element elem = linkDoc.GetElement(BelviLixClashDetection.ClearanceVirtualInterface.ToRealObjectId(objectId));
+            if (elem == null)
+                return false;
             rvtId = elem.Id;
 
             BoundingBoxXYZ box = null;
@@ -174,6 +176,8 @@ namespace RalreRen
                 return false;
 
             Element elem = linkDoc.GetElement(BelviLixClashDetection.ClearanceVirtualInterface.ToRealObjectId(objectId));
+            if (elem == null)
+                return false;
             rvtId = elem.Id;
             if (elem.Category != null)
                 des = elem.Category.Name + ": " + elem.Name;
@@ -346,12 +350,15 @@ namespace RalreRen
                         foreach(Element view in view3ds)
                         {
                             dupView = view as View3D;
-                            // If no 3D view can be duplicated the loop ends on the last view, and
-                            // Duplicate is still called on it.
-                            if (dupView.CanViewBeDuplicated(ViewDuplicateOption.Duplicate))
+                            // If no 3D view can be duplicated the loop ends with no view to
+                            // duplicate, and no new view is made.
+                            if (dupView != null && dupView.CanViewBeDuplicated(ViewDuplicateOption.Duplicate))
                                 break;
+                            dupView = null;
                         }
-                        ElementId dupViewId = dupView.Duplicate(ViewDuplicateOption.Duplicate);
+                        ElementId dupViewId = null;
+                        if (dupView != null)
+                            dupViewId = dupView.Duplicate(ViewDuplicateOption.Duplicate);
                         Element newView = null;
                         if (dupViewId != null)
                             newView = doc.GetElement(dupViewId);
@@ -662,6 +669,9 @@ namespace RalreRen
                             if (!tmp)
                                 filters.Add(f);
                         }
+
+                        if (filters.Count == 0)
+                            continue;
 
                         ElementFilter tmpFilter = RevitCommon.CreateClearanceElementsFilter(doc, categories);
                         
