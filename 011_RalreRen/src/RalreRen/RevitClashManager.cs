@@ -604,7 +604,7 @@ namespace RalreRen
             else
             {
                 var tempTotalBoundingBox3 = m_gridRangeBoundingBoxList[0];
-                tempTotalBoundingBox2 = RevitCommon.MergeBoundingBox(tempTotalBoundingBox2, tempTotalBoundingBox);
+                tempTotalBoundingBox2 = RevitCommon.MergeBoundingBox(tempTotalBoundingBox3, tempTotalBoundingBox);
             }
 
             // bigZ and smallZ start at the view range and are only widened, never narrowed, by the
@@ -1167,6 +1167,8 @@ namespace RalreRen
 
                 Document _revitDoc = docAndTransForm.Key;
                 Transform linkTrans = docAndTransForm.Value;
+                if (_revitDoc == null)
+                    continue;
 
                 foreach (string regionId in regionIdsPair.Value)
                 {
