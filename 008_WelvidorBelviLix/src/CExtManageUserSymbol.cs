@@ -25,7 +25,7 @@ namespace Welvidor.BelviLix
             CMrvProject* project = (CMrvProject*)CRevDocument.get( m_document ).datasetProject();
             IntPtr h = BelviLixforRevit.instance.WindowHandle;
 
-            Module1.kyk( project, (HWND__*)h.ToPointer() );
+            Module1.ManageUserSymbols( project, (HWND__*)h.ToPointer() );
 
             GC.KeepAlive( this );
             return true;

@@ -104,9 +104,9 @@ public partial class CRevIfcBatchExportEvent : IExternalEventHandler
 	private unsafe bool checkRegistryStatus()
 	{
 		string text = null;
-		// The registry subkey under the product key is built from Module1.kyh(), so every read and
+		// The registry subkey under the product key is built from Module1.VersionKey(), so every read and
 		// write here uses that same per-call path.
-		text = new string(Module1.kyh());
+		text = new string(Module1.VersionKey());
 		text = "HKEY_CURRENT_USER\\Software\\Welvidor Oy\\BelviLix-RS\\" + text;
 		// A positive flag is a one-shot request: it is reset to 0 before returning true, so the
 		// next check returns false until something sets it again. A missing value yields the
@@ -956,7 +956,7 @@ public class PipeSeriesInjectable : Interfaces.IRevMCInjectable, IDisposable
 	private unsafe CQpdPipeSeries* m_series;
 
 	/// <summary>
-	/// Ownership of m_series is released through Module1.krl. The pointer is not cleared
+	/// Ownership of m_series is released through Module1.FreeNative. The pointer is not cleared
 	/// afterwards, so calling Dispose twice would release it again.
 	/// </summary>
 	private unsafe void releaseSeries()
@@ -964,7 +964,7 @@ public class PipeSeriesInjectable : Interfaces.IRevMCInjectable, IDisposable
 		CQpdPipeSeries* series = m_series;
 		if (series != null)
 		{
-			Module1.krl(series, 1u);
+			Module1.FreeNative(series, 1u);
 		}
 		GC.KeepAlive(this);
 	}

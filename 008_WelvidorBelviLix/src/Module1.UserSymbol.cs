@@ -5,8 +5,7 @@ using Welvidor.BelviLix.ViewModels;
 using Welvidor.WPFAPI.Views.Utils;
 
 /// <summary>
-/// The part of the native module that manages the dataset's user symbols, in C#. The module's other
-/// parts (010, 011) are not in the build; when they come in, this part joins them.
+/// The part of the native module that manages the dataset's user symbols, in C#.
 /// </summary>
 internal partial class Module1
 {
@@ -14,7 +13,7 @@ internal partial class Module1
     /// Manages the user symbols of the dataset, the family files in its folder UserSymbols, over
     /// the parent window: symbols are added from the user's symbol folder (Options) and removed.
     /// </summary>
-    internal static unsafe void kyk(CMrvProject* project, HWND__* parent)
+    internal static unsafe void ManageUserSymbols(CMrvProject* project, HWND__* parent)
     {
         if (project == null)
         {

@@ -9,7 +9,7 @@ internal partial class Module1
     /// <summary>
     /// The registry key of this BelviLix version under the product's key: its major version.
     /// </summary>
-    internal static char[] kyh()
+    internal static char[] VersionKey()
     {
         return Welvidor.BelviLix.CRevApplication.version().ToString().ToCharArray();
     }
@@ -17,7 +17,7 @@ internal partial class Module1
     /// <summary>
     /// Releases native memory handed over with its ownership, allocated from the process heap.
     /// </summary>
-    internal static unsafe void krl(void* data, uint count)
+    internal static unsafe void FreeNative(void* data, uint count)
     {
         Marshal.FreeHGlobal((IntPtr)data);
     }

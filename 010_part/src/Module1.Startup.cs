@@ -14,18 +14,18 @@ internal partial class Module1
     internal static __scrt_native_startup_state __scrt_current_native_startup_state;
 
     /// <summary>
-    /// Whether the default domain (ff), the native parts (fl), the module (fd) and the C runtime (fi)
-    /// are initialised; fg counts the domains that use the module.
+    /// Whether the default domain, the native parts, the module and the C runtime are initialised,
+    /// and how many domains use the module.
     /// </summary>
-    internal static bool ff, fl, fd, fi;
-    internal static int fg;
+    internal static bool isDefaultDomainInitialized, isNativeInitialized, isModuleInitialized, isRuntimeInitialized;
+    internal static int domainCount;
 
     /// <summary>
-    /// The module's exit list: its begin (hk), end (ho) and size (hl).
+    /// The module's exit list: its begin, end and size.
     /// </summary>
-    internal static unsafe delegate*<void>* hk;
-    internal static unsafe delegate*<void>* ho;
-    internal static ulong hl;
+    internal static unsafe delegate*<void>* exitListBegin;
+    internal static unsafe delegate*<void>* exitListEnd;
+    internal static ulong exitListSize;
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
@@ -60,17 +60,17 @@ internal partial class Module1
     /// </summary>
     private static object sm_lock;
 
-    internal static void mz(object value)
+    internal static void SetLock(object value)
     {
         sm_lock = value;
     }
 
-    internal static object na()
+    internal static object GetLock()
     {
         return sm_lock;
     }
 
-    internal static void nb()
+    internal static void ClearLock()
     {
         sm_lock = null;
     }

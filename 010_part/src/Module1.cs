@@ -1759,10 +1759,10 @@ internal partial class Module1
 
     [SecuritySafeCritical]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool IsInitializationNeeded() => (ls() && !ff) || (lt() && !fl && __scrt_current_native_startup_state == __scrt_native_startup_state.__scrt_native_startup_state_uninitialized);
+    internal static bool IsInitializationNeeded() => (ls() && !isDefaultDomainInitialized) || (lt() && !isNativeInitialized && __scrt_current_native_startup_state == __scrt_native_startup_state.__scrt_native_startup_state_uninitialized);
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool IsInitialized() => fd;
+    internal static bool IsInitialized() => isModuleInitialized;
 
     internal static void ResetModuleInitialized() {
         moduleInitialized = 0;
@@ -1813,15 +1813,15 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe int DefaultDomainExitCallback(void* cookie) {
         _exit_callback();
-        ff = false;
-        // The C runtime exit and the reset of the native startup state happen only when fi was
-        // set; fi is cleared afterwards so they cannot run twice.
-        if (fi) {
+        isDefaultDomainInitialized = false;
+        // The C runtime exit and the reset of the native startup state happen only when isRuntimeInitialized was
+        // set; isRuntimeInitialized is cleared afterwards so they cannot run twice.
+        if (isRuntimeInitialized) {
             _cexit();
             __scrt_current_native_startup_state = __scrt_native_startup_state.__scrt_native_startup_state_uninitialized;
-            fi = false;
+            isRuntimeInitialized = false;
         }
-        fl = false;
+        isNativeInitialized = false;
         return 0;
     }
 
@@ -1834,8 +1834,8 @@ internal partial class Module1
         // while moduleInitialized is 0.
         if (moduleInitialized != 0 && Interlocked.Exchange(ref uninitializeStarted, 1) == 0) {
             // The decrement result is taken before the exit callback runs, so only the call that
-            // brings fg to zero goes on to mn afterwards.
-            bool num = Interlocked.Decrement(ref fg) == 0;
+            // brings domainCount to zero goes on to mn afterwards.
+            bool num = Interlocked.Decrement(ref domainCount) == 0;
             CallAppExitCallback();
             if (num) {
                 mn();
@@ -1847,10 +1847,10 @@ internal partial class Module1
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     [DebuggerStepThrough]
     internal static unsafe void CleanupOnFailure(f.LanguageSupport* a, Exception innerException) {
-        // Mirrors DomainUnload: undoes the fg increment and runs the app exit callback. mn runs
+        // Mirrors DomainUnload: undoes the domainCount increment and runs the app exit callback. mn runs
         // only when the count reaches zero.
         try {
-            bool num = Interlocked.Decrement(ref fg) == 0;
+            bool num = Interlocked.Decrement(ref domainCount) == 0;
             CallAppExitCallback();
             if (num) {
                 mn();
@@ -1884,17 +1884,17 @@ internal partial class Module1
         try {
             SetHandleString((aw*)a, "The C++ module failed to load.\n");
             // The increment sits in a finally block under a constrained region, so it cannot be
-            // cut off by a thread abort. The flag therefore says exactly whether fg was raised and
+            // cut off by a thread abort. The flag therefore says exactly whether domainCount was raised and
             // must be undone.
             RuntimeHelpers.PrepareConstrainedRegions();
             try {
             } finally {
-                Interlocked.Increment(ref fg);
+                Interlocked.Increment(ref domainCount);
                 flag = true;
             }
             mk(a);
         } catch (Exception innerException) {
-            // Cleanup runs only if fg was incremented; otherwise the decrement in CleanupOnFailure
+            // Cleanup runs only if domainCount was incremented; otherwise the decrement in CleanupOnFailure
             // would unbalance the count.
             if (flag) {
                 CleanupOnFailure(a, innerException);
@@ -1963,13 +1963,13 @@ internal partial class Module1
     [SecurityCritical]
     internal static unsafe void SetLockObject(object value) {
         lockHandle = null;
-        mz(value);
+        SetLock(value);
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool IsLockCreated() => na() != null;
+    internal static bool IsLockCreated() => GetLock() != null;
 
     [SecurityCritical]
     [DebuggerStepThrough]
@@ -1987,23 +1987,23 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal static void ReleaseLockReference() {
         // Decrements through ulong with unchecked wraparound. With a count of 1 the result is 0
-        // and nb is called. Calling it again at 0 gives -1 and nb is not called.
+        // and ClearLock is called. Calling it again at 0 gives -1 and ClearLock is not called.
         lockReferenceCount = unchecked((int)((ulong)lockReferenceCount - (ulong)1L));
         if (lockReferenceCount == 0) {
-            nb();
+            ClearLock();
         }
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static void EnterLock() {
-        Monitor.Enter(na());
+        Monitor.Enter(GetLock());
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static void ExitLock() {
-        Monitor.Exit(na());
+        Monitor.Exit(GetLock());
     }
 
     [DebuggerStepThrough]
@@ -2052,12 +2052,12 @@ internal partial class Module1
         bool flag = true;
         int result = 0;
         if (InitializeLock() == flag) {
-            // 256 bytes hold 32 eight-byte entries, which matches hl = 32. The begin pointer is
+            // 256 bytes hold 32 eight-byte entries, which matches exitListSize = 32. The begin pointer is
             // stored encoded, and the end pointer starts equal to it, meaning the list is empty.
             IntPtr intPtr = Marshal.AllocHGlobal(256);
-            hk = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
-            ho = hk;
-            hl = 32uL;
+            exitListBegin = (delegate*<void>*)EncodePointer(intPtr.ToPointer());
+            exitListEnd = exitListBegin;
+            exitListSize = 32uL;
             result = 1;
         }
         return result;
