@@ -41,7 +41,7 @@ internal partial class Module1
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void mk(f.LanguageSupport* a);
+    internal static extern unsafe void mk(ModuleStartup.LanguageSupport* a);
 
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]

@@ -28,10 +28,10 @@ internal partial class Module1
     internal static int uninitializeStarted;
 
     [FixedAddressValueType]
-    internal static f.Progress nativeProgress;
+    internal static ModuleStartup.Progress nativeProgress;
 
     [FixedAddressValueType]
-    internal static f.Progress perProcessProgress;
+    internal static ModuleStartup.Progress perProcessProgress;
 
     [FixedAddressValueType]
     internal static int moduleInitialized;
@@ -40,10 +40,10 @@ internal partial class Module1
     internal static bool initializationFlag;
 
     [FixedAddressValueType]
-    internal static f.Progress perAppDomainProgress;
+    internal static ModuleStartup.Progress perAppDomainProgress;
 
     [FixedAddressValueType]
-    internal static f.Progress vtablesProgress;
+    internal static ModuleStartup.Progress vtablesProgress;
 
     [FixedAddressValueType]
     internal static unsafe delegate*<void>* __onexitend_app_domain;
@@ -1728,19 +1728,19 @@ internal partial class Module1
     internal static double DegreesToRadians(double a) => a * 0.017453292519943295;
 
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException) {
-        throw new f.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new ModuleStartup.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage) {
-        throw new f.ModuleLoadException(errorMessage);
+        throw new ModuleStartup.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage, Exception innerException) {
-        throw new f.ModuleLoadException(errorMessage, innerException);
+        throw new ModuleStartup.ModuleLoadException(errorMessage, innerException);
     }
 
     internal static void RegisterModuleUninitializer(EventHandler handler) {
-        f.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
+        ModuleStartup.ModuleUninitializer._ModuleUninitializer.AddHandler(handler);
     }
 
     /// <summary>
@@ -1777,31 +1777,31 @@ internal partial class Module1
     }
 
     internal static void ResetPerAppDomainProgress() {
-        Module1.perAppDomainProgress = f.Progress.NotStarted;
+        Module1.perAppDomainProgress = ModuleStartup.Progress.NotStarted;
     }
 
     internal static void ResetNativeProgress() {
-        Module1.nativeProgress = f.Progress.NotStarted;
+        Module1.nativeProgress = ModuleStartup.Progress.NotStarted;
     }
 
     internal static void ResetVTablesProgress() {
-        Module1.vtablesProgress = f.Progress.NotStarted;
+        Module1.vtablesProgress = ModuleStartup.Progress.NotStarted;
     }
 
     internal static void ResetPerProcessProgress() {
-        Module1.perProcessProgress = f.Progress.NotStarted;
+        Module1.perProcessProgress = ModuleStartup.Progress.NotStarted;
     }
 
     [SecuritySafeCritical]
-    internal static unsafe void InitializeDefaultDomain(f.LanguageSupport* a) {
-        SetHandleString((aw*)a, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+    internal static unsafe void InitializeDefaultDomain(ModuleStartup.LanguageSupport* a) {
+        SetHandleString((GCHandleSlot*)a, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         lw();
     }
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void RegisterForUnload(f.LanguageSupport* a) {
-        SetHandleString((aw*)a, "The C++ module failed to load during registration for the unload events.\n");
+    internal static unsafe void RegisterForUnload(ModuleStartup.LanguageSupport* a) {
+        SetHandleString((GCHandleSlot*)a, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(DomainUnload);
     }
 
@@ -1846,7 +1846,7 @@ internal partial class Module1
     [SecurityCritical]
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     [DebuggerStepThrough]
-    internal static unsafe void CleanupOnFailure(f.LanguageSupport* a, Exception innerException) {
+    internal static unsafe void CleanupOnFailure(ModuleStartup.LanguageSupport* a, Exception innerException) {
         // Mirrors DomainUnload: undoes the domainCount increment and runs the app exit callback. mn runs
         // only when the count reaches zero.
         try {
@@ -1865,24 +1865,24 @@ internal partial class Module1
     }
 
     [SecurityCritical]
-    internal static unsafe f.LanguageSupport* LanguageSupportConstruct(f.LanguageSupport* a) {
-        AllocHandle((aw*)a);
+    internal static unsafe ModuleStartup.LanguageSupport* LanguageSupportConstruct(ModuleStartup.LanguageSupport* a) {
+        AllocHandle((GCHandleSlot*)a);
         return a;
     }
 
     [SecurityCritical]
-    internal static unsafe void LanguageSupportDestruct(f.LanguageSupport* a) {
-        FreeHandle((aw*)a);
+    internal static unsafe void LanguageSupportDestruct(ModuleStartup.LanguageSupport* a) {
+        FreeHandle((GCHandleSlot*)a);
     }
 
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void LanguageSupportInitialize(f.LanguageSupport* a) {
+    internal static unsafe void LanguageSupportInitialize(ModuleStartup.LanguageSupport* a) {
         bool flag = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try {
-            SetHandleString((aw*)a, "The C++ module failed to load.\n");
+            SetHandleString((GCHandleSlot*)a, "The C++ module failed to load.\n");
             // The increment sits in a finally block under a constrained region, so it cannot be
             // cut off by a thread abort. The flag therefore says exactly whether domainCount was raised and
             // must be undone.
@@ -1901,17 +1901,17 @@ internal partial class Module1
             }
             // The handle string at this point is whichever stage message was set last, so the
             // thrown message names the stage that failed.
-            ThrowModuleLoadException(GetHandleString((aw*)a), innerException);
+            ThrowModuleLoadException(GetHandleString((GCHandleSlot*)a), innerException);
         } catch {
             if (flag) {
                 CleanupOnFailure(a, null);
             }
-            ThrowModuleLoadException(GetHandleString((aw*)a), null);
+            ThrowModuleLoadException(GetHandleString((GCHandleSlot*)a), null);
         }
     }
 
     [SecuritySafeCritical]
-    internal static unsafe string GetHandleString(aw* a) {
+    internal static unsafe string GetHandleString(GCHandleSlot* a) {
         // The first 8 bytes at a hold a GCHandle stored as a long by AllocHandle. This read
         // assumes AllocHandle has already run and FreeHandle has not.
         IntPtr value = new IntPtr(*(long*)a);
@@ -1921,7 +1921,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe aw* SetHandleString(aw* a, string t) {
+    internal static unsafe GCHandleSlot* SetHandleString(GCHandleSlot* a, string t) {
         IntPtr value = new IntPtr(*(long*)a);
         GCHandle gCHandle = (GCHandle)value;
         gCHandle.Target = t;
@@ -1930,7 +1930,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void FreeHandle(aw* a) {
+    internal static unsafe void FreeHandle(GCHandleSlot* a) {
         IntPtr value = new IntPtr(*(long*)a);
         GCHandle gCHandle = (GCHandle)value;
         // Zeroes the stored handle after freeing it, so later code sees 0 rather than a freed
@@ -1941,7 +1941,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static unsafe aw* AllocHandle(aw* a) {
+    internal static unsafe GCHandleSlot* AllocHandle(GCHandleSlot* a) {
         // Allocates a normal handle with a null target; SetHandleString later replaces the target
         // with each stage's failure message.
         IntPtr value = (IntPtr)GCHandle.Alloc(null);
@@ -2080,7 +2080,7 @@ internal partial class Module1
     }
 
     [DebuggerStepThrough]
-    internal static ModuleHandle GetThisModuleHandle() => typeof(f.ThisModule).Module.ModuleHandle;
+    internal static ModuleHandle GetThisModuleHandle() => typeof(ModuleStartup.ThisModule).Module.ModuleHandle;
 
     [DebuggerStepThrough]
     [SecurityCritical]

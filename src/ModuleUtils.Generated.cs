@@ -304,7 +304,7 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe ggp.ads* PassThroughAds(ggp.ads* _Arg)
+    internal static unsafe GeometryLayouts.ads* PassThroughAds(GeometryLayouts.ads* _Arg)
     {
         return _Arg;
     }
@@ -384,7 +384,7 @@ internal partial class Module1
         return (HashFunDjb2_THSH*)self;
     }
 
-    internal static unsafe void NoOpAdsRange(NativeLayouts.Block24O* self, ggp.ads* first, ggp.ads* last)
+    internal static unsafe void NoOpAdsRange(NativeLayouts.Block24O* self, GeometryLayouts.ads* first, GeometryLayouts.ads* last)
     {
     }
 
@@ -584,22 +584,22 @@ internal partial class Module1
         return (TH_Box*)_Val;
     }
 
-    internal static unsafe ggp.ads* PassThroughAdsPtr(ggp.ads* _Ptr)
+    internal static unsafe GeometryLayouts.ads* PassThroughAdsPtr(GeometryLayouts.ads* _Ptr)
     {
         return _Ptr;
     }
 
-    internal static unsafe ggp.ads* AllocateAdsFromAes(NativeLayouts.aes* _Al, ulong* _Count)
+    internal static unsafe GeometryLayouts.ads* AllocateAdsFromAes(NativeLayouts.aes* _Al, ulong* _Count)
     {
         return AllocateAdsBlock(_Al, (ulong)(*(long*)_Count));
     }
 
-    internal static unsafe ggp.ads* DerefAdsIterator(ggp.ads** _It)
+    internal static unsafe GeometryLayouts.ads* DerefAdsIterator(GeometryLayouts.ads** _It)
     {
         return *_It;
     }
 
-    internal static unsafe ggp.ads* DerefAdsRangeStart(ggp.ads** _It)
+    internal static unsafe GeometryLayouts.ads* DerefAdsRangeStart(GeometryLayouts.ads** _It)
     {
         return *_It;
     }
@@ -710,7 +710,7 @@ internal partial class Module1
         return (EqualFun_THSH*)self;
     }
 
-    internal static unsafe ggp.ads* AllocateAdsBlock(NativeLayouts.aes* self, ulong _Count)
+    internal static unsafe GeometryLayouts.ads* AllocateAdsBlock(NativeLayouts.aes* self, ulong _Count)
     {
         // Counts above this limit go to jzl before any allocation, so the multiply by 24 below
         // cannot overflow ulong. For example, 768614336404564650 * 24 still fits, but the next
@@ -723,7 +723,7 @@ internal partial class Module1
         // A zero-byte request gives null, not a block. Requests under 4096 bytes use @new, and
         // larger ones use krs, so the free path must match the size class that was used.
         void* memory = ((num < 4096) ? ((num == 0uL) ? null : ((void*)@new(num))) : ((void*)krs(num)));
-        return (ggp.ads*)memory;
+        return (GeometryLayouts.ads*)memory;
     }
 
     internal static unsafe void ReserveAfu(NativeLayouts.Block24K* self, ulong _Newcapacity)
@@ -811,12 +811,12 @@ internal partial class Module1
         oki(_Ptr, value);
     }
 
-    internal static unsafe ggp.ads** PassThroughAdsIterator(ggp.ads** _Arg)
+    internal static unsafe GeometryLayouts.ads** PassThroughAdsIterator(GeometryLayouts.ads** _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe ggp.ads* PassThroughAdsArg(ggp.ads* _Arg)
+    internal static unsafe GeometryLayouts.ads* PassThroughAdsArg(GeometryLayouts.ads* _Arg)
     {
         return _Arg;
     }
@@ -936,12 +936,12 @@ internal partial class Module1
         *(long*)_Ptr = *(long*)value;
     }
 
-    internal static unsafe ggp.ads* PassThroughAdsArg2(ggp.ads* _Arg)
+    internal static unsafe GeometryLayouts.ads* PassThroughAdsArg2(GeometryLayouts.ads* _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe ggp.ads* PassThroughAdsArg3(ggp.ads* _Arg)
+    internal static unsafe GeometryLayouts.ads* PassThroughAdsArg3(GeometryLayouts.ads* _Arg)
     {
         return _Arg;
     }
@@ -1181,11 +1181,11 @@ internal partial class Module1
         return 1L;
     }
 
-    internal static unsafe void delete(void* pointer, void* place, af.__clr_placement_new_t tag)
+    internal static unsafe void delete(void* pointer, void* place, ClrTags.__clr_placement_new_t tag)
     {
     }
 
-    internal static unsafe void* PlacementNew(ulong size, void* _Where, af.__clr_placement_new_t tag)
+    internal static unsafe void* PlacementNew(ulong size, void* _Where, ClrTags.__clr_placement_new_t tag)
     {
         return _Where;
     }

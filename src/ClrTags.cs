@@ -1,7 +1,7 @@
 /// <summary>
 /// The C++/CLI runtime's tags.
 /// </summary>
-internal static class af
+internal static class ClrTags
 {
     /// <summary>
     /// Selects the placement forms of new and delete.

@@ -4,7 +4,7 @@ using System;
 /// The C++/CLI module's start-up support: its progress, its language support, the exceptions of a
 /// failed load, and the handlers run when the application domain unloads.
 /// </summary>
-internal static class f
+internal static class ModuleStartup
 {
     internal enum Progress
     {
@@ -14,11 +14,11 @@ internal static class f
     }
 
     /// <summary>
-    /// Holds the message of the start-up stage that runs (a handle, see aw).
+    /// Holds the message of the start-up stage that runs (a handle, see GCHandleSlot).
     /// </summary>
     internal struct LanguageSupport
     {
-        internal aw m_message;
+        internal GCHandleSlot m_message;
     }
 
     internal class ModuleLoadException : Exception
