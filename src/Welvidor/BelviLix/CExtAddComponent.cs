@@ -53,8 +53,7 @@ namespace Welvidor.BelviLix
     // Is it allowed to change the auto size value?
     private bool canChangeToAutoSize(object param)
     {
-      bool retValue = allowAutoSize;
-      return retValue;
+      return allowAutoSize;
     }
 
     // Is it allowed to change the auto size value?
@@ -104,8 +103,7 @@ namespace Welvidor.BelviLix
     private bool canChangeToSmart(object param)
     {
       // Used as a can-execute check; the parameter is ignored.
-      bool retValue = allowSmart;
-      return retValue;
+      return allowSmart;
     }
   }
 }

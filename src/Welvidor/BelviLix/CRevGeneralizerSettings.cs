@@ -12,8 +12,7 @@ namespace Welvidor.BelviLix
         {
             get
             {
-                bool removeManufacturerDataRetVal = m_removeManufacturerData;
-                return removeManufacturerDataRetVal; 
+                return m_removeManufacturerData;
             }
             set
             {
@@ -25,8 +24,7 @@ namespace Welvidor.BelviLix
         {
             get
             {
-                bool renameFamilyNamesRetVal = m_renameFamilyNames;
-                return renameFamilyNamesRetVal; 
+                return m_renameFamilyNames;
             }
             set
             {
@@ -38,8 +36,7 @@ namespace Welvidor.BelviLix
         {
             get
             {
-                bool renameTypeNamesRetVal = m_renameTypeNames;
-                return renameTypeNamesRetVal; 
+                return m_renameTypeNames;
             }
             set
             {
@@ -51,8 +48,7 @@ namespace Welvidor.BelviLix
         {
             get
             {
-                bool removeAllManufacturerDataRetVal = m_removeAllManufacturerData;
-                return removeAllManufacturerDataRetVal; 
+                return m_removeAllManufacturerData;
             }
             set
             {
@@ -64,8 +60,7 @@ namespace Welvidor.BelviLix
         {
             get
             {
-                bool removeAllURLLinksRetVal = m_removeAllURLLinks;
-                return removeAllURLLinksRetVal; 
+                return m_removeAllURLLinks;
             }
             set
             {

@@ -37,8 +37,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					String temp = m_familyName;
-					return temp;
+					return m_familyName;
 				}
 
 				set
@@ -51,8 +50,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					String temp = m_name;
-					return temp;
+					return m_name;
 				}
 
 				set
@@ -164,8 +162,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					String temp = m_name;
-					return temp;
+					return m_name;
 				}
 			}
 
@@ -173,8 +170,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					CTaggableItem temp = m_parent;
-					return temp;
+					return m_parent;
 				}
 			}
 
@@ -182,8 +178,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					IList<CTaggableItem> temp = m_children;
-					return temp;
+					return m_children;
 				}
 			}
 
@@ -191,8 +186,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					long temp = m_tagCategory;
-					return temp;
+					return m_tagCategory;
 				}
 			}
 
@@ -200,8 +194,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					IList<CTagType> temp = m_tagsAvailable;
-					return temp;
+					return m_tagsAvailable;
 				}
 
 				// Replacing the list keeps the chosen tag only if an equal tag (same family and
@@ -247,8 +240,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					CTagType temp = m_tag;
-					return temp;
+					return m_tag;
 				}
 
 				set
@@ -324,8 +316,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					ElementId temp = m_id;
-					return temp;
+					return m_id;
 				}
 			}
 			#endregion
@@ -376,8 +367,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					int temp = m_id;
-					return temp;
+					return m_id;
 				}
 			}
 			#endregion
@@ -458,8 +448,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					int temp = m_id;
-					return temp;
+					return m_id;
 				}
 			}
 
@@ -467,8 +456,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					IList<CTaggableItem> temp = m_items;
-					return temp;
+					return m_items;
 				}
 			}
 			#endregion
@@ -510,8 +498,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					long temp = m_category;
-					return temp;
+					return m_category;
 				}
 			}
 
@@ -519,8 +506,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					int temp = m_partClassId;
-					return temp;
+					return m_partClassId;
 				}
 			}
 
@@ -528,8 +514,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					String temp = m_tagFamily;
-					return temp;
+					return m_tagFamily;
 				}
 			}
 
@@ -537,8 +522,7 @@ namespace Welvidor.BelviLix
 			{
 				get
 				{
-					String temp = m_tagType;
-					return temp;
+					return m_tagType;
 				}
 			}
 			#endregion

@@ -224,8 +224,7 @@ namespace Welvidor.BelviLix {
 				public override int ItemHeight
 				{
 					get {
-						int lv1 = (base.ItemHeight + 2);
-						return lv1;
+						return (base.ItemHeight + 2);
 					}
 				}
 				protected override void OnItemCheck(ItemCheckEventArgs e) {
@@ -253,22 +252,19 @@ namespace Welvidor.BelviLix {
 				public long tagCategory
 				{
 					get {
-						long lv1 = this.m_tagCategory;
-						return lv1;
+						return this.m_tagCategory;
 					}
 				}
 				public string tagFamily
 				{
 					get {
-						string lv1 = this.m_tagFamily;
-						return lv1;
+						return this.m_tagFamily;
 					}
 				}
 				public string tagName
 				{
 					get {
-						string lv1 = this.m_tagName;
-						return lv1;
+						return this.m_tagName;
 					}
 				}
 				/// <summary>
@@ -384,8 +380,7 @@ namespace Welvidor.BelviLix {
 			CRevTagTool.editConfiguration(this.m_document);
 			CRevTagTool.setObjects(null);
 			System.GC.KeepAlive(this);
-			bool lv1 = true;
-			return lv1;
+			return true;
 		}
 	}
 }

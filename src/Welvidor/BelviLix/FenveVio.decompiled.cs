@@ -54,8 +54,7 @@ public partial class CRevIfcBatchExportEvent : IExternalEventHandler
 			{
 				sm_instance = new CRevIfcBatchExportEvent();
 			}
-			CRevIfcBatchExportEvent result = sm_instance;
-			return result;
+			return sm_instance;
 		}
 	}
 
@@ -266,8 +265,7 @@ public class CExtAddBendSymbols : CExtBaseCommand, Features.Common.IBatchFeature
 	{
 		// Batch runs log to a default location keyed by the feature name, and reuse the same
 		// environment demands as an interactive run.
-		BatchCommandContext result = new BatchCommandContext(this, BatchUtils.DefaultLogFileLocation("Add Bend Symbol"), environmentDemands);
-		return result;
+		return new BatchCommandContext(this, BatchUtils.DefaultLogFileLocation("Add Bend Symbol"), environmentDemands);
 	}
 
 	/// <summary>
@@ -341,8 +339,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			FamilySymbol result = m_familySymbol;
-			return result;
+			return m_familySymbol;
 		}
 		set
 		{
@@ -354,8 +351,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			FamilyInstance result = m_familyInstance;
-			return result;
+			return m_familyInstance;
 		}
 		set
 		{
@@ -367,8 +363,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			Reference result = m_reference;
-			return result;
+			return m_reference;
 		}
 		set
 		{
@@ -380,8 +375,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			Connector result = m_curveConnector;
-			return result;
+			return m_curveConnector;
 		}
 		set
 		{
@@ -393,8 +387,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			XYZ result = m_installationPoint;
-			return result;
+			return m_installationPoint;
 		}
 		set
 		{
@@ -406,8 +399,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			Level result = m_installationLevel;
-			return result;
+			return m_installationLevel;
 		}
 		set
 		{
@@ -419,8 +411,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			string result = m_filename;
-			return result;
+			return m_filename;
 		}
 		set
 		{
@@ -433,8 +424,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			bool result = m_userCanceled;
-			return result;
+			return m_userCanceled;
 		}
 		[param: MarshalAs(UnmanagedType.U1)]
 		set
@@ -447,8 +437,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			int result = m_pipeType;
-			return result;
+			return m_pipeType;
 		}
 		set
 		{
@@ -460,8 +449,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			int result = m_qpdSystemType;
-			return result;
+			return m_qpdSystemType;
 		}
 		set
 		{
@@ -473,8 +461,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			Connector result = m_supplyPipeConnector;
-			return result;
+			return m_supplyPipeConnector;
 		}
 		set
 		{
@@ -486,8 +473,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		get
 		{
-			Connector result = m_returnPipeConnector;
-			return result;
+			return m_returnPipeConnector;
 		}
 		set
 		{
@@ -502,8 +488,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 		{
 			return false;
 		}
-		bool result = base.performCommandTasks();
-		return result;
+		return base.performCommandTasks();
 	}
 
 	/// <summary>
@@ -569,8 +554,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	[return: MarshalAs(UnmanagedType.U1)]
 	private protected override bool installationDataNeeded()
 	{
-		bool result = false;
-		return result;
+		return false;
 	}
 
 	private protected override FamilySymbol loadProduct(CRevProduct product)
@@ -583,8 +567,7 @@ public class CExtAddConnectionNode : CExtAddProduct
 	[return: MarshalAs(UnmanagedType.U1)]
 	private protected override unsafe bool getInstallationData(CRevProduct product, CMrvDeviceInstallationInfo* iData)
 	{
-		bool result = true;
-		return result;
+		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -592,15 +575,13 @@ public class CExtAddConnectionNode : CExtAddProduct
 	{
 		// Starts every run from system type 0 and always reports success.
 		m_qpdSystemType = 0;
-		bool result = true;
-		return result;
+		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	protected virtual bool saveData()
 	{
-		bool result = true;
-		return result;
+		return true;
 	}
 }
 [Transaction(TransactionMode.Manual)]
@@ -652,8 +633,7 @@ public class CExtAddPipingConnectionNode : CExtAddConnectionNode
 	[return: MarshalAs(UnmanagedType.U1)]
 	private protected override unsafe bool getInstallationData(CRevProduct product, CMrvDeviceInstallationInfo* iData)
 	{
-		bool result = true;
-		return result;
+		return true;
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]

@@ -842,8 +842,7 @@ namespace Welvidor.BelviLix.ViewModels
 		/// </summary>
 		private bool refreshValidation(string val, ref string err)
 		{
-			bool retVal = true;
-			return retVal;
+			return true;
 		}
 		/// <summary>
 		/// Validation runs twice: first with the accept-all delegate to reset both browsers, then
