@@ -716,7 +716,7 @@ internal partial class Module1
             return true;
         }
         foreach (Connector item2 in connectorSet) {
-            Connector item = (Connector)item2;
+            Connector item = item2;
             if (item.ConnectorType == ConnectorType.End) {
                 retConnectors.Insert(item);
             }
@@ -1380,7 +1380,7 @@ internal partial class Module1
         }
         // Thickness is passed on unchanged, so it must already be in the document's internal
         // units.
-        PipeInsulation.Create(doc, elementId, ((Element)pipeInsulationType).Id, insulation.Thickness);
+        PipeInsulation.Create(doc, elementId, pipeInsulationType.Id, insulation.Thickness);
         return true;
     }
 
@@ -1411,7 +1411,7 @@ internal partial class Module1
         if (elementId == null) {
             return false;
         }
-        DuctInsulation.Create(doc, elementId, ((Element)ductInsulationType).Id, insulation.Thickness);
+        DuctInsulation.Create(doc, elementId, ductInsulationType.Id, insulation.Thickness);
         return true;
     }
 
@@ -1471,8 +1471,8 @@ internal partial class Module1
             } else if (item.GetType() == typeof(global::Autodesk.Revit.DB.Line)) {
                 global::Autodesk.Revit.DB.Line line = (global::Autodesk.Revit.DB.Line)item;
                 // Matches by the start point only, within 1e-4 of location.
-                if (((global::Autodesk.Revit.DB.Curve)line).GetEndPoint(0).DistanceTo(location) < 0.0001) {
-                    @ref = ((global::Autodesk.Revit.DB.Curve)line).Reference;
+                if (line.GetEndPoint(0).DistanceTo(location) < 0.0001) {
+                    @ref = line.Reference;
                     return true;
                 }
             }
@@ -1988,7 +1988,7 @@ internal partial class Module1
     internal static void ReleaseLockReference() {
         // Decrements through ulong with unchecked wraparound. With a count of 1 the result is 0
         // and ClearLock is called. Calling it again at 0 gives -1 and ClearLock is not called.
-        lockReferenceCount = unchecked((int)((ulong)lockReferenceCount - (ulong)1L));
+        lockReferenceCount = unchecked((int)((ulong)lockReferenceCount - 1L));
         if (lockReferenceCount == 0) {
             ClearLock();
         }

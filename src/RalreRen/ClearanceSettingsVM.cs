@@ -25,8 +25,8 @@ namespace RalreRen
             TextHeight = config.m_headerTextHeight * mmPerFoot;
             Bands = new ObservableCollection<ClearanceBandVM>(config.m_colorRegionValues.Select(r => new ClearanceBandVM
             {
-                Low = r.m_lowHeight <= double.MinValue / 2 ? (double?)null : r.m_lowHeight * mmPerFoot,
-                High = r.m_highHeight >= double.MaxValue / 2 ? (double?)null : r.m_highHeight * mmPerFoot,
+                Low = r.m_lowHeight <= double.MinValue / 2 ? null : r.m_lowHeight * mmPerFoot,
+                High = r.m_highHeight >= double.MaxValue / 2 ? null : r.m_highHeight * mmPerFoot,
                 Red = (byte)r.m_color.GetRed(), Green = (byte)r.m_color.GetGreen(), Blue = (byte)r.m_color.GetBlue(), Transparency = (byte)r.m_color.GetTransparency()
             }));
         }

@@ -63,10 +63,10 @@ namespace SelvaLin
         {
             string mark(bool b) => used && b ? "x" : "";
             values[name + "Size"] = used ? c.Width + " x " + c.Height : "";
-            values[name + "Flow"] = used ? (object)c.Flow : "";
-            values[name + "PressureDrop"] = used ? (object)c.PressureDrop : "";
+            values[name + "Flow"] = used ? c.Flow : "";
+            values[name + "PressureDrop"] = used ? c.PressureDrop : "";
             values[name + "Side"] = used && m_labels.TryGetValue("LabelAHUSide" + c.Side, out string side) ? side : "";
-            values[name + "Place"] = used ? (object)c.Place : "";
+            values[name + "Place"] = used ? c.Place : "";
             values[name + "Zoneheater"] = mark(c.IfZoneheater);
             values[name + "Filtersection"] = mark(c.IfFiltersection);
             values[name + "Silenser"] = mark(c.IfSilenser);

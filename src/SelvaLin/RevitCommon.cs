@@ -45,7 +45,7 @@ namespace SelvaLin
             {
                 return false;
             }
-            object read = typeof(T) == typeof(double) ? parameter.AsDouble() : typeof(T) == typeof(int) ? parameter.AsInteger() : (object)parameter.AsString();
+            object read = typeof(T) == typeof(double) ? parameter.AsDouble() : typeof(T) == typeof(int) ? parameter.AsInteger() : parameter.AsString();
             value = (T)read;
             return true;
         }

@@ -254,7 +254,7 @@ namespace Welvidor.BelviLix
           if (!referenceConn.isRound() && referenceConn.isSimilar(deviceConn))
             size.Swap();
 
-          reducerSpace = ((CRevCurveType)m_selectedCurveType).maxReducerSpace(size, referenceCurve);
+          reducerSpace = m_selectedCurveType.maxReducerSpace(size, referenceCurve);
         }
       }
 

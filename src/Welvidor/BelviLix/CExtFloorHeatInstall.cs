@@ -125,7 +125,7 @@ namespace Welvidor.BelviLix
                 using (CElementParameters prms = new CElementParameters(flexPipe)) {
                     // The bottom elevation is set to the circuit floor thickness in millimetres.
                     // For example, a thickness of 50 gives a bottom elevation of 50 mm.
-                    prms.setValue(BuiltInParameter.RBS_SYSTEM_BOTTOM_ELEVATION_PARAM, (double)CMrvFHCircuits.floorThickness_mm(m_circuit), UnitTypeId.Millimeters);
+                    prms.setValue(BuiltInParameter.RBS_SYSTEM_BOTTOM_ELEVATION_PARAM, CMrvFHCircuits.floorThickness_mm(m_circuit), UnitTypeId.Millimeters);
                 }
             }
             GC.KeepAlive(this);

@@ -22,7 +22,7 @@ namespace Welvidor.BelviLix
         {
             // The native project and the host window handle are passed as raw pointers; both must
             // remain valid for the whole call.
-            CMrvProject* project = (CMrvProject*)CRevDocument.get( m_document ).datasetProject();
+            CMrvProject* project = CRevDocument.get( m_document ).datasetProject();
             IntPtr h = BelviLixforRevit.instance.WindowHandle;
 
             Module1.ManageUserSymbols( project, (HWND__*)h.ToPointer() );

@@ -122,13 +122,13 @@ namespace Welvidor.BelviLix
                rvtView = null;
                // A stale Revit element handle is looked up again by its stored id; a null lookup
                // result skips the delete.
-               if (!((CRevElement)m_temporary3DView).element.IsValidObject)
+               if (!m_temporary3DView.element.IsValidObject)
                {
                   rvtView = m_document.GetElement(ElemId.Create(m_temporary3DView.Id64));
                }
                else
                {
-                  rvtView = ((CRevElement)m_temporary3DView).element;
+                  rvtView = m_temporary3DView.element;
                }
                if (rvtView != null)
                   m_document.Delete(rvtView.Id);

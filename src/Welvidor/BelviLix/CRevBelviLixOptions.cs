@@ -48,7 +48,7 @@ namespace Welvidor.BelviLix
                     // The project information parameters belong to the project, the classification
                     // code to the system types.
                     bool onTypes = parameter.Value[0] != BuiltInCategory.OST_ProjectInformation;
-                    m_document.ParameterBindings.Insert(definition, onTypes ? (Binding)new TypeBinding(categories) : new InstanceBinding(categories));
+                    m_document.ParameterBindings.Insert(definition, onTypes ? new TypeBinding(categories) : new InstanceBinding(categories));
                 }
                 t.Commit();
             }

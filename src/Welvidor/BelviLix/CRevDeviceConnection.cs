@@ -39,7 +39,7 @@ namespace Welvidor.BelviLix
             for (int i = 1; i < points.Count; i++)
             {
                 MEPCurve leg = i == points.Count - 1 && flexTypeId != ElementId.InvalidElementId
-                    ? (MEPCurve)FlexDuct.Create(document, system, flexTypeId, curve.LevelId, new List<XYZ> { points[i - 1], points[i] })
+                    ? FlexDuct.Create(document, system, flexTypeId, curve.LevelId, new List<XYZ> { points[i - 1], points[i] })
                     : Duct.Create(document, system, ductTypeId, curve.LevelId, points[i - 1], points[i]);
                 CRevModellingUtil.sizeLike(leg, device);
                 if (previous != null)

@@ -180,7 +180,7 @@ namespace Welvidor.BelviLix
                 {
                     // Null entries are skipped rather than added.
                     if( fam == null ) continue;
-                    elements.Add( fam as Element );
+                    elements.Add( fam );
                 }
             }
 
@@ -194,7 +194,7 @@ namespace Welvidor.BelviLix
                     // when the support check passes.
                     if( CRevAssemblyType.categoryOf( asmType ) != cat ) continue;
                     if( isAssemblyTypeSupported( asmType ) == false ) continue;
-                    elements.Add( asmType as Element );
+                    elements.Add( asmType );
                 }
             }
             GC.KeepAlive( this );

@@ -104,7 +104,7 @@ namespace Welvidor.BelviLix
                 : like is Autodesk.Revit.DB.Plumbing.Pipe
                 ? Autodesk.Revit.DB.Plumbing.Pipe.Create(document, like.get_Parameter(BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM)?.AsElementId() ?? ElementId.InvalidElementId, typeId, like.LevelId, start, end)
                 : like is Autodesk.Revit.DB.Electrical.CableTray
-                ? (MEPCurve)Autodesk.Revit.DB.Electrical.CableTray.Create(document, typeId, start, end, like.LevelId)
+                ? Autodesk.Revit.DB.Electrical.CableTray.Create(document, typeId, start, end, like.LevelId)
                 : Autodesk.Revit.DB.Electrical.Conduit.Create(document, typeId, start, end, like.LevelId);
             foreach (BuiltInParameter size in new[] { BuiltInParameter.RBS_CURVE_DIAMETER_PARAM, BuiltInParameter.RBS_PIPE_DIAMETER_PARAM, BuiltInParameter.RBS_CURVE_WIDTH_PARAM,
                 BuiltInParameter.RBS_CURVE_HEIGHT_PARAM, BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM, BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM, BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM })

@@ -361,7 +361,7 @@ namespace Welvidor.BelviLix {
 			public void addTriggers() {
 				// The filter is disposed once the trigger has been added.
 				using (Autodesk.Revit.DB.ElementClassFilter elementClassFilter = new Autodesk.Revit.DB.ElementClassFilter(typeof(Autodesk.Revit.DB.IndependentTag))) {
-					base.addTrigger((Autodesk.Revit.DB.ElementFilter)(elementClassFilter), CRevUpdater.CRevChangeTypeFlag.Addition);
+					base.addTrigger(elementClassFilter, CRevUpdater.CRevChangeTypeFlag.Addition);
 				}
 			}
 		}

@@ -110,8 +110,8 @@ namespace NorroVan.ViewModels.ViewManager
                         attachedSource = itemData.Parent;
                     }
 
-                    attachedSource.Dependency = (string)NorroVanRes.ViewManagerDuplicatePrimayKey;
-                    duplicateItemData.Dependency = (string)NorroVanRes.ViewManagerDuplcateDependentOn + " " + attachedSource.Name.Data;
+                    attachedSource.Dependency = NorroVanRes.ViewManagerDuplicatePrimayKey;
+                    duplicateItemData.Dependency = NorroVanRes.ViewManagerDuplcateDependentOn + " " + attachedSource.Name.Data;
                     duplicateItemData.Parent = attachedSource;
                     // Dependents are named after their primary, not after the row that was
                     // duplicated, e.g. "Level 1 - <dependent key> 1".
@@ -125,7 +125,7 @@ namespace NorroVan.ViewModels.ViewManager
                     var name = GetViewNameWithIndex(oldItemName.Data + " " + NorroVanRes.ViewManagerDuplicateKey);
                     oldItemName.Data = name;
                     duplicateItemData.Parent = null;
-                    duplicateItemData.Dependency = (string)NorroVanRes.ViewManagerDuplicateIndependentKey;
+                    duplicateItemData.Dependency = NorroVanRes.ViewManagerDuplicateIndependentKey;
                 }
 
                 // The copy has no model view yet and gets a new Id so parent lookups by Id never
@@ -985,14 +985,14 @@ namespace NorroVan.ViewModels.ViewManager
                 var dependents = viewModels.Where(item => item.Parent?.Id == model.Id && !item.IsDeleted);
                 if (dependents == null || dependents.Count() == 0)
                 {
-                    model.Dependency = (string)NorroVanRes.ViewManagerDuplicateIndependentKey;
+                    model.Dependency = NorroVanRes.ViewManagerDuplicateIndependentKey;
                 }
                 else
                 {
-                    model.Dependency = (string)NorroVanRes.ViewManagerDuplicatePrimayKey;
+                    model.Dependency = NorroVanRes.ViewManagerDuplicatePrimayKey;
                     foreach(var dependencyItem in dependents)
                     {
-                        dependencyItem.Dependency = (string)NorroVanRes.ViewManagerDuplcateDependentOn + " " + model.Name.Data;
+                        dependencyItem.Dependency = NorroVanRes.ViewManagerDuplcateDependentOn + " " + model.Name.Data;
                     }
                  
                 }
@@ -1008,11 +1008,11 @@ namespace NorroVan.ViewModels.ViewManager
                 var dependents = viewModels.Where(item => item.Parent?.Id == parentModel.Id && !item.IsDeleted);
                 if (dependents == null || dependents.Count() == 0)
                 {
-                    parentModel.Dependency = (string)NorroVanRes.ViewManagerDuplicateIndependentKey;
+                    parentModel.Dependency = NorroVanRes.ViewManagerDuplicateIndependentKey;
                 }
                 else
                 {
-                    parentModel.Dependency = (string)NorroVanRes.ViewManagerDuplicatePrimayKey;
+                    parentModel.Dependency = NorroVanRes.ViewManagerDuplicatePrimayKey;
                 }
             }
         }

@@ -546,10 +546,10 @@ namespace Welvidor.BelviLix.ViewModels
                 var systemTreeIn = slotVM.SystemTree;
                 foreach (var item2 in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2 as TreeItemVM;
+                    var treeItemVMIn = item2;
                     foreach (var item3 in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3 as TreeItemVM;
+                        var treeItemVM = item3;
                         if(treeItemVM.IsChecked)
                         {
                             selectedSystemCodeList.Add(treeItemVM.Text2); // Text2 is system code
@@ -570,10 +570,10 @@ namespace Welvidor.BelviLix.ViewModels
                 var systemTreeIn = slotVM.SystemTree;
                 foreach (var item2 in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2 as TreeItemVM;
+                    var treeItemVMIn = item2;
                     foreach (var item3 in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3 as TreeItemVM;
+                        var treeItemVM = item3;
                         if(!treeItemVM.IsChecked)
                         {
                             if(!selectedSystemCodeList.Contains(treeItemVM.Text2))
@@ -820,10 +820,10 @@ namespace Welvidor.BelviLix.ViewModels
                 var systemTreeIn = slotVM.SystemTree;
                 foreach (var item2 in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2 as TreeItemVM;
+                    var treeItemVMIn = item2;
                     foreach (var item3 in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3 as TreeItemVM;
+                        var treeItemVM = item3;
                         if (treeItemVM.IsChecked && result.ContainsKey(treeItemVM.Text2) == false)
                         {
                             result.Add(treeItemVM.Text2, slotVM.Header);
@@ -860,10 +860,10 @@ namespace Welvidor.BelviLix.ViewModels
                 var systemTreeIn = slotVM.SystemTree;
                 foreach (var item2 in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2 as TreeItemVM;
+                    var treeItemVMIn = item2;
                     foreach (var item3 in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3 as TreeItemVM;
+                        var treeItemVM = item3;
                         if (treeItemVM.IsChecked)
                         {
                             selectedSystemCodeList1.Add(treeItemVM.Text2); // Text2 is system code
@@ -889,10 +889,10 @@ namespace Welvidor.BelviLix.ViewModels
                 var systemTreeIn = slotVM.SystemTree;
                 foreach (var item2 in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2 as TreeItemVM;
+                    var treeItemVMIn = item2;
                     foreach (var item3 in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3 as TreeItemVM;
+                        var treeItemVM = item3;
                         if (treeItemVM.IsChecked)
                         {
                             String itemSystemCode = treeItemVM.Text2;

@@ -272,19 +272,19 @@ namespace Welvidor.BelviLix.ViewModels
         if (isVertical)
         {
           // Height is even (half of the height) for round shape
-          availableHeightSpace = (double)selectedHeight / 2.0;
-          availableWidthSpace = (double)selectedDiameter / 2.0;
+          availableHeightSpace = selectedHeight / 2.0;
+          availableWidthSpace = selectedDiameter / 2.0;
         }
         else
         { 
-          availableHeightSpace = (double)selectedDiameter / 2.0;
+          availableHeightSpace = selectedDiameter / 2.0;
           availableWidthSpace = availableHeightSpace;
         }
       }
       else if (selectedHeight != 0 && selectedWidth != 0)
       {
-        availableHeightSpace = (double)selectedHeight / 2.0;
-        availableWidthSpace = (double)selectedWidth / 2.0;
+        availableHeightSpace = selectedHeight / 2.0;
+        availableWidthSpace = selectedWidth / 2.0;
       }
       else
       {
