@@ -715,8 +715,7 @@ internal partial class Module1
         if (connectorSet == null) {
             return true;
         }
-        foreach (Connector item2 in connectorSet) {
-            Connector item = item2;
+        foreach (Connector item in connectorSet) {
             if (item.ConnectorType == ConnectorType.End) {
                 retConnectors.Insert(item);
             }
@@ -1251,8 +1250,7 @@ internal partial class Module1
         EdgeArray edges = solid.Edges;
         foreach (Edge item in edges) {
             IList<XYZ> list = item.Tessellate();
-            foreach (XYZ item2 in list) {
-                XYZ val = item2;
+            foreach (XYZ val in list) {
                 IFCExchangerData.Point3D point = new IFCExchangerData.Point3D(val.X, val.Y, val.Z);
                 vertexs.Add(point);
             }

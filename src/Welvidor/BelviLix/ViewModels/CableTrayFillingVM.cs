@@ -544,12 +544,10 @@ namespace Welvidor.BelviLix.ViewModels
             {
                 var slotVM = item1 as CableTrayFillingSlotsVM;
                 var systemTreeIn = slotVM.SystemTree;
-                foreach (var item2 in systemTreeIn.Items)
+                foreach (var treeItemVMIn in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2;
-                    foreach (var item3 in treeItemVMIn.Nodes)
+                    foreach (var treeItemVM in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3;
                         if(treeItemVM.IsChecked)
                         {
                             selectedSystemCodeList.Add(treeItemVM.Text2); // Text2 is system code
@@ -568,12 +566,10 @@ namespace Welvidor.BelviLix.ViewModels
                     continue;
                 }
                 var systemTreeIn = slotVM.SystemTree;
-                foreach (var item2 in systemTreeIn.Items)
+                foreach (var treeItemVMIn in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2;
-                    foreach (var item3 in treeItemVMIn.Nodes)
+                    foreach (var treeItemVM in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3;
                         if(!treeItemVM.IsChecked)
                         {
                             if(!selectedSystemCodeList.Contains(treeItemVM.Text2))
@@ -818,12 +814,10 @@ namespace Welvidor.BelviLix.ViewModels
                     continue;
                 }
                 var systemTreeIn = slotVM.SystemTree;
-                foreach (var item2 in systemTreeIn.Items)
+                foreach (var treeItemVMIn in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2;
-                    foreach (var item3 in treeItemVMIn.Nodes)
+                    foreach (var treeItemVM in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3;
                         if (treeItemVM.IsChecked && result.ContainsKey(treeItemVM.Text2) == false)
                         {
                             result.Add(treeItemVM.Text2, slotVM.Header);
@@ -858,12 +852,10 @@ namespace Welvidor.BelviLix.ViewModels
                     continue;
                 }
                 var systemTreeIn = slotVM.SystemTree;
-                foreach (var item2 in systemTreeIn.Items)
+                foreach (var treeItemVMIn in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2;
-                    foreach (var item3 in treeItemVMIn.Nodes)
+                    foreach (var treeItemVM in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3;
                         if (treeItemVM.IsChecked)
                         {
                             selectedSystemCodeList1.Add(treeItemVM.Text2); // Text2 is system code
@@ -887,12 +879,10 @@ namespace Welvidor.BelviLix.ViewModels
                     continue;
                 }
                 var systemTreeIn = slotVM.SystemTree;
-                foreach (var item2 in systemTreeIn.Items)
+                foreach (var treeItemVMIn in systemTreeIn.Items)
                 {
-                    var treeItemVMIn = item2;
-                    foreach (var item3 in treeItemVMIn.Nodes)
+                    foreach (var treeItemVM in treeItemVMIn.Nodes)
                     {
-                        var treeItemVM = item3;
                         if (treeItemVM.IsChecked)
                         {
                             String itemSystemCode = treeItemVM.Text2;

@@ -516,9 +516,8 @@ namespace Welvidor.BelviLix.Electrical.RiserDiagram
         var comarer = new SchematicPanelListComparer(SortingKey.ByFeederPanelName);
 
         panelList.Sort(comarer);
-        foreach (var panelByFeeder in panelList)
+        foreach (var sortedListByPanelName in panelList)
         {
-          var sortedListByPanelName = panelByFeeder;
           var compare = new SchematicPanelComparer(SortingKey.ByPanelName);
           sortedListByPanelName.Sort(compare);
           // The first panel of a feeder group starts at the feeder's position plus its own flip
@@ -559,9 +558,8 @@ namespace Welvidor.BelviLix.Electrical.RiserDiagram
         var comarer = new SchematicPanelListComparer(SortingKey.ByFeederPanelName);
 
         panelList.Sort(comarer);
-        foreach (var panelByFeeder in panelList)
+        foreach (var sortedListByPanelName in panelList)
         {
-          var sortedListByPanelName = panelByFeeder;
           var compare = new SchematicPanelComparer(SortingKey.ByPanelName);
           sortedListByPanelName.Sort(compare);
           // This mirrors CalculateLocationRight along LocationUp. Offsets are subtracted, so
