@@ -1,7 +1,7 @@
 /// <summary>
 /// The part of the native module that reads the settings blocks, in C#: flag tests and the text
 /// slots of the user's and the project's settings. The module's native declarations and support
-/// and hanger helpers are its parts in 010, its generated helpers its parts in 011.
+/// and hanger helpers are in Module1.cs, its generated helpers in ModuleUtils.Generated.cs.
 /// </summary>
 internal partial class Module1
 {

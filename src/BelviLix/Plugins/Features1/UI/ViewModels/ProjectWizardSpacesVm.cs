@@ -619,12 +619,12 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                                         // lower-indexed one wins.
                                         double height = m_doc.GetLevelElevation(item.LinkInstance, item.SelectedLevel);
                                         Level level = null;
-                                        foreach (Level item_001 in levels)
+                                        foreach (Level hostLevel in levels)
                                         {
-                                            double floorHeightElevation = m_doc.GetLevelElevation(item_001);
+                                            double floorHeightElevation = m_doc.GetLevelElevation(hostLevel);
                                             if (Math.Abs(floorHeightElevation - height) < 0.001)
                                             {
-                                                level = item_001;
+                                                level = hostLevel;
                                                 break;
                                             }
                                         }
