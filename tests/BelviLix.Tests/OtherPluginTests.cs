@@ -110,6 +110,14 @@ namespace BelviLix.Tests
             Host host = open();
             ProjectWizardScopeBoxesVm vm = page<ProjectWizardScopeBoxesVm>(host);
             ScopeBoxesModel zone = vm.ListGridInfos.Single();
+            // A box drawn with Revit's own tool after the page opened is kept on Apply.
+            ElementId drawn;
+            using (Transaction t = new Transaction(host.Doc, "Scope Box"))
+            {
+                t.Start();
+                drawn = ElementTransformUtils.CopyElement(host.Doc, new ElementId(9), new XYZ(50, 0, 0)).Single();
+                t.Commit();
+            }
             zone.Name = "Zone B";
             vm.SelectedItems = new ArrayList { zone };
             vm.PinCommand.Execute(zone);
@@ -129,6 +137,7 @@ namespace BelviLix.Tests
             vm.ApplyChanges(null);
             host.UIApp.RaiseIdling();
             Assert.Null(host.Doc.GetElement(new ElementId(9)));
+            Assert.NotNull(host.Doc.GetElement(drawn));
         }
 
         [Fact]

@@ -123,6 +123,10 @@ namespace BelviLix.Tests
                 t.Commit();
             }
             Assert.Equal("IfcLightFixtureType", h.Get<Element>(60).get_Parameter(BuiltInParameter.IFC_EXPORT_ELEMENT_TYPE_AS).AsString());
+            // The FR dataset's product tree gives each type its own manufacturer.
+            Host fr = new Host(Model.Replace("\"DL-12\"", "\"DL-12\", \"paramid_manufacturer\": \"Lumo\"").Replace("\"DL-18\"", "\"DL-18\", \"paramid_manufacturer\": \"Nordlux\""));
+            Assert.Equal(new[] { "Lumo", "Nordlux" }, new CRevFRProjectProductItemFactory(fr.Doc, new List<int>()).createProductItem(fr.Get<Family>(50))
+                .children.Cast<CRevFRProjectProductItem>().Select(c => c.manufacturer));
 
             // The batch export tells the batch reactor around each model it exports.
             List<string> triggered = new List<string>();

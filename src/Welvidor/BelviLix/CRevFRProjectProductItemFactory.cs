@@ -44,8 +44,8 @@ namespace Welvidor.BelviLix
                     return null;
                 }
 
-                // The part type, user code and manufacturer are read from this one symbol, and
-                // every child below reuses them.
+                // The part type, and the family item's user code and manufacturer, are read from
+                // this one symbol; each child below reads its own.
                 FamilySymbol fs = fam.LookupSymbol();
                 int partType = 0;
                 CElementParameters.tryGetValue( fs,
@@ -118,13 +118,13 @@ namespace Welvidor.BelviLix
                                                       this.familyTreeManager.HasInstance( fsItem ) );
 
                     // Set the filter property for the user code.
-                    if( CElementParameters.tryGetValue( fs,
+                    if( CElementParameters.tryGetValue( fsItem,
                                                         CSharedParamId.sharedparam_user_code,
                                                         ref s ) )
                     {
                         item_fs.userCode = s;
                     }
-                    if( CElementParameters.tryGetValue( fs,
+                    if( CElementParameters.tryGetValue( fsItem,
                                                         CParamId.paramid_manufacturer,
                                                         out s ) )
                     {

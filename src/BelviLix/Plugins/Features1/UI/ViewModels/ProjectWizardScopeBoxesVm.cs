@@ -249,8 +249,7 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                     try
                     {
                         // The native scope box command only starts through this call. The new box
-                        // is not added to the list here, so it appears after Refresh and, if never
-                        // refreshed, is removed on Apply as an element not in the list.
+                        // is not added to the list here, so it appears after Refresh.
                         InvokeCommand.Invoke(cmdId);
                         tr.Commit();
                     }
@@ -343,9 +342,8 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
                                 }
                             });
                             doc.Delete(ids);
-                            // Scope boxes that exist in the document but have no row in the list
-                            // are deleted as well. This makes the document match the list exactly,
-                            // so anything added outside the list is removed on Apply.
+                            // Scope boxes that the page loaded but that no longer have a row in the
+                            // list are deleted as well. Boxes added outside the list stay.
                             var notInListElement = GetNotInListElement(m_listScopeBoxesInfos).ToList();
                             doc.Delete(notInListElement);
                         }, "Deleted ScopeBoxes");
@@ -445,9 +443,9 @@ namespace BelviLix.Plugins.Features1.UI.ViewModels
         }
         private IEnumerable<ElementId> GetNotInListElement(List<ScopeBoxesModel> elements)
         {
-            // This reads Doc from the base class while the apply delegate uses the active
-            // document. The two are assumed to refer to the same model.
-            var list = DocumentExtension.GetElements<Element>(Doc, BuiltInCategory.OST_VolumeOfInterest, false);
+            // Only the elements of the snapshot are candidates, so a box created since the page
+            // was loaded is never taken for one that was removed from the list.
+            var list = m_initialGridInfos.Select(t => t.Element).Where(t => t != null && t.IsValidObject);
 
             var dics = elements.Where(t => t.Element != null && t.Element.IsValidObject)
                 .ToLookup(t => Welvidor.RevitAPI.Element.ElemId.GetValue(t.Element.Id));
